@@ -20,7 +20,7 @@ namespace IXSurfaceApp
 			// the filtered one.
 			if (intent.Action == "android.intent.action.BOOT_COMPLETED")
 			{
-				SpmLogger.WriteLine($"Syvania PritaRen - Boot Completed");
+				SollazaLogger.WriteLine($"Syvania PritaRen - Boot Completed");
 				if (System.IO.File.Exists("/sdcard/spmcommand/compliance0.cmd"))
 				{
 					// Don't start anything because the compliance test app should be running
@@ -32,7 +32,7 @@ namespace IXSurfaceApp
 					// during boot.
 					try
 					{
-						SpmLogger.WriteLine($"Starting Syvania PritaRen");
+						SollazaLogger.WriteLine($"Starting Syvania PritaRen");
 						Intent mainIntent = new Intent(context, typeof(SplashScreenActivity));
 						// NewTask is required when starting an activity from a receiver context,
 						// which has no task of its own.
@@ -41,12 +41,12 @@ namespace IXSurfaceApp
 					}
 					catch (Exception e)
 					{
-						SpmLogger.WriteLine("ERROR: " + e.Message);
+						SollazaLogger.WriteLine("ERROR: " + e.Message);
 					}
 				}
 				else
 				{
-					SpmLogger.WriteLine($"Syvania PritaRen - Already Started");
+					SollazaLogger.WriteLine($"Syvania PritaRen - Already Started");
 				}
 			}
 		}

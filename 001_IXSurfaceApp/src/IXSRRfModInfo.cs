@@ -93,20 +93,20 @@ namespace IXSurfaceApp
             if (_cp == null)
             {
                 // Trying to do an upgrade if the CP is null would cause a crash
-                SpmLogger.WriteLine("**** RFMod: NO CP?!?");
+                SollazaLogger.WriteLine("**** RFMod: NO CP?!?");
                 // Returning true means "no update needed", so a missing CP never starts a flash.
                 return true;
             }
 
             _installedRfCodeVersion = _cp.GetRfCodeVersion();
             _rfModType = _cp.GetRfModType();
-            SpmLogger.WriteLine($"**** RFMod: Type={_rfModType}, CodeVer={_installedRfCodeVersion:X}");
+            SollazaLogger.WriteLine($"**** RFMod: Type={_rfModType}, CodeVer={_installedRfCodeVersion:X}");
 
             // Only TI modules are compared against the bundled file; any other type is reported as
             // up to date.
             if (_rfModType != RfModType.TI)
             {
-                SpmLogger.WriteLine($"**** RFMod: NOT TI?!?");
+                SollazaLogger.WriteLine($"**** RFMod: NOT TI?!?");
                 return true;
             }
 
@@ -138,7 +138,7 @@ namespace IXSurfaceApp
             try
             {
                 stxFileContents = ExtractStxFile();
-                SpmLogger.WriteLine($"**** RFMod: STX File size = {stxFileContents.Length}");
+                SollazaLogger.WriteLine($"**** RFMod: STX File size = {stxFileContents.Length}");
                 // Any exception, including a missing asset, ends as false instead of propagating.
                 retVal = PerformUpdate(stxFileContents);
             }
@@ -226,7 +226,7 @@ namespace IXSurfaceApp
                     _cp.setTransmitLock(wasTxLocked);
                 }
 
-                SpmLogger.WriteLine($"**** UpdateRfMod Finished. ret = {ret}");
+                SollazaLogger.WriteLine($"**** UpdateRfMod Finished. ret = {ret}");
             }
             else
             {
@@ -263,12 +263,12 @@ namespace IXSurfaceApp
             bool wantReset = false;
 
             /* Start the update */
-            SpmLogger.WriteLine("**** RFMod: Sending Start RF Update Command");
+            SollazaLogger.WriteLine("**** RFMod: Sending Start RF Update Command");
             bootResponse = SendCommand(STX_CMD_STARTUPDATE, -1);
 
             if (bootResponse.startByte == BOOTLOADER_NAK)
             {
-                SpmLogger.WriteLine("**** RFMod: STARTUPDATE Error: ");
+                SollazaLogger.WriteLine("**** RFMod: STARTUPDATE Error: ");
                 bootResponse.Dump();
                 err = CPServiceError.BootloaderStartError;
             }
@@ -290,7 +290,7 @@ namespace IXSurfaceApp
                 if ((bootProdId != STX_EXPECTED_BOOT_PRODUCT_CODE)
                     || ((appProdId != STX_EXPECTED_PRODUCT_CODE) && (appProdId != 0xFF)))
                 {
-                    SpmLogger.WriteLine($"**** RFMod: Unexpected Product Code: BT: {bootProdId}, AP: {appProdId}");
+                    SollazaLogger.WriteLine($"**** RFMod: Unexpected Product Code: BT: {bootProdId}, AP: {appProdId}");
                     err = CPServiceError.InvalidProductCode;
                 }
                 else
@@ -348,7 +348,7 @@ namespace IXSurfaceApp
                             }
                             else
                             {
-                                SpmLogger.WriteLine($"**** RFMod: Sending file. Size = {stream.Length}");
+                                SollazaLogger.WriteLine($"**** RFMod: Sending file. Size = {stream.Length}");
 
                                 /* The builtin versions of the firmware files seemed to be missing the final record,
                                  * so we'll watch for the end of file here rather than just the Go command.
@@ -375,7 +375,7 @@ namespace IXSurfaceApp
 
                                         if (checksum != record.checksum)
                                         {
-                                            SpmLogger.WriteLine($"**** RFMod: !! Checksum failed at offset {offset}");
+                                            SollazaLogger.WriteLine($"**** RFMod: !! Checksum failed at offset {offset}");
                                             err = CPServiceError.InvalidSTXFileContents;
                                             break;
                                         }
@@ -385,21 +385,21 @@ namespace IXSurfaceApp
                                         err = WriteUartRecord(record, offset);
                                         if (err != CPServiceError.None)
                                         {
-                                            SpmLogger.WriteLine($"**** RFMod: !! Send failed, retrying");
+                                            SollazaLogger.WriteLine($"**** RFMod: !! Send failed, retrying");
                                             err = WriteUartRecord(record, offset);
 
                                             if (err != CPServiceError.None)
                                             {
                                                 Task.Delay(250).Wait();
 
-                                                SpmLogger.WriteLine($"**** RFMod: !! Send failed again, retrying");
+                                                SollazaLogger.WriteLine($"**** RFMod: !! Send failed again, retrying");
                                                 err = WriteUartRecord(record, offset);
                                             }
                                         }
 
                                         if (err != CPServiceError.None)
                                         {
-                                            SpmLogger.WriteLine($"**** RFMod: !! Record write failed at offset {offset}");
+                                            SollazaLogger.WriteLine($"**** RFMod: !! Record write failed at offset {offset}");
                                             break;
                                         }
 
@@ -415,7 +415,7 @@ namespace IXSurfaceApp
 
                                             if (bootResponse.startByte == BOOTLOADER_NAK)
                                             {
-                                                SpmLogger.WriteLine($"**** RFMod: GO Command failed.");
+                                                SollazaLogger.WriteLine($"**** RFMod: GO Command failed.");
                                                 /* A failed Go command still ends with a reset. */
                                                 wantReset = true;
                                             }
@@ -448,14 +448,14 @@ namespace IXSurfaceApp
                     {
                         // Exceptions are only logged, and err keeps whatever value it had, so a
                         // throw after a good step can still return None.
-                        SpmLogger.WriteLine(ex);
+                        SollazaLogger.WriteLine(ex);
                     }
                 }
             }
 
             if (wantReset)
             {
-                SpmLogger.WriteLine($"**** RFMod: Resetting RF Module");
+                SollazaLogger.WriteLine($"**** RFMod: Resetting RF Module");
                 SendRadioReset();
             }
 
@@ -507,7 +507,7 @@ namespace IXSurfaceApp
 
             if (bootResponse.startByte == BOOTLOADER_NAK)
             {
-                SpmLogger.WriteLine($"**** RFMod: SEND_RECORD Error: ");
+                SollazaLogger.WriteLine($"**** RFMod: SEND_RECORD Error: ");
                 bootResponse.Dump();
                 err = CPServiceError.BootloaderStartError;
             }

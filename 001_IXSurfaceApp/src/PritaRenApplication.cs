@@ -47,7 +47,7 @@ namespace IXSurfaceApp
             Globals.PritaRenDataPath = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path,
                 Android.OS.Environment.DirectoryDownloads, "PritaRenData");
 
-            // The log directory must exist before SpmLogger is pointed at it below.
+            // The log directory must exist before SollazaLogger is pointed at it below.
             VerifyDirectory(Globals.PritaRenDataPath);
 
             Globals.DownloadsPath = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path,
@@ -57,8 +57,8 @@ namespace IXSurfaceApp
             string versionNumber =
                 context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
 
-            SpmLogger.SetFileLogDirectory(Globals.PritaRenDataPath);
-            SpmLogger.SetVersion(versionNumber);
+            SollazaLogger.SetFileLogDirectory(Globals.PritaRenDataPath);
+            SollazaLogger.SetVersion(versionNumber);
 
             Globals.FactoryTestActivityType = typeof(IXSRFactoryModeActivity);
             Globals.ComplianceActivityType = typeof(IXSRComplianceActivity);
@@ -188,7 +188,7 @@ namespace IXSurfaceApp
             Exception ex = args.Exception;
 
             // Kill the process when an uncaught exception was thrown
-            SpmLogger.WriteLine($"========= Exception caught({Android.OS.Process.MyPid()}) : {ex.Message}");
+            SollazaLogger.WriteLine($"========= Exception caught({Android.OS.Process.MyPid()}) : {ex.Message}");
 
             ErrorAttachmentLog[] attaches = new[] { ErrorAttachmentLog.AttachmentWithText(getCrashDescription(), "Log.txt") };
             // The crash is logged to App Center first, with the logcat dump attached, and only

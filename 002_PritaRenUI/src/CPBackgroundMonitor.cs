@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using PritaRen.Core;
 using PritaRen.Core.FwdPgm;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Models.Smart;
 using PritaRen.Core.Services;

@@ -5,7 +5,7 @@ using System.Timers;
 using Android.App;
 using Android.Content;
 using Newtonsoft.Json;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Services;
 
 namespace PritaRen.UI

@@ -1678,7 +1678,7 @@ internal class CPApi
                 // The retry reuses the already-filled buffer, so the same bytes are sent again.
                 ret = writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
                 // The logged result is the retry's outcome, not the first call's.
-                SpmLogger.WriteLine($"!!Retrying WriteField (0x{fieldId:X8}) ({nFoo}) ({ret})");
+                SollazaLogger.WriteLine($"!!Retrying WriteField (0x{fieldId:X8}) ({nFoo}) ({ret})");
             }
 
             // The count is incremented whether the write succeeded, timed out or was retried.
@@ -1690,7 +1690,7 @@ internal class CPApi
         catch (Exception e)
         {
             // Exceptions are logged and rethrown, so callers still see the failure.
-            SpmLogger.WriteLine(e);
+            SollazaLogger.WriteLine(e);
             throw;
         }
     }
@@ -1724,7 +1724,7 @@ internal class CPApi
         catch (Exception e)
         {
             // Exceptions are logged and rethrown unchanged.
-            SpmLogger.WriteLine(e);
+            SollazaLogger.WriteLine(e);
             throw;
         }
     }
@@ -1762,7 +1762,7 @@ internal class CPApi
                 // The second call's result is not captured, so the log line cannot report it.
                 writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
                 // The log records only that a retry happened and the current write count.
-                SpmLogger.WriteLine($"!!Retrying WriteFieldBytes(0x{fieldId:X8}) ({nFoo})");
+                SollazaLogger.WriteLine($"!!Retrying WriteFieldBytes(0x{fieldId:X8}) ({nFoo})");
             }
 
             // Every call increments the shared write counter regardless of outcome.
@@ -1774,7 +1774,7 @@ internal class CPApi
         catch (Exception e)
         {
             // Exceptions are logged and rethrown; a null array surfaces here as an exception.
-            SpmLogger.WriteLine(e);
+            SollazaLogger.WriteLine(e);
             throw;
         }
     }
@@ -1808,7 +1808,7 @@ internal class CPApi
         catch (Exception e)
         {
             // Exceptions are logged and rethrown.
-            SpmLogger.WriteLine(e);
+            SollazaLogger.WriteLine(e);
             throw;
         }
     }
@@ -1846,7 +1846,7 @@ internal class CPApi
                 // The retry's result is not captured.
                 writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
                 // Unlike the other helpers, this log line does not include the field id.
-                SpmLogger.WriteLine($"!!Retrying WriteFieldWords ({nFoo})");
+                SollazaLogger.WriteLine($"!!Retrying WriteFieldWords ({nFoo})");
             }
 
             // Every call increments the shared write counter regardless of outcome.
@@ -1858,7 +1858,7 @@ internal class CPApi
         catch (Exception e)
         {
             // Exceptions are logged and rethrown.
-            SpmLogger.WriteLine(e);
+            SollazaLogger.WriteLine(e);
             throw;
         }
     }
@@ -1936,7 +1936,7 @@ internal class CPApi
             //No more attempts remaining
             Marshal.FreeHGlobal(dataPtr);
             
-            SpmLogger.WriteLine("Read Timed Out. Returning default of type");
+            SollazaLogger.WriteLine("Read Timed Out. Returning default of type");
 
             // After the retries are used up, the caller gets the type's default instead of an
             // exception. For a struct this is all-zero fields, so callers cannot tell a timed-out
@@ -1960,7 +1960,7 @@ internal class CPApi
         }
 
         // Any negative return other than ERR_TIMEOUT lands here and is not retried.
-        SpmLogger.WriteLine("Unknown Error. Returning default of type");
+        SollazaLogger.WriteLine("Unknown Error. Returning default of type");
         
         _readErrorCount++;
 
@@ -1969,7 +1969,7 @@ internal class CPApi
         // unknown error triggers another refresh until a read succeeds.
         if (_readErrorCount > READ_ERROR_MAX)
         {
-            SpmLogger.WriteLine("Excessive Unknown Errors. Resetting LibSG3");
+            SollazaLogger.WriteLine("Excessive Unknown Errors. Resetting LibSG3");
             
             // refreshLibSG3 terminates the library and re-inits it on the same port. Reads and
             // writes issued during this window go through the reinitialising context.

@@ -2,7 +2,7 @@ using PritaRen;
 using PritaRen.Core;
 using PritaRen.Core.CPComms;
 using PritaRen.Core.Extensions;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.Utils;
@@ -91,7 +91,7 @@ namespace IXSurfaceApp.Service
 
 					err = CPApi.setForwardProgrammingCallback(fwdpgmCallback == null ? IntPtr.Zero : Marshal.GetFunctionPointerForDelegate(fwdpgmCallback));
 					if (err != CPServiceError.NO_ERROR)
-						SpmLogger.WriteLine($"Initialize FwdPgm faild: {err}");
+						SollazaLogger.WriteLine($"Initialize FwdPgm faild: {err}");
 
 					// The native call reports 1 when a factory test is required; any other value
 					// leaves factory mode off.
@@ -332,7 +332,7 @@ namespace IXSurfaceApp.Service
 			{
 				_rfModeCache = rfStatus;
 				string str = _rfModeCache == 1 ? "ON" : "OFF";
-				SpmLogger.WriteLine("RF Mode Cache = " + str);
+				SollazaLogger.WriteLine("RF Mode Cache = " + str);
 			}
 			if (_rfModeCache == 1)
 			{
@@ -367,7 +367,7 @@ namespace IXSurfaceApp.Service
 				{
 					_rfModeCache = rfStatus;
 					string str = _rfModeCache == 1 ? "ON" : "OFF";
-					SpmLogger.WriteLine("RF Mode Cache = " + str);
+					SollazaLogger.WriteLine("RF Mode Cache = " + str);
 				}
 			}
 			return (int)result;
@@ -2093,12 +2093,12 @@ namespace IXSurfaceApp.Service
 			{
 				if (_hibernateActive)
 				{
-					SpmLogger.WriteLine("==== Entering Hibernate");
+					SollazaLogger.WriteLine("==== Entering Hibernate");
 					HibernateHandler?.Invoke(this, true);
 				}
 				else
 				{
-					SpmLogger.WriteLine("==== Leaving Hibernate");
+					SollazaLogger.WriteLine("==== Leaving Hibernate");
 					HibernateHandler?.Invoke(this, false);
 				}
 			}
@@ -2125,12 +2125,12 @@ namespace IXSurfaceApp.Service
 			{
 				if (_isScreenOn)
 				{
-					SpmLogger.WriteLine("==== Screen came on");
+					SollazaLogger.WriteLine("==== Screen came on");
 					ScreenOnHandler?.Invoke(this, true);
 				}
 				else
 				{
-					SpmLogger.WriteLine("==== Screen went off");
+					SollazaLogger.WriteLine("==== Screen went off");
 					ScreenOnHandler?.Invoke(this, false);
 				}
 			}

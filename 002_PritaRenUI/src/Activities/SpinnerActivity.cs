@@ -6,7 +6,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.LocalBroadcastManager.Content;
 using Newtonsoft.Json;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.UI.Adapters;
 using PritaRen.UI.Common;
 using PritaRen.UI.Fragments;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using PritaRen.Core;
 using PritaRen.Core.GEN6;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
 using PritaRen.Core.Models.Sensor;

@@ -290,7 +290,7 @@ namespace PritaRen.UI.AudioEvents
             }
             catch (Exception ex)
             {
-                SpmLogger.WriteLine(ex.Message);
+                SollazaLogger.WriteLine(ex.Message);
             }
         }
 

@@ -3,7 +3,7 @@ using System.Threading;
 using Android.Content;
 using Android.OS;
 using PritaRen.Core;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
 using PritaRen.UI.AudioEvents;

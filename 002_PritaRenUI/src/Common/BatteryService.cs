@@ -2,7 +2,7 @@ using System;
 
 using Android.Content;
 using Android.OS;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 
 namespace PritaRen.UI.Common

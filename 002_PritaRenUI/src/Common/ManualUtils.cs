@@ -57,7 +57,7 @@ namespace PritaRen.UI.Common
                 Task.Run(async () =>
                 {
                     context.RunOnUiThread(() => BusyIndicator.showBusyIndicator(context, Application.Context.Resources.GetString(Resource.String.Label_FileDownloading)));
-                    SpmLogger.WriteLine($"Downloading File: {info.Value}");
+                    SollazaLogger.WriteLine($"Downloading File: {info.Value}");
                     return await (downloadFile(new Uri(info.Value), context, language));
                 }).ContinueWith((Task<string> filepath) => {
                     context.RunOnUiThread(() => BusyIndicator.DismissBusyIndicator());

@@ -8,7 +8,7 @@ using Android.Runtime;
 using Android.Speech.Tts;
 using static Android.Speech.Tts.TextToSpeech;
 using System.Collections.Generic;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.UI.Common;

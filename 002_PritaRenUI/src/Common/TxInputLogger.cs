@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 
 namespace PritaRen.UI.Common

@@ -1,4 +1,4 @@
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 
 namespace PritaRen.UI.Common

@@ -14,7 +14,7 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using Java.IO;
 using PritaRen.Core;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Services;
 using PritaRen.Core.Telemetry;
 

@@ -72,7 +72,7 @@ namespace PritaRen.UI.Dialogs
             }
             catch (Exception ex)
             {
-                SpmLogger.WriteLine("On System Visibility Change: " + ex.Message);
+                SollazaLogger.WriteLine("On System Visibility Change: " + ex.Message);
             }
         }
 
@@ -96,7 +96,7 @@ namespace PritaRen.UI.Dialogs
             }
             catch (Exception ex)
             {
-                SpmLogger.WriteLine("UpdateDecorSettings: " + ex.Message);
+                SollazaLogger.WriteLine("UpdateDecorSettings: " + ex.Message);
             }
         }
     }

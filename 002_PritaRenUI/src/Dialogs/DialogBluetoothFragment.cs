@@ -623,7 +623,7 @@ namespace PritaRen.UI.Dialogs
                 }
                 else
                 {
-                    SpmLogger.WriteLine("Permissions were not available.");
+                    SollazaLogger.WriteLine("Permissions were not available.");
                     this.RequestPermissions(new string[2]
                     {
                         bluetoothPermission,
@@ -649,7 +649,7 @@ namespace PritaRen.UI.Dialogs
                 }
                 else
                 {
-                    SpmLogger.WriteLine("Permissions were not granted.");
+                    SollazaLogger.WriteLine("Permissions were not granted.");
                     SetUi(BluetoothDialogUiStates.STATE_BLUETOOTH_PERMISSIONS_ERROR);
                 }
             }

@@ -99,7 +99,7 @@ namespace PritaRen.UI.Dialogs
                 }
                 else
                 {
-                    SpmLogger.WriteLine("Permissions were not granted.");
+                    SollazaLogger.WriteLine("Permissions were not granted.");
                     Status = "Permissions were not granted.";
                 }
             }
@@ -111,12 +111,12 @@ namespace PritaRen.UI.Dialogs
                 {
                     BluetoothDevice device = (BluetoothDevice)args.data.GetParcelableExtra("android.companion.extra.DEVICE");
 
-                    SpmLogger.WriteLine("+++ Device Found!  Name = " + device.Name);
+                    SollazaLogger.WriteLine("+++ Device Found!  Name = " + device.Name);
                     Status = "Device Found!  Name = " + device.Name;
                 }
                 else
                 {
-                    SpmLogger.WriteLine("+++ Device Found!  No Data");
+                    SollazaLogger.WriteLine("+++ Device Found!  No Data");
                     Status = "Device Found!  No Data";
                 }
             }
@@ -131,7 +131,7 @@ namespace PritaRen.UI.Dialogs
             {
                 if (this.Activity.CheckSelfPermission(bluetoothPermission) == Android.Content.PM.Permission.Granted && this.Activity.CheckSelfPermission(coarseLocPermission) == Android.Content.PM.Permission.Granted)
                 {
-                    SpmLogger.WriteLine("Permissions are available.");
+                    SollazaLogger.WriteLine("Permissions are available.");
                     StartupBluetoothStuffAsync();
                     // The status is set after starting, so "Doing Bluetooth Stuff..." is replaced
                     // by this message.
@@ -139,7 +139,7 @@ namespace PritaRen.UI.Dialogs
                 }
                 else
                 {
-                    SpmLogger.WriteLine("Permissions were not available.");
+                    SollazaLogger.WriteLine("Permissions were not available.");
                     Status = "Permissions were NOT available.";
                     this.RequestPermissions(new string[2] { bluetoothPermission, coarseLocPermission }, JUSTIFICATION_REQUEST_CODE);
                 }
@@ -160,7 +160,7 @@ namespace PritaRen.UI.Dialogs
                 }
                 else
                 {
-                    SpmLogger.WriteLine("Permissions were not granted.");
+                    SollazaLogger.WriteLine("Permissions were not granted.");
                     Status = "Permissions were not granted.";
                 }
             }
@@ -178,7 +178,7 @@ namespace PritaRen.UI.Dialogs
         /// </summary>
         private void StartupBluetoothStuffAsync()
         {
-            SpmLogger.WriteLine("Doing Bluetooth Stuff...");
+            SollazaLogger.WriteLine("Doing Bluetooth Stuff...");
             Status = "Doing Bluetooth Stuff...";
 
             var bluetoothRequest = new BluetoothAssociationRequest(Activity);

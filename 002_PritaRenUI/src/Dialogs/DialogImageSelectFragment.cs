@@ -10,7 +10,6 @@ using Android.Widget;
 using static PritaRen.Core.Globals;
 using PritaRen.UI.Common;
 using PritaRen.UI.Views;
-using static PritaRen.Core.Globals.IoC;
 
 namespace PritaRen.UI.Dialogs
 {

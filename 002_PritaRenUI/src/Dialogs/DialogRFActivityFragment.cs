@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using PritaRen.UI.Common;
-using static PritaRen.Core.Globals.IoC;
 using PritaRen.Core;
 using System.Threading;
 

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using PritaRen.Core;
 using _Microsoft.Android.Resource.Designer;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.UI.Adapters;
 

@@ -10,7 +10,7 @@ using AndroidX.Fragment.App;
 using Google.Android.Material.BottomNavigation;
 using PritaRen.UI.Dialogs;
 using PritaRen.Core;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.UI.AudioEvents;

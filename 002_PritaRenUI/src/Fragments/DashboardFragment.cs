@@ -321,7 +321,7 @@ namespace PritaRen.UI.Fragments
                 }
                 catch (Exception e)
                 {
-                    SpmLogger.WriteLine(e.Message ?? "");
+                    SollazaLogger.WriteLine(e.Message ?? "");
                 }
             }, null);
         }

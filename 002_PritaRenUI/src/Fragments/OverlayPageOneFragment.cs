@@ -3,7 +3,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using Newtonsoft.Json;
 using PritaRen.Core;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Dialogs;

@@ -1,7 +1,7 @@
 using AndroidX.Fragment.App;
 using Newtonsoft.Json;
 using PritaRen.Core;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;

@@ -330,7 +330,7 @@ namespace PritaRen.UI.Fragments
 
             if (indexes == null)
             {
-                SpmLogger.WriteLine("Got an add click but couldn't determine which it was");
+                SollazaLogger.WriteLine("Got an add click but couldn't determine which it was");
                 return;
             }
 

@@ -7,7 +7,7 @@ using Android.Text;
 
 using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.ViewModels;
 
 using PritaRen.UI.Dialogs;

@@ -10,7 +10,7 @@ using Android.Text;
 using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
 using PritaRen.Core.Telemetry;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.ViewModels;
 
 using PritaRen.UI.Dialogs;

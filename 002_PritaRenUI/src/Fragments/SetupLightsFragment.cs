@@ -8,7 +8,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using Android.Graphics;
 using PritaRen.Core.Services;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using Java.Lang;
 using Android.App;
 

@@ -5,7 +5,7 @@ using PritaRen.Core.ViewModels;
 using PritaRen.Core.Models;
 using PritaRen.UI.Common;
 using PritaRen.UI.Views;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Services;
 
 namespace PritaRen.UI.Fragments

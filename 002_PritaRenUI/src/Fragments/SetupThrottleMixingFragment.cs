@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Local;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;

@@ -4,7 +4,7 @@ using Android.OS;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Local;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;

@@ -2,7 +2,7 @@ using System;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Local;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;

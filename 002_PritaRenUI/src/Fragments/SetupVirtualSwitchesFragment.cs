@@ -5,7 +5,7 @@ using Android.Views;
 using Android.Widget;
 using PritaRen.Core.Delegates;
 using PritaRen.Core.Events;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
@@ -155,7 +155,7 @@ namespace PritaRen.UI.Fragments
             if (!(switchUI.Tag is VirtualSwitchTag tag))
                 return;
 
-            SpmLogger.WriteLine($"SELECTED({tag.VirtualSwitch.ID}): POS_{pos}");
+            SollazaLogger.WriteLine($"SELECTED({tag.VirtualSwitch.ID}): POS_{pos}");
             if (_cp != null)
                 _cp.SetVSwitchPosition(tag.VirtualSwitch.ID, (byte)pos);
         }

@@ -45,7 +45,7 @@ namespace PritaRen.UI.Fragments
 
         void PerformBluetoothTest()
         {
-            SpmLogger.WriteLine("Performing Bluetooth Test");
+            SollazaLogger.WriteLine("Performing Bluetooth Test");
 
             var dialog = new DialogBluetoothTestFragment();
             // A new dialog is created on each click; the tag only names it in the fragment

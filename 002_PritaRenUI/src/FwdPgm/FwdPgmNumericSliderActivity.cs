@@ -345,10 +345,10 @@ namespace PritaRen.UI.FwdPgm
         /// </summary>
         void HandleConnectionTerminated(object sender, EventArgs e)
         {
-            SpmLogger.WriteLine("NumSliderActivity: Connection Terminated");
+            SollazaLogger.WriteLine("NumSliderActivity: Connection Terminated");
             Android.App.Application.SynchronizationContext.Post(_ =>
             {
-                SpmLogger.WriteLine("NumSliderActivity: Connection Terminated, Finishing");
+                SollazaLogger.WriteLine("NumSliderActivity: Connection Terminated, Finishing");
                 Finish();
             }, null);
         }

@@ -2,7 +2,7 @@ using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Widgets;
 using PritaRen.UI.Views;

@@ -8,7 +8,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using PritaRen.Core;
 using PritaRen.Core.Accessories;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;

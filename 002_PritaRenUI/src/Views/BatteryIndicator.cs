@@ -7,7 +7,7 @@ using PritaRen.Core.Models;
 using PritaRen.UI.Common;
 using Exception = System.Exception;
 using PritaRen.Core;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 
 namespace PritaRen.UI.Views
 {

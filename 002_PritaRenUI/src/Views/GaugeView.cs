@@ -9,7 +9,7 @@ using Android.Views;
 using PritaRen.Core.Models;
 using PritaRen.Core.Attributes;
 using PritaRen.UI.Common;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using _Microsoft.Android.Resource.Designer;
 
 namespace PritaRen.UI.Views

@@ -10,7 +10,7 @@ using Java.Lang;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.Utils;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using System.Threading;
 
 namespace PritaRen.UI.Widgets

@@ -22,7 +22,7 @@ using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Views.Telemetry;
 using PritaRen.UI.Common;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core;
 using Android.Runtime;
 using Microsoft.Maui.Graphics;

@@ -4,7 +4,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Util;
 
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.AudioEvents;

@@ -4,7 +4,7 @@ using Android.Util;
 using Android.Views;
 
 using AndroidX.Core.Content;
-using PritaRen.Core.Globals;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.UI.Common;
 

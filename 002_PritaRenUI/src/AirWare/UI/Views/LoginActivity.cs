@@ -303,7 +303,7 @@ namespace AirWare.UI.Views
                 // The request body is re-serialised from the document so it carries the inserted
                 // CDATA section.
                 xml = xmlDoc.InnerXml;
-                SpmLogger.WriteLine("\r\n***XML\r\n" + xmlDoc.SelectSingleNode("//request:RegisterDeviceRequest", xmlnsManager).OuterXml + "\r\n\r\n");
+                SollazaLogger.WriteLine("\r\n***XML\r\n" + xmlDoc.SelectSingleNode("//request:RegisterDeviceRequest", xmlnsManager).OuterXml + "\r\n\r\n");
 
 
                 var handler = new AndroidClientHandler();
@@ -326,7 +326,7 @@ namespace AirWare.UI.Views
 
                 // The raw reply is logged before parsing, so a reply that fails to parse is still
                 // in the log.
-                SpmLogger.WriteLine("\r\n***REPLY\r\n" + reply + "\r\n\r\n");
+                SollazaLogger.WriteLine("\r\n***REPLY\r\n" + reply + "\r\n\r\n");
 
                 XmlDocument loginReplyXml = new XmlDocument();
                 loginReplyXml.LoadXml(reply);

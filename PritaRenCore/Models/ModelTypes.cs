@@ -1,0 +1,68 @@
+namespace PritaRen.Core.Models
+{
+    public enum ModelType : byte
+    {
+        Car = 0,
+        Boat = 1,
+    }
+
+    public enum CurveShape
+    {
+        Convex,
+        Concave,
+    }
+
+    /// <summary>
+    /// What an input does when it is a trimmer or button assigned to a function.
+    /// </summary>
+    public enum TrimmerBehavior
+    {
+        TRIMMER_POSITION,
+        TrimStepping,
+        Neutral,
+        Linear,
+        Momentary,
+        Toggle,
+    }
+
+    public enum TrimmerMomentaryOption
+    {
+        Off,
+        On,
+        Bidirectional,
+    }
+
+    /// <summary>
+    /// How an aux channel follows its input.
+    /// </summary>
+    public enum AuxBehavior
+    {
+        Button,
+        Center,
+        EndToEnd,
+        Extended,
+        ExtendedEndToEnd,
+        TravelTrim,
+        LimitRate,
+        FlywheelEsc,
+    }
+
+    /// <summary>
+    /// A point of a curve.
+    /// </summary>
+    public class Point
+    {
+        public Point()
+        {
+        }
+
+        public Point(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public int X { get; set; }
+        public int Y { get; set; }
+    }
+}

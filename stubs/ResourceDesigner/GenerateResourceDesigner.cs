@@ -1,0 +1,178 @@
+// Stand-in for the resource step of the Android build: reads the Resources folders and writes the
+// C# source of _Microsoft.Android.Resource.Designer (ResourceConstant with its nested classes, and
+// Resource deriving from it). Ids are assigned in name order, one range a resource type, the way
+// aapt numbers them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Microsoft.Build.Framework;
+using Microsoft.Build.Utilities;
+
+public class GenerateResourceDesigner : Task
+{
+    [Required]
+    public ITaskItem[] ResourceDirs { get; set; }
+
+    [Required]
+    public string OutputFile { get; set; }
+
+    private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+    private static readonly Dictionary<string, string> FolderTypes = new Dictionary<string, string>
+    {
+        { "layout", "Layout" }, { "drawable", "Drawable" }, { "mipmap", "Mipmap" }, { "raw", "Raw" },
+        { "menu", "Menu" }, { "anim", "Animation" }, { "animator", "Animator" }, { "xml", "Xml" },
+        { "font", "Font" }, { "color", "Color" },
+    };
+
+    private static readonly Dictionary<string, string> ValueTypes = new Dictionary<string, string>
+    {
+        { "string", "String" }, { "color", "Color" }, { "dimen", "Dimension" }, { "array", "Array" },
+        { "string-array", "Array" }, { "integer-array", "Array" }, { "style", "Style" },
+        { "bool", "Boolean" }, { "integer", "Integer" }, { "plurals", "Plurals" }, { "attr", "Attribute" },
+    };
+
+    private readonly SortedDictionary<string, SortedSet<string>> _names = new SortedDictionary<string, SortedSet<string>>(StringComparer.Ordinal);
+    private readonly SortedDictionary<string, List<string>> _styleables = new SortedDictionary<string, List<string>>(StringComparer.Ordinal);
+
+    public override bool Execute()
+    {
+        foreach (var dirItem in ResourceDirs)
+        {
+            var dir = dirItem.ItemSpec;
+            if (!Directory.Exists(dir))
+                continue;
+            foreach (var sub in Directory.GetDirectories(dir))
+            {
+                var folder = Path.GetFileName(sub);
+                var baseFolder = folder.Split('-')[0];
+                foreach (var file in Directory.GetFiles(sub))
+                {
+                    if (baseFolder == "values")
+                        ReadValues(file);
+                    else if (FolderTypes.TryGetValue(baseFolder, out var type))
+                    {
+                        Add(type, Path.GetFileName(file).Split('.')[0]);
+                        if (file.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                            ReadIds(file);
+                    }
+                }
+            }
+        }
+
+        Directory.CreateDirectory(Path.GetDirectoryName(OutputFile));
+        File.WriteAllText(OutputFile, Emit());
+        return true;
+    }
+
+    private void Add(string type, string name)
+    {
+        if (!_names.TryGetValue(type, out var set))
+            _names[type] = set = new SortedSet<string>(StringComparer.Ordinal);
+        set.Add(Identifier(name));
+    }
+
+    private static string Identifier(string name)
+    {
+        return Regex.Replace(name, "[^A-Za-z0-9_]", "_");
+    }
+
+    private void ReadIds(string file)
+    {
+        var text = File.ReadAllText(file);
+        foreach (Match m in Regex.Matches(text, "@\\+id/([A-Za-z0-9_.]+)"))
+            Add("Id", m.Groups[1].Value);
+    }
+
+    private void ReadValues(string file)
+    {
+        var doc = XDocument.Load(file);
+        foreach (var element in doc.Root.Elements())
+        {
+            var name = (string)element.Attribute("name");
+            if (name == null)
+                continue;
+            var tag = element.Name.LocalName;
+            if (tag == "declare-styleable")
+            {
+                var attrs = new List<string>();
+                foreach (var attr in element.Elements("attr"))
+                {
+                    var attrName = (string)attr.Attribute("name");
+                    attrs.Add(attrName);
+                    if (!attrName.StartsWith("android:"))
+                        Add("Attribute", attrName);
+                }
+                _styleables[Identifier(name)] = attrs;
+            }
+            else if (tag == "item" && (string)element.Attribute("type") is string itemType)
+            {
+                Add(itemType == "id" ? "Id" : ValueTypes.TryGetValue(itemType, out var t) ? t : itemType, name);
+            }
+            else if (ValueTypes.TryGetValue(tag, out var type))
+            {
+                Add(type, name);
+            }
+        }
+    }
+
+    private string Emit()
+    {
+        var ids = new Dictionary<string, int>();
+        var sb = new StringBuilder();
+        sb.AppendLine("// <auto-generated/> made at build time from the Resources folders.");
+        sb.AppendLine("namespace _Microsoft.Android.Resource.Designer");
+        sb.AppendLine("{");
+        sb.AppendLine("    public partial class ResourceConstant");
+        sb.AppendLine("    {");
+        int typeIndex = 1;
+        foreach (var type in _names.Keys.Concat(new[] { "Styleable" }).Distinct())
+        {
+            sb.AppendLine($"        public partial class {type}");
+            sb.AppendLine("        {");
+            if (type == "Styleable")
+            {
+                foreach (var styleable in _styleables)
+                {
+                    var values = styleable.Value.Select(a => a.StartsWith("android:")
+                        ? AndroidAttributeId(a.Substring(8)).ToString()
+                        : $"Attribute.{Identifier(a)}");
+                    sb.AppendLine($"            public static readonly int[] {styleable.Key} = new int[] {{ {string.Join(", ", values)} }};");
+                    for (int i = 0; i < styleable.Value.Count; i++)
+                        sb.AppendLine($"            public const int {styleable.Key}_{Identifier(styleable.Value[i])} = {i};");
+                }
+            }
+            else
+            {
+                int index = 0;
+                foreach (var name in _names[type])
+                    sb.AppendLine($"            public const int {name} = 0x{(0x7f000000 | (typeIndex << 16) | index++):x8};");
+            }
+            sb.AppendLine("        }");
+            typeIndex++;
+        }
+        sb.AppendLine("    }");
+        sb.AppendLine();
+        sb.AppendLine("    public partial class Resource : ResourceConstant");
+        sb.AppendLine("    {");
+        sb.AppendLine("    }");
+        sb.AppendLine("}");
+        return sb.ToString();
+    }
+
+    /// <summary>
+    /// Ids of android: attributes named in a styleable, in the framework's 0x0101xxxx range; the
+    /// Mono.Android stand-in reads the name back from the same hash.
+    /// </summary>
+    private static int AndroidAttributeId(string name)
+    {
+        int hash = 0;
+        foreach (var c in name)
+            hash = (hash * 31 + c) & 0xffff;
+        return 0x01010000 | hash;
+    }
+}
