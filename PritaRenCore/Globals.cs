@@ -1,7 +1,46 @@
+using System;
+using System.Collections.Generic;
 using PritaRen.Core.simple_ioc;
+using PritaRen.Core.ViewModels;
 
 namespace PritaRen.Core
 {
+    /// <summary>
+    /// Whether the RF link is kept on while the transmitter hibernates.
+    /// </summary>
+    public enum HibernateRfState
+    {
+        ON,
+        OFF,
+    }
+
+    /// <summary>
+    /// A step of a screen's lifecycle, as the screens report it through Globals.NotifyAppStateChanged.
+    /// </summary>
+    public enum AppStateEventType
+    {
+        ActivityCreated,
+        ActivityStarted,
+        ActivityResumed,
+        ActivityPaused,
+        ActivityStopped,
+        ActivityDestroyed,
+        ActivityUserLeave,
+    }
+
+    public class AppStateEventArgs : EventArgs
+    {
+        public AppStateEventArgs(AppStateEventType eventType, PritaRenViewModel viewModel)
+        {
+            EventType = eventType;
+            ViewModel = viewModel;
+        }
+
+        public AppStateEventType EventType { get; }
+
+        public PritaRenViewModel ViewModel { get; }
+    }
+
     /// <summary>
     /// App-wide state: the IoC container, the model's feature switches, paths and flags that the
     /// application sets at start.
@@ -11,5 +50,87 @@ namespace PritaRen.Core
         public static readonly SimpleIoC IoC = new SimpleIoC();
 
         public static IAppFeatures Features { get; set; }
+
+        /// <summary>
+        /// Folder of the app's own files: log, settings and models.
+        /// </summary>
+        public static string PritaRenDataPath { get; set; }
+
+        /// <summary>
+        /// The device's downloads folder, where telemetry logs are written.
+        /// </summary>
+        public static string DownloadsPath { get; set; }
+
+        /// <summary>
+        /// Folder the product manual is downloaded to.
+        /// </summary>
+        public static string ManualPath { get; set; }
+
+        /// <summary>
+        /// The manual's address by language code.
+        /// </summary>
+        public static Dictionary<string, string> ManualUrls { get; set; } = new Dictionary<string, string>();
+
+        public static int ManualEnResId { get; set; }
+
+        /// <summary>
+        /// Layout resource of the electronic label screen.
+        /// </summary>
+        public static int ELabelResourceId { get; set; }
+
+        /// <summary>
+        /// The model's own screens for the factory test, the compliance test and the service menu.
+        /// </summary>
+        public static Type FactoryTestActivityType { get; set; }
+
+        public static Type ComplianceActivityType { get; set; }
+
+        public static Type ServiceActivityType { get; set; }
+
+        /// <summary>
+        /// The device's hardware model name, and the transmitter's name as shown to the user.
+        /// </summary>
+        public static string HwModel { get; set; }
+
+        public static string TxName { get; set; }
+
+        /// <summary>
+        /// Names of the transmitter models this app supports.
+        /// </summary>
+        public static List<string> ModelNames { get; } = new List<string>();
+
+        public static HibernateRfState BluetoothState { get; set; }
+
+        public static bool IsAutoRFOn { get; set; }
+
+        public static bool IsRFStateSelectionDisabled { get; set; }
+
+        public static bool IsRFScreenAlreadyOpened { get; set; }
+
+        public static bool IsScreenOn { get; set; }
+
+        /// <summary>
+        /// Volume of spoken and played alerts, 0 to 1; an alert's own volume scales it.
+        /// </summary>
+        public static double SystemVolume { get; set; } = 1.0;
+
+        /// <summary>
+        /// Raised for each lifecycle step a screen reports, with the screen as sender.
+        /// </summary>
+        public static event EventHandler<AppStateEventArgs> AppStateChanged;
+
+        public static void NotifyAppStateChanged(object sender, AppStateEventType eventType, PritaRenViewModel viewModel)
+        {
+            AppStateChanged?.Invoke(sender, new AppStateEventArgs(eventType, viewModel));
+        }
+
+        /// <summary>
+        /// Registers the view models that screens resolve when they are created; each screen gets a
+        /// new one.
+        /// </summary>
+        public static void RegisterViewModels()
+        {
+            IoC.Register<GenericViewModel, GenericViewModel>(() => new GenericViewModel(), LifecycleScope.Transient, true);
+        }
     }
 }

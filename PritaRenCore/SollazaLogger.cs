@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace PritaRen.Core
+namespace PritaRen
 {
     /// <summary>
     /// The app's log: each line goes to the console and, once a folder is set, to a log file there.

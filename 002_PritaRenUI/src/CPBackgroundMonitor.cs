@@ -144,7 +144,7 @@ namespace PritaRen.UI
           
           // Only invalid-controls errors are logged and retried. Any other API error ends the
           // polling task.
-          if (e.Error != ESG3ApiReturn.SG3_ERR_CP_CONTROLS_INVALID)
+          if (e.Error != CPServiceError.SG3_ERR_CP_CONTROLS_INVALID)
           {
             // Rethrow
             throw;

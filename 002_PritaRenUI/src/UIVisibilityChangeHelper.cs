@@ -15,6 +15,7 @@ namespace PritaRen.UI
     /// value.
     /// </summary>
     public static readonly int _AW_VIS = _AW_VIS_NO_STICKY | ((int) SystemUiFlags.ImmersiveSticky);
+    public static readonly int HiddenUIOptions = _AW_VIS;
     View _decorView;
 
     public static void SetDecorViewVisibility (Activity activity, bool wireUpListener)

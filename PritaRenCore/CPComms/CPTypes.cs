@@ -15,6 +15,10 @@ namespace PritaRen.Core
         ERR_TIMEOUT = -2,
         ERR_INVALID_PARAM = -3,
         ERR_NOT_INITIALIZED = -4,
+        /// <summary>
+        /// The CP's control inputs are not valid yet (still starting up); a later read succeeds.
+        /// </summary>
+        SG3_ERR_CP_CONTROLS_INVALID = -5,
         InvalidSTXFileExtension = -100,
         InvalidSTXFileContents = -101,
         InvalidProductCode = -102,

@@ -29,5 +29,10 @@ namespace PritaRen.Core.Extensions
         {
             return trimmer >= Trimmer.VirtualSwitch_0 && trimmer <= Trimmer.VirtualSwitch_5;
         }
+
+        public static bool IsDriveMode(this Trimmer trimmer)
+        {
+            return trimmer == Trimmer.DriveMode;
+        }
     }
 }

@@ -38,5 +38,18 @@ namespace PritaRen.Core.Models
         DialPos2,
         DialPos3,
         DialPos4,
+        /// <summary>
+        /// The drive mode control, as a whole.
+        /// </summary>
+        DriveMode,
+        /// <summary>
+        /// Trim positions of a boat's engine, hull, interceptor, lift and rudder, read by the
+        /// voice macros.
+        /// </summary>
+        Engine,
+        Hull,
+        Interceptor,
+        Lift,
+        Rudder,
     }
 }

@@ -1,15 +1,26 @@
+using System;
+
 namespace PritaRen.Core.Utils
 {
     public static class MathUtils
     {
         /// <summary>
-        /// Maps value from the range [fromMin, fromMax] onto [toMin, toMax], linearly.
+        /// Maps value from the range [fromMin, fromMax] onto [toMin, toMax], linearly. The range
+        /// mapped onto comes first, as the callers write it.
         /// </summary>
-        public static double Interpolate(double fromMin, double fromMax, double toMin, double toMax, double value)
+        public static double Interpolate(double toMin, double toMax, double fromMin, double fromMax, double value)
         {
             if (fromMax == fromMin)
                 return toMin;
             return toMin + (value - fromMin) * (toMax - toMin) / (fromMax - fromMin);
+        }
+
+        /// <summary>
+        /// As the double form, rounded to the nearest whole number.
+        /// </summary>
+        public static int Interpolate(int toMin, int toMax, int fromMin, int fromMax, int value)
+        {
+            return (int)Math.Round(Interpolate(toMin, toMax, fromMin, fromMax, (double)value));
         }
 
         public static double mm2in(double mm) => mm / 25.4;

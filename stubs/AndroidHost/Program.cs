@@ -1,26 +1,27 @@
 // Stand-in for the Android host: starts the app the way Android does and reads typed commands,
-// one a line, that stand in for the touch screen.
+// one a line, that stand in for the touch screen (see Host).
 using System;
 
 namespace AndroidHost
 {
     public static class Program
     {
+        /// <summary>The device's home folder is $PRITAREN_HOME when set, else a fresh one.</summary>
         public static int Main(string[] args)
         {
-            Console.WriteLine("The application class is not in the build yet; only 'screen' is accepted.");
+            using var host = new Host(Environment.GetEnvironmentVariable("PRITAREN_HOME")) { RaiseUnhandledExceptions = true };
+            Console.WriteLine($"home: {host.HomeDirectory}");
+            Print(host.Start());
             string line;
             while ((line = Console.ReadLine()) != null)
-            {
-                var command = line.Trim();
-                if (command.Length == 0)
-                    continue;
-                if (command == "screen")
-                    Console.WriteLine("(no activity)");
-                else
-                    Console.WriteLine($"unknown command: {command}");
-            }
+                Print(host.Execute(line));
             return 0;
+        }
+
+        private static void Print(string output)
+        {
+            if (output.Length > 0)
+                Console.WriteLine(output);
         }
     }
 }

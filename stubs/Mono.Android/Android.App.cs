@@ -1,24 +1,474 @@
-// Stand-in for the Android host (Mono.Android): Android.App.
+// Stand-in for the Android host (Mono.Android): Android.App and Android.App.Admin.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
 namespace Android.App
 {
-    public class Application : Android.Content.ContextWrapper
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ApplicationAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public bool MainLauncher { get; set; }
+
+        public string Theme { get; set; }
+
+        public bool Exported { get; set; }
+
+        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class MetaDataAttribute : Attribute
+    {
+        public MetaDataAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public string Resource { get; set; }
+    }
+
+    public enum Result
+    {
+        Canceled = 0,
+        Ok = -1,
+    }
+
+    public class Application : ContextWrapper
     {
         public Application()
         {
         }
 
-        protected Application(System.IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
+        protected Application(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
-        public static Android.Content.Context Context { get; set; }
+        public static Context Context { get; set; }
+
+        /// <summary>Posts to the main loop (Looper.MainLooper).</summary>
+        public static SynchronizationContext SynchronizationContext { get; } = new MainLoopSynchronizationContext();
 
         public virtual void OnCreate()
         {
         }
+
+        private sealed class MainLoopSynchronizationContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Looper.MainLooper.Post(() => d(state), 0);
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Looper.MainLooper.IsCurrentThread)
+                {
+                    d(state);
+                    return;
+                }
+                using var done = new ManualResetEventSlim();
+                Looper.MainLooper.Post(() =>
+                {
+                    try
+                    {
+                        d(state);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                }, 0);
+                done.Wait();
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
     }
 
-    public class Activity : Android.Content.ContextWrapper
+    internal enum ActivityState
     {
+        Initialized,
+        Created,
+        Started,
+        Resumed,
+        Paused,
+        Stopped,
+        Destroyed,
+    }
+
+    public class Activity : ContextWrapper
+    {
+        private Window _window;
+
+        public Intent Intent { get; set; }
+
+        public Window Window => _window ??= new Window(this);
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
+
+        public bool IsFinishing { get; internal set; }
+
+        internal ActivityState State { get; private set; }
+
+        internal Activity Caller { get; set; }
+
+        internal int RequestCode { get; set; } = -1;
+
+        internal Result ResultCode { get; private set; } = Result.Canceled;
+
+        internal Intent ResultData { get; private set; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
+        protected virtual void OnStop()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        /// <summary>Called when the user leaves the app by the home key; there is none here.</summary>
+        protected virtual void OnUserLeaveHint()
+        {
+        }
+
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+        }
+
+        /// <summary>Called with the answer to a permission request; nothing asks one here.</summary>
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+        }
+
+        /// <summary>The back key: finishes the activity.</summary>
+        public virtual void OnBackPressed()
+        {
+            Finish();
+        }
+
+        public void SetContentView(int layoutResID)
+        {
+            Window.Content.RemoveAllViews();
+            LayoutInflater.Inflate(layoutResID, Window.Content, true);
+        }
+
+        public bool RequestWindowFeature(WindowFeatures featureId) => true;
+
+        public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
+
+        public override void StartActivity(Intent intent)
+        {
+            ActivityThread.StartActivity(this, intent, -1);
+        }
+
+        /// <summary>The started activity's SetResult reaches OnActivityResult when it finishes.</summary>
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            ActivityThread.StartActivity(this, intent, requestCode);
+        }
+
+        public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags)
+        {
+            StartActivityForResult(intent.Intent, requestCode);
+        }
+
+        public void SetResult(Result resultCode)
+        {
+            ResultCode = resultCode;
+        }
+
+        public void SetResult(Result resultCode, Intent data)
+        {
+            ResultCode = resultCode;
+            ResultData = data;
+        }
+
+        public virtual void Finish()
+        {
+            ActivityThread.Finish(this);
+        }
+
+        /// <summary>Runs the action now on the main thread, else posts it to the main loop.</summary>
+        public void RunOnUiThread(Action action)
+        {
+            if (Looper.MainLooper.IsCurrentThread)
+                action();
+            else
+                Looper.MainLooper.Post(action, 0);
+        }
+
+        internal void PerformCreate()
+        {
+            OnCreate(null);
+            MoveTo(ActivityState.Created);
+        }
+
+        internal void PerformStart()
+        {
+            OnStart();
+            MoveTo(ActivityState.Started);
+        }
+
+        internal void PerformResume()
+        {
+            OnResume();
+            MoveTo(ActivityState.Resumed);
+            if (!Window.DecorView.IsAttached)
+                Window.DecorView.DispatchAttachedToWindow();
+        }
+
+        internal void PerformPause()
+        {
+            OnPause();
+            MoveTo(ActivityState.Paused);
+        }
+
+        internal void PerformStop()
+        {
+            OnStop();
+            MoveTo(ActivityState.Stopped);
+        }
+
+        internal void PerformDestroy()
+        {
+            OnDestroy();
+            MoveTo(ActivityState.Destroyed);
+            if (Window.DecorView.IsAttached)
+                Window.DecorView.DispatchDetachedFromWindow();
+        }
+
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
+        private void MoveTo(ActivityState state)
+        {
+            State = state;
+            OnStateChanged(state);
+        }
+
+        /// <summary>After each lifecycle step; fragment activities move their fragments along.</summary>
+        internal virtual void OnStateChanged(ActivityState state)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The app's activities, bottom to top, and its showing dialogs. Starting and finishing go
+    /// through the main loop, as on Android: the activity below is paused, the new one created,
+    /// started and resumed, then the one below stopped (unless the new one is a dialog-themed
+    /// activity that leaves it visible). Finishing runs the reverse and resumes the one below,
+    /// which first gets the result it asked for.
+    /// </summary>
+    public static class ActivityThread
+    {
+        private static readonly List<Activity> _activities = new List<Activity>();
+        private static readonly List<Dialog> _dialogs = new List<Dialog>();
+
+        public static IReadOnlyList<Activity> Activities => _activities.ToArray();
+
+        public static Activity CurrentActivity => _activities.LastOrDefault();
+
+        /// <summary>The dialog showing on top, or null.</summary>
+        public static Dialog CurrentDialog => _dialogs.LastOrDefault();
+
+        internal static void StartActivity(Context from, Intent intent, int requestCode)
+        {
+            var type = intent.Component ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
+            Looper.MainLooper.Post(() => Launch(type, intent, from as Activity, requestCode), 0);
+        }
+
+        private static ActivityAttribute Attribute(Activity activity) => activity.GetType().GetCustomAttribute<ActivityAttribute>();
+
+        private static void Launch(Type type, Intent intent, Activity caller, int requestCode)
+        {
+            var activity = (Activity)Activator.CreateInstance(type, true);
+            activity.Intent = intent;
+            activity.Caller = caller;
+            activity.RequestCode = requestCode;
+            var below = CurrentActivity;
+            if (below?.State == ActivityState.Resumed)
+                below.PerformPause();
+            _activities.Add(activity);
+            activity.PerformCreate();
+            if (activity.IsFinishing)
+            {
+                Destroy(activity);
+                return;
+            }
+            activity.PerformStart();
+            activity.PerformResume();
+            var theme = Attribute(activity)?.Theme ?? "";
+            if (below != null && !theme.Contains("Dialog") && !theme.Contains("Translucent"))
+                below.PerformStop();
+        }
+
+        internal static void Finish(Activity activity)
+        {
+            if (activity.IsFinishing)
+                return;
+            activity.IsFinishing = true;
+            Looper.MainLooper.Post(() => Destroy(activity), 0);
+        }
+
+        private static void Destroy(Activity activity)
+        {
+            if (!_activities.Contains(activity))
+                return;
+            bool wasTop = activity == CurrentActivity;
+            if (activity.State == ActivityState.Resumed)
+                activity.PerformPause();
+            _activities.Remove(activity);
+            if (activity.RequestCode >= 0 && _activities.Contains(activity.Caller))
+                activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+            var next = CurrentActivity;
+            if (wasTop && next != null)
+            {
+                if (next.State == ActivityState.Stopped)
+                    next.PerformStart();
+                if (next.State != ActivityState.Resumed)
+                    next.PerformResume();
+            }
+            if (activity.State == ActivityState.Started || activity.State == ActivityState.Paused)
+                activity.PerformStop();
+            foreach (var dialog in _dialogs.Where(d => d.Context == activity).ToArray())
+                dialog.Dismiss();
+            activity.PerformDestroy();
+        }
+
+        internal static void Showing(Dialog dialog, bool showing)
+        {
+            _dialogs.Remove(dialog);
+            if (showing)
+                _dialogs.Add(dialog);
+        }
+    }
+
+    public class Dialog : Java.Lang.Object
+    {
+        public Dialog(Context context)
+        {
+            Context = context;
+            Window = new Window(context);
+        }
+
+        public Context Context { get; }
+
+        public Window Window { get; }
+
+        public bool IsShowing { get; private set; }
+
+        public void SetContentView(View view)
+        {
+            Window.Content.RemoveAllViews();
+            Window.Content.AddView(view);
+        }
+
+        public virtual void Show()
+        {
+            if (IsShowing)
+                return;
+            IsShowing = true;
+            ActivityThread.Showing(this, true);
+            Window.DecorView.DispatchAttachedToWindow();
+        }
+
+        public virtual void Dismiss()
+        {
+            if (!IsShowing)
+                return;
+            IsShowing = false;
+            ActivityThread.Showing(this, false);
+            Window.DecorView.DispatchDetachedFromWindow();
+            Dismissed?.Invoke();
+        }
+
+        /// <summary>The back key: cancels (dismisses) the dialog.</summary>
+        public virtual void OnBackPressed()
+        {
+            Dismiss();
+        }
+
+        /// <summary>Told when the dialog closes (its DialogFragment removes itself then).</summary>
+        internal Action Dismissed { get; set; }
+    }
+
+    /// <summary>The platform's own fragment (deprecated in favour of AndroidX's).</summary>
+    public class Fragment : Java.Lang.Object
+    {
+        public Activity Activity { get; internal set; }
+    }
+}
+
+namespace Android.App.Admin
+{
+    public class DeviceAdminReceiver : BroadcastReceiver
+    {
+        public override void OnReceive(Context context, Intent intent)
+        {
+            if (intent.Action == "android.app.action.DEVICE_ADMIN_ENABLED")
+                OnEnabled(context, intent);
+            else if (intent.Action == "android.app.action.DEVICE_ADMIN_DISABLED")
+                OnDisabled(context, intent);
+        }
+
+        public virtual void OnEnabled(Context context, Intent intent)
+        {
+        }
+
+        public virtual void OnDisabled(Context context, Intent intent)
+        {
+        }
+    }
+
+    public class DevicePolicyManager : Java.Lang.Object
+    {
+        internal DevicePolicyManager()
+        {
+        }
+
+        /// <summary>Locks the device: the screen goes off, which is broadcast.</summary>
+        public void LockNow()
+        {
+            Android.App.Application.Context?.SendBroadcast(new Intent(Intent.ActionScreenOff));
+        }
     }
 }

@@ -1,7 +1,543 @@
 // Stand-in for the Android host (Mono.Android): Android.Widget.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Text;
+using Android.Text.Method;
+using Android.Util;
+using Android.Views;
+
 namespace Android.Widget
 {
-    public class TextView : Android.Views.View
+    public enum Orientation
     {
+        Horizontal = 0,
+        Vertical = 1,
+    }
+
+    public class TextView : View
+    {
+        private string _text = "";
+        private IInputFilter[] _filters = new IInputFilter[0];
+
+        public TextView(Context context) : base(context)
+        {
+        }
+
+        /// <summary>Takes android:text (plain or "@string/name") from a layout.</summary>
+        public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "text") is string text)
+                _text = ResourceTable.Resolve(text);
+        }
+
+        /// <summary>Setting the text runs it through the filters, then fires TextChanged.</summary>
+        public string Text
+        {
+            get => _text;
+            set
+            {
+                var text = value ?? "";
+                foreach (var filter in _filters)
+                {
+                    var replaced = filter.FilterFormatted(new Java.Lang.String(text), 0, text.Length, new SpannedString(""), 0, 0);
+                    if (replaced != null)
+                        text = replaced.ToString();
+                }
+                int before = _text.Length;
+                _text = text;
+                TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, before, text.Length));
+            }
+        }
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+
+        internal Color TextColor { get; private set; }
+
+        public float TextSize { get; set; }
+
+        public GravityFlags Gravity { get; set; }
+
+        public InputTypes InputType { get; set; }
+
+        public IKeyListener KeyListener { get; set; }
+
+        internal TypefaceStyle TypefaceStyle { get; private set; }
+
+        /// <summary>The exact width in pixels that SetWidth gave, or 0.</summary>
+        internal int FixedWidth { get; private set; }
+
+        public void SetTextColor(Color color)
+        {
+            TextColor = color;
+        }
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style)
+        {
+            TypefaceStyle = style;
+        }
+
+        public void SetWidth(int pixels)
+        {
+            FixedWidth = pixels;
+        }
+
+        public void SetFilters(IInputFilter[] filters)
+        {
+            _filters = filters ?? new IInputFilter[0];
+        }
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
+        {
+            CompoundDrawables = new[] { left, top, right, bottom };
+        }
+
+        /// <summary>The drawable resources beside the text: left, top, right, bottom (0 for none).</summary>
+        internal int[] CompoundDrawables { get; private set; } = new int[4];
+    }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Focusable = true;
+            FocusableInTouchMode = true;
+        }
+    }
+
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context)
+        {
+        }
+
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class CompoundButton : Button
+    {
+        private bool _checked;
+
+        /// <summary>Takes android:checked from a layout.</summary>
+        public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "checked") is string isChecked)
+                _checked = bool.Parse(ResourceTable.Resolve(isChecked));
+        }
+
+        /// <summary>Setting a new state fires CheckedChange.</summary>
+        public bool Checked
+        {
+            get => _checked;
+            set
+            {
+                if (_checked == value)
+                    return;
+                _checked = value;
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                if (value && this is RadioButton && Parent is RadioGroup group)
+                    group.Check(Id);
+            }
+        }
+
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+        public virtual void Toggle()
+        {
+            Checked = !Checked;
+        }
+
+        /// <summary>A click toggles the state, then calls the click listeners.</summary>
+        public override bool PerformClick()
+        {
+            Toggle();
+            return base.PerformClick();
+        }
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(bool isChecked)
+            {
+                IsChecked = isChecked;
+            }
+
+            public bool IsChecked { get; }
+        }
+    }
+
+    public class CheckBox : CompoundButton
+    {
+        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class Switch : CompoundButton
+    {
+        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class RadioButton : CompoundButton
+    {
+        public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        /// <summary>A radio button is checked by a click but never unchecked by one.</summary>
+        public override void Toggle()
+        {
+            if (!Checked)
+                Checked = true;
+        }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context)
+        {
+        }
+
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            public GravityFlags Gravity { get; set; }
+
+            public float Weight { get; set; }
+        }
+    }
+
+    /// <summary>Holds one checked radio button among its children.</summary>
+    public class RadioGroup : LinearLayout
+    {
+        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public int CheckedRadioButtonId { get; private set; } = -1;
+
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+        /// <summary>Checks the child with this id, unchecks the one before, and fires CheckedChange.</summary>
+        public void Check(int id)
+        {
+            if (id == CheckedRadioButtonId)
+                return;
+            int previous = CheckedRadioButtonId;
+            CheckedRadioButtonId = id;
+            if (previous != -1 && FindViewById<View>(previous) is RadioButton old)
+                old.Checked = false;
+            if (id != -1 && FindViewById<View>(id) is RadioButton button)
+                button.Checked = true;
+            CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
+        }
+
+        internal override void AddView(View child, int index, ViewGroup.LayoutParams layoutParams)
+        {
+            base.AddView(child, index, layoutParams);
+            if (child is RadioButton button && button.Checked)
+                Check(button.Id);
+        }
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(int checkedId)
+            {
+                CheckedId = checkedId;
+            }
+
+            public int CheckedId { get; }
+        }
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context) : base(context)
+        {
+        }
+
+        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context) : base(context)
+        {
+        }
+
+        public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class ImageView : View
+    {
+        public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "src") is string src && ResourceTable.Reference(src) is int id && id != 0)
+                SetImageResource(id);
+        }
+
+        public Drawable Drawable { get; private set; }
+
+        public void SetImageResource(int resId)
+        {
+            Drawable = resId == 0 ? null : ResourceTable.Drawable(resId);
+        }
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class ProgressBar : View
+    {
+        private int _progress;
+
+        /// <summary>Takes android:max and android:progress from a layout.</summary>
+        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "max") is string max)
+                Max = int.Parse(ResourceTable.Resolve(max));
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "progress") is string progress)
+                Progress = int.Parse(ResourceTable.Resolve(progress));
+        }
+
+        internal int Max { get; private set; } = 100;
+
+        /// <summary>Kept within 0..Max.</summary>
+        public int Progress
+        {
+            get => _progress;
+            set => _progress = Math.Max(0, Math.Min(Max, value));
+        }
+    }
+
+    public class SeekBar : ProgressBar
+    {
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public interface IListAdapter
+    {
+        int Count { get; }
+
+        View GetView(int position, View convertView, ViewGroup parent);
+
+        long GetItemId(int position);
+    }
+
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    {
+        private readonly List<Action> _observers = new List<Action>();
+
+        public abstract int Count { get; }
+
+        public abstract Java.Lang.Object GetItem(int position);
+
+        public abstract long GetItemId(int position);
+
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+        /// <summary>Tells the lists that show this adapter to rebuild their rows.</summary>
+        public void NotifyDataSetChanged()
+        {
+            foreach (var observer in _observers.ToArray())
+                observer();
+        }
+
+        internal void RegisterObserver(Action observer) => _observers.Add(observer);
+
+        internal void UnregisterObserver(Action observer) => _observers.Remove(observer);
+    }
+
+    public abstract class BaseAdapter<T> : BaseAdapter
+    {
+        public abstract T this[int position] { get; }
+
+        /// <summary>The item, wrapped in a Java object when it is not one.</summary>
+        public override Java.Lang.Object GetItem(int position) => this[position] is var item && item is Java.Lang.Object java
+            ? java
+            : item == null ? null : new Java.Lang.Boxed(item);
+    }
+
+    public abstract class AdapterView : ViewGroup
+    {
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        internal int SelectedItemPosition { get; private set; } = -1;
+
+        /// <summary>The position of the item a row view (or a view in it) shows, or -1.</summary>
+        public int GetPositionForView(View view)
+        {
+            while (view != null && view.Parent != this)
+                view = view.Parent;
+            return view == null ? -1 : IndexOfChild(view);
+        }
+
+        public void SetSelection(int position)
+        {
+            SelectedItemPosition = position;
+        }
+
+        /// <summary>Calls the item click listeners; true when there was one.</summary>
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            var click = ItemClick;
+            if (click == null)
+                return false;
+            click(this, new ItemClickEventArgs(this, view, position, id));
+            return true;
+        }
+
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; }
+
+            public View View { get; }
+
+            public int Position { get; }
+
+            public long Id { get; }
+        }
+    }
+
+    /// <summary>A list whose rows are the adapter's views, one child per item (nothing scrolls here).</summary>
+    public abstract class AbsListView : AdapterView
+    {
+        private IListAdapter _adapter;
+
+        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public IListAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                (_adapter as BaseAdapter)?.UnregisterObserver(Populate);
+                _adapter = value;
+                (_adapter as BaseAdapter)?.RegisterObserver(Populate);
+                RemoveAllViews();
+                Populate();
+            }
+        }
+
+        private void Populate()
+        {
+            int count = _adapter?.Count ?? 0;
+            var old = new List<View>();
+            for (int i = 0; i < ChildCount; i++)
+                old.Add(GetChildAt(i));
+            RemoveAllViews();
+            for (int position = 0; position < count; position++)
+                AddView(_adapter.GetView(position, position < old.Count ? old[position] : null, this), -1, null);
+        }
+
+        public new class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+        }
+    }
+
+    public class ListView : AbsListView
+    {
+        public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class GridView : AbsListView
+    {
+        public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public enum ToastLength
+    {
+        Short = 0,
+        Long = 1,
+    }
+
+    /// <summary>A short message; shown ones are kept in ToastLog for the host to print.</summary>
+    public class Toast : Java.Lang.Object
+    {
+        private readonly string _text;
+
+        private Toast(string text)
+        {
+            _text = text;
+        }
+
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
+
+        public void Show()
+        {
+            ToastLog.Add(_text);
+        }
+    }
+
+    /// <summary>The text of every toast shown, in order.</summary>
+    public static class ToastLog
+    {
+        private static readonly List<string> _entries = new List<string>();
+
+        public static IReadOnlyList<string> Entries
+        {
+            get
+            {
+                lock (_entries)
+                    return _entries.ToArray();
+            }
+        }
+
+        internal static void Add(string text)
+        {
+            lock (_entries)
+                _entries.Add(text);
+        }
     }
 }

@@ -1,4 +1,6 @@
-// Stand-in for the Android host (Mono.Android): Java.Lang base types.
+// Stand-in for the Android host (Mono.Android): Java.Lang.
+using System.Globalization;
+
 namespace Java.Lang
 {
     /// <summary>Base of every Java-bound object.</summary>
@@ -15,6 +17,8 @@ namespace Java.Lang
 
         public System.IntPtr Handle { get; }
 
+        public Class Class => new Class(GetType());
+
         public void Dispose()
         {
             Dispose(true);
@@ -23,11 +27,90 @@ namespace Java.Lang
         protected virtual void Dispose(bool disposing)
         {
         }
-    }
-}
 
-namespace Java.Lang
-{
+        public static implicit operator Object(string value) => value == null ? null : new String(value);
+
+        public static implicit operator Object(int value) => new Boxed(value);
+
+        public static implicit operator Object(double value) => new Boxed(value);
+
+        public static implicit operator Object(bool value) => new Boxed(value);
+    }
+
+    /// <summary>A .NET value passed where a Java object is expected (as Integer, Double, Boolean do).</summary>
+    internal sealed class Boxed : Number
+    {
+        public Boxed(object value)
+        {
+            Value = value;
+        }
+
+        public object Value { get; }
+
+        public override float FloatValue() => System.Convert.ToSingle(Value, CultureInfo.InvariantCulture);
+
+        public override string ToString() => Value is bool b ? (b ? "true" : "false") : System.Convert.ToString(Value, CultureInfo.InvariantCulture);
+    }
+
+    public abstract class Number : Object
+    {
+        public abstract float FloatValue();
+    }
+
+    public class Class : Object
+    {
+        private readonly System.Type _type;
+
+        public Class(System.Type type)
+        {
+            _type = type;
+        }
+
+        public string SimpleName => _type.Name;
+    }
+
+    public interface ICharSequence
+    {
+        int Length();
+
+        string ToString();
+    }
+
+    public static class ICharSequenceExtensions
+    {
+        public static string SubSequence(this ICharSequence text, int start, int end)
+        {
+            return text.ToString().Substring(start, end - start);
+        }
+    }
+
+    public sealed class String : Object, ICharSequence
+    {
+        private readonly string _value;
+
+        public String(string value)
+        {
+            _value = value ?? "";
+        }
+
+        public int Length() => _value.Length;
+
+        public override string ToString() => _value;
+    }
+
+    public sealed class StringBuilder : Object
+    {
+        private readonly System.Text.StringBuilder _builder = new System.Text.StringBuilder();
+
+        public StringBuilder Append(string text)
+        {
+            _builder.Append(text);
+            return this;
+        }
+
+        public override string ToString() => _builder.ToString();
+    }
+
     public class Throwable : System.Exception
     {
         public Throwable(string message = null) : base(message)
@@ -40,5 +123,35 @@ namespace Java.Lang
         public Exception(string message = null) : base(message)
         {
         }
+    }
+
+    public static class JavaSystem
+    {
+        public static void Exit(int status)
+        {
+            System.Environment.Exit(status);
+        }
+    }
+
+    public sealed class Runtime : Object
+    {
+        private static readonly Runtime _runtime = new Runtime();
+
+        private Runtime()
+        {
+        }
+
+        public static Runtime GetRuntime() => _runtime;
+
+        /// <summary>
+        /// Runs no Android tool (there is none here, logcat included): the process has ended and
+        /// its output is empty.
+        /// </summary>
+        public Process Exec(string command) => new Process();
+    }
+
+    public class Process : Object
+    {
+        public System.IO.Stream InputStream { get; } = new System.IO.MemoryStream(new byte[0], false);
     }
 }

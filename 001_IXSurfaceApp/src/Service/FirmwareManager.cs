@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Android.Content;
+using PritaRen;
 using PritaRen.Core;
 using PritaRen.Core.Services;
 

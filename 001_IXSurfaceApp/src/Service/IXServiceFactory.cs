@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using PritaRen;
 using PritaRen.Core;
 using PritaRen.Core.Services;
 using PritaRen.UI;

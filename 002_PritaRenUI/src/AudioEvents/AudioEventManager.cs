@@ -2,13 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using PritaRen.Core;
-using PritaRen.Core.GEN6;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
-using PritaRen.Core.Models.Sensor;
 using PritaRen.Core.Services;
-using PritaRen.Core.Sim;
+using PritaRen.Core.Extensions;
 using PritaRen.Core.Telemetry;
 using PritaRen.Core.Telemetry.RawPackets;
 

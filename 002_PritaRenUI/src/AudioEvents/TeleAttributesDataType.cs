@@ -1,11 +1,5 @@
 using PritaRen.Core;
-using PritaRen.Core.Databases.Controls;
-using PritaRen.Core.ExtensionMethods.Language;
 using PritaRen.Core.Models;
-using PritaRen.Core.Objects;
-using PritaRen.Core.Objects.Models;
-using PritaRen.Core.Services.Audio;
-using PritaRen.UI.Services.Speech;
 
 namespace PritaRen.UI.AudioEvents
 {

@@ -135,7 +135,7 @@ namespace PritaRen.UI.AudioEvents
 
                     if (propValue.ErrFlag == 0)
                     {
-                        if (propValue.DataType == TeleAttributesDataType.Number)
+                        if (propValue.DataType == TeleAttributesDataType.Numeric)
                         {
                             double value = 0;
                             // A Number value that fails to parse leaves the macro text in place.

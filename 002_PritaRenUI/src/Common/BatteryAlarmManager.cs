@@ -9,7 +9,6 @@ using PritaRen.Core.Models;
 using PritaRen.UI.AudioEvents;
 using PritaRen.UI.Common;
 using PritaRen.Core.Services;
-using PritaRen.Core.Protocol;
 
 namespace PritaRen.UI.Common
 {

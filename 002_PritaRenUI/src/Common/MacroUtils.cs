@@ -4,8 +4,6 @@ using System.Linq;
 using Android.App;
 using Java.Util;
 using Newtonsoft.Json;
-using PritaRen.Core.ProductsModel.Acoustic;
-using PritaRen.UI.Resources;
 
 namespace PritaRen.UI.Common
 {

@@ -10,7 +10,6 @@ using Android.Content.Res;
 using Android.Widget;
 using Android.OS;
 using PritaRen.Core;
-using PritaRen.Core.Common;
 using AndroidX.Core.Content;
 using Java.Util;
 

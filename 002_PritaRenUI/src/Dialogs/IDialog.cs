@@ -10,14 +10,5 @@ namespace PritaRen.UI.Dialogs
         Ok, Cancel
     }
 
-    /// <summary>
-    /// How the dialog's confirm/cancel buttons are laid out.
-    /// </summary>
-    public enum DialogYesNoButtonStyle
-    {
-        Dual,
-        SingleLarge,
-        None
-    }
 
 }

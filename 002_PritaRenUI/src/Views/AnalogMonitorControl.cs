@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using PritaRen.UI.Helpers;
 
 namespace PritaRen.UI.Views
 {

@@ -12,8 +12,6 @@ using Android.Content.Res;
 using Android.Graphics.Drawables;
 using PritaRen.UI.Activities;
 using Newtonsoft.Json;
-using PritaRen.Utilities;
-using PritaRen.UI.Generics;
 using AndroidX.LocalBroadcastManager.Content;
 using AndroidX.Activity;
 

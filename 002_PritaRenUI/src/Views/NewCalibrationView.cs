@@ -73,7 +73,7 @@ namespace PritaRen.UI.Views
 					{
 						// An acquisition timeout only skips this sample; any other API error ends
 						// the task, and Wait rethrows it in StopCalibration.
-						if (ex.Error == ECPError.AcquisitionTimeout)
+						if (ex.Error == CPServiceError.ERR_TIMEOUT)
 						{
 							continue;
 						}

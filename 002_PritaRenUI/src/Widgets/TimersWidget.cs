@@ -12,6 +12,7 @@ using PritaRen.Core.Services;
 using PritaRen.Core.Utils;
 using static PritaRen.Core.Globals;
 using System.Threading;
+using ITimer = PritaRen.Core.Services.ITimer;
 
 namespace PritaRen.UI.Widgets
 {

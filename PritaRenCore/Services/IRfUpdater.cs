@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace PritaRen.Core.RfMod
+namespace PritaRen.Core.Services
 {
     /// <summary>
     /// Checks and flashes the RF module's firmware.

@@ -1,0 +1,43 @@
+using System;
+
+namespace PritaRen.Core.Models
+{
+    public enum ClickType
+    {
+        /// <summary>
+        /// A control was pressed, or a trim was stepped.
+        /// </summary>
+        Click,
+        Regular = Click,
+        /// <summary>
+        /// A control was let go.
+        /// </summary>
+        Release,
+    }
+
+    /// <summary>
+    /// A control of the transmitter was clicked, let go or stepped.
+    /// </summary>
+    public class ClickEventArgs : EventArgs
+    {
+        public ClickEventArgs(Trimmer trimmer, ClickType clickType)
+        {
+            Trimmer = trimmer;
+            ClickType = clickType;
+        }
+
+        public Trimmer Trimmer { get; }
+
+        public ClickType ClickType { get; }
+    }
+
+    public class PowerButtonEventArgs : EventArgs
+    {
+        public PowerButtonEventArgs(PwrClickType clickType)
+        {
+            ClickType = clickType;
+        }
+
+        public PwrClickType ClickType { get; }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+
+namespace PritaRen.Core.Models
+{
+    /// <summary>
+    /// One drive mode of a model.
+    /// </summary>
+    public class DriveMode
+    {
+        public string Name { get; set; }
+    }
+
+    /// <summary>
+    /// A run timer of a model: how it counts, for how long, and the control that starts and
+    /// pauses it.
+    /// </summary>
+    public class TimerSettings
+    {
+        public TimerType Type { get; set; } = TimerType.Descending;
+
+        public TimeSpan Duration { get; set; } = TimeSpan.FromMinutes(5);
+
+        public Trimmer OtfButton { get; set; } = Trimmer.None;
+    }
+
+    /// <summary>
+    /// Logging of telemetry to a file: started and stopped with the trigger control.
+    /// </summary>
+    public class TelemFileSettings
+    {
+        public bool Enabled { get; set; }
+
+        /// <summary>
+        /// Name of the log file, without its extension.
+        /// </summary>
+        public string FileName { get; set; } = "TelemetryLog";
+
+        /// <summary>
+        /// When set, a started log runs until the model changes; the trigger does not stop it.
+        /// </summary>
+        public bool OneTime { get; set; }
+
+        public Trimmer TriggerOtfButton { get; set; } = Trimmer.None;
+
+        /// <summary>
+        /// Also log the transmitter's inputs.
+        /// </summary>
+        public bool LogInputs { get; set; }
+    }
+
+    public class RpmTelemetrySettings
+    {
+        public bool ShowOnDashboard { get; set; } = true;
+
+        public int MinValue { get; set; }
+
+        public int MaxValue { get; set; } = 100000;
+    }
+
+    /// <summary>
+    /// The alarm given when the transmitter's own battery runs low.
+    /// </summary>
+    public class TxBattAlarmInfo
+    {
+        public bool Enabled { get; set; } = true;
+
+        /// <summary>
+        /// Voltage at or under which the alarm is given.
+        /// </summary>
+        public double Threshold { get; set; } = 3.5;
+
+        public AlertNotificationType AlertType { get; set; } = AlertNotificationType.Voice;
+
+        public string AlertText { get; set; } = "Transmitter battery low";
+    }
+}

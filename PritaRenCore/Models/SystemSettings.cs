@@ -1,0 +1,103 @@
+using System.IO;
+using Newtonsoft.Json;
+using PritaRen.Core.Services;
+using PritaRen.Core.Utilities;
+
+namespace PritaRen.Core.Models
+{
+    /// <summary>
+    /// The transmitter's own settings and the model in use. The settings are kept in
+    /// SystemSettings.json in Globals.PritaRenDataPath: read back when made, written when the app
+    /// asks for its settings to be persisted (SettingsPersistedMessage) or Save is called.
+    /// </summary>
+    public class SystemSettings : PropertyChangedRepeater, IListener<SettingsPersistedMessage>
+    {
+        public const string FileName = "SystemSettings.json";
+
+        private readonly object _fileLock = new object();
+        private Model _currentModel;
+        private string _serialNumber;
+        private Units _unitsMode = Units.US;
+
+        public SystemSettings()
+        {
+            Load();
+            Globals.IoC.Resolve<IMessageService>()?.AddListener(this);
+        }
+
+        /// <summary>
+        /// The model in use. Until a model is set, the first read lets the ModelManager load the
+        /// stored models and activate the current one.
+        /// </summary>
+        [JsonIgnore]
+        public Model CurrentModel
+        {
+            get
+            {
+                if (_currentModel == null && Globals.IoC.IsRegistered<ModelManager>())
+                {
+                    Globals.IoC.Resolve<ModelManager>();
+                }
+                return _currentModel;
+            }
+            set => SetProperty(ref _currentModel, value);
+        }
+
+        /// <summary>
+        /// The transmitter's serial number as the CP reports it.
+        /// </summary>
+        public string SerialNumber
+        {
+            get => _serialNumber;
+            set => SetProperty(ref _serialNumber, value);
+        }
+
+        public Units UnitsMode
+        {
+            get => _unitsMode;
+            set => SetProperty(ref _unitsMode, value);
+        }
+
+        public TxBattAlarmInfo TxBattAlarmInfo { get; set; } = new TxBattAlarmInfo();
+
+        private static string FilePath =>
+            Globals.PritaRenDataPath == null ? null : Path.Combine(Globals.PritaRenDataPath, FileName);
+
+        private void Load()
+        {
+            var path = FilePath;
+            if (path == null || !File.Exists(path))
+            {
+                return;
+            }
+            try
+            {
+                JsonConvert.PopulateObject(File.ReadAllText(path), this,
+                    new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+            }
+            catch (JsonException e)
+            {
+                SollazaLogger.WriteLine($"SystemSettings: {path} not read: {e.Message}");
+            }
+        }
+
+        public void Save()
+        {
+            var path = FilePath;
+            if (path == null)
+            {
+                return;
+            }
+            lock (_fileLock)
+            {
+                Directory.CreateDirectory(Globals.PritaRenDataPath);
+                File.WriteAllText(path, JsonConvert.SerializeObject(this, Formatting.Indented));
+            }
+        }
+
+        public void MessageReceived(SettingsPersistedMessage message)
+        {
+            Save();
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using PritaRen.Core.Models;
+
+namespace PritaRen.Core.Services
+{
+    /// <summary>
+    /// Keeps the models and which one is in use. They are stored together in Models.json in
+    /// Globals.PritaRenDataPath (the models and the index of the current one): read back when the
+    /// manager is made, written when a model is activated and when the app asks for its settings to
+    /// be persisted (SettingsPersistedMessage). With no stored models, a new default model is made.
+    /// The current model is set as SystemSettings.CurrentModel.
+    /// </summary>
+    public class ModelManager : IListener<SettingsPersistedMessage>
+    {
+        public const string FileName = "Models.json";
+        private const int DefaultDriveModeCount = 3;
+
+        private readonly object _lock = new object();
+        private readonly SystemSettings _settings;
+        private List<Model> _models = new List<Model>();
+        private int _currentIndex;
+
+        /// <summary>
+        /// Raised after a model was made the current one.
+        /// </summary>
+        public event EventHandler ModelActivated;
+
+        public ModelManager()
+        {
+            _settings = Globals.IoC.Resolve<SystemSettings>();
+            Load();
+            if (_models.Count == 0)
+            {
+                _models.Add(CreateModel());
+                _currentIndex = 0;
+            }
+            _currentIndex = Math.Clamp(_currentIndex, 0, _models.Count - 1);
+            _settings.CurrentModel = _models[_currentIndex];
+            Globals.IoC.Resolve<IMessageService>()?.AddListener(this);
+        }
+
+        /// <summary>
+        /// Makes the model the current one (adding it when it is new), stores the models and raises
+        /// ModelActivated.
+        /// </summary>
+        public void ActivateModel(Model model)
+        {
+            lock (_lock)
+            {
+                _currentIndex = _models.IndexOf(model);
+                if (_currentIndex < 0)
+                {
+                    _models.Add(model);
+                    _currentIndex = _models.Count - 1;
+                }
+            }
+            _settings.CurrentModel = model;
+            Save();
+            ModelActivated?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// A new model with the default name and drive modes, and a model match id no other model
+        /// uses.
+        /// </summary>
+        private Model CreateModel()
+        {
+            var strings = Globals.IoC.Resolve<ILocalizedStringService>();
+            var model = new Model();
+            lock (_lock)
+            {
+                model.Name = $"{strings?.DefaultModelName ?? "Model"} {_models.Count + 1}";
+                while (_models.Exists(m => m.ModelMatch == model.ModelMatch) && model.ModelMatch < byte.MaxValue)
+                {
+                    model.ModelMatch++;
+                }
+            }
+            for (int i = 1; i <= DefaultDriveModeCount; i++)
+            {
+                model.DriveModes.Add(new DriveMode { Name = $"{strings?.DefaultDriveModeName ?? "Drive Mode"} {i}" });
+            }
+            return model;
+        }
+
+        private static string FilePath =>
+            Globals.PritaRenDataPath == null ? null : Path.Combine(Globals.PritaRenDataPath, FileName);
+
+        private void Load()
+        {
+            var path = FilePath;
+            if (path == null || !File.Exists(path))
+            {
+                return;
+            }
+            try
+            {
+                var stored = JsonConvert.DeserializeObject<StoredModels>(File.ReadAllText(path),
+                    new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+                _models = stored?.Models ?? new List<Model>();
+                _currentIndex = stored?.CurrentIndex ?? 0;
+            }
+            catch (JsonException e)
+            {
+                SollazaLogger.WriteLine($"ModelManager: {path} not read: {e.Message}");
+            }
+        }
+
+        public void Save()
+        {
+            var path = FilePath;
+            if (path == null)
+            {
+                return;
+            }
+            lock (_lock)
+            {
+                Directory.CreateDirectory(Globals.PritaRenDataPath);
+                var stored = new StoredModels { CurrentIndex = _currentIndex, Models = _models };
+                File.WriteAllText(path, JsonConvert.SerializeObject(stored, Formatting.Indented));
+            }
+        }
+
+        public void MessageReceived(SettingsPersistedMessage message)
+        {
+            Save();
+        }
+
+        private class StoredModels
+        {
+            public int CurrentIndex { get; set; }
+
+            public List<Model> Models { get; set; }
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using PritaRen.Core.Models;
+
+namespace PritaRen.Core.Services
+{
+    /// <summary>
+    /// Runs the current model's timers: the three run timers as the model sets them (each started
+    /// and paused by its control), the total time since start, and the time on the current model.
+    /// A run timer that reaches its duration gives the timer alert.
+    /// </summary>
+    public class TimerManager
+    {
+        public const int TIMER1_ID = 1;
+        public const int TIMER2_ID = 2;
+        public const int TIMER3_ID = 3;
+        public const int TOTAL_ID = 4;
+        public const int MODEL_ID = 5;
+
+        private readonly TimerService _timers;
+        private readonly SystemSettings _settings;
+        private readonly AlertManager _alerts;
+
+        public TimerManager()
+        {
+            _timers = Globals.IoC.Resolve<TimerService>();
+            _settings = Globals.IoC.Resolve<SystemSettings>();
+            _alerts = Globals.IoC.Resolve<AlertManager>();
+
+            foreach (var id in new[] { TIMER1_ID, TIMER2_ID, TIMER3_ID })
+            {
+                _timers.GetTimer(id).Completed += HandleTimerCompleted;
+            }
+            ApplyModel();
+            _timers.StartTimer(TOTAL_ID, false);
+
+            Globals.IoC.Resolve<MonitorStatus>().TrimmerClicked += HandleTrimmerClicked;
+            Globals.IoC.Resolve<ModelManager>().ModelActivated += (s, e) => ApplyModel();
+        }
+
+        private TimerSettings SettingsOf(int id)
+        {
+            var model = _settings.CurrentModel;
+            switch (id)
+            {
+                case TIMER1_ID:
+                    return model?.Timer1Settings;
+                case TIMER2_ID:
+                    return model?.Timer2Settings;
+                default:
+                    return model?.Timer3Settings;
+            }
+        }
+
+        /// <summary>
+        /// Sets the run timers up from the current model and restarts the model time.
+        /// </summary>
+        private void ApplyModel()
+        {
+            foreach (var id in new[] { TIMER1_ID, TIMER2_ID, TIMER3_ID })
+            {
+                var settings = SettingsOf(id);
+                if (settings != null)
+                {
+                    _timers.PauseTimer(id, false);
+                    _timers.ConfigureTimer(id, settings.Type, settings.Duration);
+                }
+            }
+            _timers.ResetTimer(MODEL_ID);
+            _timers.StartTimer(MODEL_ID, false);
+        }
+
+        /// <summary>
+        /// A click on a run timer's control starts the timer, or pauses it when it runs.
+        /// </summary>
+        private void HandleTrimmerClicked(object sender, ClickEventArgs e)
+        {
+            if (e.ClickType != ClickType.Click || e.Trimmer == Trimmer.None)
+            {
+                return;
+            }
+            foreach (var id in new[] { TIMER1_ID, TIMER2_ID, TIMER3_ID })
+            {
+                if (SettingsOf(id)?.OtfButton == e.Trimmer)
+                {
+                    if (_timers.GetTimer(id).IsRunning)
+                    {
+                        _timers.PauseTimer(id, true);
+                    }
+                    else
+                    {
+                        _timers.StartTimer(id, true);
+                    }
+                }
+            }
+        }
+
+        private void HandleTimerCompleted(object sender, EventArgs e)
+        {
+            _alerts?.TimerCompleted((ITimer)sender);
+        }
+    }
+}

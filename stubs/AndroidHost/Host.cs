@@ -1,0 +1,385 @@
+// Stand-in for the Android host: starts the app the way Android does and carries out the typed
+// commands that stand in for the touch screen. Tests drive the app through this class.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidHost
+{
+    /// <summary>
+    /// The device: its home folder, the app's Application and activities, and the main loop. The
+    /// thread that calls a method is the app's main thread for that call; posted work runs only
+    /// inside a call (after each command, and for "wait MS").
+    /// </summary>
+    public sealed class Host : IDisposable
+    {
+        private const string AppAssembly = "IXSurfaceApp";
+        private int _toastsShown;
+
+        /// <summary>Makes the device's home folder (a fresh one under the temp folder when none is given).</summary>
+        public Host(string homeDirectory = null)
+        {
+            HomeDirectory = homeDirectory ?? Path.Combine(Path.GetTempPath(), "pritaren-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(HomeDirectory);
+            Android.OS.Environment.HomeDirectory = HomeDirectory;
+            Looper.PrepareMainLooper();
+            _toastsShown = ToastLog.Entries.Count;
+        }
+
+        /// <summary>Holds "storage" (external storage) and "data" (the app's private files).</summary>
+        public string HomeDirectory { get; }
+
+        /// <summary>
+        /// When set, an exception that escapes the app goes to its
+        /// AndroidEnvironment.UnhandledExceptionRaiser handlers, as on a device (where the app's
+        /// handler ends the process); otherwise it is only reported in the command's output.
+        /// </summary>
+        public bool RaiseUnhandledExceptions { get; set; }
+
+        /// <summary>The last exception that escaped the app, or null.</summary>
+        public Exception LastException { get; private set; }
+
+        public Android.App.Application Application { get; private set; }
+
+        public Activity CurrentActivity => ActivityThread.CurrentActivity;
+
+        /// <summary>
+        /// Creates the app's [Application] class through its (IntPtr, JniHandleOwnership)
+        /// constructor, calls OnCreate, sends the battery state, and starts the
+        /// [Activity(MainLauncher = true)] activity when the build has one.
+        /// </summary>
+        public string Start()
+        {
+            return Run(() =>
+            {
+                var assemblies = AppAssemblies();
+                var type = assemblies.SelectMany(Types).FirstOrDefault(t =>
+                    typeof(Android.App.Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
+                if (type == null)
+                    return "The application class is not in the build yet.";
+                Application = (Android.App.Application)Activator.CreateInstance(type,
+                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
+                Android.App.Application.Context = Application;
+                SetBattery(100, 100, 8400);
+                Application.OnCreate();
+                var launcher = assemblies.SelectMany(Types).FirstOrDefault(t =>
+                    typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                if (launcher == null)
+                    return "The launcher activity is not in the build yet; only 'screen' has something to show.";
+                Application.StartActivity(new Intent(Application, launcher) { Action = Intent.ActionMain });
+                return "";
+            });
+        }
+
+        /// <summary>Starts an activity as the app does (from the current activity, else the application).</summary>
+        public string StartActivity(Intent intent)
+        {
+            return Run(() =>
+            {
+                ((Context)CurrentActivity ?? Application).StartActivity(intent);
+                return "";
+            });
+        }
+
+        /// <summary>Sends the battery state, as the system does, to receivers now and later.</summary>
+        public void SetBattery(int level, int scale, int voltageMillivolts)
+        {
+            var intent = new Intent(Intent.ActionBatteryChanged);
+            intent.PutExtra("level", level);
+            intent.PutExtra("scale", scale);
+            intent.PutExtra("voltage", voltageMillivolts);
+            intent.PutExtra("status", 3);
+            Application.SendStickyBroadcast(intent);
+        }
+
+        /// <summary>
+        /// Carries out one command line: "tap ID [N]", "text ID VALUE", "back", "screen" or
+        /// "wait MS". Returns what it prints.
+        /// </summary>
+        public string Execute(string line)
+        {
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+                return "";
+            switch (parts[0])
+            {
+                case "tap" when parts.Length >= 2:
+                    return Tap(parts[1], parts.Length == 3 && int.TryParse(parts[2], out var index) ? index : 0);
+                case "text" when parts.Length >= 2:
+                    return Text(parts[1], parts.Length == 3 ? parts[2] : "");
+                case "back":
+                    return Back();
+                case "screen":
+                    return Screen();
+                case "wait" when parts.Length == 2 && int.TryParse(parts[1], out var ms):
+                    return Wait(ms);
+                default:
+                    return $"unknown command: {line.Trim()}";
+            }
+        }
+
+        /// <summary>
+        /// Taps the view with that Resource.Id name (the Nth one when several share it), in the
+        /// dialog showing or else the current activity. The touch goes to the view when it takes
+        /// clicks, else to a child that does, else to a parent that does; in a row of a list it is
+        /// an item click. Tapping a list taps its Nth row.
+        /// </summary>
+        public string Tap(string id, int index = 0)
+        {
+            return Run(() =>
+            {
+                var view = FindView(id, index, out var error);
+                if (view == null)
+                    return error;
+                if (!Shown(view))
+                    return $"{id} is not visible";
+                if (view is AbsListView list)
+                {
+                    var row = list.GetChildAt(index);
+                    if (row == null)
+                        return $"{id} has no row {index}";
+                    return ItemClick(list, row);
+                }
+                var target = TakesClicks(view) ? view : Descendants(view).FirstOrDefault(v => TakesClicks(v) && Shown(v));
+                for (var v = view; target == null && v.Parent != null; v = v.Parent)
+                {
+                    if (v.Parent is AbsListView rows)
+                        return ItemClick(rows, v);
+                    if (TakesClicks(v.Parent))
+                        target = v.Parent;
+                }
+                if (target == null)
+                    return $"{id} takes no tap";
+                if (!target.Enabled)
+                    return $"{id} is disabled";
+                target.PerformClick();
+                return "";
+            });
+        }
+
+        private static string ItemClick(AbsListView list, View row)
+        {
+            if (!list.Enabled)
+                return "the list is disabled";
+            int position = list.GetPositionForView(row);
+            list.PerformItemClick(row, position, list.Adapter.GetItemId(position));
+            return "";
+        }
+
+        /// <summary>Types a text into the EditText or TextView with that Resource.Id name.</summary>
+        public string Text(string id, string value)
+        {
+            return Run(() =>
+            {
+                var view = FindView(id, 0, out var error);
+                if (view == null)
+                    return error;
+                if (!(view is TextView textView))
+                    return $"{id} is a {view.GetType().Name}, not a text view";
+                textView.Text = value;
+                return "";
+            });
+        }
+
+        /// <summary>The back key: OnBackPressed on the dialog showing, else on the current activity.</summary>
+        public string Back()
+        {
+            return Run(() =>
+            {
+                if (ActivityThread.CurrentDialog != null)
+                    ActivityThread.CurrentDialog.OnBackPressed();
+                else if (CurrentActivity != null)
+                    CurrentActivity.OnBackPressed();
+                else
+                    return "(no activity)";
+                return "";
+            });
+        }
+
+        /// <summary>
+        /// The current activity's type and view tree, then the dialog showing: one view a line,
+        /// indented, with its type, id name, text, checked state, visibility and enabled state.
+        /// </summary>
+        public string Screen()
+        {
+            return Run(() =>
+            {
+                var activity = CurrentActivity;
+                if (activity == null)
+                    return "(no activity)";
+                var text = new StringBuilder($"activity {activity.GetType().FullName}");
+                AppendChildren(text, activity.Window.DecorView, 1);
+                var dialog = ActivityThread.CurrentDialog;
+                if (dialog != null)
+                {
+                    text.Append($"\ndialog {dialog.GetType().FullName}");
+                    AppendChildren(text, dialog.Window.DecorView, 1);
+                }
+                return text.ToString();
+            });
+        }
+
+        /// <summary>Runs the main loop for that long.</summary>
+        public string Wait(int milliseconds)
+        {
+            return Run(() =>
+            {
+                Looper.MainLooper.RunFor(milliseconds);
+                return "";
+            });
+        }
+
+        /// <summary>Finishes the activities still open, with their lifecycle.</summary>
+        public void Dispose()
+        {
+            Run(() =>
+            {
+                foreach (var activity in ActivityThread.Activities.Reverse())
+                    activity.Finish();
+                return "";
+            });
+        }
+
+        /// <summary>
+        /// Runs a step on this thread as the main thread, then what the main loop holds that is
+        /// due; the output gets the toasts shown meanwhile and any exception that escaped.
+        /// </summary>
+        private string Run(Func<string> step)
+        {
+            Looper.PrepareMainLooper();
+            var output = new List<string>();
+            try
+            {
+                output.Add(step());
+                Looper.MainLooper.RunPending();
+            }
+            catch (Exception e)
+            {
+                LastException = e;
+                if (!(RaiseUnhandledExceptions && AndroidEnvironment.NotifyUnhandledException(e)))
+                    output.Add($"exception: {e.GetType().FullName}: {e.Message}");
+            }
+            var toasts = ToastLog.Entries;
+            output.AddRange(toasts.Skip(_toastsShown).Select(t => $"toast: {t}"));
+            _toastsShown = toasts.Count;
+            return string.Join("\n", output.Where(o => o.Length > 0));
+        }
+
+        private static List<Assembly> AppAssemblies()
+        {
+            var app = Assembly.Load(AppAssembly);
+            var android = typeof(Activity).Assembly.GetName().Name;
+            var assemblies = new List<Assembly> { app };
+            foreach (var name in app.GetReferencedAssemblies())
+            {
+                var referenced = Assembly.Load(name);
+                if (referenced.GetReferencedAssemblies().Any(r => r.Name == android))
+                    assemblies.Add(referenced);
+            }
+            return assemblies;
+        }
+
+        private static IEnumerable<Type> Types(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+
+        private View FindView(string id, int index, out string error)
+        {
+            error = null;
+            var root = ActivityThread.CurrentDialog?.Window.DecorView ?? CurrentActivity?.Window.DecorView;
+            if (root == null)
+            {
+                error = "(no activity)";
+                return null;
+            }
+            int resId = Android.App.Application.Context.Resources.GetIdentifier(id, "id", Android.App.Application.Context.PackageName);
+            if (resId == 0)
+            {
+                error = $"no such id: {id}";
+                return null;
+            }
+            var views = Descendants(root).Where(v => v.Id == resId).ToList();
+            if (views.FirstOrDefault() is AbsListView list)
+                return list;
+            if (index >= views.Count)
+            {
+                error = $"no view {id}" + (index > 0 ? $" {index}" : "") + " on the screen";
+                return null;
+            }
+            return views[index];
+        }
+
+        private static IEnumerable<View> Descendants(View view)
+        {
+            if (!(view is ViewGroup group))
+                yield break;
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                var child = group.GetChildAt(i);
+                yield return child;
+                foreach (var descendant in Descendants(child))
+                    yield return descendant;
+            }
+        }
+
+        /// <summary>Buttons take clicks, as do views with a click listener or made clickable.</summary>
+        private static bool TakesClicks(View view) => view is Button || view.Clickable || view.HasOnClickListeners;
+
+        private static bool Shown(View view)
+        {
+            for (var v = view; v != null; v = v.Parent)
+                if (v.Visibility != ViewStates.Visible)
+                    return false;
+            return true;
+        }
+
+        private void AppendChildren(StringBuilder text, View parent, int depth)
+        {
+            if (!(parent is ViewGroup group))
+                return;
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                var view = group.GetChildAt(i);
+                text.Append('\n').Append(new string(' ', depth * 2)).Append(view.GetType().Name)
+                    .Append(' ').Append(view.Id == -1 ? "-" : IdName(view.Id));
+                if (view is TextView textView)
+                    text.Append(" \"").Append(textView.Text).Append('"');
+                if (view is CompoundButton button)
+                    text.Append(button.Checked ? " checked" : " unchecked");
+                text.Append(' ').Append(view.Visibility.ToString().ToLowerInvariant())
+                    .Append(view.Enabled ? " enabled" : " disabled");
+                AppendChildren(text, view, depth + 1);
+            }
+        }
+
+        private static string IdName(int id)
+        {
+            try
+            {
+                return Android.App.Application.Context.Resources.GetResourceEntryName(id);
+            }
+            catch (Android.Content.Res.Resources.NotFoundException)
+            {
+                return $"0x{id:x8}";
+            }
+        }
+    }
+}

@@ -1,0 +1,211 @@
+// Stand-in for the Android host (Mono.Android): Android.OS.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+    }
+
+    /// <summary>
+    /// The one main loop: a queue of callbacks with due times, run on the main thread, the
+    /// thread that runs the loop (the host). Any thread may post to it.
+    /// </summary>
+    public sealed class Looper : Java.Lang.Object
+    {
+        private readonly object _lock = new object();
+        private readonly List<(long Due, long Seq, Action Action)> _queue = new List<(long, long, Action)>();
+        private readonly Stopwatch _clock = Stopwatch.StartNew();
+        private long _seq;
+        private Thread _thread;
+
+        private Looper()
+        {
+        }
+
+        public static Looper MainLooper { get; } = new Looper();
+
+        /// <summary>
+        /// Host hook: the calling thread becomes the main thread, with the main loop as its
+        /// SynchronizationContext.
+        /// </summary>
+        public static void PrepareMainLooper()
+        {
+            MainLooper._thread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(Android.App.Application.SynchronizationContext);
+        }
+
+        internal bool IsCurrentThread => Thread.CurrentThread == _thread;
+
+        internal void Post(Action action, long delayMillis)
+        {
+            lock (_lock)
+            {
+                var item = (_clock.ElapsedMilliseconds + Math.Max(0, delayMillis), _seq++, action);
+                int index = _queue.FindIndex(q => q.Due > item.Item1);
+                _queue.Insert(index < 0 ? _queue.Count : index, item);
+                Monitor.PulseAll(_lock);
+            }
+        }
+
+        /// <summary>
+        /// Host hook: runs the loop on the calling thread for the given time, each callback when
+        /// it falls due, and returns when the time is up and nothing due is left. An exception
+        /// from a callback ends the run; the callbacks after it stay queued.
+        /// </summary>
+        public void RunFor(int milliseconds)
+        {
+            PrepareMainLooper();
+            long end = _clock.ElapsedMilliseconds + Math.Max(0, milliseconds);
+            while (true)
+            {
+                Action next;
+                lock (_lock)
+                {
+                    while (true)
+                    {
+                        long now = _clock.ElapsedMilliseconds;
+                        if (_queue.Count > 0 && _queue[0].Due <= now)
+                        {
+                            next = _queue[0].Action;
+                            _queue.RemoveAt(0);
+                            break;
+                        }
+                        if (now >= end)
+                            return;
+                        long until = _queue.Count > 0 ? Math.Min(end, _queue[0].Due) : end;
+                        Monitor.Wait(_lock, TimeSpan.FromMilliseconds(Math.Max(1, until - now)));
+                    }
+                }
+                next();
+            }
+        }
+
+        /// <summary>Host hook: runs what is due now, and what that posts with no delay.</summary>
+        public void RunPending() => RunFor(0);
+    }
+
+    public class Handler : Java.Lang.Object
+    {
+        public bool PostDelayed(Action action, long delayMillis)
+        {
+            Looper.MainLooper.Post(action, delayMillis);
+            return true;
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        M = 23,
+        Tiramisu = 33,
+    }
+
+    public static class Build
+    {
+        /// <summary>This transmitter's model.</summary>
+        public static string Model => "IXSR";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+        }
+    }
+
+    public static class Environment
+    {
+        private static string _homeDirectory;
+
+        public static string DirectoryDownloads => "Download";
+
+        /// <summary>
+        /// Host setting: the folder that holds the device's files: "storage" (external storage)
+        /// and "data" (the app's private data). Defaults to $PRITAREN_HOME, else "home" beside
+        /// the program.
+        /// </summary>
+        public static string HomeDirectory
+        {
+            get => _homeDirectory ??= System.Environment.GetEnvironmentVariable("PRITAREN_HOME")
+                ?? Path.Combine(AppContext.BaseDirectory, "home");
+            set => _homeDirectory = value;
+        }
+
+        public static Java.IO.File ExternalStorageDirectory => Folder("storage");
+
+        internal static Java.IO.File AppDataDirectory => Folder("data");
+
+        private static Java.IO.File Folder(string name)
+        {
+            var path = Path.Combine(HomeDirectory, name);
+            Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
+        }
+    }
+
+    public static class SystemClock
+    {
+        /// <summary>Milliseconds since the machine started.</summary>
+        public static long UptimeMillis() => System.Environment.TickCount64;
+    }
+
+    public enum WakeLockFlags
+    {
+        Partial = 1,
+    }
+
+    public class PowerManager : Java.Lang.Object
+    {
+        internal PowerManager()
+        {
+        }
+
+        public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock();
+
+        /// <summary>Keeps the CPU running; here it only records until when it is held.</summary>
+        public class WakeLock : Java.Lang.Object
+        {
+            private readonly Stopwatch _clock = Stopwatch.StartNew();
+            private long _heldUntil;
+
+            internal WakeLock()
+            {
+            }
+
+            public void Acquire(long timeout)
+            {
+                _heldUntil = Math.Max(_heldUntil, _clock.ElapsedMilliseconds + timeout);
+            }
+        }
+    }
+
+    public static class Process
+    {
+        public static int MyPid() => System.Environment.ProcessId;
+
+        public static void KillProcess(int pid)
+        {
+            System.Diagnostics.Process.GetProcessById(pid).Kill();
+        }
+    }
+
+    /// <summary>Nothing vibrates here; each vibration is added to the playback record.</summary>
+    public class Vibrator : Java.Lang.Object
+    {
+        internal Vibrator()
+        {
+        }
+
+        public void Vibrate(long milliseconds)
+        {
+            Android.Media.PlaybackLog.Add($"vibrate {milliseconds}");
+        }
+
+        public void Cancel()
+        {
+            Android.Media.PlaybackLog.Add("vibrate cancel");
+        }
+    }
+}

@@ -1,0 +1,78 @@
+// Stand-in for the Android host (Mono.Android): Java.Util, Java.Util.Regex and Java.Text.
+using System.Globalization;
+
+namespace Java.Util
+{
+    /// <summary>The device locale: English (United States).</summary>
+    public sealed class Locale : Java.Lang.Object
+    {
+        private Locale(string name)
+        {
+            Culture = CultureInfo.GetCultureInfo(name);
+        }
+
+        public static Locale Default { get; } = new Locale("en-US");
+
+        public string Language => Culture.TwoLetterISOLanguageName;
+
+        internal CultureInfo Culture { get; }
+    }
+}
+
+namespace Java.Util.Regex
+{
+    public sealed class Pattern : Java.Lang.Object
+    {
+        private Pattern(string regex)
+        {
+            Regex = new System.Text.RegularExpressions.Regex(regex);
+        }
+
+        internal System.Text.RegularExpressions.Regex Regex { get; }
+
+        public static Pattern Compile(string regex) => new Pattern(regex);
+    }
+}
+
+namespace Java.Text
+{
+    public class ParseException : Java.Lang.Exception
+    {
+        public ParseException(string message) : base(message)
+        {
+        }
+    }
+
+    /// <summary>Number formatting in the default locale, grouped, with up to three decimals.</summary>
+    public sealed class NumberFormat : Java.Lang.Object
+    {
+        private NumberFormat()
+        {
+        }
+
+        public static NumberFormat Instance => new NumberFormat();
+
+        public string Format(double value) => value.ToString("#,##0.###", Java.Util.Locale.Default.Culture);
+
+        public Java.Lang.Number Parse(string text)
+        {
+            if (text == null || !double.TryParse(text.Trim(), NumberStyles.Number, Java.Util.Locale.Default.Culture, out var value))
+                throw new ParseException($"Unparseable number: \"{text}\"");
+            return new Java.Lang.Boxed(value);
+        }
+    }
+
+    public sealed class DecimalFormatSymbols : Java.Lang.Object
+    {
+        private readonly Java.Util.Locale _locale;
+
+        private DecimalFormatSymbols(Java.Util.Locale locale)
+        {
+            _locale = locale;
+        }
+
+        public static DecimalFormatSymbols GetInstance(Java.Util.Locale locale) => new DecimalFormatSymbols(locale);
+
+        public char DecimalSeparator => _locale.Culture.NumberFormat.NumberDecimalSeparator[0];
+    }
+}

@@ -1,0 +1,42 @@
+using Android.Content;
+using AndroidHost;
+using PritaRen.Core;
+using PritaRen.Core.Services;
+using PritaRen.Core.simple_ioc;
+using PritaRen.UI;
+
+namespace PritaRen.Tests.App
+{
+    /// <summary>
+    /// The app started through the host, with the CP link bound and registered as the splash
+    /// screen does it.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public AppSession()
+        {
+            Host = new Host();
+            Assert.Equal("", Host.Start().Split('\n').Where(l => l.StartsWith("exception")).FirstOrDefault() ?? "");
+            var factory = Globals.IoC.Resolve<IServiceFactory>();
+            factory.StartService(null);
+            Assert.True(factory.BindService(null));
+            Globals.IoC.Register<ICPService, ICPService>(factory.Comms, LifecycleScope.Singleton, true);
+            Globals.IoC.Register<LightingManager, LightingManager>(new LightingManager(), LifecycleScope.Singleton, true);
+            Cp = factory.Comms;
+        }
+
+        public Host Host { get; }
+
+        public ICPService Cp { get; }
+
+        public string Open(Type activityType)
+        {
+            return Host.StartActivity(new Intent(Host.Application, activityType)) + Host.Screen();
+        }
+
+        public void Dispose()
+        {
+            Host.Dispose();
+        }
+    }
+}

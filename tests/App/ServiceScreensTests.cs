@@ -1,0 +1,87 @@
+using PritaRen.Core;
+using PritaRen.Core.CPComms;
+using PritaRen.Core.Models;
+
+namespace PritaRen.Tests.App
+{
+    /// <summary>
+    /// The factory test, compliance and service screens, opened as the app opens them and driven
+    /// through the host, doing their work on the CP stand-in.
+    /// </summary>
+    public class ServiceScreensTests
+    {
+        [Fact]
+        public void ServiceScreenShowsTheCpRegionAndSendsTheOnePicked()
+        {
+            using var app = new AppSession();
+            app.Cp.SetSystemRegion(1);
+
+            Assert.Contains("AirWareSpinnerText \"EU-328\"", app.Open(Globals.ServiceActivityType));
+            app.Host.Tap("spinnerLayout");
+            Assert.Contains("SpinnerActivity", app.Host.Screen());
+            app.Host.Tap("SpinnerOptions", 0);
+
+            Assert.Contains("AirWareSpinnerText \"US-247\"", app.Host.Screen());
+            Assert.Equal(0, app.Cp.GetSystemRegion());
+            app.Host.Tap("btnExit");
+            Assert.Null(app.Host.CurrentActivity);
+        }
+
+        [Fact]
+        public void ComplianceScreenSendsItsDefaultsThenEachPick()
+        {
+            using var app = new AppSession();
+
+            app.Open(Globals.ComplianceActivityType);
+
+            Assert.Equal((1, 255, 1, 1), (app.Cp.GetComplianceRegion(), app.Cp.GetComplianceCommand(), app.Cp.GetComplianceAntenna(), app.Cp.GetComplianceProtocol()));
+            // The second drop-down on the screen is the mode; its second entry is command 19.
+            app.Host.Tap("spinnerLayout", 1);
+            app.Host.Tap("SpinnerOptions", 1);
+            Assert.Equal(19, app.Cp.GetComplianceCommand());
+            app.Host.Tap("spinnerLayout", 2);
+            app.Host.Tap("SpinnerOptions", 2);
+            Assert.Equal(2, app.Cp.GetComplianceAntenna());
+        }
+
+        [Fact]
+        public void FactoryScreenTestsInputsThenSavesCalibrationToTheCp()
+        {
+            using var app = new AppSession();
+            var monitor = Globals.IoC.Resolve<MonitorStatus>();
+            monitor.SetSwitchValues(new byte[] { 0, 1, 2, 0, 1, 0 });
+
+            app.Open(Globals.FactoryTestActivityType);
+            app.Host.Wait(400);
+            Assert.Equal(new[] { 0, 1, 2, 0, 1 }, ActivePositions(app.Host.Screen()));
+            Assert.Contains("linear_calibration visible", app.Host.Tap("btn_continue") + app.Host.Screen());
+            Assert.Equal(1u, app.Cp.GetCPField<uint>(new FieldDataX { GroupId = ConfigGroups.Startup, SubGroupId = StartupGroups.IsEnabled }));
+
+            // The stand-in reports each raw input at its stored centre: move throttle and steering
+            // end to end, then let them rest in the middle.
+            foreach (short position in new short[] { 7000, 10000, 8500 })
+            {
+                app.Cp.SetChannelCalibrationValues(EGlueIndex.RightWheel, 0, 0, position);
+                app.Cp.SetChannelCalibrationValues(EGlueIndex.Knob, 0, 0, position);
+                app.Host.Wait(300);
+            }
+            app.Host.Wait(900);
+            app.Host.Tap("btn_save");
+
+            Assert.Null(app.Host.CurrentActivity);
+            Assert.Equal((byte)CalibrationGroup.Has, app.Cp.GetCPField<byte>(new FieldDataX { GroupId = ConfigGroups.Calibration, SubGroupId = CalibrationGroups.Data }));
+            Assert.Equal(8500, app.Cp.GetRadioRawCalibrationInputs()[(int)EGlueIndex.Glue2]);
+        }
+
+        /// <summary>
+        /// The position each switch test control shows as active, from the screen's view tree.
+        /// </summary>
+        private static int[] ActivePositions(string screen)
+        {
+            return screen.Split("SwitchTestControl").Skip(1)
+                .Select(control => control.Split("ActiveIndicator").Skip(1).TakeWhile(v => !v.Contains("TrimTestControl")).ToList()
+                    .FindIndex(indicator => indicator.StartsWith(" visible")))
+                .ToArray();
+        }
+    }
+}
