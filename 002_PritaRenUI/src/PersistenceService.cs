@@ -6,6 +6,7 @@ using Android.App;
 using Android.Content;
 using Newtonsoft.Json;
 using static PritaRen.Core.Globals;
+using PritaRen.Core;
 using PritaRen.Core.Services;
 
 namespace PritaRen.UI

@@ -396,16 +396,35 @@ namespace Android.App
 
         public bool IsShowing { get; private set; }
 
-        public void SetContentView(View view)
+        public virtual void SetContentView(View view)
         {
             Window.Content.RemoveAllViews();
             Window.Content.AddView(view);
         }
 
+        public void SetCancelable(bool cancelable)
+        {
+            Cancelable = cancelable;
+        }
+
+        internal bool Cancelable { get; private set; } = true;
+
+        /// <summary>Called once, when the dialog is first shown.</summary>
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        private bool _created;
+
         public virtual void Show()
         {
             if (IsShowing)
                 return;
+            if (!_created)
+            {
+                _created = true;
+                OnCreate(null);
+            }
             IsShowing = true;
             ActivityThread.Showing(this, true);
             Window.DecorView.DispatchAttachedToWindow();
@@ -424,7 +443,8 @@ namespace Android.App
         /// <summary>The back key: cancels (dismisses) the dialog.</summary>
         public virtual void OnBackPressed()
         {
-            Dismiss();
+            if (Cancelable)
+                Dismiss();
         }
 
         /// <summary>Told when the dialog closes (its DialogFragment removes itself then).</summary>

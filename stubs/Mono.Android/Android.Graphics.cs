@@ -137,6 +137,22 @@ namespace Android.Graphics
         internal Bitmap(byte[] data)
         {
             _data = data;
+            // A PNG names its size in its header; other formats are not read.
+            if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                Width = System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(16));
+                Height = System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(20));
+            }
+        }
+
+        public int Width { get; private set; }
+
+        public int Height { get; private set; }
+
+        /// <summary>The same image at another size (the bytes are kept: nothing is drawn here).</summary>
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
+        {
+            return new Bitmap(src._data) { Width = dstWidth, Height = dstHeight };
         }
 
         public bool Compress(CompressFormat format, int quality, Stream stream)

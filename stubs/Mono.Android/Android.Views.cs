@@ -169,6 +169,8 @@ namespace Android.Views
 
         public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
 
+        public View FindViewById(int id) => FindViewTraversal(id);
+
         internal virtual View FindViewTraversal(int id) => id == Id ? this : null;
 
         public bool Post(Action action)
