@@ -54,7 +54,10 @@ namespace PritaRen.Tests.App
             app.Open(Globals.FactoryTestActivityType);
             app.Host.Wait(400);
             Assert.Equal(new[] { 0, 1, 2, 0, 1 }, ActivePositions(app.Host.Screen()));
+            app.Host.Tap("switch_flashlight");
+            Assert.True(app.Cp.GetFlashlightState());
             Assert.Contains("linear_calibration visible", app.Host.Tap("btn_continue") + app.Host.Screen());
+            Assert.False(app.Cp.GetFlashlightState());
             Assert.Equal(1u, app.Cp.GetCPField<uint>(new FieldDataX { GroupId = ConfigGroups.Startup, SubGroupId = StartupGroups.IsEnabled }));
 
             // The stand-in reports each raw input at its stored centre: move throttle and steering
