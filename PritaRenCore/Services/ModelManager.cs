@@ -9,7 +9,7 @@ namespace PritaRen.Core.Services
     /// <summary>
     /// Keeps the models and which one is in use. They are stored together in Models.json in
     /// Globals.PritaRenDataPath (the models and the index of the current one): read back when the
-    /// manager is made, written when a model is activated and when the app asks for its settings to
+    /// manager is made, written when the app asks for its settings to
     /// be persisted (SettingsPersistedMessage). With no stored models, a new default model is made.
     /// The current model is set as SystemSettings.CurrentModel.
     /// </summary>
@@ -40,26 +40,6 @@ namespace PritaRen.Core.Services
             _currentIndex = Math.Clamp(_currentIndex, 0, _models.Count - 1);
             _settings.CurrentModel = _models[_currentIndex];
             Globals.IoC.Resolve<IMessageService>()?.AddListener(this);
-        }
-
-        /// <summary>
-        /// Makes the model the current one (adding it when it is new), stores the models and raises
-        /// ModelActivated.
-        /// </summary>
-        public void ActivateModel(Model model)
-        {
-            lock (_lock)
-            {
-                _currentIndex = _models.IndexOf(model);
-                if (_currentIndex < 0)
-                {
-                    _models.Add(model);
-                    _currentIndex = _models.Count - 1;
-                }
-            }
-            _settings.CurrentModel = model;
-            Save();
-            ModelActivated?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

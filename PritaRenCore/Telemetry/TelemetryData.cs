@@ -1,6 +1,5 @@
 using System;
 using System.Buffers.Binary;
-using System.Text;
 
 namespace PritaRen.Core.Telemetry
 {
@@ -122,9 +121,5 @@ namespace PritaRen.Core.Telemetry
         public int DeviceType { get; set; }
         public int DeviceAddress { get; set; }
         public byte[] packet { get; set; }
-
-        public int LineNumber => packet[0];
-
-        public string Text => Encoding.ASCII.GetString(packet, 1, packet.Length - 1).TrimEnd('\0');
     }
 }

@@ -22,10 +22,5 @@ namespace PritaRen.Core.Utils
         {
             return (int)Math.Round(Interpolate(toMin, toMax, fromMin, fromMax, (double)value));
         }
-
-        public static double mm2in(double mm) => mm / 25.4;
-        public static double in2mm(double inches) => inches * 25.4;
-        public static double mm2cm(double mm) => mm / 10.0;
-        public static double cm2mm(double cm) => cm * 10.0;
     }
 }

@@ -29,8 +29,6 @@ namespace PritaRen.Core.Telemetry.RawPackets
 
         public ETelemetryId Id => (ETelemetryId)_bytes[0];
 
-        public byte SecondaryId => _bytes[1];
-
         /// <summary>
         /// The packet as the telemetry log stores it: the two id bytes as they are, then each
         /// following byte pair swapped, as CPBackgroundMonitor does to the CP's packets.
