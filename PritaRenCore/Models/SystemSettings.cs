@@ -1,4 +1,4 @@
-using System.IO;
+using PritaRen.Core.Utils;
 using Newtonsoft.Json;
 using PritaRen.Core.Services;
 using PritaRen.Core.Utilities;
@@ -14,7 +14,6 @@ namespace PritaRen.Core.Models
     {
         public const string FileName = "SystemSettings.json";
 
-        private readonly object _fileLock = new object();
         private Model _currentModel;
         private string _serialNumber;
         private Units _unitsMode = Units.US;
@@ -60,39 +59,14 @@ namespace PritaRen.Core.Models
 
         public TxBattAlarmInfo TxBattAlarmInfo { get; set; } = new TxBattAlarmInfo();
 
-        private static string FilePath =>
-            Globals.PritaRenDataPath == null ? null : Path.Combine(Globals.PritaRenDataPath, FileName);
-
         private void Load()
         {
-            var path = FilePath;
-            if (path == null || !File.Exists(path))
-            {
-                return;
-            }
-            try
-            {
-                JsonConvert.PopulateObject(File.ReadAllText(path), this,
-                    new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
-            }
-            catch (JsonException e)
-            {
-                SollazaLogger.WriteLine($"SystemSettings: {path} not read: {e.Message}");
-            }
+            DataFile.Populate(FileName, this);
         }
 
         public void Save()
         {
-            var path = FilePath;
-            if (path == null)
-            {
-                return;
-            }
-            lock (_fileLock)
-            {
-                Directory.CreateDirectory(Globals.PritaRenDataPath);
-                File.WriteAllText(path, JsonConvert.SerializeObject(this, Formatting.Indented));
-            }
+            DataFile.Write(FileName, this);
         }
 
         public void MessageReceived(SettingsPersistedMessage message)

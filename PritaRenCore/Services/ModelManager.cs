@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using Newtonsoft.Json;
+using PritaRen.Core.Utils;
 using PritaRen.Core.Models;
 
 namespace PritaRen.Core.Services
@@ -65,41 +64,21 @@ namespace PritaRen.Core.Services
             return model;
         }
 
-        private static string FilePath =>
-            Globals.PritaRenDataPath == null ? null : Path.Combine(Globals.PritaRenDataPath, FileName);
-
         private void Load()
         {
-            var path = FilePath;
-            if (path == null || !File.Exists(path))
+            var stored = new StoredModels();
+            if (DataFile.Populate(FileName, stored))
             {
-                return;
-            }
-            try
-            {
-                var stored = JsonConvert.DeserializeObject<StoredModels>(File.ReadAllText(path),
-                    new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
-                _models = stored?.Models ?? new List<Model>();
-                _currentIndex = stored?.CurrentIndex ?? 0;
-            }
-            catch (JsonException e)
-            {
-                SollazaLogger.WriteLine($"ModelManager: {path} not read: {e.Message}");
+                _models = stored.Models ?? new List<Model>();
+                _currentIndex = stored.CurrentIndex;
             }
         }
 
         public void Save()
         {
-            var path = FilePath;
-            if (path == null)
-            {
-                return;
-            }
             lock (_lock)
             {
-                Directory.CreateDirectory(Globals.PritaRenDataPath);
-                var stored = new StoredModels { CurrentIndex = _currentIndex, Models = _models };
-                File.WriteAllText(path, JsonConvert.SerializeObject(stored, Formatting.Indented));
+                DataFile.Write(FileName, new StoredModels { CurrentIndex = _currentIndex, Models = _models });
             }
         }
 
