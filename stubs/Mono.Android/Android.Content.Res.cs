@@ -428,25 +428,14 @@ namespace Android.Content.Res
         }
 
         /// <summary>
-        /// The raw value an element gives the attribute with this id: an app attribute (named
-        /// through ResourceConstant.Attribute) in any non-android namespace, or an android:
-        /// attribute, whose id is the hash the resource generator gives it.
+        /// The raw value an element gives the app attribute with this id (named through
+        /// ResourceConstant.Attribute), in any non-android namespace.
         /// </summary>
         public static string AttributeValue(IAttributeSet set, int id)
         {
             var element = ((XmlAttributeSet)set).Element;
-            if ((id & 0x7f000000) == 0x01000000)
-                return element.Attributes().FirstOrDefault(a => a.Name.Namespace == AndroidNs && AndroidAttributeId(a.Name.LocalName) == id)?.Value;
             var name = EntryName(id);
             return element.Attributes().FirstOrDefault(a => a.Name.Namespace != AndroidNs && a.Name.Namespace != XNamespace.None && a.Name.LocalName == name)?.Value;
-        }
-
-        private static int AndroidAttributeId(string name)
-        {
-            int hash = 0;
-            foreach (var c in name)
-                hash = (hash * 31 + c) & 0xffff;
-            return 0x01010000 | hash;
         }
 
         /// <summary>An embedded resource file of a type folder ("layout", "raw", "drawable"...), or null.</summary>

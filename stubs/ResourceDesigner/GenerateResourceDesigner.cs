@@ -104,8 +104,7 @@ public class GenerateResourceDesigner : Task
                 {
                     var attrName = (string)attr.Attribute("name");
                     attrs.Add(attrName);
-                    if (!attrName.StartsWith("android:"))
-                        Add("Attribute", attrName);
+                    Add("Attribute", attrName);
                 }
                 _styleables[Identifier(name)] = attrs;
             }
@@ -138,9 +137,7 @@ public class GenerateResourceDesigner : Task
             {
                 foreach (var styleable in _styleables)
                 {
-                    var values = styleable.Value.Select(a => a.StartsWith("android:")
-                        ? AndroidAttributeId(a.Substring(8)).ToString()
-                        : $"Attribute.{Identifier(a)}");
+                    var values = styleable.Value.Select(a => $"Attribute.{Identifier(a)}");
                     sb.AppendLine($"            public static readonly int[] {styleable.Key} = new int[] {{ {string.Join(", ", values)} }};");
                     for (int i = 0; i < styleable.Value.Count; i++)
                         sb.AppendLine($"            public const int {styleable.Key}_{Identifier(styleable.Value[i])} = {i};");
@@ -162,17 +159,5 @@ public class GenerateResourceDesigner : Task
         sb.AppendLine("    }");
         sb.AppendLine("}");
         return sb.ToString();
-    }
-
-    /// <summary>
-    /// Ids of android: attributes named in a styleable, in the framework's 0x0101xxxx range; the
-    /// Mono.Android stand-in reads the name back from the same hash.
-    /// </summary>
-    private static int AndroidAttributeId(string name)
-    {
-        int hash = 0;
-        foreach (var c in name)
-            hash = (hash * 31 + c) & 0xffff;
-        return 0x01010000 | hash;
     }
 }

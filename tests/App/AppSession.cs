@@ -16,7 +16,7 @@ namespace PritaRen.Tests.App
         public AppSession()
         {
             Host = new Host();
-            Assert.Equal("", Host.Start().Split('\n').Where(l => l.StartsWith("exception")).FirstOrDefault() ?? "");
+            Assert.DoesNotContain("exception", Host.Start());
             var factory = Globals.IoC.Resolve<IServiceFactory>();
             factory.StartService(null);
             Assert.True(factory.BindService(null));

@@ -48,7 +48,7 @@ namespace PritaRen.UI.AudioEvents
                     GetBatteryValueByEnum(ref obj, _monitor.SmartBatteries[0], _monitor.SmartBatteries[1], oAttrib);
                     break;
                 case TeleAttributes.Tx_voltage:
-                    SetReading(ref obj, _batterySvc?.CurrentVoltage ?? _monitor.TxVoltage);
+                    SetReading(ref obj, _monitor.TxVoltage);
                     break;
                 case TeleAttributes.Tx_voltage_percent:
                     SetReading(ref obj, _batterySvc?.CurrentPercent);
