@@ -19,6 +19,10 @@ namespace PritaRen.Core
         /// The CP's control inputs are not valid yet (still starting up); a later read succeeds.
         /// </summary>
         SG3_ERR_CP_CONTROLS_INVALID = -5,
+        /// <summary>
+        /// The radio holds no calibration yet.
+        /// </summary>
+        RadioNotCalibrated = -6,
         InvalidSTXFileExtension = -100,
         InvalidSTXFileContents = -101,
         InvalidProductCode = -102,

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using PritaRen.Core.Audio;
+using PritaRen.Core.Services;
+using PritaRen.Core.Telemetry.Configuration;
+using PritaRen.Core.ViewModels;
 
 namespace PritaRen.Core.Models
 {
@@ -20,6 +23,32 @@ namespace PritaRen.Core.Models
         public EBindType BindingType { get; set; } = EBindType.Unknown;
 
         public string ModelColorHex { get; set; } = ThemeColorHelper.GetDefaultModelColorHex();
+
+        public ModelType VehicleType { get; set; } = ModelType.Car;
+
+        /// <summary>
+        /// The model's picture (a file or resource URI); empty for the vehicle type's default.
+        /// </summary>
+        public string ModelImagePath { get; set; }
+
+        /// <summary>
+        /// Position of the model in the model list.
+        /// </summary>
+        public int SortOrder { get; set; }
+
+        /// <summary>
+        /// How many receiver channels the model uses, and so how many monitors are shown.
+        /// </summary>
+        public int MonitorCount { get; set; } = 6;
+
+        /// <summary>
+        /// Problems found in the model's settings; the model list marks a model that has any.
+        /// </summary>
+        [JsonIgnore]
+        public List<EWarning> Warnings { get; set; } = new List<EWarning>();
+
+        [JsonIgnore]
+        public bool HasWarnings => Warnings.Count > 0;
 
         /// <summary>
         /// The vehicle can drive backwards, so the brake function is named reverse.
@@ -63,5 +92,10 @@ namespace PritaRen.Core.Models
         public RpmTelemetrySettings RpmTelemetrySettings { get; set; } = new RpmTelemetrySettings();
 
         public AudioEventSettings AudioEventSettings { get; set; } = new AudioEventSettings();
+
+        /// <summary>
+        /// The dashboard's telemetry gauge panels, in the order they are shown.
+        /// </summary>
+        public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();
     }
 }

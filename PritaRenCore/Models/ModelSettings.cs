@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace PritaRen.Core.Models
 {
@@ -8,6 +9,34 @@ namespace PritaRen.Core.Models
     public class DriveMode
     {
         public string Name { get; set; }
+
+        /// <summary>
+        /// Colour of the drive mode's flag, "#RRGGBB".
+        /// </summary>
+        public string FlagColorHex { get; set; }
+
+        /// <summary>
+        /// Position of the drive mode in the drive mode list.
+        /// </summary>
+        public int SortOrder { get; set; }
+
+        /// <summary>
+        /// The aux channels' settings in this drive mode, aux channel 1 first.
+        /// </summary>
+        public List<AuxSettings> AuxFeatures { get; set; } = new List<AuxSettings>();
+    }
+
+    /// <summary>
+    /// One aux channel's function: the name and abbreviation the user gave it (empty for the
+    /// channel's default) and the control that drives it.
+    /// </summary>
+    public class AuxSettings
+    {
+        public string Name { get; set; }
+
+        public string Abbr { get; set; }
+
+        public Trimmer InputOtfButton { get; set; } = Trimmer.None;
     }
 
     /// <summary>

@@ -6,6 +6,24 @@ namespace PritaRen.Core.Models
         Boat = 1,
     }
 
+    /// <summary>
+    /// The model's RPM sensor, in the order the telemetry setup screen lists the kinds.
+    /// </summary>
+    public enum SensorType
+    {
+    }
+
+    /// <summary>
+    /// What the dashboard's battery indicator shows: the charge in percent or the voltage.
+    /// </summary>
+    public enum BatteryIndicatorDisplay
+    {
+        Percent,
+        MonitorVoltage,
+
+        VehiclePercentage = Percent,
+    }
+
     public enum CurveShape
     {
         Convex,

@@ -17,6 +17,8 @@ namespace PritaRen.Core.Models
         private const int ThrottleChannel = 0;
         private const int SteeringChannel = 1;
         private const int KnobChannel = 2;
+        private const int MonitorCenter = 1024;
+        private const int MonitorMaxPercent = 150;
 
         private readonly object _lock = new object();
         private readonly Dictionary<Trimmer, int> _positions = new Dictionary<Trimmer, int>();
@@ -172,7 +174,23 @@ namespace PritaRen.Core.Models
                 RaisePropertyChanged(nameof(ThrottleInput));
                 RaisePropertyChanged(nameof(SteeringInput));
                 RaisePropertyChanged(nameof(KnobInput));
+                RaisePropertyChanged("MONITOR_DATA");
             }
+        }
+
+        /// <summary>
+        /// A channel's monitor value as a percent of travel: 1024 is 0 and 0 or 2048 are -150 or
+        /// 150; a channel the CP has not reported is at 0. With clamp, the percent is kept within
+        /// -150..150.
+        /// </summary>
+        public int Percent(int channel, bool clamp)
+        {
+            if (channel < 0 || channel >= _servoValues.Length)
+            {
+                return 0;
+            }
+            int percent = (int)Math.Round((ServoValue(channel) - MonitorCenter) * MonitorMaxPercent / (double)MonitorCenter);
+            return clamp ? Math.Clamp(percent, -MonitorMaxPercent, MonitorMaxPercent) : percent;
         }
 
         public void SetSwitchValues(byte[] values)

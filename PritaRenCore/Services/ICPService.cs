@@ -50,6 +50,10 @@ namespace PritaRen.Core.Services
         void SetDriveModeTable(EDriveMode[] pValue);
         EDriveMode GetAndUpdateDriveMode();
         short[] GetRadioRawCalibrationInputs();
+        /// <summary>
+        /// Which input each value of GetRadioRawCalibrationInputs is, in that order.
+        /// </summary>
+        EGlueIndex[] GetRawCalibrationOrder();
         void SetRadioCalibrationValues(short[] mins, short[] maxes, short[] centers);
         void SetChannelCalibrationValues(EGlueIndex index, short min, short max, short center);
         void SetRadioCalibrationValuesEx(short[] mins, short[] maxes, short[] centers, bool[] okToSave);

@@ -42,10 +42,12 @@ namespace PritaRen.Core.Services
         MPH = UnitMPH,
         LongDistance = UnitMPH,
         VOLTAGE = UnitVolts,
+        VOLTS = UnitVolts,
         VoltageDifference = UnitVolts,
         VoltsDecimal = UnitVolts,
         STARTUP_VOLTAGE = UnitVPerCell,
         PERCENT = UnitPercent,
+        PERCENTAGE = UnitPercent,
         GPS = UnitDegree,
     }
 }

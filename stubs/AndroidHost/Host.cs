@@ -23,6 +23,10 @@ namespace AndroidHost
     public sealed class Host : IDisposable
     {
         private const string AppAssembly = "IXSurfaceApp";
+
+        /// <summary>The screen, in pixels (1 a dp).</summary>
+        public const int ScreenWidth = 1280;
+        public const int ScreenHeight = 720;
         private int _toastsShown;
 
         /// <summary>Makes the device's home folder (a fresh one under the temp folder when none is given).</summary>
@@ -103,16 +107,29 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// Carries out one command line: "tap ID [N]", "text ID VALUE", "back", "screen" or
-        /// "wait MS". Returns what it prints.
+        /// Carries out one command line: "tap ID [N]", "text ID VALUE", "back", "screen",
+        /// "wait MS", "touch ID X Y", "hold ID [X Y [X2 Y2]]" or "drag ID X1 Y1 X2 Y2". Returns
+        /// what it prints.
         /// </summary>
         public string Execute(string line)
         {
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
                 return "";
+            var numbers = parts.Length == 3 ? parts[2].Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                .Select(n => float.TryParse(n, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : float.NaN).ToArray()
+                : new float[0];
+            bool points = !numbers.Any(float.IsNaN);
             switch (parts[0])
             {
+                case "touch" when numbers.Length == 2 && points:
+                    return Touch(parts[1], numbers[0], numbers[1]);
+                case "hold" when parts.Length == 2:
+                    return Hold(parts[1]);
+                case "hold" when (numbers.Length == 2 || numbers.Length == 4) && points:
+                    return Hold(parts[1], numbers[0], numbers[1], numbers.Length == 4 ? numbers[2] : numbers[0], numbers.Length == 4 ? numbers[3] : numbers[1]);
+                case "drag" when numbers.Length == 4 && points:
+                    return Drag(parts[1], numbers[0], numbers[1], numbers[2], numbers[3]);
                 case "tap" when parts.Length >= 2:
                     return Tap(parts[1], parts.Length == 3 && int.TryParse(parts[2], out var index) ? index : 0);
                 case "text" when parts.Length >= 2:
@@ -174,6 +191,67 @@ namespace AndroidHost
             int position = list.GetPositionForView(row);
             list.PerformItemClick(row, position, list.Adapter.GetItemId(position));
             return "";
+        }
+
+        /// <summary>
+        /// A finger pressed and lifted at (x, y) of the view with that Resource.Id name, through
+        /// the view's own touch handling; then the main loop runs until a tap is confirmed.
+        /// </summary>
+        public string Touch(string id, float x, float y) => Gesture(id, x, y, x, y, 0, 0, GestureDetector.DoubleTapTimeout + 50);
+
+        /// <summary>
+        /// A long press at (x, y) of the view (its centre when no point is given), held past the
+        /// long-press timeout; the finger then moves to (toX, toY) when that is another point,
+        /// and lifts.
+        /// </summary>
+        public string Hold(string id, float x = float.NaN, float y = float.NaN, float toX = float.NaN, float toY = float.NaN) =>
+            Gesture(id, x, y, float.IsNaN(toX) ? x : toX, float.IsNaN(toY) ? y : toY, GestureDetector.LongPressTimeout + 50, 10, 50);
+
+        /// <summary>A finger pressed at (x1, y1), moved to (x2, y2) in ten steps, and lifted there.</summary>
+        public string Drag(string id, float x1, float y1, float x2, float y2) => Gesture(id, x1, y1, x2, y2, 0, 10, 50);
+
+        private string Gesture(string id, float x1, float y1, float x2, float y2, int holdMillis, int moves, int settleMillis)
+        {
+            return Run(() =>
+            {
+                LayoutWindows();
+                var view = FindView(id, 0, out var error);
+                if (view == null)
+                    return error;
+                if (!Shown(view))
+                    return $"{id} is not visible";
+                if (float.IsNaN(x1))
+                {
+                    x1 = x2 = view.Width / 2f;
+                    y1 = y2 = view.Height / 2f;
+                }
+                long downTime = System.Environment.TickCount64;
+                void Send(MotionEventActions action, float x, float y)
+                {
+                    view.DispatchTouchEvent(MotionEvent.Obtain(downTime, System.Environment.TickCount64, action, x, y, 0));
+                    Looper.MainLooper.RunPending();
+                    LayoutWindows();
+                }
+                Send(MotionEventActions.Down, x1, y1);
+                Looper.MainLooper.RunFor(holdMillis);
+                for (int step = 1; step <= moves; step++)
+                    Send(MotionEventActions.Move, x1 + (x2 - x1) * step / moves, y1 + (y2 - y1) * step / moves);
+                Send(MotionEventActions.Up, x2, y2);
+                Looper.MainLooper.RunFor(settleMillis);
+                return "";
+            });
+        }
+
+        /// <summary>Measures and lays out the current activity's window and the dialog's, at the screen's size.</summary>
+        private void LayoutWindows()
+        {
+            foreach (var window in new[] { CurrentActivity?.Window, ActivityThread.CurrentDialog?.Window })
+            {
+                if (window == null)
+                    continue;
+                window.DecorView.Measure(MeasureSpec.MakeMeasureSpec(ScreenWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(ScreenHeight, MeasureSpecMode.Exactly));
+                window.DecorView.Layout(0, 0, ScreenWidth, ScreenHeight);
+            }
         }
 
         /// <summary>Types a text into the EditText or TextView with that Resource.Id name.</summary>
@@ -261,6 +339,8 @@ namespace AndroidHost
             try
             {
                 output.Add(step());
+                Looper.MainLooper.RunPending();
+                LayoutWindows();
                 Looper.MainLooper.RunPending();
             }
             catch (Exception e)

@@ -4,6 +4,20 @@ using Android.OS;
 
 namespace Android.Bluetooth
 {
+    /// <summary>A Bluetooth device the adapter found or is paired with.</summary>
+    public sealed class BluetoothDevice : Java.Lang.Object
+    {
+        internal BluetoothDevice(string name, string address)
+        {
+            Name = name;
+            Address = address;
+        }
+
+        public string Name { get; }
+
+        public string Address { get; }
+    }
+
     /// <summary>The Bluetooth radio: a switch that remembers its state.</summary>
     public sealed class BluetoothAdapter : Java.Lang.Object
     {

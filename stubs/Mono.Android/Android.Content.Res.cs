@@ -97,9 +97,18 @@ namespace Android.Content.Res
 
         public string GetString(int id, params Java.Lang.Object[] formatArgs) => JavaFormatter.Format(GetString(id), formatArgs);
 
+        public string[] GetStringArray(int id) => ResourceTable.Array(id).Select(ResourceTable.Resolve).ToArray();
+
+        /// <summary>A dimension resource in pixels.</summary>
+        public float GetDimension(int id) => ResourceTable.Dimension(ResourceTable.Value("dimen", id), DisplayMetrics);
+
+        public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
+
         public int[] GetIntArray(int id) => ResourceTable.Array(id).Select(v => int.Parse(ResourceTable.Resolve(v), CultureInfo.InvariantCulture)).ToArray();
 
         public Drawable GetDrawable(int id, Theme theme) => ResourceTable.Drawable(id);
+
+        public Drawable GetDrawable(int id) => ResourceTable.Drawable(id);
 
         /// <summary>A raw resource, e.g. a sound; the descriptor carries its name ("raw/beep").</summary>
         public AssetFileDescriptor OpenRawResourceFd(int id)
@@ -135,6 +144,16 @@ namespace Android.Content.Res
         private string Value(int index) => Raw(index) == null ? null : ResourceTable.Resolve(Raw(index));
 
         public string GetString(int index) => Value(index);
+
+        public bool HasValue(int index) => Raw(index) != null;
+
+        public float GetFloat(int index, float defValue) => Value(index) is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defValue;
+
+        public float GetDimension(int index, float defValue) => Value(index) is string v ? ResourceTable.Dimension(v, _resources.DisplayMetrics) : defValue;
+
+        public int GetDimensionPixelSize(int index, int defValue) => Value(index) is string v ? (int)Math.Round(ResourceTable.Dimension(v, _resources.DisplayMetrics)) : defValue;
+
+        public Color GetColor(int index, int defValue) => Value(index) is string v ? ResourceTable.ParseColor(v) : new Color(defValue);
 
         public bool GetBoolean(int index, bool defValue) => Value(index) is string v ? bool.Parse(v) : defValue;
 
@@ -433,8 +452,10 @@ namespace Android.Content.Res
         /// </summary>
         public static string AttributeValue(IAttributeSet set, int id)
         {
-            var element = ((XmlAttributeSet)set).Element;
             var name = EntryName(id);
+            if (!(set is XmlAttributeSet xml))
+                return set.GetAttributeValue("http://schemas.android.com/apk/res-auto", name);
+            var element = xml.Element;
             return element.Attributes().FirstOrDefault(a => a.Name.Namespace != AndroidNs && a.Name.Namespace != XNamespace.None && a.Name.LocalName == name)?.Value;
         }
 
@@ -474,6 +495,16 @@ namespace Android.Content.Res
                 return new ColorDrawable(ParseColor(Value("color", id)));
             var data = File(type, EntryName(id)) ?? throw new Resources.NotFoundException($"Drawable resource ID #0x{id:x}");
             bool png = data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
+            if (!png && data.Length > 0 && data[0] == '<')
+            {
+                switch (XDocument.Load(new MemoryStream(data)).Root.Name.LocalName)
+                {
+                    case "vector":
+                        return new VectorDrawable(id);
+                    case "clip":
+                        return new ClipDrawable(id);
+                }
+            }
             return new Drawable(id,
                 png ? (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19] : -1,
                 png ? (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23] : -1);

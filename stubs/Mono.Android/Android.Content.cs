@@ -9,6 +9,7 @@ using Android.Graphics;
 using Android.Provider;
 using Android.Util;
 using Uri = Android.Net.Uri;
+using Path = System.IO.Path;
 
 namespace Android.Content
 {
@@ -161,6 +162,9 @@ namespace Android.Content
         public ContextWrapper()
         {
         }
+
+        /// <summary>The context this one wraps; none for the host's own contexts.</summary>
+        public Context BaseContext { get; internal set; }
 
         protected ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
         {

@@ -21,7 +21,7 @@ namespace Android.OS
         private readonly List<(long Due, long Seq, Action Action)> _queue = new List<(long, long, Action)>();
         private readonly Stopwatch _clock = Stopwatch.StartNew();
         private long _seq;
-        private Thread _thread;
+        private System.Threading.Thread _thread;
 
         private Looper()
         {
@@ -35,11 +35,14 @@ namespace Android.OS
         /// </summary>
         public static void PrepareMainLooper()
         {
-            MainLooper._thread = Thread.CurrentThread;
+            MainLooper._thread = System.Threading.Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(Android.App.Application.SynchronizationContext);
         }
 
-        internal bool IsCurrentThread => Thread.CurrentThread == _thread;
+        internal bool IsCurrentThread => System.Threading.Thread.CurrentThread == _thread;
+
+        /// <summary>The thread the loop runs on.</summary>
+        public Java.Lang.Thread Thread => Java.Lang.Thread.Of(_thread);
 
         internal void Post(Action action, long delayMillis)
         {
@@ -91,6 +94,12 @@ namespace Android.OS
 
     public class Handler : Java.Lang.Object
     {
+        public bool Post(Action action)
+        {
+            Looper.MainLooper.Post(action, 0);
+            return true;
+        }
+
         public bool PostDelayed(Action action, long delayMillis)
         {
             Looper.MainLooper.Post(action, delayMillis);

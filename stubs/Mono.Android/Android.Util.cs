@@ -7,10 +7,23 @@ namespace Android.Util
         string GetAttributeValue(string namespaceUri, string attribute);
     }
 
-    /// <summary>The screen: 2 pixels a dp.</summary>
+    /// <summary>The screen: 1 pixel a dp.</summary>
     public class DisplayMetrics : Java.Lang.Object
     {
-        public float Density => 2f;
+        public float Density => 1f;
+    }
+
+    public sealed class Size : Java.Lang.Object
+    {
+        public Size(int width, int height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public int Width { get; }
+
+        public int Height { get; }
     }
 
     public enum ComplexUnitType

@@ -23,7 +23,9 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
+        CenterHorizontal = 1,
         Left = 3,
+        Right = 5,
         CenterVertical = 16,
         Center = 17,
     }
@@ -53,8 +55,280 @@ namespace Android.Views
         NoTitle = 1,
     }
 
+    public enum MotionEventActions
+    {
+        Down = 0,
+        Up = 1,
+        Move = 2,
+        Cancel = 3,
+    }
+
+    /// <summary>One touch of one finger, at a point of the view it is given to.</summary>
     public class MotionEvent : Java.Lang.Object
     {
+        private MotionEvent(long downTime, long eventTime, MotionEventActions action, float x, float y)
+        {
+            DownTime = downTime;
+            EventTime = eventTime;
+            Action = action;
+            X = x;
+            Y = y;
+        }
+
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
+        {
+            return new MotionEvent(downTime, eventTime, action, x, y);
+        }
+
+        public long DownTime { get; }
+
+        public long EventTime { get; }
+
+        public MotionEventActions Action { get; }
+
+        public MotionEventActions ActionMasked => Action;
+
+        public float X { get; }
+
+        public float Y { get; }
+
+        public float GetX() => X;
+
+        public float GetY() => Y;
+
+        /// <summary>The same touch in the coordinates of a view at (left, top) of this one.</summary>
+        internal MotionEvent Offset(float left, float top) => new MotionEvent(DownTime, EventTime, Action, X - left, Y - top);
+    }
+
+    /// <summary>
+    /// Tells taps, double taps and long presses apart, on the main loop's clock: a press held for
+    /// LongPressTimeout is a long press; a release is a single tap once DoubleTapTimeout passes
+    /// without a second press, which makes it a double tap; a move past TouchSlop is neither.
+    /// </summary>
+    public class GestureDetector : Java.Lang.Object
+    {
+        public const int LongPressTimeout = 500;
+        public const int DoubleTapTimeout = 300;
+        private const int TouchSlop = 8;
+
+        private readonly IOnGestureListener _listener;
+        private MotionEvent _down;
+        private MotionEvent _pendingTap;
+        private bool _inLongPress;
+        private bool _moved;
+        private int _generation;
+
+        public GestureDetector(Context context, IOnGestureListener listener)
+        {
+            _listener = listener;
+        }
+
+        public GestureDetector(IOnGestureListener listener) : this(null, listener)
+        {
+        }
+
+        public bool IsLongpressEnabled { get; set; } = true;
+
+        public event EventHandler<SingleTapConfirmedEventArgs> SingleTapConfirmed;
+
+        public event EventHandler<DoubleTapEventArgs> DoubleTap;
+
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            bool handled = false;
+            switch (e.Action)
+            {
+                case MotionEventActions.Down:
+                    int generation = ++_generation;
+                    if (_pendingTap != null)
+                    {
+                        var first = _pendingTap;
+                        _pendingTap = null;
+                        var args = new DoubleTapEventArgs(true, first);
+                        if (DoubleTap != null)
+                        {
+                            DoubleTap(this, args);
+                            handled |= args.Handled;
+                        }
+                        else
+                        {
+                            handled |= (_listener as IOnDoubleTapListener)?.OnDoubleTap(first) ?? false;
+                        }
+                    }
+                    _down = e;
+                    _moved = false;
+                    _inLongPress = false;
+                    handled |= _listener?.OnDown(e) ?? false;
+                    if (IsLongpressEnabled)
+                    {
+                        Android.OS.Looper.MainLooper.Post(() =>
+                        {
+                            if (generation == _generation && _down != null && !_moved)
+                            {
+                                _inLongPress = true;
+                                _listener?.OnLongPress(_down);
+                            }
+                        }, LongPressTimeout);
+                    }
+                    break;
+                case MotionEventActions.Move:
+                    if (_down != null && (_moved || Math.Abs(e.X - _down.X) > TouchSlop || Math.Abs(e.Y - _down.Y) > TouchSlop))
+                    {
+                        _moved = true;
+                        handled |= _listener?.OnScroll(_down, e, e.X - _down.X, e.Y - _down.Y) ?? false;
+                    }
+                    break;
+                case MotionEventActions.Up:
+                    if (_down != null && !_moved && !_inLongPress)
+                    {
+                        handled |= _listener?.OnSingleTapUp(e) ?? false;
+                        var tap = _pendingTap = _down;
+                        Android.OS.Looper.MainLooper.Post(() =>
+                        {
+                            if (_pendingTap != tap)
+                                return;
+                            _pendingTap = null;
+                            if (SingleTapConfirmed != null)
+                                SingleTapConfirmed(this, new SingleTapConfirmedEventArgs(true, tap));
+                            else
+                                (_listener as IOnDoubleTapListener)?.OnSingleTapConfirmed(tap);
+                        }, DoubleTapTimeout);
+                    }
+                    _down = null;
+                    _generation++;
+                    break;
+                case MotionEventActions.Cancel:
+                    _down = null;
+                    _pendingTap = null;
+                    _generation++;
+                    break;
+            }
+            return handled;
+        }
+
+        public interface IOnGestureListener
+        {
+            bool OnDown(MotionEvent e);
+
+            void OnLongPress(MotionEvent e);
+
+            bool OnSingleTapUp(MotionEvent e);
+
+            bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
+        }
+
+        public interface IOnDoubleTapListener
+        {
+            bool OnSingleTapConfirmed(MotionEvent e);
+
+            bool OnDoubleTap(MotionEvent e);
+        }
+
+        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
+        {
+            public virtual bool OnDown(MotionEvent e) => false;
+
+            public virtual void OnLongPress(MotionEvent e)
+            {
+            }
+
+            public virtual bool OnSingleTapUp(MotionEvent e) => false;
+
+            public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
+
+            public virtual bool OnSingleTapConfirmed(MotionEvent e) => false;
+
+            public virtual bool OnDoubleTap(MotionEvent e) => false;
+        }
+
+        public class SingleTapConfirmedEventArgs : EventArgs
+        {
+            public SingleTapConfirmedEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
+        }
+
+        public class DoubleTapEventArgs : EventArgs
+        {
+            public DoubleTapEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
+        }
+    }
+
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 0x40000000,
+        AtMost = unchecked((int)0x80000000),
+    }
+
+    public static class MeasureSpec
+    {
+        public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
+
+        public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
+
+        public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
+    }
+
+    public enum FocusSearchDirection
+    {
+        Backward = 1,
+        Forward = 2,
+        Left = 17,
+        Up = 33,
+        Right = 66,
+        Down = 130,
+    }
+
+    public enum Keycode
+    {
+        Back = 4,
+        Enter = 66,
+    }
+
+    public enum KeyEventActions
+    {
+        Down = 0,
+        Up = 1,
+    }
+
+    public class KeyEvent : Java.Lang.Object
+    {
+        public KeyEvent(KeyEventActions action, Keycode code)
+        {
+            Action = action;
+            KeyCode = code;
+        }
+
+        public KeyEventActions Action { get; }
+
+        public Keycode KeyCode { get; }
+    }
+
+    /// <summary>A view that a renderer draws into; nothing is drawn here.</summary>
+    public class SurfaceView : View
+    {
+        public SurfaceView(Context context) : base(context)
+        {
+        }
+
+        public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
     }
 
     public class InflateException : Java.Lang.Exception
@@ -110,6 +384,9 @@ namespace Android.Views
 
         public ViewGroup Parent { get; internal set; }
 
+        /// <summary>The topmost view of the tree this view is in.</summary>
+        public View RootView => Parent == null ? this : Parent.RootView;
+
         public virtual ViewStates Visibility
         {
             get => _visibility;
@@ -149,6 +426,111 @@ namespace Android.Views
         public int MeasuredWidth => _measuredWidth;
 
         public int MeasuredHeight => _measuredHeight;
+
+        /// <summary>Where the last layout put the view, in its parent's coordinates.</summary>
+        public int Left { get; private set; }
+
+        public int Top { get; private set; }
+
+        public int Right { get; private set; }
+
+        public int Bottom { get; private set; }
+
+        public int Width => Right - Left;
+
+        public int Height => Bottom - Top;
+
+        public int MinimumWidth { get; private set; }
+
+        public int MinimumHeight { get; private set; }
+
+        public Android.OS.Handler Handler { get; } = new Android.OS.Handler();
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
+        }
+
+        private static int _nextGeneratedId = 0x00FFFFFF;
+
+        /// <summary>Ids above the resource ids' range, one a call.</summary>
+        public static int GenerateViewId() => System.Threading.Interlocked.Decrement(ref _nextGeneratedId);
+
+        public void SetMinimumWidth(int minWidth)
+        {
+            MinimumWidth = minWidth;
+        }
+
+        public void SetMinimumHeight(int minHeight)
+        {
+            MinimumHeight = minHeight;
+        }
+
+        /// <summary>Asks for a redraw; nothing is drawn here.</summary>
+        public void Invalidate()
+        {
+        }
+
+        /// <summary>The host lays the window out again after each command, so this asks for nothing more.</summary>
+        public void RequestLayout()
+        {
+        }
+
+        /// <summary>The Touch handlers first (a handler that leaves Handled set takes the touch), then OnTouchEvent.</summary>
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            var touch = Touch;
+            if (touch != null && Enabled)
+            {
+                var args = new TouchEventArgs(true, e);
+                touch(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            return OnTouchEvent(e);
+        }
+
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            OnMeasure(widthMeasureSpec, heightMeasureSpec);
+        }
+
+        /// <summary>Puts the view at that place of its parent: OnSizeChanged when its size changed, then OnLayout.</summary>
+        public void Layout(int l, int t, int r, int b)
+        {
+            int oldWidth = Width, oldHeight = Height;
+            bool changed = l != Left || t != Top || r != Right || b != Bottom;
+            Left = l;
+            Top = t;
+            Right = r;
+            Bottom = b;
+            if (Width != oldWidth || Height != oldHeight)
+                OnSizeChanged(Width, Height, oldWidth, oldHeight);
+            OnLayout(changed, l, t, r, b);
+        }
+
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+        }
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+        }
+
+        public static int GetDefaultSize(int size, int measureSpec)
+        {
+            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? size : MeasureSpec.GetSize(measureSpec);
+        }
 
         /// <summary>Whether the view is in a window that is showing (an activity's or a dialog's).</summary>
         internal bool IsAttached { get; private set; }
@@ -235,6 +617,7 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
+            SetMeasuredDimension(GetDefaultSize(MinimumWidth, widthMeasureSpec), GetDefaultSize(MinimumHeight, heightMeasureSpec));
         }
 
         protected virtual void OnDraw(Canvas canvas)
@@ -242,6 +625,13 @@ namespace Android.Views
         }
 
         public virtual bool OnTouchEvent(MotionEvent e) => false;
+
+        protected virtual void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Rect previouslyFocusedRect)
+        {
+        }
+
+        /// <summary>A key, before the keyboard (there is none here) sees it.</summary>
+        public virtual bool OnKeyPreIme(Keycode keyCode, KeyEvent e) => false;
 
         protected virtual void OnFinishInflate()
         {
@@ -314,9 +704,108 @@ namespace Android.Views
                 RemoveView(child);
         }
 
-        internal int IndexOfChild(View child) => _children.IndexOf(child);
+        public int IndexOfChild(View child) => _children.IndexOf(child);
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
+
+        private View _touchTarget;
+        private bool _disallowIntercept;
+
+        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
+            _disallowIntercept = disallowIntercept;
+            Parent?.RequestDisallowInterceptTouchEvent(disallowIntercept);
+        }
+
+        /// <summary>
+        /// A press goes to the topmost visible child under it that takes it, and the rest of the
+        /// gesture follows it there, unless OnInterceptTouchEvent takes the gesture; else this view
+        /// handles it.
+        /// </summary>
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down)
+            {
+                _touchTarget = null;
+                _disallowIntercept = false;
+            }
+            bool intercepted = !_disallowIntercept && (e.Action == MotionEventActions.Down || _touchTarget != null) && OnInterceptTouchEvent(e);
+            if (intercepted && _touchTarget != null)
+            {
+                _touchTarget.DispatchTouchEvent(MotionEvent.Obtain(e.DownTime, e.EventTime, MotionEventActions.Cancel, e.X - _touchTarget.Left, e.Y - _touchTarget.Top, 0));
+                _touchTarget = null;
+            }
+            if (!intercepted && e.Action == MotionEventActions.Down)
+            {
+                foreach (var child in _children.AsEnumerable().Reverse())
+                {
+                    if (child.Visibility == ViewStates.Visible && e.X >= child.Left && e.X < child.Right && e.Y >= child.Top && e.Y < child.Bottom
+                        && child.DispatchTouchEvent(e.Offset(child.Left, child.Top)))
+                    {
+                        _touchTarget = child;
+                        return true;
+                    }
+                }
+            }
+            else if (!intercepted && _touchTarget != null)
+            {
+                var target = _touchTarget;
+                if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
+                    _touchTarget = null;
+                return target.DispatchTouchEvent(e.Offset(target.Left, target.Top));
+            }
+            return base.DispatchTouchEvent(e);
+        }
+
+        internal IEnumerable<View> Children => _children.ToArray();
+
+        /// <summary>The spec a child gets from its parent's spec, the parent's padding and the child's own size (Android's rule).</summary>
+        public static int GetChildMeasureSpec(int spec, int padding, int childDimension)
+        {
+            var mode = MeasureSpec.GetMode(spec);
+            int size = Math.Max(0, MeasureSpec.GetSize(spec) - padding);
+            if (childDimension >= 0)
+                return MeasureSpec.MakeMeasureSpec(childDimension, MeasureSpecMode.Exactly);
+            if (mode == MeasureSpecMode.Unspecified)
+                return MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            return MeasureSpec.MakeMeasureSpec(size, childDimension == LayoutParams.MatchParent ? mode : MeasureSpecMode.AtMost);
+        }
+
+        internal static (int Left, int Top, int Right, int Bottom) Margins(View child) =>
+            child.LayoutParameters is MarginLayoutParams m ? (m.LeftMargin, m.TopMargin, m.RightMargin, m.BottomMargin) : (0, 0, 0, 0);
+
+        internal void MeasureChildWithMargins(View child, int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var lp = child.LayoutParameters ?? new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+            var m = Margins(child);
+            child.Measure(GetChildMeasureSpec(widthMeasureSpec, PaddingLeft + PaddingRight + m.Left + m.Right, lp.Width),
+                GetChildMeasureSpec(heightMeasureSpec, PaddingTop + PaddingBottom + m.Top + m.Bottom, lp.Height));
+        }
+
+        /// <summary>As a FrameLayout: each child measured within the padding; wrapped, the largest child.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int width = 0, height = 0;
+            foreach (var child in _children.Where(c => c.Visibility != ViewStates.Gone))
+            {
+                MeasureChildWithMargins(child, widthMeasureSpec, heightMeasureSpec);
+                var m = Margins(child);
+                width = Math.Max(width, child.MeasuredWidth + m.Left + m.Right);
+                height = Math.Max(height, child.MeasuredHeight + m.Top + m.Bottom);
+            }
+            SetMeasuredDimension(ResolveSize(Math.Max(width + PaddingLeft + PaddingRight, MinimumWidth), widthMeasureSpec),
+                ResolveSize(Math.Max(height + PaddingTop + PaddingBottom, MinimumHeight), heightMeasureSpec));
+        }
+
+        /// <summary>As a FrameLayout: each child at the top left inside the padding, at its measured size.</summary>
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+            foreach (var child in _children.Where(c => c.Visibility != ViewStates.Gone))
+            {
+                var m = Margins(child);
+                child.Layout(PaddingLeft + m.Left, PaddingTop + m.Top, PaddingLeft + m.Left + child.MeasuredWidth, PaddingTop + m.Top + child.MeasuredHeight);
+            }
+        }
 
         internal override View FindViewTraversal(int id)
         {
@@ -348,6 +837,8 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
+
+            public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
             {
@@ -506,13 +997,40 @@ namespace Android.Views
                 ?? throw new InflateException($"Error inflating class {name}: no (Context, IAttributeSet) constructor");
             try
             {
-                return (View)constructor.Invoke(new object[] { _context, new XmlAttributeSet(element) });
+                var view = (View)constructor.Invoke(new object[] { _context, new XmlAttributeSet(element) });
+                view.LayoutParameters ??= LayoutParamsOf(new XmlAttributeSet(element));
+                return view;
             }
             catch (TargetInvocationException e)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 throw;
             }
+        }
+
+        /// <summary>
+        /// android:layout_width, layout_height ("match_parent", "wrap_content" or a dimension),
+        /// layout_weight and the layout_margin attributes; null when the element names no width.
+        /// </summary>
+        private ViewGroup.LayoutParams LayoutParamsOf(IAttributeSet attrs)
+        {
+            string Attr(string name) => attrs.GetAttributeValue(View.AndroidNs.NamespaceName, name) is string value ? ResourceTable.Resolve(value) : null;
+            int Size(string value) => value switch
+            {
+                null => ViewGroup.LayoutParams.WrapContent,
+                "match_parent" or "fill_parent" => ViewGroup.LayoutParams.MatchParent,
+                "wrap_content" => ViewGroup.LayoutParams.WrapContent,
+                _ => (int)Math.Round(ResourceTable.Dimension(value, _context.Resources.DisplayMetrics)),
+            };
+            int Margin(string side) => Attr("layout_margin" + side) is string value ? Size(value) : Attr("layout_margin") is string all ? Size(all) : 0;
+            if (Attr("layout_width") == null && Attr("layout_height") == null)
+                return null;
+            var lp = new Android.Widget.LinearLayout.LayoutParams(Size(Attr("layout_width")), Size(Attr("layout_height")))
+            {
+                Weight = Attr("layout_weight") is string weight ? float.Parse(weight, System.Globalization.CultureInfo.InvariantCulture) : 0,
+            };
+            lp.SetMargins(Margin("Left") + Margin("Start"), Margin("Top"), Margin("Right") + Margin("End"), Margin("Bottom"));
+            return lp;
         }
 
         /// <summary>
@@ -610,6 +1128,16 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
+    public enum ImeAction
+    {
+        None = 1,
+        Go = 2,
+        Search = 3,
+        Send = 4,
+        Next = 5,
+        Done = 6,
+    }
+
     [Flags]
     public enum ShowFlags
     {
@@ -624,5 +1152,25 @@ namespace Android.Views.InputMethods
         }
 
         public bool ShowSoftInput(View view, ShowFlags flags) => false;
+    }
+}
+
+namespace Android.InputMethodServices
+{
+    using Android.Content;
+    using Android.Graphics;
+    using Android.Util;
+    using Android.Views;
+
+    /// <summary>An on-screen keyboard's view; there is no keyboard to show here, so it holds nothing.</summary>
+    public class KeyboardView : View
+    {
+        public KeyboardView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public new virtual void OnDraw(Canvas canvas)
+        {
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Android host (Mono.Android): Android.Widget.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -55,6 +56,15 @@ namespace Android.Widget
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
+        /// <summary>Wrapped, as wide as its longest line at half the text size a character, a line 1.2 text sizes high.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            float size = TextSize > 0 ? TextSize : 14;
+            var lines = _text.Split('\n');
+            SetMeasuredDimension(ResolveSize((int)Math.Ceiling(lines.Max(l => l.Length) * size / 2) + PaddingLeft + PaddingRight, widthMeasureSpec),
+                ResolveSize((int)Math.Ceiling(lines.Length * size * 1.2f) + PaddingTop + PaddingBottom, heightMeasureSpec));
+        }
+
         internal Color TextColor { get; private set; }
 
         public float TextSize { get; set; }
@@ -95,16 +105,55 @@ namespace Android.Widget
             CompoundDrawables = new[] { left, top, right, bottom };
         }
 
+        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
+        {
+            CompoundDrawables = new[] { left?.ResourceId ?? 0, top?.ResourceId ?? 0, right?.ResourceId ?? 0, bottom?.ResourceId ?? 0 };
+        }
+
+        public enum BufferType
+        {
+            Normal,
+            Spannable,
+            Editable,
+        }
+
+        public void SetText(string text, BufferType type)
+        {
+            Text = text;
+        }
+
+        public void SetText(int resid)
+        {
+            Text = Resources.GetString(resid);
+        }
+
         /// <summary>The drawable resources beside the text: left, top, right, bottom (0 for none).</summary>
         internal int[] CompoundDrawables { get; private set; } = new int[4];
+
+        /// <summary>The keyboard's action key was pressed.</summary>
+        public virtual void OnEditorAction(Android.Views.InputMethods.ImeAction actionCode)
+        {
+        }
     }
 
     public class EditText : TextView
     {
+        public EditText(Context context) : this(context, null)
+        {
+        }
+
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Focusable = true;
             FocusableInTouchMode = true;
+        }
+
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)
+        {
+        }
+
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
+        {
         }
     }
 
@@ -198,6 +247,7 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>Lays its children out in a row or a column; the space left over goes to the children with a weight, in proportion.</summary>
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context)
@@ -206,12 +256,103 @@ namespace Android.Widget
 
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "orientation") is string orientation)
+                Orientation = Enum.Parse<Orientation>(orientation, true);
+        }
+
+        public Orientation Orientation { get; set; } = Orientation.Horizontal;
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int mainSpec = vertical ? heightMeasureSpec : widthMeasureSpec;
+            int crossSpec = vertical ? widthMeasureSpec : heightMeasureSpec;
+            int mainPadding = vertical ? PaddingTop + PaddingBottom : PaddingLeft + PaddingRight;
+            int crossPadding = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom;
+            var children = Children.Where(c => c.Visibility != ViewStates.Gone).ToList();
+            float totalWeight = 0;
+            int used = 0, cross = 0;
+            foreach (var child in children)
+            {
+                var lp = child.LayoutParameters as LayoutParams;
+                var m = Margins(child);
+                int mainMargins = vertical ? m.Top + m.Bottom : m.Left + m.Right;
+                int crossMargins = vertical ? m.Left + m.Right : m.Top + m.Bottom;
+                totalWeight += lp?.Weight ?? 0;
+                if (lp != null && lp.Weight > 0 && (vertical ? lp.Height : lp.Width) == 0)
+                {
+                    used += mainMargins;
+                    continue;
+                }
+                int mainSize = vertical ? (child.LayoutParameters?.Height ?? ViewGroup.LayoutParams.WrapContent) : (child.LayoutParameters?.Width ?? ViewGroup.LayoutParams.WrapContent);
+                int crossSize = vertical ? (child.LayoutParameters?.Width ?? ViewGroup.LayoutParams.WrapContent) : (child.LayoutParameters?.Height ?? ViewGroup.LayoutParams.WrapContent);
+                int childMain = GetChildMeasureSpec(MeasureSpec.GetMode(mainSpec) == MeasureSpecMode.Unspecified ? mainSpec
+                    : MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(mainSpec) - used), MeasureSpec.GetMode(mainSpec)), mainPadding + mainMargins, mainSize);
+                int childCross = GetChildMeasureSpec(crossSpec, crossPadding + crossMargins, crossSize);
+                if (vertical)
+                    child.Measure(childCross, childMain);
+                else
+                    child.Measure(childMain, childCross);
+                used += (vertical ? child.MeasuredHeight : child.MeasuredWidth) + mainMargins;
+                cross = Math.Max(cross, (vertical ? child.MeasuredWidth : child.MeasuredHeight) + crossMargins);
+            }
+            int mainTotal = ResolveSize(used + mainPadding, mainSpec);
+            int left = Math.Max(0, mainTotal - mainPadding - used);
+            if (totalWeight > 0)
+            {
+                foreach (var child in children)
+                {
+                    if (!(child.LayoutParameters is LayoutParams lp) || lp.Weight <= 0)
+                        continue;
+                    var m = Margins(child);
+                    int share = (int)(left * lp.Weight / totalWeight) + (vertical ? (lp.Height > 0 ? child.MeasuredHeight : 0) : (lp.Width > 0 ? child.MeasuredWidth : 0));
+                    int childMain = MeasureSpec.MakeMeasureSpec(share, MeasureSpecMode.Exactly);
+                    int childCross = GetChildMeasureSpec(crossSpec, crossPadding + (vertical ? m.Left + m.Right : m.Top + m.Bottom), vertical ? lp.Width : lp.Height);
+                    if (vertical)
+                        child.Measure(childCross, childMain);
+                    else
+                        child.Measure(childMain, childCross);
+                    cross = Math.Max(cross, (vertical ? child.MeasuredWidth + m.Left + m.Right : child.MeasuredHeight + m.Top + m.Bottom));
+                }
+            }
+            int crossTotal = ResolveSize(cross + crossPadding, crossSpec);
+            if (vertical)
+                SetMeasuredDimension(crossTotal, totalWeight > 0 && MeasureSpec.GetMode(mainSpec) != MeasureSpecMode.Unspecified ? MeasureSpec.GetSize(mainSpec) : mainTotal);
+            else
+                SetMeasuredDimension(totalWeight > 0 && MeasureSpec.GetMode(mainSpec) != MeasureSpecMode.Unspecified ? MeasureSpec.GetSize(mainSpec) : mainTotal, crossTotal);
+        }
+
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int position = vertical ? PaddingTop : PaddingLeft;
+            foreach (var child in Children.Where(c => c.Visibility != ViewStates.Gone))
+            {
+                var m = Margins(child);
+                if (vertical)
+                {
+                    position += m.Top;
+                    child.Layout(PaddingLeft + m.Left, position, PaddingLeft + m.Left + child.MeasuredWidth, position + child.MeasuredHeight);
+                    position += child.MeasuredHeight + m.Bottom;
+                }
+                else
+                {
+                    position += m.Left;
+                    child.Layout(position, PaddingTop + m.Top, position + child.MeasuredWidth, PaddingTop + m.Top + child.MeasuredHeight);
+                    position += child.MeasuredWidth + m.Right;
+                }
+            }
         }
 
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
+            }
+
+            public LayoutParams(int width, int height, float weight) : base(width, height)
+            {
+                Weight = weight;
             }
 
             public GravityFlags Gravity { get; set; }
@@ -263,6 +404,18 @@ namespace Android.Widget
         }
     }
 
+    public enum LayoutRules
+    {
+        AlignParentLeft = 9,
+        AlignParentTop = 10,
+        AlignParentRight = 11,
+        AlignParentBottom = 12,
+        CenterInParent = 13,
+        CenterHorizontal = 14,
+        CenterVertical = 15,
+    }
+
+    /// <summary>Keeps its children's rules; lays them out as a FrameLayout does.</summary>
     public class RelativeLayout : ViewGroup
     {
         public RelativeLayout(Context context) : base(context)
@@ -271,6 +424,20 @@ namespace Android.Widget
 
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+        }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            internal HashSet<LayoutRules> Rules { get; } = new HashSet<LayoutRules>();
+
+            public void AddRule(LayoutRules verb)
+            {
+                Rules.Add(verb);
+            }
         }
     }
 
@@ -290,21 +457,69 @@ namespace Android.Widget
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
+
+        /// <summary>Its child as tall as it wants to be: the rest scrolls.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            base.OnMeasure(widthMeasureSpec, MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+            SetMeasuredDimension(MeasuredWidth, ResolveSize(MeasuredHeight, heightMeasureSpec));
+        }
     }
 
     public class ImageView : View
     {
+        public ImageView(Context context) : base(context)
+        {
+        }
+
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "src") is string src && ResourceTable.Reference(src) is int id && id != 0)
                 SetImageResource(id);
         }
 
+        public enum ScaleType
+        {
+            Matrix,
+            FitXy,
+            FitStart,
+            FitCenter,
+            FitEnd,
+            Center,
+            CenterCrop,
+            CenterInside,
+        }
+
         public Drawable Drawable { get; private set; }
+
+        /// <summary>The URI last shown (null when the image came from elsewhere).</summary>
+        internal Android.Net.Uri ImageUri { get; private set; }
+
+        internal ScaleType ImageScaleType { get; private set; } = ScaleType.FitCenter;
 
         public void SetImageResource(int resId)
         {
+            ImageUri = null;
             Drawable = resId == 0 ? null : ResourceTable.Drawable(resId);
+        }
+
+        public void SetImageDrawable(Drawable drawable)
+        {
+            ImageUri = null;
+            Drawable = drawable;
+        }
+
+        /// <summary>An android.resource URI shows that drawable; another URI, the file it names (no image is decoded here).</summary>
+        public void SetImageURI(Android.Net.Uri uri)
+        {
+            Drawable = uri?.Scheme == "android.resource" && int.TryParse(uri.LastPathSegment, out var id) ? ResourceTable.Drawable(id)
+                : uri == null ? null : new Drawable(0, -1, -1);
+            ImageUri = uri;
+        }
+
+        public void SetScaleType(ScaleType scaleType)
+        {
+            ImageScaleType = scaleType;
         }
     }
 
@@ -328,20 +543,60 @@ namespace Android.Widget
                 Progress = int.Parse(ResourceTable.Resolve(progress));
         }
 
-        internal int Max { get; private set; } = 100;
+        public int Max { get; set; } = 100;
 
         /// <summary>Kept within 0..Max.</summary>
         public int Progress
         {
             get => _progress;
-            set => _progress = Math.Max(0, Math.Min(Max, value));
+            set => SetProgress(value, false);
+        }
+
+        internal virtual void SetProgress(int progress, bool fromUser)
+        {
+            _progress = Math.Max(0, Math.Min(Max, progress));
         }
     }
 
+    /// <summary>A finger on it sets the progress at its place along the bar.</summary>
     public class SeekBar : ProgressBar
     {
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+        }
+
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+
+        internal override void SetProgress(int progress, bool fromUser)
+        {
+            int before = Progress;
+            base.SetProgress(progress, fromUser);
+            if (Progress != before)
+                ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
+        }
+
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled || Width <= 0)
+                return false;
+            SetProgress((int)Math.Round(Math.Clamp(e.GetX() / Width, 0, 1) * Max), true);
+            return true;
+        }
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
+            {
+                SeekBar = seekBar;
+                Progress = progress;
+                FromUser = fromUser;
+            }
+
+            public SeekBar SeekBar { get; }
+
+            public int Progress { get; }
+
+            public bool FromUser { get; }
         }
     }
 

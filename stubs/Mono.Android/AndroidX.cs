@@ -447,3 +447,45 @@ namespace AndroidX.ConstraintLayout.Widget
         }
     }
 }
+
+namespace AndroidX.Core.Graphics
+{
+    /// <summary>Colours to and from HSL: hue 0..360, saturation and lightness 0..1.</summary>
+    public static class ColorUtils
+    {
+        public static void ColorToHSL(int color, float[] outHsl)
+        {
+            float r = ((color >> 16) & 0xFF) / 255f, g = ((color >> 8) & 0xFF) / 255f, b = (color & 0xFF) / 255f;
+            float max = Math.Max(r, Math.Max(g, b)), min = Math.Min(r, Math.Min(g, b)), delta = max - min;
+            float l = (max + min) / 2, h = 0, s = 0;
+            if (delta > 0)
+            {
+                h = max == r ? ((g - b) / delta) % 6 : max == g ? (b - r) / delta + 2 : (r - g) / delta + 4;
+                s = delta / (1 - Math.Abs(2 * l - 1));
+            }
+            h = (h * 60 + 360) % 360;
+            outHsl[0] = h;
+            outHsl[1] = Math.Clamp(s, 0, 1);
+            outHsl[2] = Math.Clamp(l, 0, 1);
+        }
+
+        /// <summary>An opaque colour.</summary>
+        public static int HSLToColor(float[] hsl)
+        {
+            float h = hsl[0], s = hsl[1], l = hsl[2];
+            float c = (1 - Math.Abs(2 * l - 1)) * s, m = l - c / 2, x = c * (1 - Math.Abs(h / 60 % 2 - 1));
+            int sector = (int)h / 60;
+            (float r, float g, float b) = sector switch
+            {
+                0 => (c, x, 0f),
+                1 => (x, c, 0f),
+                2 => (0f, c, x),
+                3 => (0f, x, c),
+                4 => (x, 0f, c),
+                _ => (c, 0f, x),
+            };
+            int Channel(float v) => Math.Clamp((int)Math.Round((v + m) * 255), 0, 255);
+            return unchecked((int)0xFF000000) | (Channel(r) << 16) | (Channel(g) << 8) | Channel(b);
+        }
+    }
+}

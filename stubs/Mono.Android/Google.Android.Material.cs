@@ -11,3 +11,34 @@ namespace Google.Android.Material.BottomNavigation
         }
     }
 }
+
+namespace Google.Android.Material.Tabs
+{
+    /// <summary>A strip of tabs; keeps its colours and gravity.</summary>
+    public class TabLayout : global::Android.Widget.FrameLayout
+    {
+        public const int GravityFill = 0;
+        public const int GravityCenter = 1;
+        public const int GravityStart = 2;
+
+        public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public int TabGravity { get; set; } = GravityFill;
+
+        internal (int Normal, int Selected) TabTextColors { get; private set; }
+
+        internal int SelectedTabIndicatorColor { get; private set; }
+
+        public void SetTabTextColors(int normalColor, int selectedColor)
+        {
+            TabTextColors = (normalColor, selectedColor);
+        }
+
+        public void SetSelectedTabIndicatorColor(int color)
+        {
+            SelectedTabIndicatorColor = color;
+        }
+    }
+}

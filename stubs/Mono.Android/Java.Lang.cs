@@ -125,6 +125,29 @@ namespace Java.Lang
         }
     }
 
+    /// <summary>A thread, compared by the .NET thread it is.</summary>
+    public sealed class Thread : Object
+    {
+        private readonly System.Threading.Thread _thread;
+
+        private Thread(System.Threading.Thread thread)
+        {
+            _thread = thread;
+        }
+
+        internal static Thread Of(System.Threading.Thread thread) => new Thread(thread);
+
+        public static Thread CurrentThread() => new Thread(System.Threading.Thread.CurrentThread);
+
+        public override bool Equals(object obj) => obj is Thread other && other._thread == _thread;
+
+        public override int GetHashCode() => _thread?.GetHashCode() ?? 0;
+
+        public static bool operator ==(Thread a, Thread b) => Equals(a, b);
+
+        public static bool operator !=(Thread a, Thread b) => !Equals(a, b);
+    }
+
     public static class JavaSystem
     {
         public static void Exit(int status)

@@ -573,6 +573,11 @@ namespace IXSurfaceApp.Service
 			return glueData.Channels;
 		}
 
+		public EGlueIndex[] GetRawCalibrationOrder()
+		{
+			return new[] { EGlueIndex.RightWheel, EGlueIndex.Knob, EGlueIndex.LeftTrigger };
+		}
+
 		public void SetRadioCalibrationValues(short[] mins, short[] maxes, short[] centers)
 		{
 			lock (lockObj)

@@ -1,5 +1,7 @@
 using System;
 using Android.Graphics;
+using Android.Widget;
+using PritaRen.Core.Models;
 
 namespace PritaRen.UI.Common
 {
@@ -17,6 +19,19 @@ namespace PritaRen.UI.Common
             int width = Math.Max((int)Math.Round(image.Width * ratio), 1);
             int height = Math.Max((int)Math.Round(image.Height * ratio), 1);
             return Bitmap.CreateScaledBitmap(image, width, height, filter);
+        }
+
+        /// <summary>
+        /// Shows the model's picture, or the vehicle type's default picture when it has none, and
+        /// returns the URI shown.
+        /// </summary>
+        public static Android.Net.Uri SetImageFromUri(this ImageView view, string imagePath, ModelType vehicleType)
+        {
+            var uri = string.IsNullOrEmpty(imagePath)
+                ? Android.Net.Uri.Parse($"android.resource://{view.Context.PackageName}/{(vehicleType == ModelType.Boat ? Resource.Drawable.ModelImageBoat : Resource.Drawable.ModelImageCar)}")
+                : Android.Net.Uri.Parse(imagePath);
+            view.SetImageURI(uri);
+            return uri;
         }
     }
 }

@@ -288,4 +288,12 @@ namespace PritaRen.UI.Common
             return storages.ToList();
         }
     }
+
+    public static class UtilsExtensions
+    {
+        public static int dpToPx(this int dp)
+        {
+            return Utils.dpToPx(dp);
+        }
+    }
 }

@@ -4,7 +4,6 @@ using Android.Bluetooth;
 using Android.Views;
 using Android.Widget;
 using Android.Util;
-using Android.Hardware.Camera2;
 using Android.Graphics;
 
 namespace PritaRen.UI.Views

@@ -11,6 +11,7 @@ using PritaRen.Core.Services;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
+using ESG3ApiError = PritaRen.Core.CPServiceError;
 
 namespace PritaRen.UI.Views
 {

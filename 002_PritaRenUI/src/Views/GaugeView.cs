@@ -7,10 +7,10 @@ using Android.Util;
 using Android.Views;
 
 using PritaRen.Core.Models;
-using PritaRen.Core.Attributes;
 using PritaRen.UI.Common;
 using static PritaRen.Core.Globals;
 using _Microsoft.Android.Resource.Designer;
+using Point = Android.Graphics.Point;
 
 namespace PritaRen.UI.Views
 {

@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content;
 using Android.Util;
 using Android.Views;
-using Android.Views.Animations;
 using Android.Widget;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;

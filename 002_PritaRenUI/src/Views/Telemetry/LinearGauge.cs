@@ -3,7 +3,6 @@ using Android.Graphics;
 using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Core.ViewModels;
 
-using UColor = PritaRen.Core.Telemetry.Configuration.Color;
 
 namespace PritaRen.UI.Views.Telemetry
 {

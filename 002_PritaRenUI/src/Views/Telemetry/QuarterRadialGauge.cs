@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Graphics;
 using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Core.ViewModels;
-using UColor = PritaRen.Core.Telemetry.Configuration.Color;
 using Android.Text.Method;
 using Android.Util;
 

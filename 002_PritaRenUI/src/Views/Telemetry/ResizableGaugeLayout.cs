@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Views;
 using PritaRen.Core.Audio;
-using PritaRen.Core.Interfaces;
 using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Common;

@@ -12,6 +12,7 @@ using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Core;
+using Point = Android.Graphics.Point;
 
 namespace PritaRen.UI.Views.Telemetry
 {

@@ -3,13 +3,11 @@ using System.Diagnostics;
 using System.Timers;
 using Android.App;
 using Android.Content;
+using Android.Content.Res;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;
-using AndroidX.Core.App;
-using AndroidX.Core.View;
-using static Android.Icu.Text.CaseMap;
 using AndroidRectF = Android.Graphics.RectF;
 
 namespace PritaRen.UI.Views.Telemetry

@@ -4,10 +4,7 @@ using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
-using AndroidX.Core.App;
 using AndroidX.Core.Content;
-using AndroidX.Core.View;
-using static Android.Icu.Text.CaseMap;
 using AndroidRectF = Android.Graphics.RectF;
 
 namespace PritaRen.UI.Views.Telemetry

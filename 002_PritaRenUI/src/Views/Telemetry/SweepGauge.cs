@@ -3,8 +3,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
-using AndroidX.Core.App;
-using AndroidX.Core.View;
 
 namespace PritaRen.UI.Views.Telemetry
 {

@@ -12,6 +12,7 @@ using PritaRen.UI.Common;
 
 using AColor = Android.Graphics.Color;
 using Size = Android.Util.Size;
+using Point = Android.Graphics.Point;
 
 namespace PritaRen.UI.Views.Telemetry
 {

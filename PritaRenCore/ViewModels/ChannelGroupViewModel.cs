@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using PritaRen.Core.Models;
+
+namespace PritaRen.Core.ViewModels
+{
+    /// <summary>
+    /// View model of a screen that edits a group of channels (steering, throttle, an aux
+    /// channel): the channels, and the live output of the first three while the screen shows.
+    /// </summary>
+    public class ChannelGroupViewModel : PritaRenViewModel
+    {
+        private readonly MonitorStatus _monitor = Globals.IoC.Resolve<MonitorStatus>();
+
+        public ChannelGroupViewModel()
+        {
+            PropertyChanged += HandleViewShowingChanged;
+        }
+
+        public List<Channel> Channels { get; protected set; } = new List<Channel>();
+
+        public int FirstOutputMonitor => OutputMonitor(0);
+
+        public int SecondOutputMonitor => OutputMonitor(1);
+
+        public int ThirdOutputMonitor => OutputMonitor(2);
+
+        private int OutputMonitor(int index)
+        {
+            return index < Channels.Count ? _monitor.Percent(Channels[index].ServoNumber, true) : 0;
+        }
+
+        private void HandleViewShowingChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(IsViewShowing))
+            {
+                _monitor.PropertyChanged -= HandleMonitorChanged;
+                if (IsViewShowing)
+                {
+                    _monitor.PropertyChanged += HandleMonitorChanged;
+                }
+            }
+        }
+
+        private void HandleMonitorChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "MONITOR_DATA")
+            {
+                RaisePropertyChanged(nameof(FirstOutputMonitor));
+                RaisePropertyChanged(nameof(SecondOutputMonitor));
+                RaisePropertyChanged(nameof(ThirdOutputMonitor));
+            }
+        }
+    }
+
+    /// <summary>
+    /// View model of the aux channel setup screen: the channel group holds the aux channel being
+    /// edited at ChannelIndex.
+    /// </summary>
+    public class SetupAuxViewModel : ChannelGroupViewModel
+    {
+        public int ChannelIndex { get; set; }
+    }
+}
