@@ -242,7 +242,10 @@ namespace AndroidHost
             });
         }
 
-        /// <summary>Measures and lays out the current activity's window and the dialog's, at the screen's size.</summary>
+        /// <summary>
+        /// Measures, lays out and draws the current activity's window and the dialog's, at the
+        /// screen's size, as a frame does.
+        /// </summary>
         private void LayoutWindows()
         {
             foreach (var window in new[] { CurrentActivity?.Window, ActivityThread.CurrentDialog?.Window })
@@ -251,6 +254,7 @@ namespace AndroidHost
                     continue;
                 window.DecorView.Measure(MeasureSpec.MakeMeasureSpec(ScreenWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(ScreenHeight, MeasureSpecMode.Exactly));
                 window.DecorView.Layout(0, 0, ScreenWidth, ScreenHeight);
+                window.DecorView.Draw(new Android.Graphics.Canvas(Android.Graphics.Bitmap.CreateBitmap(ScreenWidth, ScreenHeight, Android.Graphics.Bitmap.Config.Argb8888)));
             }
         }
 

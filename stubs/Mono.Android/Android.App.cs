@@ -192,6 +192,12 @@ namespace Android.App
             LayoutInflater.Inflate(layoutResID, Window.Content, true);
         }
 
+        public void SetContentView(View view)
+        {
+            Window.Content.RemoveAllViews();
+            Window.Content.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+        }
+
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
 
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);

@@ -543,10 +543,15 @@ namespace Android.Graphics
         {
         }
 
-        public Canvas(Bitmap bitmap)
+        public Canvas(Bitmap bitmap) : this(bitmap.Width, bitmap.Height)
         {
-            Width = bitmap.Width;
-            Height = bitmap.Height;
+        }
+
+        /// <summary>A canvas of a view's size, as the window gives each view it draws.</summary>
+        internal Canvas(int width, int height)
+        {
+            Width = width;
+            Height = height;
         }
 
         public int Width { get; }

@@ -365,6 +365,8 @@ namespace Android.Views
                 _visibility = Enum.Parse<ViewStates>(visibility, true);
             if (attrs.GetAttributeValue(AndroidNs.NamespaceName, "enabled") is string enabled)
                 _enabled = bool.Parse(ResourceTable.Resolve(enabled));
+            if (attrs.GetAttributeValue(AndroidNs.NamespaceName, "background") is string background)
+                Background = background.StartsWith("@") ? ResourceTable.Drawable(ResourceTable.Reference(background)) : new ColorDrawable(ResourceTable.ParseColor(background));
         }
 
         protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -622,6 +624,20 @@ namespace Android.Views
 
         protected virtual void OnDraw(Canvas canvas)
         {
+        }
+
+        /// <summary>Draws the view and its children on the canvas (nothing reaches a screen here).</summary>
+        public void Draw(Canvas canvas)
+        {
+            OnDraw(canvas);
+            if (this is ViewGroup group)
+            {
+                foreach (var child in group.Children)
+                {
+                    if (child.Visibility == ViewStates.Visible && child.Width > 0 && child.Height > 0)
+                        child.Draw(new Canvas(child.Width, child.Height));
+                }
+            }
         }
 
         public virtual bool OnTouchEvent(MotionEvent e) => false;
@@ -928,12 +944,16 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
+        /// <summary>A layout given as XML rather than by its resource id.</summary>
+        public View Inflate(System.Xml.XmlReader parser, ViewGroup root) => Inflate(XDocument.Load(parser).Root, root, root != null);
+
         /// <summary>
         /// Returns root when the layout is attached to it, else the layout's own root view.
         /// </summary>
-        public View Inflate(int resource, ViewGroup root, bool attachToRoot)
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Inflate(ResourceTable.Layout(resource).Root, root, attachToRoot);
+
+        private View Inflate(XElement element, ViewGroup root, bool attachToRoot)
         {
-            var element = ResourceTable.Layout(resource).Root;
             if (element.Name.LocalName == "merge")
             {
                 if (root == null || !attachToRoot)

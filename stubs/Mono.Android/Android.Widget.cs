@@ -157,14 +157,16 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>Has a plain background of its own unless its layout gives one.</summary>
     public class Button : TextView
     {
-        public Button(Context context) : base(context)
+        public Button(Context context) : this(context, null)
         {
         }
 
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            Background ??= new Drawable(0, -1, -1);
         }
     }
 

@@ -16,13 +16,15 @@ namespace PritaRen.Tests.Ui
 {
     /// <summary>
     /// One app session, with the telemetry services joined as the splash and main screens join
-    /// them (the warning and voice processors keep the services they first find).
+    /// them (the warning and voice processors keep the services they first find; the shared
+    /// telemetry attributes are made anew for this session, as in a new process).
     /// </summary>
     public sealed class TelemetrySession : IDisposable
     {
         public TelemetrySession()
         {
             App = new AppSession();
+            typeof(TelemetryAttributes).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Globals.IoC.Register<TelemFileManager, TelemFileManager>(new TelemFileManager(), LifecycleScope.Singleton, true);
             Globals.IoC.Register<AudioEventManager, AudioEventManager>(new AudioEventManager(), LifecycleScope.Singleton, true);
             Globals.IoC.Register<INotificationService, TonePlayer>(new TonePlayer(App.Host.Application), LifecycleScope.Singleton, true);
