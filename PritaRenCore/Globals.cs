@@ -12,6 +12,10 @@ namespace PritaRen.Core
     {
         ON,
         OFF,
+        /// <summary>
+        /// Switched off on the way to hibernation, still on until then.
+        /// </summary>
+        TURNINGOFF,
     }
 
     /// <summary>
@@ -131,6 +135,10 @@ namespace PritaRen.Core
         public static void RegisterViewModels()
         {
             IoC.Register<GenericViewModel, GenericViewModel>(() => new GenericViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<LoginViewModel, LoginViewModel>(() => new LoginViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<RegistrationViewModel, RegistrationViewModel>(() => new RegistrationViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
         }
     }
 }

@@ -536,7 +536,7 @@ namespace PritaRen.UI
     private void HandleDriveModeEvent (DriveModeEvent driveModeChg)
     {
       _dmManager.HandleDriveModeEvent ();
-      Trimmer trimmer = Trimmer.DriveMode;
+      Trimmer trimmer = Trimmer.DMode;
       
       _monitor.HandleCPButtonEvent (trimmer, (byte)driveModeChg.DriveMode);
     }

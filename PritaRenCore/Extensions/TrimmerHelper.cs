@@ -9,30 +9,31 @@ namespace PritaRen.Core.Extensions
     {
         public static bool IsTrimmer(this Trimmer trimmer)
         {
-            return trimmer >= Trimmer.Ch1_Trim_Up && trimmer <= Trimmer.PortTrim_Down;
+            return (trimmer >= Trimmer.Ch1_Trim_Up && trimmer <= Trimmer.Ch4_Trim_Down)
+                || (trimmer >= Trimmer.RudderTrim_Up && trimmer <= Trimmer.PortTrim_Down);
         }
 
         /// <summary>
-        /// Down trims count as reversed.
+        /// The odd value of a control's pair is its reversed direction (a trim's down).
         /// </summary>
         public static bool IsReversed(this Trimmer trimmer)
         {
-            return trimmer.IsTrimmer() && (trimmer - Trimmer.Ch1_Trim_Up) % 2 == 1;
+            return trimmer <= Trimmer.DialPos4_Rev && (int)trimmer % 2 == 1;
         }
 
         public static bool IsButton(this Trimmer trimmer)
         {
-            return trimmer >= Trimmer.TkOffRevCenter_Up && trimmer <= Trimmer.ForwardProgramming;
+            return trimmer >= Trimmer.TkOffRevCenter_Up && trimmer <= Trimmer.OTF_OTF04_BUTTON_Rev;
         }
 
         public static bool IsVirtualSwitch(this Trimmer trimmer)
         {
-            return trimmer >= Trimmer.VirtualSwitch_0 && trimmer <= Trimmer.VirtualSwitch_5;
+            return trimmer >= Trimmer.VirtualSwitch_0 && trimmer <= Trimmer.VirtualSwitch_5_Rev;
         }
 
         public static bool IsDriveMode(this Trimmer trimmer)
         {
-            return trimmer == Trimmer.DriveMode;
+            return trimmer == Trimmer.DMode;
         }
     }
 }

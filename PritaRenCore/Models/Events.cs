@@ -13,6 +13,10 @@ namespace PritaRen.Core.Models
         /// A control was let go.
         /// </summary>
         Release,
+        /// <summary>
+        /// A switch was moved to another position.
+        /// </summary>
+        Toggle,
     }
 
     /// <summary>

@@ -94,6 +94,11 @@ namespace PritaRen.Core.Models
         public AudioEventSettings AudioEventSettings { get; set; } = new AudioEventSettings();
 
         /// <summary>
+        /// The control that clears the telemetry warning showing.
+        /// </summary>
+        public Trimmer WarningClearButton { get; set; } = Trimmer.None;
+
+        /// <summary>
         /// The dashboard's telemetry gauge panels, in the order they are shown.
         /// </summary>
         public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();

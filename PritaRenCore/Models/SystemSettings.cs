@@ -17,6 +17,7 @@ namespace PritaRen.Core.Models
         private Model _currentModel;
         private string _serialNumber;
         private Units _unitsMode = Units.US;
+        private bool _radioIsRegistered;
 
         public SystemSettings()
         {
@@ -58,6 +59,15 @@ namespace PritaRen.Core.Models
         }
 
         public TxBattAlarmInfo TxBattAlarmInfo { get; set; } = new TxBattAlarmInfo();
+
+        /// <summary>
+        /// The transmitter's serial number is registered to an account.
+        /// </summary>
+        public bool RadioIsRegistered
+        {
+            get => _radioIsRegistered;
+            set => SetProperty(ref _radioIsRegistered, value);
+        }
 
         private void Load()
         {

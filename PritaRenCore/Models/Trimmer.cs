@@ -1,13 +1,16 @@
 namespace PritaRen.Core.Models
 {
     /// <summary>
-    /// A control of the transmitter that a function can be assigned to: trims (up and down),
-    /// buttons, dial positions, virtual switches and the special selections.
+    /// A control of the transmitter that a function can be assigned to. Each control has two
+    /// values, its own (even) and its reversed direction (odd, the next one): a trim's up and down,
+    /// or a button, switch or dial position used the other way round. The values run without gaps,
+    /// in the order the control selection dialog and the TrimmerNames array list them, and the
+    /// special selections follow the controls.
     /// </summary>
     public enum Trimmer
     {
         None = 0,
-        NONE = None,
+        Disabled,
         Ch1_Trim_Up,
         Ch1_Trim_Down,
         Ch2_Trim_Up,
@@ -16,32 +19,59 @@ namespace PritaRen.Core.Models
         Ch3_Trim_Down,
         Ch4_Trim_Up,
         Ch4_Trim_Down,
+        Knob,
+        Knob_Rev,
         RudderTrim_Up,
         RudderTrim_Down,
         PortTrim_Up,
         PortTrim_Down,
         TkOffRevCenter_Up,
+        TkOffRevCenter_Down,
         AuxTrim1_Up,
+        AuxTrim1_Down,
         AuxTrim2_Up,
+        AuxTrim2_Down,
         AuxTrim3_Up,
+        AuxTrim3_Down,
         CenterReport,
+        CenterReport_Rev,
         AuxTrim,
+        AuxTrim_Rev,
         ForwardProgramming,
-        VirtualSwitch_0,
-        VirtualSwitch_1,
-        VirtualSwitch_2,
-        VirtualSwitch_3,
-        VirtualSwitch_4,
-        VirtualSwitch_5,
-        DialPos0,
-        DialPos1,
-        DialPos2,
-        DialPos3,
-        DialPos4,
+        ForwardProgramming_Rev,
+        OTF_OTF03_BUTTON,
+        OTF_OTF03_BUTTON_Rev,
+        OTF_OTF04_BUTTON,
+        OTF_OTF04_BUTTON_Rev,
+        Switch,
+        Switch_Rev,
         /// <summary>
         /// The drive mode control, as a whole.
         /// </summary>
-        DriveMode,
+        DMode,
+        DMode_Rev,
+        VirtualSwitch_0,
+        VirtualSwitch_0_Rev,
+        VirtualSwitch_1,
+        VirtualSwitch_1_Rev,
+        VirtualSwitch_2,
+        VirtualSwitch_2_Rev,
+        VirtualSwitch_3,
+        VirtualSwitch_3_Rev,
+        VirtualSwitch_4,
+        VirtualSwitch_4_Rev,
+        VirtualSwitch_5,
+        VirtualSwitch_5_Rev,
+        DialPos0,
+        DialPos0_Rev,
+        DialPos1,
+        DialPos1_Rev,
+        DialPos2,
+        DialPos2_Rev,
+        DialPos3,
+        DialPos3_Rev,
+        DialPos4,
+        DialPos4_Rev,
         /// <summary>
         /// Trim positions of a boat's engine, hull, interceptor, lift and rudder, read by the
         /// voice macros.

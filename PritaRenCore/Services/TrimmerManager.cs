@@ -1,9 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PritaRen.Core.Models;
+
 namespace PritaRen.Core.Services
 {
     /// <summary>
-    /// The service that screens assigning functions to the transmitter's controls resolve.
+    /// What a control of the transmitter is assigned to, in the order the TrimmerUses array names
+    /// the uses.
+    /// </summary>
+    public enum TrimmerUse
+    {
+        Timer1,
+        Timer2,
+        Timer3,
+        TelemetryLogging,
+        AuxInput,
+        WarningClear,
+        MixActivation,
+        MixSource,
+    }
+
+    /// <summary>
+    /// Which function of the current model each control of the transmitter is assigned to, found
+    /// across the model's settings, and the releasing of a control from a function. A control is
+    /// taken whichever direction it is assigned in.
     /// </summary>
     public class TrimmerManager
     {
+        private readonly SystemSettings _settings = Globals.IoC.Resolve<SystemSettings>();
+
+        public TrimmerUse? GetTrimmerAssignment(Trimmer trimmer)
+        {
+            return GetTrimmerAssignment(trimmer, out _);
+        }
+
+        /// <summary>
+        /// The first function the control is assigned to, and whether it is assigned in its
+        /// reversed direction; null when the control is free.
+        /// </summary>
+        public TrimmerUse? GetTrimmerAssignment(Trimmer trimmer, out bool isReversed)
+        {
+            var assignment = Assignments().FirstOrDefault(a => SameControl(a.Get(), trimmer));
+            isReversed = assignment.Get != null && (int)assignment.Get() % 2 == 1;
+            return assignment.Get == null ? null : assignment.Use;
+        }
+
+        /// <summary>
+        /// Releases the control from that function: each setting of the function that holds it is
+        /// set to no control.
+        /// </summary>
+        public void UnassignTrimmer(Trimmer trimmer, TrimmerUse use)
+        {
+            foreach (var assignment in Assignments().Where(a => a.Use == use && SameControl(a.Get(), trimmer)))
+            {
+                assignment.Set(Trimmer.None);
+            }
+        }
+
+        private static bool SameControl(Trimmer assigned, Trimmer trimmer)
+        {
+            return assigned != Trimmer.None && (int)assigned / 2 == (int)trimmer / 2;
+        }
+
+        private IEnumerable<(TrimmerUse Use, Func<Trimmer> Get, Action<Trimmer> Set)> Assignments()
+        {
+            var model = _settings.CurrentModel;
+            yield return (TrimmerUse.Timer1, () => model.Timer1Settings.OtfButton, t => model.Timer1Settings.OtfButton = t);
+            yield return (TrimmerUse.Timer2, () => model.Timer2Settings.OtfButton, t => model.Timer2Settings.OtfButton = t);
+            yield return (TrimmerUse.Timer3, () => model.Timer3Settings.OtfButton, t => model.Timer3Settings.OtfButton = t);
+            yield return (TrimmerUse.TelemetryLogging, () => model.TelemFileSettings.TriggerOtfButton, t => model.TelemFileSettings.TriggerOtfButton = t);
+            foreach (var aux in model.DriveModes.SelectMany(d => d.AuxFeatures))
+            {
+                yield return (TrimmerUse.AuxInput, () => aux.InputOtfButton, t => aux.InputOtfButton = t);
+            }
+            yield return (TrimmerUse.WarningClear, () => model.WarningClearButton, t => model.WarningClearButton = t);
+        }
     }
 }

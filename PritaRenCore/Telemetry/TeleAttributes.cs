@@ -148,6 +148,27 @@ namespace PritaRen.Core.Telemetry
         Tx_MuleBatteryVoltage,
         Tx_SwitchTwoBatteryVoltage,
 
+        SpeedCenterRear,
+        TotalMotorPower,
+        TotalPower,
+        QtrMileTime,
+        QtrMileSpeed,
+        Total_DistanceToDate,
+        Aux_1,
+        Aux_2,
+
+        /// <summary>
+        /// No reading: the list separators of the attribute selection.
+        /// </summary>
+        Unknown = INVALID,
+        CurrentESC = ESC_MotorCurrent,
+        VoltageESC = ESC_VoltsInput,
+        ESC_Temp = ESC_TempFET,
+        VoltageBattery = BATTERY_1_volts,
+        CurrentBattery = BATTERY_1_current,
+        Latitude = GpsLatitude,
+        Altitude = GpsAlt,
+
         // The same readings under the names the telemetry lists use.
         BatCurrent = BATTERY_1_current,
         BatImbalance = BATTERY_1_imbalance,

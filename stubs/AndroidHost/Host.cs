@@ -57,12 +57,14 @@ namespace AndroidHost
         public Activity CurrentActivity => ActivityThread.CurrentActivity;
 
         /// <summary>
-        /// Creates the app's [Application] class through its (IntPtr, JniHandleOwnership)
-        /// constructor, calls OnCreate, sends the battery state, and starts the
-        /// [Activity(MainLauncher = true)] activity when the build has one.
+        /// Starts the account server stand-in (once a process), creates the app's [Application]
+        /// class through its (IntPtr, JniHandleOwnership) constructor, calls OnCreate, sends the
+        /// battery state, and starts the [Activity(MainLauncher = true)] activity when the build
+        /// has one.
         /// </summary>
         public string Start()
         {
+            AccountServer.AccountServer.Start();
             return Run(() =>
             {
                 var assemblies = AppAssemblies();
@@ -108,8 +110,8 @@ namespace AndroidHost
 
         /// <summary>
         /// Carries out one command line: "tap ID [N]", "text ID VALUE", "back", "screen",
-        /// "wait MS", "touch ID X Y", "hold ID [X Y [X2 Y2]]" or "drag ID X1 Y1 X2 Y2". Returns
-        /// what it prints.
+        /// "wait MS", "touch ID X Y", "hold ID [X Y [X2 Y2]]", "drag ID X1 Y1 X2 Y2" or
+        /// "pick PATH". Returns what it prints.
         /// </summary>
         public string Execute(string line)
         {
@@ -130,6 +132,9 @@ namespace AndroidHost
                     return Hold(parts[1], numbers[0], numbers[1], numbers.Length == 4 ? numbers[2] : numbers[0], numbers.Length == 4 ? numbers[3] : numbers[1]);
                 case "drag" when numbers.Length == 4 && points:
                     return Drag(parts[1], numbers[0], numbers[1], numbers[2], numbers[3]);
+                case "pick" when parts.Length >= 2:
+                    Pick(line.Trim().Substring(4).Trim());
+                    return "";
                 case "tap" when parts.Length >= 2:
                     return Tap(parts[1], parts.Length == 3 && int.TryParse(parts[2], out var index) ? index : 0);
                 case "text" when parts.Length >= 2:
@@ -256,6 +261,15 @@ namespace AndroidHost
                 window.DecorView.Layout(0, 0, ScreenWidth, ScreenHeight);
                 window.DecorView.Draw(new Android.Graphics.Canvas(Android.Graphics.Bitmap.CreateBitmap(ScreenWidth, ScreenHeight, Android.Graphics.Bitmap.Config.Argb8888)));
             }
+        }
+
+        /// <summary>
+        /// The file that the next system file picker the app opens answers with (a picker opened
+        /// with none named is cancelled).
+        /// </summary>
+        public void Pick(string path)
+        {
+            Microsoft.Maui.Storage.FilePicker.NextPick = System.IO.Path.GetFullPath(path, HomeDirectory);
         }
 
         /// <summary>Types a text into the EditText or TextView with that Resource.Id name.</summary>

@@ -25,6 +25,8 @@ namespace Android.App
         public bool Exported { get; set; }
 
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
+
+        public string Label { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -175,6 +177,16 @@ namespace Android.App
         {
         }
 
+        /// <summary>The window gained focus (after each resume) or lost it.</summary>
+        public virtual void OnWindowFocusChanged(bool hasFocus)
+        {
+        }
+
+        private FragmentManager _fragmentManager;
+
+        /// <summary>The platform fragments' manager (dialogs shown from a plain activity).</summary>
+        public FragmentManager FragmentManager => _fragmentManager ??= new FragmentManager(this);
+
         /// <summary>Called with the answer to a permission request; nothing asks one here.</summary>
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
         {
@@ -201,6 +213,8 @@ namespace Android.App
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
 
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
+
+        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
 
         public override void StartActivity(Intent intent)
         {
@@ -261,6 +275,7 @@ namespace Android.App
             MoveTo(ActivityState.Resumed);
             if (!Window.DecorView.IsAttached)
                 Window.DecorView.DispatchAttachedToWindow();
+            OnWindowFocusChanged(true);
         }
 
         internal void PerformPause()
@@ -316,10 +331,36 @@ namespace Android.App
         /// <summary>The dialog showing on top, or null.</summary>
         public static Dialog CurrentDialog => _dialogs.LastOrDefault();
 
-        internal static void StartActivity(Context from, Intent intent, int requestCode)
+        internal static void StartActivity(Context from, Intent intent, int requestCode, AndroidX.Fragment.App.Fragment fragment = null)
         {
+            if (intent.Component == null && intent.Action == Intent.ActionOpenDocument && from is Activity caller)
+            {
+                PickDocument(caller, requestCode, fragment);
+                return;
+            }
             var type = intent.Component ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
             Looper.MainLooper.Post(() => Launch(type, intent, from as Activity, requestCode), 0);
+        }
+
+        /// <summary>
+        /// The system's document picker: the caller pauses, and gets back the file the host named
+        /// for the pick (Ok, as a file URI) or nothing (Canceled), then resumes.
+        /// </summary>
+        private static void PickDocument(Activity caller, int requestCode, AndroidX.Fragment.App.Fragment fragment)
+        {
+            var picked = Microsoft.Maui.Storage.FilePicker.NextPick;
+            Microsoft.Maui.Storage.FilePicker.NextPick = null;
+            caller.PerformPause();
+            Looper.MainLooper.Post(() =>
+            {
+                var result = picked == null ? Result.Canceled : Result.Ok;
+                var data = picked == null ? null : new Intent { Data = Android.Net.Uri.Parse("file://" + picked) };
+                if (fragment != null)
+                    fragment.OnActivityResult(requestCode, (int)result, data);
+                else
+                    caller.PerformActivityResult(requestCode, result, data);
+                caller.PerformResume();
+            }, 0);
         }
 
         private static ActivityAttribute Attribute(Activity activity) => activity.GetType().GetCustomAttribute<ActivityAttribute>();
@@ -446,6 +487,31 @@ namespace Android.App
             Dismissed?.Invoke();
         }
 
+        public bool RequestWindowFeature(int featureId) => true;
+
+        public void SetContentView(int layoutResID)
+        {
+            Window.Content.RemoveAllViews();
+            LayoutInflater.From(Context).Inflate(layoutResID, Window.Content, true);
+        }
+
+        public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
+
+        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
+
+        public void SetCanceledOnTouchOutside(bool cancel)
+        {
+        }
+
+        /// <summary>Takes the dialog off the screen without dismissing it.</summary>
+        public void Hide()
+        {
+            if (!IsShowing)
+                return;
+            IsShowing = false;
+            ActivityThread.Showing(this, false);
+        }
+
         /// <summary>The back key: cancels (dismisses) the dialog.</summary>
         public virtual void OnBackPressed()
         {
@@ -457,11 +523,6 @@ namespace Android.App
         internal Action Dismissed { get; set; }
     }
 
-    /// <summary>The platform's own fragment (deprecated in favour of AndroidX's).</summary>
-    public class Fragment : Java.Lang.Object
-    {
-        public Activity Activity { get; internal set; }
-    }
 }
 
 namespace Android.App.Admin
@@ -494,7 +555,138 @@ namespace Android.App.Admin
         /// <summary>Locks the device: the screen goes off, which is broadcast.</summary>
         public void LockNow()
         {
+            Android.OS.PowerManager.ScreenOn = false;
             Android.App.Application.Context?.SendBroadcast(new Intent(Intent.ActionScreenOff));
+        }
+    }
+}
+
+namespace Android.App
+{
+    using Android.OS;
+    using Android.Views;
+
+    /// <summary>The platform's own fragment (deprecated in favour of AndroidX's): its activity, arguments and view.</summary>
+    public class Fragment : Java.Lang.Object
+    {
+        public Activity Activity { get; internal set; }
+
+        public Bundle Arguments { get; set; }
+
+        public string Tag { get; internal set; }
+
+        public View View { get; internal set; }
+
+        public FragmentManager FragmentManager => Activity?.FragmentManager;
+
+        public virtual void OnAttach(Activity activity)
+        {
+        }
+
+        public virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+
+        public virtual void OnDestroy()
+        {
+        }
+    }
+
+    /// <summary>A platform fragment shown in its own dialog, made when it is shown and closed when dismissed.</summary>
+    public class DialogFragment : Fragment
+    {
+        public Dialog Dialog { get; private set; }
+
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
+
+        public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
+
+        public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
+
+        public virtual void Dismiss()
+        {
+            Dialog?.Dismiss();
+            FragmentManager?.Remove(this);
+        }
+
+        internal void Open(Activity activity)
+        {
+            Activity = activity;
+            OnAttach(activity);
+            OnCreate(Arguments);
+            Dialog = OnCreateDialog(null);
+            View = OnCreateView(LayoutInflater.From(activity), null, null);
+            if (View != null)
+                Dialog.SetContentView(View);
+            Dialog.Show();
+        }
+    }
+
+    /// <summary>An activity's platform fragments by tag; a committed transaction runs from the main loop.</summary>
+    public class FragmentManager : Java.Lang.Object
+    {
+        private readonly Activity _activity;
+        private readonly System.Collections.Generic.List<Fragment> _fragments = new System.Collections.Generic.List<Fragment>();
+
+        internal FragmentManager(Activity activity)
+        {
+            _activity = activity;
+        }
+
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        public Fragment FindFragmentByTag(string tag) => _fragments.FindLast(f => f.Tag == tag);
+
+        internal void Add(Fragment fragment, string tag)
+        {
+            fragment.Tag = tag;
+            _fragments.Add(fragment);
+            (fragment as DialogFragment)?.Open(_activity);
+        }
+
+        internal void Remove(Fragment fragment)
+        {
+            if (_fragments.Remove(fragment))
+                fragment.OnDestroy();
+        }
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        private readonly FragmentManager _manager;
+        private readonly System.Collections.Generic.List<Action> _steps = new System.Collections.Generic.List<Action>();
+
+        internal FragmentTransaction(FragmentManager manager)
+        {
+            _manager = manager;
+        }
+
+        public FragmentTransaction Add(Fragment fragment, string tag)
+        {
+            _steps.Add(() => _manager.Add(fragment, tag));
+            return this;
+        }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            _steps.Add(() => _manager.Remove(fragment));
+            return this;
+        }
+
+        /// <summary>Nothing goes back here: the back key closes the dialog showing.</summary>
+        public FragmentTransaction AddToBackStack(string name) => this;
+
+        public int Commit()
+        {
+            var steps = _steps.ToArray();
+            Looper.MainLooper.Post(() =>
+            {
+                foreach (var step in steps)
+                    step();
+            }, 0);
+            return 0;
         }
     }
 }

@@ -97,6 +97,8 @@ namespace Android.Content.Res
 
         public string GetString(int id, params Java.Lang.Object[] formatArgs) => JavaFormatter.Format(GetString(id), formatArgs);
 
+        public string GetText(int id) => GetString(id);
+
         public string[] GetStringArray(int id) => ResourceTable.Array(id).Select(ResourceTable.Resolve).ToArray();
 
         /// <summary>A dimension resource in pixels.</summary>

@@ -157,6 +157,20 @@ namespace Android.Content
         }
     }
 
+    /// <summary>An application component: its package and class.</summary>
+    public sealed class ComponentName : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public ComponentName(Context context, Java.Lang.Class cls)
+        {
+            PackageName = context.PackageName;
+            ClassName = cls.Type.FullName;
+        }
+
+        public string PackageName { get; }
+
+        public string ClassName { get; }
+    }
+
     public class ContextWrapper : Context
     {
         public ContextWrapper()
@@ -190,6 +204,10 @@ namespace Android.Content
 
         private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 
+        public Intent()
+        {
+        }
+
         public Intent(string action)
         {
             Action = action;
@@ -222,6 +240,28 @@ namespace Android.Content
             _extras[name] = value;
             return this;
         }
+
+        public Intent PutExtra(string name, bool value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, Android.OS.IParcelable value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
+
+        public Intent SetType(string type)
+        {
+            MimeType = type;
+            return this;
+        }
+
+        public bool GetBooleanExtra(string name, bool defaultValue) => _extras.TryGetValue(name, out var value) && value is bool b ? b : defaultValue;
 
         public string GetStringExtra(string name) => _extras.TryGetValue(name, out var value) ? value as string : null;
 

@@ -648,6 +648,13 @@ namespace Android.Graphics
         public TypefaceStyle Style { get; }
 
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(style);
+
+        /// <summary>A font of the app's assets; its file must be there (no glyphs are read).</summary>
+        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager assets, string path)
+        {
+            assets.Open(path).Dispose();
+            return new Typeface(TypefaceStyle.Normal);
+        }
     }
 
     public enum TypefaceStyle
@@ -796,7 +803,12 @@ namespace Android.Graphics.Drawables
             Color = color;
         }
 
-        public Color Color { get; }
+        public Color Color { get; private set; }
+
+        public void SetAlpha(int alpha)
+        {
+            Color = Color.Argb(alpha, Color.R, Color.G, Color.B);
+        }
     }
 }
 

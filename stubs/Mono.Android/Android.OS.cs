@@ -92,6 +92,24 @@ namespace Android.OS
         public void RunPending() => RunFor(0);
     }
 
+    public interface IBinder
+    {
+    }
+
+    public interface IParcelable
+    {
+    }
+
+    /// <summary>The token of the one window a view can be in here.</summary>
+    public sealed class Binder : Java.Lang.Object, IBinder
+    {
+        private Binder()
+        {
+        }
+
+        internal static Binder Window { get; } = new Binder();
+    }
+
     public class Handler : Java.Lang.Object
     {
         public bool Post(Action action)
@@ -172,6 +190,11 @@ namespace Android.OS
         }
 
         public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock();
+
+        /// <summary>The screen is on until the device is locked; the host turns it on again.</summary>
+        public static bool ScreenOn { get; set; } = true;
+
+        public bool IsScreenOn => ScreenOn;
 
         /// <summary>Keeps the CPU running; here it only records until when it is held.</summary>
         public class WakeLock : Java.Lang.Object

@@ -59,6 +59,10 @@ namespace Android.Text
         ClassNumber = 2,
     }
 
+    public class AfterTextChangedEventArgs : EventArgs
+    {
+    }
+
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after)

@@ -11,6 +11,17 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density => 1f;
+
+        public int WidthPixels => 1280;
+
+        public int HeightPixels => 720;
+    }
+
+    /// <summary>Patterns text is checked against.</summary>
+    public static class Patterns
+    {
+        /// <summary>An e-mail address: a local part, "@", and a domain with a dot in it.</summary>
+        public static Java.Util.Regex.Pattern EmailAddress { get; } = Java.Util.Regex.Pattern.Compile(@"[a-zA-Z0-9+._%\-]{1,256}@[a-zA-Z0-9][a-zA-Z0-9\-]{0,64}(\.[a-zA-Z0-9][a-zA-Z0-9\-]{0,25})+");
     }
 
     public sealed class Size : Java.Lang.Object

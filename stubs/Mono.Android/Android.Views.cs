@@ -34,7 +34,20 @@ namespace Android.Views
     public enum SystemUiFlags
     {
         HideNavigation = 2,
+        Fullscreen = 4,
+        LayoutStable = 256,
+        LayoutHideNavigation = 512,
+        LayoutFullscreen = 1024,
         ImmersiveSticky = 4096,
+    }
+
+    [Flags]
+    public enum SoftInput
+    {
+        StateHidden = 2,
+        StateAlwaysHidden = 3,
+        AdjustResize = 16,
+        AdjustPan = 32,
     }
 
     [Flags]
@@ -600,6 +613,33 @@ namespace Android.Views
 
         public bool RequestFocus() => Focusable || FocusableInTouchMode;
 
+        public void ClearFocus()
+        {
+        }
+
+        /// <summary>The window the view is in, while it is in one.</summary>
+        public Android.OS.IBinder WindowToken => IsAttached ? Android.OS.Binder.Window : null;
+
+        public event EventHandler<LongClickEventArgs> LongClick;
+
+        public class LongClickEventArgs : EventArgs
+        {
+            public LongClickEventArgs(bool handled)
+            {
+                Handled = handled;
+            }
+
+            public bool Handled { get; set; }
+        }
+
+        /// <summary>Calls the long-click listeners; true when one handled it.</summary>
+        public bool PerformLongClick()
+        {
+            var args = new LongClickEventArgs(true);
+            LongClick?.Invoke(this, args);
+            return LongClick != null && args.Handled;
+        }
+
         public static int ResolveSize(int size, int measureSpec)
         {
             int mode = measureSpec & unchecked((int)0xC0000000);
@@ -774,6 +814,11 @@ namespace Android.Views
         }
 
         internal IEnumerable<View> Children => _children.ToArray();
+
+        /// <summary>A child asks that one of its views be brought into sight (nothing scrolls here).</summary>
+        public virtual void RequestChildFocus(View child, View focused)
+        {
+        }
 
         /// <summary>The spec a child gets from its parent's spec, the parent's padding and the child's own size (Android's rule).</summary>
         public static int GetChildMeasureSpec(int spec, int padding, int childDimension)
@@ -1100,8 +1145,16 @@ namespace Android.Views
 
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
-        internal WindowManagerLayoutParams() : base(MatchParent, MatchParent)
+        public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
         {
+        }
+
+        public void CopyFrom(WindowManagerLayoutParams other)
+        {
+            Width = other.Width;
+            Height = other.Height;
+            Gravity = other.Gravity;
+            Flags = other.Flags;
         }
 
         public GravityFlags Gravity { get; set; }
@@ -1121,7 +1174,23 @@ namespace Android.Views
 
         internal ViewGroup Content => (ViewGroup)DecorView;
 
-        public WindowManagerLayoutParams Attributes { get; } = new WindowManagerLayoutParams();
+        public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
+
+        public SoftInput SoftInputMode { get; private set; }
+
+        public Drawable BackgroundDrawable { get; private set; }
+
+        public void SetSoftInputMode(SoftInput mode)
+        {
+            SoftInputMode = mode;
+        }
+
+        public bool RequestFeature(WindowFeatures featureId) => true;
+
+        public void SetBackgroundDrawable(Drawable drawable)
+        {
+            BackgroundDrawable = drawable;
+        }
 
         public void AddFlags(WindowManagerFlags flags)
         {
@@ -1161,10 +1230,19 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum ShowFlags
     {
+        Implicit = 1,
         Forced = 2,
     }
 
-    /// <summary>There is no soft keyboard here, so none is shown.</summary>
+    [Flags]
+    public enum HideSoftInputFlags
+    {
+        None = 0,
+        ImplicitOnly = 1,
+        NotAlways = 2,
+    }
+
+    /// <summary>There is no soft keyboard here, so none is shown or hidden.</summary>
     public class InputMethodManager : Java.Lang.Object
     {
         internal InputMethodManager()
@@ -1172,6 +1250,16 @@ namespace Android.Views.InputMethods
         }
 
         public bool ShowSoftInput(View view, ShowFlags flags) => false;
+
+        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags)
+        {
+        }
+
+        public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => false;
+
+        public void HideSoftInputFromInputMethod(Android.OS.IBinder token, HideSoftInputFlags flags)
+        {
+        }
     }
 }
 
@@ -1181,6 +1269,14 @@ namespace Android.InputMethodServices
     using Android.Graphics;
     using Android.Util;
     using Android.Views;
+
+    /// <summary>A keyboard's keys as its XML lays them out; nothing reads them here.</summary>
+    public class Keyboard : Java.Lang.Object
+    {
+        public Keyboard(Context context, int xmlLayoutResId)
+        {
+        }
+    }
 
     /// <summary>An on-screen keyboard's view; there is no keyboard to show here, so it holds nothing.</summary>
     public class KeyboardView : View

@@ -51,10 +51,13 @@ namespace Android.Widget
                 int before = _text.Length;
                 _text = text;
                 TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, before, text.Length));
+                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
             }
         }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
+
+        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 
         /// <summary>Wrapped, as wide as its longest line at half the text size a character, a line 1.2 text sizes high.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
@@ -130,9 +133,22 @@ namespace Android.Widget
         /// <summary>The drawable resources beside the text: left, top, right, bottom (0 for none).</summary>
         internal int[] CompoundDrawables { get; private set; } = new int[4];
 
-        /// <summary>The keyboard's action key was pressed.</summary>
+        private IOnEditorActionListener _editorActionListener;
+
+        public interface IOnEditorActionListener
+        {
+            bool OnEditorAction(TextView v, Android.Views.InputMethods.ImeAction actionId, KeyEvent e);
+        }
+
+        public void SetOnEditorActionListener(IOnEditorActionListener listener)
+        {
+            _editorActionListener = listener;
+        }
+
+        /// <summary>The keyboard's action key was pressed: the listener hears of it.</summary>
         public virtual void OnEditorAction(Android.Views.InputMethods.ImeAction actionCode)
         {
+            _editorActionListener?.OnEditorAction(this, actionCode, null);
         }
     }
 
@@ -154,6 +170,13 @@ namespace Android.Widget
 
         public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
         {
+        }
+
+        public int SelectionStart { get; private set; }
+
+        public void SetSelection(int index)
+        {
+            SelectionStart = index;
         }
     }
 
@@ -263,6 +286,13 @@ namespace Android.Widget
         }
 
         public Orientation Orientation { get; set; } = Orientation.Horizontal;
+
+        public GravityFlags Gravity { get; private set; }
+
+        public void SetGravity(GravityFlags gravity)
+        {
+            Gravity = gravity;
+        }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -746,9 +776,39 @@ namespace Android.Widget
         }
     }
 
+    public enum StretchMode
+    {
+        NoStretch = 0,
+        StretchSpacing = 1,
+        StretchColumnWidth = 2,
+    }
+
     public class GridView : AbsListView
     {
         public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public int NumColumns { get; set; } = 1;
+
+        public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
+
+        internal int ColumnWidth { get; private set; }
+
+        public void SetColumnWidth(int columnWidth)
+        {
+            ColumnWidth = columnWidth;
+        }
+    }
+
+    /// <summary>Empty room in a layout.</summary>
+    public class Space : View
+    {
+        public Space(Context context) : base(context)
+        {
+        }
+
+        public Space(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }
@@ -770,6 +830,8 @@ namespace Android.Widget
         }
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
+
+        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.Resources.GetString(resId));
 
         public void Show()
         {

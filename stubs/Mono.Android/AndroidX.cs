@@ -59,6 +59,17 @@ namespace AndroidX.Fragment.App
 
         public View View { get; private set; }
 
+        public Context Context => Activity;
+
+        /// <summary>The manager the fragment was added to.</summary>
+        public FragmentManager FragmentManager { get; internal set; }
+
+        /// <summary>Starts the activity; its result comes back to this fragment's OnActivityResult.</summary>
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Android.App.ActivityThread.StartActivity(Activity, intent, requestCode, this);
+        }
+
         public virtual void OnAttach(Context context)
         {
         }
@@ -98,6 +109,11 @@ namespace AndroidX.Fragment.App
         }
 
         public virtual void OnDetach()
+        {
+        }
+
+        /// <summary>The answer of an activity this fragment started for a result.</summary>
+        public virtual void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
         }
 

@@ -30,6 +30,8 @@ namespace Java.Lang
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
 
+        public static explicit operator string(Object value) => value?.ToString();
+
         public static implicit operator Object(int value) => new Boxed(value);
 
         public static implicit operator Object(double value) => new Boxed(value);
@@ -67,6 +69,10 @@ namespace Java.Lang
         }
 
         public string SimpleName => _type.Name;
+
+        public static Class FromType(System.Type type) => new Class(type);
+
+        internal System.Type Type => _type;
     }
 
     public interface ICharSequence
@@ -121,6 +127,13 @@ namespace Java.Lang
     public class Exception : Throwable
     {
         public Exception(string message = null) : base(message)
+        {
+        }
+    }
+
+    public class SecurityException : Exception
+    {
+        public SecurityException(string message = null) : base(message)
         {
         }
     }

@@ -31,6 +31,21 @@ namespace Java.Util.Regex
         internal System.Text.RegularExpressions.Regex Regex { get; }
 
         public static Pattern Compile(string regex) => new Pattern(regex);
+
+        /// <summary>Whether the whole input matches.</summary>
+        public Matcher Matcher(string input) => new Matcher(Regex.Match(input ?? "") is var m && m.Success && m.Length == (input ?? "").Length);
+    }
+
+    public sealed class Matcher : Java.Lang.Object
+    {
+        private readonly bool _matches;
+
+        internal Matcher(bool matches)
+        {
+            _matches = matches;
+        }
+
+        public bool Matches() => _matches;
     }
 }
 

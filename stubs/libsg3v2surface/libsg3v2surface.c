@@ -698,6 +698,10 @@ uint8_t getFWMode(void)
     return 0;
 }
 
+/* The size of the firmware image last taken. */
+static int32_t g_firmwareSize;
+
+/* Takes the image in ten parts, reporting the percent taken after each. */
 int updateUsingSaxFile(const void *fileContents, int32_t fileSize, ProgressCb progressCallback)
 {
     int rc = NO_ERROR;
@@ -712,13 +716,24 @@ int updateUsingSaxFile(const void *fileContents, int32_t fileSize, ProgressCb pr
         rc = ERR_INVALID_PARAM;
     }
     pthread_mutex_unlock(&g_lock);
-    if (rc == NO_ERROR && progressCallback != NULL)
+    if (rc != NO_ERROR)
     {
-        progressCallback(0);
-        progressCallback(50);
-        progressCallback(100);
+        return rc;
     }
-    return rc;
+    for (int part = 1; part <= 10 && progressCallback != NULL; part++)
+    {
+        progressCallback(part * 10);
+    }
+    pthread_mutex_lock(&g_lock);
+    g_firmwareSize = fileSize;
+    pthread_mutex_unlock(&g_lock);
+    return NO_ERROR;
+}
+
+/* Stand-in only: the size of the firmware image last taken (0 for none). */
+int32_t getFirmwareImageSize(void)
+{
+    return g_firmwareSize;
 }
 
 /* ---- Model, drive modes, switches ---- */

@@ -9,7 +9,6 @@ using Android.OS;
 using Android.Widget;
 using AndroidX.Core.Content;
 using Microsoft.Maui.Storage;
-using PritaRen.Core.Common;
 using PritaRen.Core.Services;
 using PritaRen.Core.Utils;
 using PritaRen.Core.ViewModels;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Android.Content;
 using Android.Graphics;
 using Android.Widget;
 using PritaRen.Core.Models;
@@ -28,10 +30,26 @@ namespace PritaRen.UI.Common
         public static Android.Net.Uri SetImageFromUri(this ImageView view, string imagePath, ModelType vehicleType)
         {
             var uri = string.IsNullOrEmpty(imagePath)
-                ? Android.Net.Uri.Parse($"android.resource://{view.Context.PackageName}/{(vehicleType == ModelType.Boat ? Resource.Drawable.ModelImageBoat : Resource.Drawable.ModelImageCar)}")
+                ? ResolveUri(view.Context, vehicleType == ModelType.Boat ? Resource.Drawable.ModelImageBoat : Resource.Drawable.ModelImageCar)
                 : Android.Net.Uri.Parse(imagePath);
             view.SetImageURI(uri);
             return uri;
+        }
+
+        /// <summary>
+        /// The model pictures that come with the app, as the image selection offers them.
+        /// </summary>
+        public static List<Android.Net.Uri> GetResources(Context context)
+        {
+            return new List<Android.Net.Uri> { ResolveUri(context, Resource.Drawable.ModelImageCar), ResolveUri(context, Resource.Drawable.ModelImageBoat) };
+        }
+
+        /// <summary>
+        /// The URI of a drawable resource of the app.
+        /// </summary>
+        public static Android.Net.Uri ResolveUri(Context context, int resourceId)
+        {
+            return Android.Net.Uri.Parse($"android.resource://{context.PackageName}/{resourceId}");
         }
     }
 }

@@ -295,5 +295,20 @@ namespace PritaRen.UI.Common
         {
             return Utils.dpToPx(dp);
         }
+
+        public static void SetDecorViewVisibility(this Activity activity, bool wireUpListener)
+        {
+            UIVisibilityChangeHelper.SetDecorViewVisibility(activity, wireUpListener);
+        }
+
+        public static string GetLabelShort(this UnitType unitType, PritaRen.Core.Models.Units unitSystem)
+        {
+            return UnitsUtils.GetLabelShort(unitType, unitSystem);
+        }
+
+        public static string GetSensorLangValue(this string title)
+        {
+            return MacroUtils.GetSensorLangValue(title);
+        }
     }
 }

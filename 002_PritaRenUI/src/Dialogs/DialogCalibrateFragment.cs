@@ -3,7 +3,6 @@ using Android.App;
 using Android.OS;
 using AndroidX.Fragment.App;
 using PritaRen.Core;
-using PritaRen.Core.Devices;
 using PritaRen.Core.Telemetry;
 using PritaRen.UI.Views;
 using Microsoft.Maui;
@@ -13,6 +12,7 @@ using Android.Widget;
 using Android.Content.Res;
 using Android.Views;
 using Android.Graphics;
+using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 
 namespace PritaRen.UI.Dialogs
 {

@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using AndroidX.Fragment.App;
 using PritaRen.Core;
-using PritaRen.Core.Devices;
 using PritaRen.Core.Telemetry;
 using PritaRen.UI.Views;
 using Microsoft.Maui;
@@ -12,6 +11,7 @@ using Android.Widget;
 using Android.Content.Res;
 using Android.Views;
 using Android.Graphics;
+using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 
 namespace PritaRen.UI.Dialogs
 {

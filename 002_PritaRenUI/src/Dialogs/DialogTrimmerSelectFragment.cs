@@ -12,6 +12,7 @@ using PritaRen.UI.Dialogs;
 using PritaRen.Core;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
+using PritaRen.Core.Extensions;
 using PritaRen.Core.Services;
 using PritaRen.UI.AudioEvents;
 using PritaRen.UI.Views;

@@ -7,7 +7,8 @@ namespace PritaRen.UI.Dialogs
     /// </summary>
     public enum DialogResult
     {
-        Ok, Cancel
+        Ok, Cancel,
+        Yes = Ok, Okay = Ok, OK = Ok, ok = Ok
     }
 
 

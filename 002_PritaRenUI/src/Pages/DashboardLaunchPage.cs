@@ -176,7 +176,7 @@ namespace PritaRen.UI.Pages
             var buttonName = GetTrimmerName(ViewModel.CurrentModel.LaunchSettings.BoostOtfButton);
             // When a boost button is assigned, the boost percent is appended, as "Name - 15%".
             // With no button only the name is shown.
-            if (ViewModel.CurrentModel.LaunchSettings.BoostOtfButton != Trimmer.NONE)
+            if (ViewModel.CurrentModel.LaunchSettings.BoostOtfButton != Trimmer.None)
             {
                 _boostValue.Text = $"{buttonName} - {ViewModel.CurrentModel.LaunchSettings.BoostPercent}%";
             }
@@ -191,7 +191,7 @@ namespace PritaRen.UI.Pages
             // With no curve-select button the stored SelectedCurve is used; otherwise the select
             // button's current position on the transmitter picks the curve.
             int curveIdx;
-            if (activeCurve == Trimmer.NONE)
+            if (activeCurve == Trimmer.None)
             {
                 curveIdx = ViewModel.CurrentModel.LaunchSettings.SelectedCurve;
             }
@@ -330,7 +330,7 @@ namespace PritaRen.UI.Pages
 
             // Let's see if the custom curve selection button has been pressed
             var curveTrimmer = _monitor.NormalizeTrimmer(curve.CurveSelectOtfButton);
-            if ((curveTrimmer != Trimmer.NONE) && (curveTrimmer == normalizedTrimmer))
+            if ((curveTrimmer != Trimmer.None) && (curveTrimmer == normalizedTrimmer))
             {
                 // This configuration changes the launch curve, so update the page
                 Application.SynchronizationContext.Post((_) =>

@@ -3,7 +3,6 @@ using System;
 using Android.Content;
 using Android.Util;
 using Android.Views;
-using Android.Views.Accessibility;
 using Android.Widget;
 using Newtonsoft.Json;
 using AndroidX.LocalBroadcastManager.Content;

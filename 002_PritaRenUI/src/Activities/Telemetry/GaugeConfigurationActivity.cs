@@ -16,8 +16,6 @@ using View = Android.Views.View;
 using PritaRen.Core.Services;
 using PritaRen.Core.Models;
 using PritaRen.UI.Views;
-using PritaRen.Core.Telemetry.Transmission;
-using PritaRen.Core.ExtensionMethods;
 using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Views.Telemetry;

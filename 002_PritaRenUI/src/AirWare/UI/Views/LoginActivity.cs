@@ -1,9 +1,6 @@
 using System;
 using System.Text;
 using System.Threading.Tasks;
-using Plugin.Geolocator;
-using Plugin.Connectivity;
-using Plugin.Permissions;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -19,19 +16,13 @@ using PritaRen.Core.ViewModels;
 using PritaRen.UI;
 using PritaRen.UI.Views;
 using LorsaVel;
-using Xamarin.Essentials;
-using LorsaVel.Device;
-using PritaRen.Core.DTO;
+using Resource = PritaRen.UI.Resource;
 using Android.Graphics;
 using System.Xml;
-using Android.Gms.Fitness.Data;
 using Xamarin.Android.Net;
 using Newtonsoft.Json;
-using Kotlin.Text;
 using String = System.String;
-using AndroidX.CoordinatorLayout.Widget;
 using PritaRen;
-using Java.Util.Functions;
 
 namespace AirWare.UI.Views
 {

@@ -12,11 +12,10 @@ using PritaRen.UI.Common;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI;
 using LorsaVel;
+using Resource = PritaRen.UI.Resource;
 using Xamarin.Android.Net;
 using System.Net.Http;
 using System.Xml;
-using Xamarin.Essentials;
-using LorsaVel.Device;
 
 namespace AirWare.UI.Views
 {
