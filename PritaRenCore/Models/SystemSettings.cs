@@ -18,6 +18,7 @@ namespace PritaRen.Core.Models
         private string _serialNumber;
         private Units _unitsMode = Units.US;
         private bool _radioIsRegistered;
+        private string _username;
 
         public SystemSettings()
         {
@@ -59,6 +60,20 @@ namespace PritaRen.Core.Models
         }
 
         public TxBattAlarmInfo TxBattAlarmInfo { get; set; } = new TxBattAlarmInfo();
+
+        /// <summary>
+        /// The driver's name as the screens show it; the default name until one is given.
+        /// </summary>
+        public string Username
+        {
+            get => _username ?? Globals.IoC.Resolve<ILocalizedStringService>()?.DefaultUsername;
+            set => SetProperty(ref _username, value);
+        }
+
+        /// <summary>
+        /// The permission to draw over other apps is still to be checked (and asked for).
+        /// </summary>
+        public bool OverlayCheckRequired { get; set; } = true;
 
         /// <summary>
         /// The transmitter's serial number is registered to an account.

@@ -7,6 +7,7 @@ namespace PritaRen.Core.Services
     /// </summary>
     public interface ILocalizedStringService
     {
+        string DefaultUsername { get; }
         string DefaultDriveModeName { get; }
         string DefaultModelName { get; }
     }

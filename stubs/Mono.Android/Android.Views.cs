@@ -680,7 +680,39 @@ namespace Android.Views
             }
         }
 
-        public virtual bool OnTouchEvent(MotionEvent e) => false;
+        private int _pressGeneration;
+        private bool _longPressed;
+
+        /// <summary>
+        /// A view that takes clicks or long clicks takes the touch: held past the long-press
+        /// timeout it is long-clicked, lifted before that it is clicked.
+        /// </summary>
+        public virtual bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled || !(Clickable || Click != null || LongClick != null))
+                return false;
+            switch (e.Action)
+            {
+                case MotionEventActions.Down:
+                    int generation = ++_pressGeneration;
+                    _longPressed = false;
+                    Android.OS.Looper.MainLooper.Post(() =>
+                    {
+                        if (generation == _pressGeneration)
+                            _longPressed = PerformLongClick();
+                    }, GestureDetector.LongPressTimeout);
+                    break;
+                case MotionEventActions.Up:
+                    _pressGeneration++;
+                    if (!_longPressed)
+                        PerformClick();
+                    break;
+                case MotionEventActions.Cancel:
+                    _pressGeneration++;
+                    break;
+            }
+            return true;
+        }
 
         protected virtual void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Rect previouslyFocusedRect)
         {

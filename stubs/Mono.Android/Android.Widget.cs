@@ -28,11 +28,13 @@ namespace Android.Widget
         {
         }
 
-        /// <summary>Takes android:text (plain or "@string/name") from a layout.</summary>
+        /// <summary>Takes android:text (plain or "@string/name") and android:maxLength from a layout.</summary>
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "text") is string text)
                 _text = ResourceTable.Resolve(text);
+            if (attrs?.GetAttributeValue(AndroidNs.NamespaceName, "maxLength") is string maxLength)
+                _filters = new IInputFilter[] { new InputFilterLengthFilter(int.Parse(ResourceTable.Resolve(maxLength))) };
         }
 
         /// <summary>Setting the text runs it through the filters, then fires TextChanged.</summary>

@@ -123,6 +123,7 @@ namespace AndroidX.Fragment.App
             switch (State)
             {
                 case Initializing:
+                    FragmentManager = manager;
                     Activity = manager.Activity;
                     OnAttach(Activity);
                     OnCreate(null);

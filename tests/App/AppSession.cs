@@ -34,6 +34,21 @@ namespace PritaRen.Tests.App
             return Host.StartActivity(new Intent(Host.Application, activityType)) + Host.Screen();
         }
 
+        /// <summary>
+        /// Moves throttle and steering end to end and lets them rest in the middle (the CP
+        /// stand-in reports each raw input at the centre stored for it), as a calibration asks.
+        /// </summary>
+        public void SweepSticks()
+        {
+            foreach (short position in new short[] { 7000, 10000, 8500 })
+            {
+                Cp.SetChannelCalibrationValues(PritaRen.Core.EGlueIndex.RightWheel, 0, 0, position);
+                Cp.SetChannelCalibrationValues(PritaRen.Core.EGlueIndex.Knob, 0, 0, position);
+                Host.Wait(300);
+            }
+            Host.Wait(900);
+        }
+
         public void Dispose()
         {
             Host.Dispose();

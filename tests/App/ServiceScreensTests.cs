@@ -60,15 +60,7 @@ namespace PritaRen.Tests.App
             Assert.False(app.Cp.GetFlashlightState());
             Assert.Equal(1u, app.Cp.GetCPField<uint>(new FieldDataX { GroupId = ConfigGroups.Startup, SubGroupId = StartupGroups.IsEnabled }));
 
-            // The stand-in reports each raw input at its stored centre: move throttle and steering
-            // end to end, then let them rest in the middle.
-            foreach (short position in new short[] { 7000, 10000, 8500 })
-            {
-                app.Cp.SetChannelCalibrationValues(EGlueIndex.RightWheel, 0, 0, position);
-                app.Cp.SetChannelCalibrationValues(EGlueIndex.Knob, 0, 0, position);
-                app.Host.Wait(300);
-            }
-            app.Host.Wait(900);
+            app.SweepSticks();
             app.Host.Tap("btn_save");
 
             Assert.Null(app.Host.CurrentActivity);

@@ -13,7 +13,7 @@ namespace PritaRen.Tests.Ui
     /// A screen that shows the layout XML a test gives it, inflated as a screen inflates its
     /// layout, so a view is driven through the host before the screens that hold it are built.
     /// </summary>
-    public class ViewHostActivity : AndroidX.Fragment.App.FragmentActivity
+    public class ViewHostActivity : PritaRen.UI.PritaRenActivityBase
     {
         private static string _layout;
         private static Action<Activity> _setUp;
