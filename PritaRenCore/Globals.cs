@@ -139,6 +139,7 @@ namespace PritaRen.Core
             IoC.Register<RegistrationViewModel, RegistrationViewModel>(() => new RegistrationViewModel(), LifecycleScope.Transient, true);
             IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
             IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<FwdPgmEditActivityViewModel, FwdPgmEditActivityViewModel>(() => new FwdPgmEditActivityViewModel(), LifecycleScope.Transient, true);
         }
     }
 }

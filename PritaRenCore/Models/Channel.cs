@@ -15,6 +15,11 @@ namespace PritaRen.Core.Models
 
         public int ServoNumber { get; set; }
 
+        /// <summary>
+        /// The aux channel (1 is the first) this channel is, 0 for throttle and steering.
+        /// </summary>
+        public int AuxChannelNumber { get; set; }
+
         public int HighPercent
         {
             get => _highPercent;

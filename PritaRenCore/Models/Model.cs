@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using PritaRen.Core.Audio;
 using PritaRen.Core.Services;
@@ -97,6 +98,68 @@ namespace PritaRen.Core.Models
         /// The control that clears the telemetry warning showing.
         /// </summary>
         public Trimmer WarningClearButton { get; set; } = Trimmer.None;
+
+        /// <summary>
+        /// The channels the throttle/brake and the steering drive: their own channel first, then
+        /// the aux channels a mixing function adds (independent brake, dual motors, rear steering,
+        /// dual steering servo).
+        /// </summary>
+        public List<Channel> ThrottleBrakeChannels { get; set; } = new List<Channel> { new Channel { ServoNumber = 0 } };
+
+        public List<Channel> SteeringChannels { get; set; } = new List<Channel> { new Channel { ServoNumber = 1 } };
+
+        /// <summary>
+        /// The mixing functions that take an aux channel, and the aux channel (1 is the first)
+        /// each takes.
+        /// </summary>
+        public bool IndependentBrake { get; set; }
+
+        public int IndependentBrakeAuxChannel { get; set; }
+
+        public bool DualElecMotors { get; set; }
+
+        public int DualFrontMotorAuxChannel { get; set; }
+
+        public bool ElecAws { get; set; }
+
+        public int ElecAwsRearServoAuxChannel { get; set; }
+
+        public bool GasDualServoSteering { get; set; }
+
+        public int GasDualSteeringServoAuxChannel { get; set; }
+
+        /// <summary>
+        /// The channel of that servo number among the throttle/brake and steering channels, or
+        /// null.
+        /// </summary>
+        public Channel GetChannel(int servoNumber)
+        {
+            return ThrottleBrakeChannels.Concat(SteeringChannels).FirstOrDefault(c => c.ServoNumber == servoNumber);
+        }
+
+        /// <summary>
+        /// The settings of that aux channel (1 is the first) in the current drive mode, or null.
+        /// </summary>
+        public AuxSettings GetAuxChannelSettings(int auxChannelNumber)
+        {
+            return CurrentDriveMode?.AuxFeatures.FirstOrDefault(a => a.AuxChannelNumber == auxChannelNumber);
+        }
+
+        /// <summary>
+        /// A control drives an aux channel in every drive mode: each drive mode's aux channel takes
+        /// the current drive mode's input control and behaviour for it.
+        /// </summary>
+        public void ValidateAuxFeatureAcrossDriveModes()
+        {
+            foreach (var aux in CurrentDriveMode?.AuxFeatures ?? new List<AuxSettings>())
+            {
+                foreach (var other in DriveModes.SelectMany(d => d.AuxFeatures).Where(a => a.AuxChannelNumber == aux.AuxChannelNumber))
+                {
+                    other.InputOtfButton = aux.InputOtfButton;
+                    other.TrimmerType = aux.TrimmerType;
+                }
+            }
+        }
 
         /// <summary>
         /// The dashboard's telemetry gauge panels, in the order they are shown.

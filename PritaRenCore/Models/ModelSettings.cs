@@ -24,6 +24,19 @@ namespace PritaRen.Core.Models
         /// The aux channels' settings in this drive mode, aux channel 1 first.
         /// </summary>
         public List<AuxSettings> AuxFeatures { get; set; } = new List<AuxSettings>();
+
+        public SteeringSettings Steering { get; set; } = new SteeringSettings();
+    }
+
+    /// <summary>
+    /// The steering's rate (travel in percent) in a drive mode, and the control that sets it on
+    /// the fly.
+    /// </summary>
+    public class SteeringSettings
+    {
+        public int Rate { get; set; } = 100;
+
+        public Trimmer RateOtfButton { get; set; } = Trimmer.None;
     }
 
     /// <summary>
@@ -37,6 +50,16 @@ namespace PritaRen.Core.Models
         public string Abbr { get; set; }
 
         public Trimmer InputOtfButton { get; set; } = Trimmer.None;
+
+        /// <summary>
+        /// The aux channel (1 is the first) these settings are for.
+        /// </summary>
+        public int AuxChannelNumber { get; set; }
+
+        /// <summary>
+        /// How the channel follows its control.
+        /// </summary>
+        public TrimmerBehavior TrimmerType { get; set; } = TrimmerBehavior.TRIMMER_POSITION;
     }
 
     /// <summary>

@@ -81,5 +81,13 @@ namespace PritaRen.Core.Models
         Interceptor,
         Lift,
         Rudder,
+        /// <summary>
+        /// The curve tuning input of a forward-programmed receiver.
+        /// </summary>
+        CURVETUNE,
+        /// <summary>
+        /// A rate control that is bypassed: the full rate always applies.
+        /// </summary>
+        BYPASS_MODE,
     }
 }

@@ -38,6 +38,11 @@ namespace PritaRen.Core.Services
         bool IsRunning { get; }
 
         void StartMonitoring();
+
+        /// <summary>
+        /// The forward-programming messages the receiver sends through the CP.
+        /// </summary>
+        IObservable<PritaRen.Core.FwdPgm.RawFwdPgmReturn> GetFwdPgmObservable();
     }
 
     /// <summary>

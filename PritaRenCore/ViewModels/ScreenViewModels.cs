@@ -13,6 +13,17 @@ namespace PritaRen.Core.ViewModels
     }
 
     /// <summary>
+    /// View model of the forward-programming screen: the model in use, whose channels and aux
+    /// inputs the receiver's menu names.
+    /// </summary>
+    public class FwdPgmEditActivityViewModel : PritaRenViewModel
+    {
+        private readonly SystemSettings _settings = Globals.IoC.Resolve<SystemSettings>();
+
+        public Model CurrentModel => _settings.CurrentModel;
+    }
+
+    /// <summary>
     /// View model of the account creation screen, which keeps no state of its own.
     /// </summary>
     public class RegistrationViewModel : PritaRenViewModel

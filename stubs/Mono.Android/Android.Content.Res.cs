@@ -78,6 +78,8 @@ namespace Android.Content.Res
                 var value = ResourceTable.StyleItem(Style, ResourceTable.EntryName(resid));
                 if (value == null)
                     return false;
+                if (value.StartsWith("@"))
+                    outValue.ResourceId = ResourceTable.Reference(value);
                 if (resolveRefs)
                     value = ResourceTable.Resolve(value);
                 if (value.StartsWith("#"))

@@ -47,6 +47,9 @@ namespace Android.Util
     {
         public int Data { get; set; }
 
+        /// <summary>The resource an attribute named, when it named one.</summary>
+        public int ResourceId { get; set; }
+
         public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
         {
             return unit == ComplexUnitType.Dip ? value * metrics.Density : value;

@@ -771,8 +771,21 @@ namespace Android.Widget
         }
     }
 
+    public enum ChoiceMode
+    {
+        None = 0,
+        Single = 1,
+        Multiple = 2,
+    }
+
     public class ListView : AbsListView
     {
+        public ChoiceMode ChoiceMode { get; set; }
+
+        public Drawable Divider { get; set; }
+
+        public int DividerHeight { get; set; }
+
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

@@ -365,10 +365,234 @@ static int field_store(uint32_t id, const void *data, uint32_t len)
     return NO_ERROR;
 }
 
+/* ---- Forward programming: the receiver's side ----
+ * The app writes each message for the receiver to field 0xB4/0x02 as six bytes: command, bytes
+ * used, and two big-endian 16-bit fields. The receiver here has a small menu: a root page with a
+ * numeric line, a list line and a line that opens a second page, which has one signed numeric
+ * line. Its replies (a length byte, the command, big-endian data) go to the forward-programming
+ * callback from a worker thread, as the radio link would deliver them; calling back from inside
+ * the field write would deadlock on the library's lock. */
+
+#define FWD_FIELD_ID ((0xB4u << 24) | (0x02u << 8))
+#define FWD_ROOT 0x1000
+#define FWD_SUB 0x1001
+#define FWD_QUEUE 64
+
+enum
+{
+    RX_NOCMD = 0x00, RX_INITACK = 0x01, RX_NEWPAGE = 0x03, RX_FIELDINFO = 0x04, RX_FIELDVALUE = 0x05,
+    RX_TERM = 0x06, RX_CAPABILITIES = 0x08,
+    TX_NOCMD = 0x00, TX_REQSES = 0x11, TX_ACKSES = 0x12, TX_NAV = 0x16, TX_FV = 0x18, TX_FV_REQ = 0x19,
+    TX_TERM = 0x1F
+};
+
+typedef struct
+{
+    uint16_t page;
+    uint8_t line, mode;
+    uint16_t prompt, variable;
+    int16_t min, max, dflt;
+} FwdLine;
+
+/* Prompts and list values are the app's message ids (FwdMsg, FwdMsgPD). */
+static const FwdLine g_fwdLines[] =
+{
+    { FWD_ROOT, 0, 0x00, 137, 0x2001, 0, 100, 50 },
+    { FWD_ROOT, 1, 0x0C, 138, 0x2002, 1, 3, 0 },
+    { FWD_ROOT, 2, 0x1C, 139, FWD_SUB, 0, 0, 0 },
+    { FWD_SUB, 0, 0x84, 140, 0x2003, -100, 100, -20 },
+};
+#define FWD_LINES (sizeof g_fwdLines / sizeof g_fwdLines[0])
+
+static uint16_t g_fwdValues[FWD_LINES];
+static int g_fwdValuesSet;
+static uint8_t g_fwdQueue[FWD_QUEUE][16];
+static int g_fwdHead, g_fwdCount, g_fwdWorker;
+static pthread_cond_t g_fwdWake = PTHREAD_COND_INITIALIZER;
+
+/* Called with g_lock held: queues one reply. */
+static void fwd_reply(uint8_t cmd, const uint8_t *data, uint8_t len)
+{
+    uint8_t *slot;
+
+    if (g_fwdCount == FWD_QUEUE)
+    {
+        return;
+    }
+    slot = g_fwdQueue[(g_fwdHead + g_fwdCount++) % FWD_QUEUE];
+    slot[0] = (uint8_t)(len + 1);
+    slot[1] = cmd;
+    memcpy(slot + 2, data, len);
+    pthread_cond_signal(&g_fwdWake);
+}
+
+static void put16(uint8_t *p, uint16_t v)
+{
+    p[0] = (uint8_t)(v >> 8);
+    p[1] = (uint8_t)v;
+}
+
+static void fwd_value(size_t i)
+{
+    uint8_t d[6];
+
+    put16(d, g_fwdLines[i].page);
+    put16(d + 2, g_fwdLines[i].variable);
+    put16(d + 4, g_fwdValues[i]);
+    fwd_reply(RX_FIELDVALUE, d, sizeof d);
+}
+
+/* A page, each of its lines, then the lines' values; an unknown page gets no answer. */
+static void fwd_page(uint16_t page)
+{
+    uint8_t d[14];
+    size_t i;
+
+    if (page != FWD_ROOT && page != FWD_SUB)
+    {
+        return;
+    }
+    put16(d, page);
+    put16(d + 2, (uint16_t)(page == FWD_ROOT ? 136 : 139));
+    put16(d + 4, 0);
+    put16(d + 6, 0);
+    put16(d + 8, (uint16_t)(page == FWD_ROOT ? 0 : FWD_ROOT));
+    fwd_reply(RX_NEWPAGE, d, 10);
+    for (i = 0; i < FWD_LINES; i++)
+    {
+        if (g_fwdLines[i].page != page)
+        {
+            continue;
+        }
+        put16(d, page);
+        d[2] = g_fwdLines[i].line;
+        d[3] = g_fwdLines[i].mode;
+        put16(d + 4, g_fwdLines[i].prompt);
+        put16(d + 6, g_fwdLines[i].variable);
+        put16(d + 8, (uint16_t)g_fwdLines[i].min);
+        put16(d + 10, (uint16_t)g_fwdLines[i].max);
+        put16(d + 12, (uint16_t)g_fwdLines[i].dflt);
+        fwd_reply(RX_FIELDINFO, d, 14);
+    }
+    for (i = 0; i < FWD_LINES; i++)
+    {
+        if (g_fwdLines[i].page == page && (g_fwdLines[i].mode & 0x1C) != 0x1C)
+        {
+            fwd_value(i);
+        }
+    }
+}
+
+static void *fwd_main(void *unused)
+{
+    uint8_t packet[16];
+    FwdPgmCb cb;
+
+    (void)unused;
+    pthread_mutex_lock(&g_lock);
+    for (;;)
+    {
+        while (g_fwdCount == 0)
+        {
+            pthread_cond_wait(&g_fwdWake, &g_lock);
+        }
+        memcpy(packet, g_fwdQueue[g_fwdHead], sizeof packet);
+        g_fwdHead = (g_fwdHead + 1) % FWD_QUEUE;
+        g_fwdCount--;
+        cb = g_initialized ? g_fwdPgmCb : NULL;
+        pthread_mutex_unlock(&g_lock);
+        if (cb != NULL)
+        {
+            cb(packet);
+        }
+        sleep_ms(2);
+        pthread_mutex_lock(&g_lock);
+    }
+    return NULL;
+}
+
+/* Called with g_lock held, for each message the app writes to the receiver. */
+static void fwd_receive(const uint8_t *msg, uint32_t len)
+{
+    uint16_t field1, field2;
+    uint8_t d[6];
+    size_t i;
+    pthread_t worker;
+
+    if (len < 6)
+    {
+        return;
+    }
+    field1 = (uint16_t)((msg[2] << 8) | msg[3]);
+    field2 = (uint16_t)((msg[4] << 8) | msg[5]);
+    if (!g_fwdWorker)
+    {
+        g_fwdWorker = pthread_create(&worker, NULL, fwd_main, NULL) == 0;
+        if (g_fwdWorker)
+        {
+            pthread_detach(worker);
+        }
+    }
+    if (!g_fwdValuesSet)
+    {
+        for (i = 0; i < FWD_LINES; i++)
+        {
+            g_fwdValues[i] = (uint16_t)g_fwdLines[i].dflt;
+        }
+        g_fwdValuesSet = 1;
+    }
+    switch (msg[0])
+    {
+    case TX_REQSES:
+        put16(d, 0x1F00);
+        d[2] = 18;
+        d[3] = 1;
+        d[4] = 2;
+        d[5] = 3;
+        fwd_reply(RX_INITACK, d, 6);
+        break;
+    case TX_ACKSES:
+        put16(d, 0);
+        put16(d + 2, 0x0206);
+        fwd_reply(RX_CAPABILITIES, d, 4);
+        fwd_page(FWD_ROOT);
+        break;
+    case TX_NAV:
+        fwd_page(field1);
+        break;
+    case TX_FV:
+    case TX_FV_REQ:
+        for (i = 0; i < FWD_LINES; i++)
+        {
+            if (g_fwdLines[i].variable == field1 && (g_fwdLines[i].mode & 0x1C) != 0x1C)
+            {
+                if (msg[0] == TX_FV)
+                {
+                    g_fwdValues[i] = field2;
+                }
+                fwd_value(i);
+            }
+        }
+        break;
+    case TX_NOCMD:
+        fwd_reply(RX_NOCMD, d, 0);
+        break;
+    case TX_TERM:
+        fwd_reply(RX_TERM, d, 0);
+        break;
+    default:
+        break;
+    }
+}
+
 static int field_write(uint32_t id, const void *data, uint32_t len)
 {
     BEGIN;
     rc_ = field_store(id, data, len);
+    if (rc_ == NO_ERROR && id == FWD_FIELD_ID)
+    {
+        fwd_receive(data, len);
+    }
     END;
 }
 

@@ -73,6 +73,14 @@ namespace PritaRen.UI.Common
                 : name;
         }
 
+        /// <summary>
+        /// How the lists of channels name the feature: its long name.
+        /// </summary>
+        public string GetDescription(int index)
+        {
+            return GetLongName(index);
+        }
+
         private AuxSettings Aux(int channel)
         {
             int aux = channel - FirstAuxIndex;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using static Android.Content.ClipData;
-using static Android.Provider.DocumentsContract;
 
 namespace PritaRen.UI.FwdPgm
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using Android.App;
 using PritaRen.Core;
 using PritaRen.Core.CPComms;
-using PritaRen.Core.Logging;
 using PritaRen.Core.Models;
 using PritaRen.Core.FwdPgm;
 using PritaRen.Core.Services;

@@ -165,7 +165,7 @@ namespace PritaRen.UI.FwdPgm
             int width = 310;
             int height = 375;
 
-            switch (_lineOptions.modeUnits)
+            switch ((ushort)_lineOptions.modeUnits)
             {
                 case (ushort)FwdPgmNumMode.PGM_NUM_INTEGER:
                     _button_minus_01.Visibility = ViewStates.Invisible;
