@@ -154,7 +154,7 @@ namespace AndroidHost
         /// Taps the view with that Resource.Id name (the Nth one when several share it), in the
         /// dialog showing or else the current activity. The touch goes to the view when it takes
         /// clicks, else to a child that does, else to a parent that does; in a row of a list it is
-        /// an item click. Tapping a list taps its Nth row.
+        /// an item click. Tapping a list taps its Nth row; tapping a spinner picks its Nth item.
         /// </summary>
         public string Tap(string id, int index = 0)
         {
@@ -171,6 +171,13 @@ namespace AndroidHost
                     if (row == null)
                         return $"{id} has no row {index}";
                     return ItemClick(list, row);
+                }
+                if (view is Spinner spinner)
+                {
+                    if (index >= (spinner.Adapter?.Count ?? 0))
+                        return $"{id} has no item {index}";
+                    spinner.SetSelection(index);
+                    return "";
                 }
                 var target = TakesClicks(view) ? view : Descendants(view).FirstOrDefault(v => TakesClicks(v) && Shown(v));
                 for (var v = view; target == null && v.Parent != null; v = v.Parent)
@@ -415,8 +422,8 @@ namespace AndroidHost
                 return null;
             }
             var views = Descendants(root).Where(v => v.Id == resId).ToList();
-            if (views.FirstOrDefault() is AbsListView list)
-                return list;
+            if (views.FirstOrDefault() is AbsListView or Spinner)
+                return views[0];
             if (index >= views.Count)
             {
                 error = $"no view {id}" + (index > 0 ? $" {index}" : "") + " on the screen";

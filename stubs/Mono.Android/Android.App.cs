@@ -27,6 +27,8 @@ namespace Android.App
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
 
         public string Label { get; set; }
+
+        public bool NoHistory { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -153,6 +155,10 @@ namespace Android.App
         }
 
         protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnSaveInstanceState(Bundle outState)
         {
         }
 

@@ -643,7 +643,12 @@ namespace Android.Widget
         long GetItemId(int position);
     }
 
-    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    public interface ISpinnerAdapter : IListAdapter
+    {
+        View GetDropDownView(int position, View convertView, ViewGroup parent);
+    }
+
+    public abstract class BaseAdapter : Java.Lang.Object, ISpinnerAdapter
     {
         private readonly List<Action> _observers = new List<Action>();
 
@@ -654,6 +659,8 @@ namespace Android.Widget
         public abstract long GetItemId(int position);
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 
         /// <summary>Tells the lists that show this adapter to rebuild their rows.</summary>
         public void NotifyDataSetChanged()
@@ -685,7 +692,7 @@ namespace Android.Widget
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
-        internal int SelectedItemPosition { get; private set; } = -1;
+        public int SelectedItemPosition { get; private protected set; } = -1;
 
         /// <summary>The position of the item a row view (or a view in it) shows, or -1.</summary>
         public int GetPositionForView(View view)
@@ -695,7 +702,7 @@ namespace Android.Widget
             return view == null ? -1 : IndexOfChild(view);
         }
 
-        public void SetSelection(int position)
+        public virtual void SetSelection(int position)
         {
             SelectedItemPosition = position;
         }
@@ -728,6 +735,136 @@ namespace Android.Widget
 
             public long Id { get; }
         }
+
+        public class ItemSelectedEventArgs : ItemClickEventArgs
+        {
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// Items from a string array or a list, each shown in the item layout's TextView (the layout's
+    /// root) by its ToString().
+    /// </summary>
+    public class ArrayAdapter : BaseAdapter
+    {
+        private readonly Context _context;
+        private readonly int _resource;
+        private int _dropDownResource;
+        private protected readonly List<object> Items;
+
+        public ArrayAdapter(Context context, int resource, System.Collections.IEnumerable objects)
+        {
+            _context = context;
+            _resource = _dropDownResource = resource;
+            Items = objects.Cast<object>().ToList();
+        }
+
+        public static ArrayAdapter CreateFromResource(Context context, int textArrayResId, int textViewResId) =>
+            new ArrayAdapter(context, textViewResId, context.Resources.GetStringArray(textArrayResId));
+
+        public void SetDropDownViewResource(int resource) => _dropDownResource = resource;
+
+        public override int Count => Items.Count;
+
+        public override Java.Lang.Object GetItem(int position) => Items[position] is Java.Lang.Object java ? java : new Java.Lang.Boxed(Items[position]);
+
+        public override long GetItemId(int position) => position;
+
+        public void Clear()
+        {
+            Items.Clear();
+            NotifyDataSetChanged();
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent) => Bind(_resource, position, convertView, parent);
+
+        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => Bind(_dropDownResource, position, convertView, parent);
+
+        private View Bind(int resource, int position, View convertView, ViewGroup parent)
+        {
+            var view = (TextView)(convertView ?? LayoutInflater.From(_context).Inflate(resource, parent, false));
+            view.Text = Items[position]?.ToString();
+            return view;
+        }
+    }
+
+    public class ArrayAdapter<T> : ArrayAdapter
+    {
+        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, objects)
+        {
+        }
+
+        public ArrayAdapter(Context context, int resource, T[] objects) : base(context, resource, objects)
+        {
+        }
+
+        public void AddAll(ICollection<T> collection)
+        {
+            Items.AddRange(collection.Cast<object>());
+            NotifyDataSetChanged();
+        }
+    }
+
+    /// <summary>
+    /// Shows the selected item's view. A new selection (the first item when an adapter is set) is
+    /// reported to ItemSelected on the next turn of the main loop, as Android reports it after
+    /// layout; the host picks an item by a tap with its position.
+    /// </summary>
+    public class Spinner : AdapterView
+    {
+        private ISpinnerAdapter _adapter;
+        private int _reported = -1;
+
+        public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Clickable = true;
+        }
+
+        public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+        public ISpinnerAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                (_adapter as BaseAdapter)?.UnregisterObserver(Refresh);
+                _adapter = value;
+                (_adapter as BaseAdapter)?.RegisterObserver(Refresh);
+                _reported = -1;
+                SelectedItemPosition = -1;
+                Refresh();
+            }
+        }
+
+        public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 ? (_adapter as BaseAdapter)?.GetItem(SelectedItemPosition) : null;
+
+        public override void SetSelection(int position)
+        {
+            SelectedItemPosition = position;
+            Refresh();
+        }
+
+        private void Refresh()
+        {
+            int count = _adapter?.Count ?? 0;
+            if (SelectedItemPosition >= count || (SelectedItemPosition < 0 && count > 0))
+                SelectedItemPosition = count > 0 ? 0 : -1;
+            var old = ChildCount > 0 ? GetChildAt(0) : null;
+            RemoveAllViews();
+            if (SelectedItemPosition >= 0)
+                AddView(_adapter.GetView(SelectedItemPosition, old, this), -1, null);
+            Post(() =>
+            {
+                if (SelectedItemPosition == _reported || SelectedItemPosition < 0)
+                    return;
+                _reported = SelectedItemPosition;
+                ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, ChildCount > 0 ? GetChildAt(0) : null, _reported, _adapter.GetItemId(_reported)));
+            });
+        }
+
     }
 
     /// <summary>A list whose rows are the adapter's views, one child per item (nothing scrolls here).</summary>

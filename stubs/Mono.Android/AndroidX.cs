@@ -115,6 +115,21 @@ namespace AndroidX.Fragment.App
         /// <summary>The answer of an activity this fragment started for a result.</summary>
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
+            OnActivityResult(requestCode, (Android.App.Result)resultCode, data);
+        }
+
+        /// <summary>The same answer, with its result code as the enum (the older binding's form).</summary>
+        public virtual void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Android.App.Result resultCode, Intent data)
+        {
+        }
+
+        public virtual void OnSaveInstanceState(Bundle outState)
+        {
+        }
+
+        /// <summary>Called with the answer to a permission request; nothing asks one here.</summary>
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
         }
 
         /// <summary>Moves the fragment one lifecycle step up.</summary>
@@ -277,13 +292,33 @@ namespace AndroidX.Fragment.App
 
         public abstract Fragment GetItem(int position);
     }
+
+    public abstract class FragmentStatePagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
+    {
+        protected FragmentStatePagerAdapter(FragmentManager fm)
+        {
+        }
+
+        public abstract Fragment GetItem(int position);
+    }
 }
 
 namespace AndroidX.ViewPager.Widget
 {
     public abstract class PagerAdapter : Java.Lang.Object
     {
+        public const int PositionUnchanged = -1;
+        public const int PositionNone = -2;
+
         public abstract int Count { get; }
+
+        public virtual int GetItemPosition(Java.Lang.Object objectValue) => PositionUnchanged;
+
+        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
+
+        public virtual void NotifyDataSetChanged()
+        {
+        }
     }
 
     public class ViewPager : ViewGroup
@@ -298,6 +333,32 @@ namespace AndroidX.ViewPager.Widget
 
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+        }
+
+        public PagerAdapter Adapter { get; set; }
+
+        public int OffscreenPageLimit { get; set; } = 1;
+
+        public int CurrentItem { get; private set; }
+
+        public event EventHandler<PageSelectedEventArgs> PageSelected;
+
+        public void SetCurrentItem(int item, bool smoothScroll)
+        {
+            if (item == CurrentItem)
+                return;
+            CurrentItem = item;
+            PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+        }
+
+        public class PageSelectedEventArgs : EventArgs
+        {
+            public PageSelectedEventArgs(int position)
+            {
+                Position = position;
+            }
+
+            public int Position { get; }
         }
     }
 }

@@ -10,7 +10,6 @@ using PritaRen.Core.ViewModels;
 using PritaRen.UI.Common;
 using PritaRen.UI.Dialogs;
 using PritaRen.UI.Views;
-using static Android.Icu.Text.CaseMap;
 
 namespace PritaRen.UI.Pages
 {

@@ -16,12 +16,7 @@ using PritaRen.Model;
 using PritaRen.UI.Dialogs;
 using PritaRen.UI.Views;
 using Fragment = AndroidX.Fragment.App.Fragment;
-using AlertDialog = Android.App.AlertDialog;
 using AndroidX.Core.Content;
-using Android.Hardware.Camera2;
-using Android.Animation;
-using static Android.Graphics.ColorSpace;
-using static Android.Hardware.Lights.Light;
 using Java.Lang;
 
 namespace PritaRen.UI.Pages

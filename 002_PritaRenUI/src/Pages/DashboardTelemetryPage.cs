@@ -4,7 +4,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Text;
 using Android.Views;
-using Android.Webkit;
 using Android.Widget;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using PritaRen.Core.Models;
