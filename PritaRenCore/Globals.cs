@@ -113,6 +113,12 @@ namespace PritaRen.Core
 
         public static bool IsScreenOn { get; set; }
 
+        /// <summary>The splash screen has run in this process.</summary>
+        public static bool IsSplashStarted { get; set; }
+
+        /// <summary>The transmitter battery's alarm, made by the first screen that sets it.</summary>
+        public static Services.IBatteryAlarmManager BattAlarmMgr { get; set; }
+
         /// <summary>
         /// Volume of spoken and played alerts, 0 to 1; an alert's own volume scales it.
         /// </summary>

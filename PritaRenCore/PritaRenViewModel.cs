@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PritaRen.Core.Models;
 using PritaRen.Core.Utilities;
 
 namespace PritaRen.Core
@@ -10,6 +11,20 @@ namespace PritaRen.Core
     public abstract class PritaRenViewModel : PropertyChangedRepeater
     {
         private bool _isViewShowing;
+
+        /// <summary>The transmitter's settings; the screens call them by both names.</summary>
+        [JsonIgnore]
+        public SystemSettings Settings => Globals.IoC.Resolve<SystemSettings>();
+
+        [JsonIgnore]
+        public SystemSettings SystemSettings => Settings;
+
+        [JsonIgnore]
+        public Model CurrentModel => Settings.CurrentModel;
+
+        /// <summary>What the CP reports: inputs, trims, telemetry.</summary>
+        [JsonIgnore]
+        public MonitorStatus MonitorStatus => Globals.IoC.Resolve<MonitorStatus>();
 
         [JsonIgnore]
         public bool IsViewShowing

@@ -21,7 +21,6 @@ using PritaRen.Core;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
-using PritaRen.Core.Services.Comm;
 using PritaRen.Core.simple_ioc;
 using PritaRen.Core.ViewModels;
 

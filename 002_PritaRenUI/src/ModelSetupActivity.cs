@@ -235,7 +235,7 @@ namespace PritaRen.UI
         {
             if (e.ClickType == ClickType.Single)
             {
-                if (e.Trimmer == Trimmer.RIGHT)
+                if (e.Trimmer == Trimmer.OTF_OTF04_BUTTON)
                 {
                     // The trimmer event is not guaranteed to arrive on the UI thread, so the
                     // scroll is posted to the application's UI context. Right scrolls down by 50
@@ -247,7 +247,7 @@ namespace PritaRen.UI
                     return;
                 }
 
-                if (e.Trimmer == Trimmer.LEFT)
+                if (e.Trimmer == Trimmer.OTF_OTF03_BUTTON)
                 {
                     // Left scrolls up by 50 pixels. Like the right trimmer, it is posted to the UI
                     // context.

@@ -15,7 +15,6 @@ using PritaRen.UI.Common;
 using PritaRen.UI.Dialogs;
 using PritaRen.UI.FwdPgm;
 using PritaRen.Core;
-using PritaRen.Core.Common;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
 using PritaRen.Core.simple_ioc;

@@ -9,6 +9,9 @@ namespace PritaRen.Core.Models
         /// </summary>
         Click,
         Regular = Click,
+        Single = Click,
+        SINGLE = Click,
+        ButtonPushDown = Click,
         /// <summary>
         /// A control was let go.
         /// </summary>

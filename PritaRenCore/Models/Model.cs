@@ -165,5 +165,10 @@ namespace PritaRen.Core.Models
         /// The dashboard's telemetry gauge panels, in the order they are shown.
         /// </summary>
         public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();
+
+        // --- Main screen and model setup
+
+        /// <summary>The receiver's active vehicle control is in use, so its setup is offered.</summary>
+        public bool AvcActive { get; set; }
     }
 }

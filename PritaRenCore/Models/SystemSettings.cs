@@ -84,6 +84,21 @@ namespace PritaRen.Core.Models
             set => SetProperty(ref _radioIsRegistered, value);
         }
 
+        /// <summary>The first-run setup was finished: the app starts on the main screen.</summary>
+        public bool OobeCompleted { get; set; }
+
+        /// <summary>How the power button puts the transmitter to sleep: 0 double click, 1 single click.</summary>
+        public int SleepModeTriggerKey { get; set; }
+
+        /// <summary>What the dashboard's battery indicator shows.</summary>
+        public BatteryIndicatorDisplay BatteryIndicatorDisplayType { get; set; }
+
+        /// <summary>Stores the settings and the models now: each keeper of them writes its file.</summary>
+        public void SaveChanges(bool flushData)
+        {
+            Globals.IoC.Resolve<IMessageService>()?.Publish(new SettingsPersistedMessage());
+        }
+
         private void Load()
         {
             DataFile.Populate(FileName, this);

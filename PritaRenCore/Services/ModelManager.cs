@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
 using PritaRen.Core.Utils;
 using PritaRen.Core.Models;
 
@@ -16,6 +18,14 @@ namespace PritaRen.Core.Services
     {
         public const string FileName = "Models.json";
         private const int DefaultDriveModeCount = 3;
+
+        /// <summary>
+        /// Each model needs a model match id of its own, and the ids are the values of a byte
+        /// below its maximum, so this many models at the most.
+        /// </summary>
+        public const int MaxModels = byte.MaxValue;
+
+        private static readonly JsonSerializerSettings CopySettings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
 
         private readonly object _lock = new object();
         private readonly SystemSettings _settings;
@@ -39,6 +49,179 @@ namespace PritaRen.Core.Services
             _currentIndex = Math.Clamp(_currentIndex, 0, _models.Count - 1);
             _settings.CurrentModel = _models[_currentIndex];
             Globals.IoC.Resolve<IMessageService>()?.AddListener(this);
+        }
+
+        public IReadOnlyList<Model> Models
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return _models.ToList();
+                }
+            }
+        }
+
+        public bool CanCreate => Models.Count < MaxModels;
+
+        /// <summary>Makes the model the one in use, and stores that.</summary>
+        public void Activate(Model model)
+        {
+            lock (_lock)
+            {
+                _currentIndex = _models.IndexOf(model);
+            }
+            _settings.CurrentModel = model;
+            Save();
+            ModelActivated?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Adds a model made elsewhere (the setup wizard, an import, a copy) after the others, with
+        /// a model match id no other model uses; false when there are as many models as can be.
+        /// </summary>
+        public bool Add(Model model)
+        {
+            lock (_lock)
+            {
+                if (_models.Count >= MaxModels)
+                {
+                    return false;
+                }
+                while (_models.Exists(m => m.ModelMatch == model.ModelMatch) && model.ModelMatch < byte.MaxValue)
+                {
+                    model.ModelMatch++;
+                }
+                model.SortOrder = _models.Count + 1;
+                _models.Add(model);
+            }
+            Save();
+            return true;
+        }
+
+        /// <summary>A new model with the default settings, not yet added.</summary>
+        public Model NewModel() => CreateModel();
+
+        /// <summary>A copy of the model added after the others; false at the maximum count.</summary>
+        public bool Duplicate(Model model)
+        {
+            var copy = FromJson(ToJson(model));
+            copy.ModelMatch = 0;
+            return Add(copy);
+        }
+
+        /// <summary>
+        /// Removes the model, never the last one; when it was in use, the first model left is
+        /// activated.
+        /// </summary>
+        public bool Delete(Model model)
+        {
+            bool wasCurrent;
+            lock (_lock)
+            {
+                if (_models.Count <= 1 || !_models.Remove(model))
+                {
+                    return false;
+                }
+                wasCurrent = _settings.CurrentModel == model;
+                _currentIndex = Math.Max(0, _models.IndexOf(_settings.CurrentModel));
+            }
+            if (wasCurrent)
+            {
+                Activate(_models[0]);
+            }
+            else
+            {
+                Save();
+            }
+            return true;
+        }
+
+        /// <summary>Puts the model's settings back to the defaults; it keeps its name, id and place.</summary>
+        public Model Reset(Model model)
+        {
+            var fresh = CreateModel();
+            fresh.Name = model.Name;
+            fresh.ModelMatch = model.ModelMatch;
+            fresh.SortOrder = model.SortOrder;
+            lock (_lock)
+            {
+                int index = _models.IndexOf(model);
+                if (index < 0)
+                {
+                    return model;
+                }
+                _models[index] = fresh;
+            }
+            if (_settings.CurrentModel == model)
+            {
+                Activate(fresh);
+            }
+            else
+            {
+                Save();
+            }
+            return fresh;
+        }
+
+        /// <summary>The model as the JSON of an export file.</summary>
+        public static string ToJson(Model model) => JsonConvert.SerializeObject(model, Formatting.Indented);
+
+        /// <summary>A model read from an export file, or null when the text is not one.</summary>
+        public static Model FromJson(string json)
+        {
+            try
+            {
+                return string.IsNullOrWhiteSpace(json) ? null : JsonConvert.DeserializeObject<Model>(json, CopySettings);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>Adds the model of an export file; false when it is not one or no more fit.</summary>
+        public bool Import(string json)
+        {
+            var model = FromJson(json);
+            return model != null && Add(model);
+        }
+
+        /// <summary>All the settings and models, as a backup file holds them.</summary>
+        public string GetBackupJson()
+        {
+            lock (_lock)
+            {
+                return JsonConvert.SerializeObject(new Backup { Settings = Newtonsoft.Json.Linq.JObject.FromObject(_settings), CurrentIndex = _currentIndex, Models = _models }, Formatting.Indented);
+            }
+        }
+
+        /// <summary>
+        /// Takes the settings and models of a backup file in place of these, and stores them;
+        /// throws when the text is not a backup.
+        /// </summary>
+        public void RestoreBackup(string json)
+        {
+            var backup = JsonConvert.DeserializeObject<Backup>(json, CopySettings);
+            if (backup?.Models == null || backup.Models.Count == 0 || backup.Settings == null)
+            {
+                throw new InvalidOperationException("The file is not a settings backup.");
+            }
+            JsonConvert.PopulateObject(backup.Settings.ToString(), _settings, CopySettings);
+            lock (_lock)
+            {
+                _models = backup.Models;
+                _currentIndex = Math.Clamp(backup.CurrentIndex, 0, _models.Count - 1);
+            }
+            _settings.CurrentModel = _models[_currentIndex];
+            _settings.Save();
+            Save();
+        }
+
+        /// <summary>Stores the models as the app closes.</summary>
+        public void OnAppShutdown()
+        {
+            Save();
         }
 
         /// <summary>
@@ -85,6 +268,15 @@ namespace PritaRen.Core.Services
         public void MessageReceived(SettingsPersistedMessage message)
         {
             Save();
+        }
+
+        private class Backup
+        {
+            public Newtonsoft.Json.Linq.JObject Settings { get; set; }
+
+            public int CurrentIndex { get; set; }
+
+            public List<Model> Models { get; set; }
         }
 
         private class StoredModels

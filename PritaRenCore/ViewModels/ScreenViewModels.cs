@@ -9,7 +9,6 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class LoginViewModel : PritaRenViewModel
     {
-        public SystemSettings Settings { get; } = Globals.IoC.Resolve<SystemSettings>();
     }
 
     /// <summary>
@@ -18,9 +17,6 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class FwdPgmEditActivityViewModel : PritaRenViewModel
     {
-        private readonly SystemSettings _settings = Globals.IoC.Resolve<SystemSettings>();
-
-        public Model CurrentModel => _settings.CurrentModel;
     }
 
     /// <summary>

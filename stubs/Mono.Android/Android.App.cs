@@ -134,6 +134,23 @@ namespace Android.App
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
+        public IWindowManager WindowManager { get; } = new WindowManagerImpl();
+
+        private sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager
+        {
+            public Display DefaultDisplay { get; } = new Display();
+        }
+
+        /// <summary>Every permission is granted here.</summary>
+        public Android.Content.PM.Permission CheckSelfPermission(string permission) => Android.Content.PM.Permission.Granted;
+
+        /// <summary>Grants the permissions; the answer comes from the main loop, as a user's would.</summary>
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            Looper.MainLooper.Post(() => OnRequestPermissionsResult(requestCode, permissions,
+                permissions.Select(_ => Android.Content.PM.Permission.Granted).ToArray()), 0);
+        }
+
         public bool IsFinishing { get; internal set; }
 
         internal ActivityState State { get; private set; }
@@ -252,6 +269,13 @@ namespace Android.App
         public virtual void Finish()
         {
             ActivityThread.Finish(this);
+        }
+
+        /// <summary>Finishes this activity and every one below it in the task: the app closes.</summary>
+        public void FinishAffinity()
+        {
+            foreach (var activity in ActivityThread.Activities.Reverse())
+                activity.Finish();
         }
 
         /// <summary>Runs the action now on the main thread, else posts it to the main loop.</summary>

@@ -114,6 +114,11 @@ namespace Android.Content.Res
 
         public Drawable GetDrawable(int id) => ResourceTable.Drawable(id);
 
+        public AssetManager Assets { get; } = new AssetManager();
+
+        public System.IO.Stream OpenRawResource(int id) => new MemoryStream(ResourceTable.File("raw", ResourceTable.EntryName(id))
+            ?? throw new NotFoundException($"Raw resource ID #0x{id:x}"));
+
         /// <summary>A raw resource, e.g. a sound; the descriptor carries its name ("raw/beep").</summary>
         public AssetFileDescriptor OpenRawResourceFd(int id)
         {

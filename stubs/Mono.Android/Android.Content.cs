@@ -53,6 +53,7 @@ namespace Android.Content
             { DevicePolicyService, new Android.App.Admin.DevicePolicyManager() },
             { WifiService, new Android.Net.Wifi.WifiManager() },
             { CompanionDeviceService, new Android.Companion.CompanionDeviceManager() },
+            { ClipboardService, new ClipboardManager() },
         };
 
         private Resources.Theme _theme;
@@ -119,6 +120,12 @@ namespace Android.Content
         public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(Resources, set, attrs);
 
         /// <summary>Starts the activity the intent names; see Android.App.ActivityThread.</summary>
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
+
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Receivers.Unregister(receiver);
+
+        public const string ClipboardService = "clipboard";
+
         public virtual void StartActivity(Intent intent)
         {
             Android.App.ActivityThread.StartActivity(this, intent, -1);
@@ -206,6 +213,21 @@ namespace Android.Content
 
         public Intent()
         {
+        }
+
+        public Intent(string action, Uri uri) : this(action)
+        {
+            Data = uri;
+        }
+
+        public const string CategoryHome = "android.intent.category.HOME";
+
+        public List<string> Categories { get; } = new List<string>();
+
+        public Intent AddCategory(string category)
+        {
+            Categories.Add(category);
+            return this;
         }
 
         public Intent(string action)
@@ -299,6 +321,8 @@ namespace Android.Content
         }
 
         internal List<string> Actions { get; } = new List<string>();
+
+        public void AddAction(string action) => Actions.Add(action);
 
         internal bool Matches(Intent intent) => Actions.Contains(intent.Action);
     }
@@ -596,5 +620,30 @@ namespace Android
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
+    }
+}
+
+namespace Android.Content
+{
+    /// <summary>Clipped text.</summary>
+    public class ClipData : Java.Lang.Object
+    {
+        private ClipData(string label, string text)
+        {
+            Label = label;
+            Text = text;
+        }
+
+        public string Label { get; }
+
+        public string Text { get; }
+
+        public static ClipData NewPlainText(string label, string text) => new ClipData(label, text);
+    }
+
+    /// <summary>The device's clipboard (GetSystemService(Context.ClipboardService)): holds one clip.</summary>
+    public class ClipboardManager : Java.Lang.Object
+    {
+        public ClipData PrimaryClip { get; set; }
     }
 }

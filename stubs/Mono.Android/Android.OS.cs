@@ -128,6 +128,7 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         M = 23,
+        P = 28,
         Tiramisu = 33,
     }
 
@@ -176,6 +177,9 @@ namespace Android.OS
     {
         /// <summary>Milliseconds since the machine started.</summary>
         public static long UptimeMillis() => System.Environment.TickCount64;
+
+        /// <summary>Milliseconds since the machine started, sleep included.</summary>
+        public static long ElapsedRealtime() => System.Environment.TickCount64;
     }
 
     public enum WakeLockFlags

@@ -9,6 +9,15 @@ namespace Android.Provider
 {
     public class Settings
     {
+        public const string ActionManageOverlayPermission = "android.settings.action.MANAGE_OVERLAY_PERMISSION";
+
+        /// <summary>
+        /// Host setting: whether the app may draw over other apps (the user grants it on the
+        /// system screen that ActionManageOverlayPermission opens).
+        /// </summary>
+        public static bool OverlayPermitted { get; set; }
+
+        public static bool CanDrawOverlays(Android.Content.Context context) => OverlayPermitted;
     }
 
     public static class MediaStore

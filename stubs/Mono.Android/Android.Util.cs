@@ -15,6 +15,15 @@ namespace Android.Util
         public int WidthPixels => 1280;
 
         public int HeightPixels => 720;
+
+        /// <summary>The baseline density (160 dots an inch), which Density 1 stands for.</summary>
+        public int DensityDpi => 160;
+
+        public float ScaledDensity => Density;
+
+        public float Xdpi => DensityDpi;
+
+        public float Ydpi => DensityDpi;
     }
 
     /// <summary>Patterns text is checked against.</summary>

@@ -767,6 +767,8 @@ namespace Android.Views
 
         public void AddView(View child, LayoutParams layoutParams) => AddView(child, -1, layoutParams);
 
+        public void AddView(View child, int index) => AddView(child, index, child.LayoutParameters);
+
         internal virtual void AddView(View child, int index, LayoutParams layoutParams)
         {
             if (layoutParams != null)
@@ -785,6 +787,8 @@ namespace Android.Views
             if (view.IsAttached)
                 view.DispatchDetachedFromWindow();
         }
+
+        public void RemoveViewAt(int index) => RemoveView(_children[index]);
 
         public void RemoveAllViews()
         {
@@ -1172,6 +1176,23 @@ namespace Android.Views
             {
                 return e.Types.Where(t => t != null);
             }
+        }
+    }
+
+    public interface IWindowManager
+    {
+        Display DefaultDisplay { get; }
+    }
+
+    /// <summary>The one screen (see DisplayMetrics for its size).</summary>
+    public class Display : Java.Lang.Object
+    {
+        public void GetMetrics(Android.Util.DisplayMetrics outMetrics)
+        {
+        }
+
+        public void GetRealMetrics(Android.Util.DisplayMetrics outMetrics)
+        {
         }
     }
 

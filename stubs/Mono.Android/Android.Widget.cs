@@ -492,6 +492,15 @@ namespace Android.Widget
         {
         }
 
+        /// <summary>How far the child is scrolled up, 0 to its height beyond the view's.</summary>
+        public int ScrollY { get; private set; }
+
+        public void SmoothScrollBy(int dx, int dy)
+        {
+            int range = ChildCount > 0 ? Math.Max(0, GetChildAt(0).MeasuredHeight - MeasuredHeight) : 0;
+            ScrollY = Math.Clamp(ScrollY + dy, 0, range);
+        }
+
         /// <summary>Its child as tall as it wants to be: the rest scrolls.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -550,6 +559,11 @@ namespace Android.Widget
                 : uri == null ? null : new Drawable(0, -1, -1);
             ImageUri = uri;
         }
+
+        /// <summary>The colour the image is tinted with, or null.</summary>
+        public Color? ColorFilter { get; private set; }
+
+        public void SetColorFilter(Color color) => ColorFilter = color;
 
         public void SetScaleType(ScaleType scaleType)
         {

@@ -57,12 +57,21 @@ namespace AndroidX.Fragment.App
 
         public string Tag { get; internal set; }
 
+        /// <summary>The activity's view that a transaction put this fragment's view in, or 0.</summary>
+        internal int ContainerId { get; set; }
+
         public View View { get; private set; }
 
         public Context Context => Activity;
 
         /// <summary>The manager the fragment was added to.</summary>
         public FragmentManager FragmentManager { get; internal set; }
+
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
+
+        public void StartActivity(Intent intent) => Activity.StartActivity(intent);
 
         /// <summary>Starts the activity; its result comes back to this fragment's OnActivityResult.</summary>
         public void StartActivityForResult(Intent intent, int requestCode)
@@ -144,9 +153,13 @@ namespace AndroidX.Fragment.App
                     OnCreate(null);
                     break;
                 case Created:
-                    View = OnCreateView(LayoutInflater.From(Activity), null, null);
+                    var container = ContainerId != 0 ? Activity.FindViewById<ViewGroup>(ContainerId) : null;
+                    View = OnCreateView(LayoutInflater.From(Activity), container, null);
                     if (View != null)
+                    {
+                        container?.AddView(View);
                         OnViewCreated(View, null);
+                    }
                     break;
                 case ViewCreated:
                     OnStart();
@@ -171,6 +184,8 @@ namespace AndroidX.Fragment.App
                     break;
                 case ViewCreated:
                     OnDestroyView();
+                    if (ContainerId != 0)
+                        (View?.Parent as ViewGroup)?.RemoveView(View);
                     View = null;
                     break;
                 case Created:
@@ -248,6 +263,28 @@ namespace AndroidX.Fragment.App
 
         internal FragmentActivity Activity { get; }
 
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        /// <summary>The fragment added with that tag (the latest, if several), or null.</summary>
+        public Fragment FindFragmentByTag(string tag) => _fragments.LastOrDefault(f => f.Tag == tag);
+
+        /// <summary>Takes out the fragments shown in that view, then shows this one there.</summary>
+        internal void Replace(int containerViewId, Fragment fragment, string tag)
+        {
+            foreach (var old in _fragments.Where(f => f.ContainerId == containerViewId && f != fragment).ToArray())
+            {
+                _fragments.Remove(old);
+                Move(old, Fragment.Initializing);
+            }
+            fragment.Tag = tag;
+            fragment.ContainerId = containerViewId;
+            if (!_fragments.Contains(fragment))
+            {
+                _fragments.Add(fragment);
+                Move(fragment, _state);
+            }
+        }
+
         internal void Add(Fragment fragment)
         {
             Looper.MainLooper.Post(() =>
@@ -281,6 +318,35 @@ namespace AndroidX.Fragment.App
                 fragment.StepUp(this);
             while (fragment.State > state)
                 fragment.StepDown();
+        }
+    }
+
+    /// <summary>Changes to the fragments shown, made together from the main loop once committed.</summary>
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        private readonly FragmentManager _manager;
+        private readonly List<Action> _operations = new List<Action>();
+
+        internal FragmentTransaction(FragmentManager manager)
+        {
+            _manager = manager;
+        }
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+        {
+            _operations.Add(() => _manager.Replace(containerViewId, fragment, tag));
+            return this;
+        }
+
+        public int Commit()
+        {
+            var operations = _operations.ToArray();
+            Looper.MainLooper.Post(() =>
+            {
+                foreach (var operation in operations)
+                    operation();
+            }, 0);
+            return 0;
         }
     }
 

@@ -36,6 +36,11 @@ namespace Google.Android.Material.Tabs
             TabTextColors = (normalColor, selectedColor);
         }
 
+        /// <summary>The pager whose pages the tabs name and select.</summary>
+        internal AndroidX.ViewPager.Widget.ViewPager ViewPager { get; private set; }
+
+        public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager) => ViewPager = viewPager;
+
         public void SetSelectedTabIndicatorColor(int color)
         {
             SelectedTabIndicatorColor = color;

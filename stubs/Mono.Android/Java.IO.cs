@@ -20,6 +20,8 @@ namespace Java.IO
     /// <summary>A path on the file system, as java.io.File.</summary>
     public class File : Java.Lang.Object
     {
+        public static readonly string Separator = "/";
+
         public File(string path)
         {
             Path = path;

@@ -70,6 +70,9 @@ namespace Java.Lang
 
         public string SimpleName => _type.Name;
 
+        /// <summary>The class's full name (its C# namespace and name).</summary>
+        public string Name => _type.FullName;
+
         public static Class FromType(System.Type type) => new Class(type);
 
         internal System.Type Type => _type;
@@ -151,6 +154,8 @@ namespace Java.Lang
         internal static Thread Of(System.Threading.Thread thread) => new Thread(thread);
 
         public static Thread CurrentThread() => new Thread(System.Threading.Thread.CurrentThread);
+
+        public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
 
         public override bool Equals(object obj) => obj is Thread other && other._thread == _thread;
 

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Provider;
 using Android.Widget;
-using PritaRen.Core.Common;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Adapters;
 using PritaRen.UI.Common;

@@ -199,16 +199,16 @@ namespace PritaRen.UI.Fragments
                 // Handle UI Stuff
                 if (ScrollInitialized)
                 {
-                    if (e.Trimmer == Core.Models.Trimmer.ScollUp)
+                    if (e.Trimmer == Core.Models.Trimmer.OTF_OTF04_BUTTON)
                     {
                         Android.App.Application.SynchronizationContext!.Post((o) =>
                         {
-                            // ScollUp moves by +50 and ScrollDown by -50 pixels, so trim up
-                            // scrolls the content down.
+                            // The fourth button moves by +50 and the third by -50 pixels, as on
+                            // the dashboard pages.
                             Scroll(0, 50);
                         }, null);
                     }
-                    else if (e.Trimmer == Core.Models.Trimmer.ScrollDown)
+                    else if (e.Trimmer == Core.Models.Trimmer.OTF_OTF03_BUTTON)
                     {
                         Android.App.Application.SynchronizationContext!.Post((o) =>
                         {
@@ -223,7 +223,7 @@ namespace PritaRen.UI.Fragments
                 {
                     var launch = vehicle.LaunchSettings;
                     // Test for jump active, then test for the start OTF button and confirm the button matches
-                    if (launch.JumpActive && launch.StartOtfButton != Core.Models.Trimmer.Unknown && launch.StartOtfButton == e.Trimmer)
+                    if (launch.JumpActive && launch.StartOtfButton != Core.Models.Trimmer.None && launch.StartOtfButton == e.Trimmer)
                     {
                         this.ShowDashboardPage(DashboardPage.GForceMeter);
                     }

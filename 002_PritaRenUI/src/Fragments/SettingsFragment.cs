@@ -27,6 +27,7 @@ using PritaRen.UI.Dialogs;
 using PritaRen.UI.Views;
 
 using Uri = Android.Net.Uri;
+using Result = PritaRen.UI.Dialogs.DialogResult;
 
 
 namespace PritaRen.UI.Fragments

@@ -1,6 +1,7 @@
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Views;
+using Application = Android.App.Application;
 using Android.Widget;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.ViewModels;

@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using PritaRen.Core.Managers;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Common;
 using PritaRen.UI.Dialogs;
