@@ -1,7 +1,8 @@
 namespace PritaRen.Core.Models
 {
     /// <summary>
-    /// How an alert is given; the values are the positions of the alert type lists.
+    /// How an alert is given; the values are the positions of the alert type lists. The names
+    /// after Voice are the same values as the setup screens name them.
     /// </summary>
     public enum AlertNotificationType
     {
@@ -10,6 +11,10 @@ namespace PritaRen.Core.Models
         Buzz = 2,
         ToneBuzz = 3,
         Voice = 4,
+        Vibrate = Buzz,
+        Both = ToneBuzz,
+        Speech = Voice,
+        Message = Voice,
     }
 
     /// <summary>

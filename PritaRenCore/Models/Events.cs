@@ -17,6 +17,10 @@ namespace PritaRen.Core.Models
         /// A switch was moved to another position.
         /// </summary>
         Toggle,
+        /// <summary>
+        /// The trims were read from the CP again.
+        /// </summary>
+        Initialized,
     }
 
     /// <summary>

@@ -165,5 +165,59 @@ namespace PritaRen.Core.Models
         /// The dashboard's telemetry gauge panels, in the order they are shown.
         /// </summary>
         public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();
+
+        /// <summary>
+        /// What drives the model; only a piston engine has the idle-up and its alert.
+        /// </summary>
+        public PowerSystem Power { get; set; } = PowerSystem.Electric;
+
+        public IdleUpAlertSettings IdleUpAlertSettings { get; set; } = new IdleUpAlertSettings();
+
+        /// <summary>
+        /// The model uses the stability control (AVC); its settings are each drive mode's
+        /// AvcSettings.
+        /// </summary>
+        public bool AvcActive { get; set; }
+
+        public LightbarSettings LightbarSettings { get; set; } = new LightbarSettings();
+
+        /// <summary>
+        /// The aux channels' travel, subtrim and direction, in the order they were first edited.
+        /// </summary>
+        public List<Channel> AuxChannels { get; set; } = new List<Channel>();
+
+        /// <summary>
+        /// The channel of that aux channel (1 is the first, servo number 2), added when the model
+        /// has none yet.
+        /// </summary>
+        public Channel GetOrAddAuxChannel(int auxChannelNumber)
+        {
+            var channel = AuxChannels.FirstOrDefault(c => c.AuxChannelNumber == auxChannelNumber);
+            if (channel == null)
+            {
+                channel = new Channel { AuxChannelNumber = auxChannelNumber, ServoNumber = auxChannelNumber + 1 };
+                AuxChannels.Add(channel);
+            }
+            return channel;
+        }
+
+        /// <summary>
+        /// The settings of that aux channel in the current drive mode; each drive mode that has
+        /// none yet gets them, with the input control and behaviour the other drive modes use.
+        /// </summary>
+        public AuxSettings GetOrAddAuxChannelSettings(int auxChannelNumber)
+        {
+            var existing = DriveModes.SelectMany(d => d.AuxFeatures).FirstOrDefault(a => a.AuxChannelNumber == auxChannelNumber);
+            foreach (var driveMode in DriveModes.Where(d => !d.AuxFeatures.Any(a => a.AuxChannelNumber == auxChannelNumber)))
+            {
+                driveMode.AuxFeatures.Add(new AuxSettings
+                {
+                    AuxChannelNumber = auxChannelNumber,
+                    InputOtfButton = existing?.InputOtfButton ?? Trimmer.None,
+                    TrimmerType = existing?.TrimmerType ?? TrimmerBehavior.TRIMMER_POSITION,
+                });
+            }
+            return GetAuxChannelSettings(auxChannelNumber);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PritaRen.Core.Utilities;
 
 namespace PritaRen.Core.Models
 {
@@ -26,6 +27,11 @@ namespace PritaRen.Core.Models
         public List<AuxSettings> AuxFeatures { get; set; } = new List<AuxSettings>();
 
         public SteeringSettings Steering { get; set; } = new SteeringSettings();
+
+        /// <summary>
+        /// The stability control's gains and priority in this drive mode.
+        /// </summary>
+        public AvcSettings AvcSettings { get; set; } = new AvcSettings();
     }
 
     /// <summary>
@@ -41,15 +47,38 @@ namespace PritaRen.Core.Models
 
     /// <summary>
     /// One aux channel's function: the name and abbreviation the user gave it (empty for the
-    /// channel's default) and the control that drives it.
+    /// channel's default), the control that drives it and how, and its servo speed. Raises
+    /// PropertyChanged when a value changes.
     /// </summary>
-    public class AuxSettings
+    public class AuxSettings : PropertyChangedRepeater
     {
-        public string Name { get; set; }
+        private string _name;
+        private string _abbr;
+        private Trimmer _inputOtfButton = Trimmer.None;
+        private TrimmerBehavior _trimmerType = TrimmerBehavior.TRIMMER_POSITION;
+        private TrimmerMomentaryOption _trimmerMomentaryOption = TrimmerMomentaryOption.Off;
+        private AuxBehavior _auxType = AuxBehavior.Button;
+        private int _trimSteps = 10;
+        private int _servoSpeed;
+        private Trimmer _speedOtfButton = Trimmer.None;
 
-        public string Abbr { get; set; }
+        public string Name
+        {
+            get => _name;
+            set => SetProperty(ref _name, value);
+        }
 
-        public Trimmer InputOtfButton { get; set; } = Trimmer.None;
+        public string Abbr
+        {
+            get => _abbr;
+            set => SetProperty(ref _abbr, value);
+        }
+
+        public Trimmer InputOtfButton
+        {
+            get => _inputOtfButton;
+            set => SetProperty(ref _inputOtfButton, value);
+        }
 
         /// <summary>
         /// The aux channel (1 is the first) these settings are for.
@@ -59,20 +88,76 @@ namespace PritaRen.Core.Models
         /// <summary>
         /// How the channel follows its control.
         /// </summary>
-        public TrimmerBehavior TrimmerType { get; set; } = TrimmerBehavior.TRIMMER_POSITION;
+        public TrimmerBehavior TrimmerType
+        {
+            get => _trimmerType;
+            set => SetProperty(ref _trimmerType, value);
+        }
+
+        /// <summary>
+        /// Whether a trimmer driving the channel springs back (one way or both) when let go.
+        /// </summary>
+        public TrimmerMomentaryOption TrimmerMomentaryOption
+        {
+            get => _trimmerMomentaryOption;
+            set => SetProperty(ref _trimmerMomentaryOption, value);
+        }
+
+        /// <summary>
+        /// How the channel follows its input as a function.
+        /// </summary>
+        public AuxBehavior AuxType
+        {
+            get => _auxType;
+            set => SetProperty(ref _auxType, value);
+        }
+
+        /// <summary>
+        /// Steps from end to end when the control steps the channel (TrimStepping).
+        /// </summary>
+        public int TrimSteps
+        {
+            get => _trimSteps;
+            set => SetProperty(ref _trimSteps, value);
+        }
+
+        /// <summary>
+        /// Servo speed in percent; 0 moves the servo at full speed.
+        /// </summary>
+        public int ServoSpeed
+        {
+            get => _servoSpeed;
+            set => SetProperty(ref _servoSpeed, value);
+        }
+
+        /// <summary>
+        /// The control that sets the servo speed on the fly.
+        /// </summary>
+        public Trimmer SpeedOtfButton
+        {
+            get => _speedOtfButton;
+            set => SetProperty(ref _speedOtfButton, value);
+        }
     }
 
     /// <summary>
-    /// A run timer of a model: how it counts, for how long, and the control that starts and
-    /// pauses it.
+    /// A run timer of a model: how it counts, for how long, the control that starts and pauses
+    /// it, and the alert it gives.
     /// </summary>
-    public class TimerSettings
+    public class TimerSettings : IAlertSettings
     {
         public TimerType Type { get; set; } = TimerType.Descending;
 
         public TimeSpan Duration { get; set; } = TimeSpan.FromMinutes(5);
 
         public Trimmer OtfButton { get; set; } = Trimmer.None;
+
+        /// <summary>
+        /// The timer gives its alert.
+        /// </summary>
+        public bool Enabled { get; set; } = true;
+
+        public AlertNotificationType Notification { get; set; } = AlertNotificationType.Voice;
     }
 
     /// <summary>
@@ -112,7 +197,7 @@ namespace PritaRen.Core.Models
     /// <summary>
     /// The alarm given when the transmitter's own battery runs low.
     /// </summary>
-    public class TxBattAlarmInfo
+    public class TxBatteryAlarmInfo
     {
         public bool Enabled { get; set; } = true;
 

@@ -246,13 +246,15 @@ namespace PritaRen.Core.Models
         }
 
         /// <summary>
-        /// Reads the throttle and steering trims from the CP.
+        /// Reads the throttle and steering trims from the CP, then raises TrimChanged as
+        /// Initialized.
         /// </summary>
         public void GetTrimOutputValues(ICPService cp)
         {
             TrimValuesUpdateNeeded = false;
             SetTrim(Trimmer.Ch1_Trim_Up, cp.GetTrimPercent(Trimmer.Ch1_Trim_Up));
             SetTrim(Trimmer.Ch2_Trim_Up, cp.GetTrimPercent(Trimmer.Ch2_Trim_Up));
+            TrimChanged?.Invoke(this, new ClickEventArgs(Trimmer.None, ClickType.Initialized));
         }
 
         public void SetTelemetryActivity(bool isActive)

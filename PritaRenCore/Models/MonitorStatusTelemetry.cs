@@ -19,7 +19,7 @@ namespace PritaRen.Core.Models
         private TelemetryAmpsData _ampsData;
         private TelemetryEscData _escData;
         private TelemetryQosData _qosData;
-        private TelemetryTextGenData _textGenData;
+        private TelemetryTextGenData _textGenData = new TelemetryTextGenData();
         private GPSPacket _gpsData;
 
         public TelemetryRpmData RpmData
@@ -108,14 +108,25 @@ namespace PritaRen.Core.Models
             QosData = data;
         }
 
+        /// <summary>
+        /// Keeps the lines the text generator sent before, adds the packet's line and raises
+        /// TetxtGenPropertyChanged.
+        /// </summary>
         public void HandleTelemetryTextGenEvent(TelemetryTextGenData data)
         {
+            data.UpdateLines(_textGenData);
             TextGenData = data;
+            TetxtGenPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TextGenData)));
         }
 
         public void HandleTelemetryGpsEvent(GPSPacket packet, long elapsedMs)
         {
             GpsData = packet;
         }
+
+        /// <summary>
+        /// A text generator line came in; TextGenData holds the lines.
+        /// </summary>
+        public event PropertyChangedEventHandler TetxtGenPropertyChanged;
     }
 }

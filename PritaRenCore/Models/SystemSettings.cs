@@ -59,7 +59,7 @@ namespace PritaRen.Core.Models
             set => SetProperty(ref _unitsMode, value);
         }
 
-        public TxBattAlarmInfo TxBattAlarmInfo { get; set; } = new TxBattAlarmInfo();
+        public TxBatteryAlarmInfo TxBattAlarmInfo { get; set; } = new TxBatteryAlarmInfo();
 
         /// <summary>
         /// The driver's name as the screens show it; the default name until one is given.

@@ -98,5 +98,21 @@ namespace PritaRen.Core.Services
         {
             _alerts?.TimerCompleted((ITimer)sender);
         }
+
+        /// <summary>
+        /// Starts the total time since start from zero again.
+        /// </summary>
+        public void ResetTotalDriveTime()
+        {
+            _timers.ResetTimer(TOTAL_ID);
+        }
+
+        /// <summary>
+        /// Starts the time on the current model from zero again.
+        /// </summary>
+        public void ResetModelDriveTime()
+        {
+            _timers.ResetTimer(MODEL_ID);
+        }
     }
 }

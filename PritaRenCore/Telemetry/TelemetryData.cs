@@ -1,5 +1,6 @@
 using System;
 using System.Buffers.Binary;
+using System.Text;
 
 namespace PritaRen.Core.Telemetry
 {
@@ -116,10 +117,42 @@ namespace PritaRen.Core.Telemetry
     /// One line of text a device sends: packet holds the 14 data bytes, the line number first,
     /// then up to 13 ASCII characters padded with NULs.
     /// </summary>
+    /// <summary>
+    /// A text generator's screen: each packet carries one line, its number in packet[0] and its
+    /// text (ASCII, NUL-padded) after it. Line 0 is the title.
+    /// </summary>
     public class TelemetryTextGenData
     {
+        public const int LineCount = 13;
+
+        private readonly string[] _lines = new string[LineCount];
+
         public int DeviceType { get; set; }
         public int DeviceAddress { get; set; }
         public byte[] packet { get; set; }
+
+        /// <summary>
+        /// The text of that line; empty until the device has sent it.
+        /// </summary>
+        public string Line(int index)
+        {
+            return index >= 0 && index < LineCount ? _lines[index] ?? string.Empty : string.Empty;
+        }
+
+        /// <summary>
+        /// Takes the lines the same device sent before (in previous), then the line this packet
+        /// carries.
+        /// </summary>
+        public void UpdateLines(TelemetryTextGenData previous)
+        {
+            if (previous != null && previous.DeviceType == DeviceType && previous.DeviceAddress == DeviceAddress)
+            {
+                Array.Copy(previous._lines, _lines, LineCount);
+            }
+            if (packet != null && packet.Length > 0 && packet[0] < LineCount)
+            {
+                _lines[packet[0]] = Encoding.ASCII.GetString(packet, 1, packet.Length - 1).TrimEnd('\0', ' ');
+            }
+        }
     }
 }

@@ -59,6 +59,32 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class SetupAuxViewModel : ChannelGroupViewModel
     {
+        private readonly SystemSettings _settings = Globals.IoC.Resolve<SystemSettings>();
+
         public int ChannelIndex { get; set; }
+
+        /// <summary>
+        /// The aux channel being edited (1 is the first), from the screen's SetupAuxViewModelArgs.
+        /// </summary>
+        public int AuxChannelNum { get; set; }
+
+        public Model CurrentModel => _settings.CurrentModel;
+
+        /// <summary>
+        /// The aux channel's function settings in the current drive mode.
+        /// </summary>
+        public AuxSettings Values { get; private set; }
+
+        /// <summary>
+        /// Takes the aux channel from the arguments: the channel group holds its channel, and
+        /// Values its settings.
+        /// </summary>
+        public override void InitFromBundle(string json)
+        {
+            base.InitFromBundle(json);
+            Channels = new List<Channel> { CurrentModel.GetOrAddAuxChannel(AuxChannelNum) };
+            ChannelIndex = 0;
+            Values = CurrentModel.GetOrAddAuxChannelSettings(AuxChannelNum);
+        }
     }
 }

@@ -622,6 +622,19 @@ namespace Android.Views
 
         public event EventHandler<LongClickEventArgs> LongClick;
 
+        /// <summary>Raised when the view gains or loses focus; nothing moves the focus here.</summary>
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
+
+        public class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool hasFocus)
+            {
+                HasFocus = hasFocus;
+            }
+
+            public bool HasFocus { get; }
+        }
+
         public class LongClickEventArgs : EventArgs
         {
             public LongClickEventArgs(bool handled)

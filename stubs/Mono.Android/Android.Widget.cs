@@ -147,10 +147,29 @@ namespace Android.Widget
             _editorActionListener = listener;
         }
 
-        /// <summary>The keyboard's action key was pressed: the listener hears of it.</summary>
+        /// <summary>The keyboard's action key was pressed: the listener, then the EditorAction handlers hear of it.</summary>
         public virtual void OnEditorAction(Android.Views.InputMethods.ImeAction actionCode)
         {
             _editorActionListener?.OnEditorAction(this, actionCode, null);
+            EditorAction?.Invoke(this, new EditorActionEventArgs(true, this, actionCode, null));
+        }
+
+        public event EventHandler<EditorActionEventArgs> EditorAction;
+
+        public class EditorActionEventArgs : EventArgs
+        {
+            public EditorActionEventArgs(bool handled, TextView v, Android.Views.InputMethods.ImeAction actionId, KeyEvent e)
+            {
+                Handled = handled;
+                ActionId = actionId;
+                Event = e;
+            }
+
+            public Android.Views.InputMethods.ImeAction ActionId { get; }
+
+            public KeyEvent Event { get; }
+
+            public bool Handled { get; set; }
         }
     }
 
@@ -192,6 +211,11 @@ namespace Android.Widget
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Background ??= new Drawable(0, -1, -1);
+        }
+
+        /// <summary>A button of that style; styles are not applied here.</summary>
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
+        {
         }
     }
 

@@ -19,6 +19,7 @@ namespace PritaRen.UI.Common
         private readonly List<int> _features = new List<int>();
         private readonly List<AuxSettings> _auxFeatures;
         private readonly bool _alwaysUseDefault;
+        private readonly Model _model;
 
         /// <param name="excludeNoneMonitors">Leave out the aux channels that no control drives.</param>
         /// <param name="alwaysUseDefault">Name the aux channels by their default names.</param>
@@ -32,6 +33,7 @@ namespace PritaRen.UI.Common
             _abbrs = resources.GetStringArray(Resource.Array.RxChannelAbbrs);
             _auxFeatures = model.CurrentDriveMode?.AuxFeatures ?? new List<AuxSettings>();
             _alwaysUseDefault = alwaysUseDefault;
+            _model = model;
             for (int index = 0; index < _abbrs.Length; index++)
             {
                 if (!excludeNoneMonitors || index < FirstAuxIndex || Aux(index)?.InputOtfButton is Trimmer control && control != Trimmer.None)
@@ -79,6 +81,25 @@ namespace PritaRen.UI.Common
         public string GetDescription(int index)
         {
             return GetLongName(index);
+        }
+
+        /// <summary>
+        /// The feature is an aux channel that a mixing function of the model takes (independent
+        /// brake, dual front motor, rear steering servo, dual steering servo), so it is not set up
+        /// as an aux channel.
+        /// </summary>
+        public bool IsFeatureCustom(int index)
+        {
+            if (index >= Count)
+            {
+                return false;
+            }
+            int aux = _features[index] - FirstAuxIndex + 1;
+            return aux >= 1
+                && ((_model.IndependentBrake && _model.IndependentBrakeAuxChannel == aux)
+                    || (_model.DualElecMotors && _model.DualFrontMotorAuxChannel == aux)
+                    || (_model.ElecAws && _model.ElecAwsRearServoAuxChannel == aux)
+                    || (_model.GasDualServoSteering && _model.GasDualSteeringServoAuxChannel == aux));
         }
 
         private AuxSettings Aux(int channel)

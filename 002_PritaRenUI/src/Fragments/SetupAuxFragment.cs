@@ -9,15 +9,13 @@ using Android.Widget;
 using PritaRen.UI.Views;
 using PritaRen.UI.Activities;
 using PritaRen.UI.Common;
-using PritaRen.Core.PropertyCommands;
 using Utils = PritaRen.UI.Common.Utils;
 using PritaRen.Core;
 using PritaRen.Core.Models;
-using PritaRen.Core.Interfaces;
-using PritaRen.UI.Common.Exceptions;
 using PritaRen.Core.ViewModels;
 using ViewUtils = PritaRen.UI.Common.Utils;
 using PritaRen.Core.Services;
+using PritaRen.Core.Extensions;
 
 namespace PritaRen.UI.Fragments
 {

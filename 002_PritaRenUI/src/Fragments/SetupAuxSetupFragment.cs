@@ -6,8 +6,6 @@ using Android.Widget;
 using PritaRen.UI.Common;
 using PritaRen.UI.Activities;
 using PritaRen.Core.ViewModels;
-using PritaRen.UI.Common.Diagnostics;
-using PritaRen.UI.Common.Exceptions;
 using PritaRen.Core.Models;
 using Newtonsoft.Json;
 

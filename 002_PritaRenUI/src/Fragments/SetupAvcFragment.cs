@@ -9,7 +9,6 @@ using PritaRen.UI.Activities;
 using PritaRen.UI.Common;
 using Common = PritaRen.UI.Common;
 using PritaRen.Core.ViewModels;
-using PritaRen.UI.Common.Exceptions;
 using PritaRen.Core.Models;
 
 namespace PritaRen.UI.Fragments

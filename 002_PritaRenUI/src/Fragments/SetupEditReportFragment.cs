@@ -13,6 +13,7 @@ using PritaRen.Core.ViewModels;
 using PritaRen.UI.Dialogs;
 using PritaRen.UI.Views;
 using PritaRen.Core.Services;
+using PritaRen.Core.Extensions;
 
 namespace PritaRen.UI.Fragments
 {
@@ -186,11 +187,11 @@ namespace PritaRen.UI.Fragments
             bool isTrimmer = TrimmerHelper.IsTrimmer(_inputOtfButton.SelectedTrimmer);
             _reportText1Layout.Visibility = isTrimmer ? ViewStates.Visible : ViewStates.Gone;
 
-            // Spinner position 3 is the notification type that shows a text field; position equals
-            // the AlertNotificationType value because the spinner is filled from the matching
-            // array in enum order.
-            _reportText0.Visibility = _reportSpinner0.SelectedItemPosition == 3 ? ViewStates.Visible : ViewStates.Gone;
-            _reportText1.Visibility = _reportSpinner1.SelectedItemPosition == 3 ? ViewStates.Visible : ViewStates.Gone;
+            // Voice is the notification type that shows a text field; position equals the
+            // AlertNotificationType value because the spinner is filled from the matching array in
+            // enum order.
+            _reportText0.Visibility = _reportSpinner0.SelectedItemPosition == (int)AlertNotificationType.Voice ? ViewStates.Visible : ViewStates.Gone;
+            _reportText1.Visibility = _reportSpinner1.SelectedItemPosition == (int)AlertNotificationType.Voice ? ViewStates.Visible : ViewStates.Gone;
         }
     }
 }
