@@ -146,6 +146,30 @@ namespace PritaRen.Core
             IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
             IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
             IoC.Register<FwdPgmEditActivityViewModel, FwdPgmEditActivityViewModel>(() => new FwdPgmEditActivityViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SplashScreenViewModel, SplashScreenViewModel>(() => new SplashScreenViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<MainViewModel, MainViewModel>(() => new MainViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<ModelSetupViewModel, ModelSetupViewModel>(() => new ModelSetupViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<DashboardHomeViewModel, DashboardHomeViewModel>(() => new DashboardHomeViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<DashboardMonitorViewModel, DashboardMonitorViewModel>(() => new DashboardMonitorViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<DashboardSetupViewModel, DashboardSetupViewModel>(() => new DashboardSetupViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<ModelManagmentViewModel, ModelManagmentViewModel>(() => new ModelManagmentViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<ModelPropertiesViewModel, ModelPropertiesViewModel>(() => new ModelPropertiesViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SettingsViewModel, SettingsViewModel>(() => new SettingsViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<OverlayPermissionsViewModel, OverlayPermissionsViewModel>(() => new OverlayPermissionsViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<OverlayPageOneViewModel, OverlayPageOneViewModel>(() => new OverlayPageOneViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<OverlayPageTwoViewModel, OverlayPageTwoViewModel>(() => new OverlayPageTwoViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<OverlayPageThreeViewModel, OverlayPageThreeViewModel>(() => new OverlayPageThreeViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<DashboardViewModel, DashboardViewModel>(() => new DashboardViewModel(), LifecycleScope.Singleton, true);
+            IoC.Register<SetupAlertsViewModel, SetupAlertsViewModel>(() => new SetupAlertsViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupAudioEventsViewModel, SetupAudioEventsViewModel>(() => new SetupAudioEventsViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupEditReportViewModel, SetupEditReportViewModel>(() => new SetupEditReportViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupEditWarningViewModel, SetupEditWarningViewModel>(() => new SetupEditWarningViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupAuxViewModel, SetupAuxViewModel>(() => new SetupAuxViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupAuxSetupViewModel, SetupAuxSetupViewModel>(() => new SetupAuxSetupViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupAvcViewModel, SetupAvcViewModel>(() => new SetupAvcViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupLightsViewModel, SetupLightsViewModel>(() => new SetupLightsViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupTimersViewModel, SetupTimersViewModel>(() => new SetupTimersViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupTextGenViewModel, SetupTextGenViewModel>(() => new SetupTextGenViewModel(), LifecycleScope.Transient, true);
         }
     }
 }
