@@ -119,6 +119,11 @@ namespace PritaRen.Core
         public static double SystemVolume { get; set; } = 1.0;
 
         /// <summary>
+        /// The telemetry priority monitor, made once when the app starts.
+        /// </summary>
+        public static Services.PriorityMonitor PriorityMon { get; set; }
+
+        /// <summary>
         /// Raised for each lifecycle step a screen reports, with the screen as sender.
         /// </summary>
         public static event EventHandler<AppStateEventArgs> AppStateChanged;

@@ -165,5 +165,23 @@ namespace PritaRen.Core.Models
         /// The dashboard's telemetry gauge panels, in the order they are shown.
         /// </summary>
         public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();
+
+        /// <summary>
+        /// Millimetres the vehicle travels for one turn of the motor; turns RPM into speed.
+        /// </summary>
+        public float RollOut { get; set; }
+
+        public TemperatureTelemetrySettings TemperatureTelemetrySettings { get; set; } = new TemperatureTelemetrySettings();
+
+        public VoltageTelemetrySettings RxVoltageTelemetrySettings { get; set; } = new VoltageTelemetrySettings();
+
+        public VoltageTelemetrySettings FlightPackVoltageTelemetrySettings { get; set; } = new VoltageTelemetrySettings { MaxValue = 30 };
+
+        public TelemetryGPSSettings GPSTelemetrySettings { get; set; } = new TelemetryGPSSettings();
+
+        /// <summary>
+        /// Count the telemetry frames of each sensor and show the priority monitor page.
+        /// </summary>
+        public bool PriorityMonitorEnabled { get; set; }
     }
 }

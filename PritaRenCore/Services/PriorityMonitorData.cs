@@ -23,5 +23,22 @@ namespace PritaRen.Core.Services
         public int Percent { get; set; }
 
         public AveragedValue TimeDelta { get; set; } = new AveragedValue();
+
+        /// <summary>
+        /// Frames of this sensor counted since the monitor was reset.
+        /// </summary>
+        public int Count { get; set; }
+
+        public PriorityMonitorData Copy()
+        {
+            return new PriorityMonitorData
+            {
+                Sensor = Sensor,
+                Device = Device,
+                Percent = Percent,
+                TimeDelta = new AveragedValue { Value = TimeDelta.Value, AverageValue = TimeDelta.AverageValue },
+                Count = Count,
+            };
+        }
     }
 }

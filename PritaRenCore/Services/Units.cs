@@ -54,5 +54,8 @@ namespace PritaRen.Core.Services
         PERCENTAGE = UnitPercent,
         Percent = UnitPercent,
         GPS = UnitDegree,
+        Degree = UnitDegree,
+        Distance = UnitFeet,
+        Speed = UnitMPH,
     }
 }

@@ -19,8 +19,8 @@ namespace PritaRen.Core.Telemetry
     }
 
     /// <summary>
-    /// One smart battery packet: either the realtime readings or six of the cell voltages,
-    /// as SensorType says. Values a packet does not carry keep their defaults.
+    /// One smart battery packet: the realtime readings, six of the cell voltages or the pack's
+    /// identity, as SensorType says. Values a packet does not carry keep their defaults.
     /// </summary>
     public class SmartBatteryPacket : TelemetryPacket
     {
@@ -64,6 +64,16 @@ namespace PritaRen.Core.Telemetry
         /// Volts of six cells in a row; NaN where the pack has no such cell.
         /// </summary>
         public double[] CellVoltages { get; init; }
+
+        /// <summary>
+        /// Charge cycles of the pack (identity packet).
+        /// </summary>
+        public int Cycles { get; init; }
+
+        /// <summary>
+        /// The pack's rated capacity in mAh (identity packet).
+        /// </summary>
+        public int RatedCapacity { get; init; }
     }
 
     /// <summary>

@@ -37,5 +37,27 @@ namespace PritaRen.Core.Services
         {
             return feet * MetresPerFoot;
         }
+
+        /// <summary>
+        /// The motor's turns per minute from the electrical RPM an ESC reports: the field turns
+        /// once per pole pair. Poles of 0 or less leave the RPM as it is.
+        /// </summary>
+        public static double CalcEscMecanicalRpm(double electricalRpm, double poles)
+        {
+            return poles > 0 ? electricalRpm * 2 / poles : electricalRpm;
+        }
+
+        /// <summary>
+        /// Speed in km/h of a motor turning at rpm with the roll-out in millimetres per turn.
+        /// </summary>
+        public static float guit_rpm2kph(float rpm, float rollOutMm)
+        {
+            return rpm * rollOutMm * 60 / 1000000f;
+        }
+
+        public static float guim_makeMPH(float kph)
+        {
+            return (float)KmToMiles(kph);
+        }
     }
 }

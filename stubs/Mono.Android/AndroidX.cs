@@ -64,6 +64,9 @@ namespace AndroidX.Fragment.App
         /// <summary>The manager the fragment was added to.</summary>
         public FragmentManager FragmentManager { get; internal set; }
 
+        /// <summary>Whether the fragment's menu shows: true unless a pager set it off for a page not in front.</summary>
+        public bool IsMenuVisible { get; internal set; } = true;
+
         /// <summary>Starts the activity; its result comes back to this fragment's OnActivityResult.</summary>
         public void StartActivityForResult(Intent intent, int requestCode)
         {

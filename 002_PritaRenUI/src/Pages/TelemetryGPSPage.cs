@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core;
-using PritaRen.Core.Helpers;
 using System.ComponentModel;
 using PritaRen.Core.ViewModels;
 

@@ -11,6 +11,7 @@ namespace PritaRen.Core.Telemetry.RawPackets
     /// temperature in 0.1 degrees (signed), 6-9 the discharge current in mA, 10-11 the remaining
     /// capacity in mAh.
     /// Cells: bytes 4-15 six cell voltages in mV, 0xFFFF where the pack has no such cell.
+    /// Identity: bytes 4-5 the charge cycles, 6-7 the rated capacity in mAh.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     public class RawSmartBatteryPacket : RawTelemetryPacket
@@ -48,6 +49,13 @@ namespace PritaRen.Core.Telemetry.RawPackets
                     {
                         FirstCell = (SensorType - SmartBatterySensorType.Cells1To6) * CellsPerPacket,
                         CellVoltages = cells,
+                    };
+
+                case SmartBatterySensorType.Identity:
+                    return new SmartBatteryPacket(BatteryIndex, SensorType)
+                    {
+                        Cycles = Word(4),
+                        RatedCapacity = Word(6),
                     };
 
                 default:
