@@ -125,6 +125,11 @@ namespace PritaRen.Core
         public static double SystemVolume { get; set; } = 1.0;
 
         /// <summary>
+        /// The telemetry priority monitor, made once when the app starts.
+        /// </summary>
+        public static Services.PriorityMonitor PriorityMon { get; set; }
+
+        /// <summary>
         /// Raised for each lifecycle step a screen reports, with the screen as sender.
         /// </summary>
         public static event EventHandler<AppStateEventArgs> AppStateChanged;
@@ -146,6 +151,12 @@ namespace PritaRen.Core
             IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
             IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
             IoC.Register<FwdPgmEditActivityViewModel, FwdPgmEditActivityViewModel>(() => new FwdPgmEditActivityViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<DashboardTelemetryViewModel, DashboardTelemetryViewModel>(() => new DashboardTelemetryViewModel(), LifecycleScope.Singleton, true);
+            IoC.Register<TelemetryGPSViewModel, TelemetryGPSViewModel>(() => new TelemetryGPSViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<TelemetryGaugePanelViewModel, TelemetryGaugePanelViewModel>(() => new TelemetryGaugePanelViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<TelemetryPriorityMonitorPageViewModel, TelemetryPriorityMonitorPageViewModel>(() => new TelemetryPriorityMonitorPageViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<TelemetrySmartBattViewModel, TelemetrySmartBattViewModel>(() => new TelemetrySmartBattViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<TelemetrySmartEscViewModel, TelemetrySmartEscViewModel>(() => new TelemetrySmartEscViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SplashScreenViewModel, SplashScreenViewModel>(() => new SplashScreenViewModel(), LifecycleScope.Transient, true);
             IoC.Register<MainViewModel, MainViewModel>(() => new MainViewModel(), LifecycleScope.Transient, true);
             IoC.Register<ModelSetupViewModel, ModelSetupViewModel>(() => new ModelSetupViewModel(), LifecycleScope.Transient, true);

@@ -219,5 +219,23 @@ namespace PritaRen.Core.Models
             }
             return GetAuxChannelSettings(auxChannelNumber);
         }
+
+        /// <summary>
+        /// Millimetres the vehicle travels for one turn of the motor; turns RPM into speed.
+        /// </summary>
+        public float RollOut { get; set; }
+
+        public TemperatureTelemetrySettings TemperatureTelemetrySettings { get; set; } = new TemperatureTelemetrySettings();
+
+        public VoltageTelemetrySettings RxVoltageTelemetrySettings { get; set; } = new VoltageTelemetrySettings();
+
+        public VoltageTelemetrySettings FlightPackVoltageTelemetrySettings { get; set; } = new VoltageTelemetrySettings { MaxValue = 30 };
+
+        public TelemetryGPSSettings GPSTelemetrySettings { get; set; } = new TelemetryGPSSettings();
+
+        /// <summary>
+        /// Count the telemetry frames of each sensor and show the priority monitor page.
+        /// </summary>
+        public bool PriorityMonitorEnabled { get; set; }
     }
 }

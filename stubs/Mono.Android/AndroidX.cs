@@ -73,6 +73,9 @@ namespace AndroidX.Fragment.App
 
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
 
+        /// <summary>Whether the fragment's menu shows: true unless a pager set it off for a page not in front.</summary>
+        public bool IsMenuVisible { get; internal set; } = true;
+
         /// <summary>Starts the activity; its result comes back to this fragment's OnActivityResult.</summary>
         public void StartActivityForResult(Intent intent, int requestCode)
         {
