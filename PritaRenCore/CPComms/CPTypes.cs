@@ -104,6 +104,10 @@ namespace PritaRen.Core
         kCPSID_IXVirtualSwitch_3 = 203,
         kCPSID_IXVirtualSwitch_4 = 204,
         kCPSID_IXVirtualSwitch_5 = 205,
+        /// <summary>
+        /// The virtual switch the CP reports the launch sequencer's state on.
+        /// </summary>
+        kCPSID_IXVirtualSwitchLaunch = 210,
     }
 
     public enum EBindState : byte

@@ -10,6 +10,13 @@ namespace PritaRen.Core.Models
         Buzz = 2,
         ToneBuzz = 3,
         Voice = 4,
+
+        Vibrate = Buzz,
+        Both = ToneBuzz,
+        /// <summary>
+        /// The alert's message, spoken.
+        /// </summary>
+        Message = Voice,
     }
 
     /// <summary>

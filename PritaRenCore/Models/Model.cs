@@ -64,7 +64,7 @@ namespace PritaRen.Core.Models
         /// <summary>
         /// Motor poles of the RPM sensor.
         /// </summary>
-        public int PoleCount { get; set; } = 2;
+        public PoleCount PoleCount { get; set; } = PoleCount.SIX;
 
         /// <summary>
         /// Speak the drive mode's name when it changes.
@@ -165,5 +165,70 @@ namespace PritaRen.Core.Models
         /// The dashboard's telemetry gauge panels, in the order they are shown.
         /// </summary>
         public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();
+
+        /// <summary>
+        /// The kind of model the model setup chose; the motorcycle kinds have their own setup.
+        /// </summary>
+        public UiModelType UiModelType { get; set; } = UiModelType.Standard;
+
+        [JsonIgnore]
+        public bool VehicleSupportsMotorcycle =>
+            UiModelType == UiModelType.ProMotoMX || UiModelType == UiModelType.MotorcycleBasic
+            || UiModelType == UiModelType.MotorcycleDSC || UiModelType == UiModelType.Motorcycle4WS;
+
+        /// <summary>
+        /// The frame rate the model binds its receiver with.
+        /// </summary>
+        public EFrameRate FrameRate { get; set; } = EFrameRate.FrameRate11ms;
+
+        /// <summary>
+        /// The control that steps through the drive modes.
+        /// </summary>
+        public Trimmer DriveModeOtfButton { get; set; } = Trimmer.None;
+
+        /// <summary>
+        /// The control that switches ROSS (reverse override of steering) on; one for the model,
+        /// not per drive mode.
+        /// </summary>
+        public Trimmer RossOtfButton { get; set; } = Trimmer.None;
+
+        public LaunchSettings LaunchSettings { get; set; } = new LaunchSettings();
+
+        public List<VirtualSwitch> VirtualSwitches { get; set; } = new List<VirtualSwitch>();
+
+        /// <summary>
+        /// The RPM sensor, and how the roll-out is found: the distance, in millimetres, the model
+        /// travels for one turn the sensor counts.
+        /// </summary>
+        public SensorType SensorType { get; set; } = SensorType.Brushless;
+
+        public RollOutType RollOutType { get; set; } = RollOutType.Magnetic;
+
+        public float RollOut { get; set; } = 25.4f;
+
+        /// <summary>
+        /// Show the priority monitor among the dashboard's telemetry pages.
+        /// </summary>
+        public bool PriorityMonitorEnabled { get; set; }
+
+        public TelemetrySensorSettings TemperatureTelemetrySettings { get; set; } = new TelemetrySensorSettings
+        {
+            MinValue = TemperatureSensorConfiguration.MinVal,
+            MaxValue = (float)TemperatureSensorConfiguration.MaxVal,
+        };
+
+        public TelemetrySensorSettings RxVoltageTelemetrySettings { get; set; } = new TelemetrySensorSettings
+        {
+            MinValue = RxVoltageSensorConfiguration.RXVoltMinVal,
+            MaxValue = RxVoltageSensorConfiguration.RXVoltMaxVal,
+        };
+
+        public TelemetrySensorSettings FlightPackVoltageTelemetrySettings { get; set; } = new TelemetrySensorSettings
+        {
+            MinValue = PackVoltageSensorConfiguration.MinVal,
+            MaxValue = PackVoltageSensorConfiguration.MaxVal,
+        };
+
+        public TelemetryGPSSettings GPSTelemetrySettings { get; set; } = new TelemetryGPSSettings();
     }
 }

@@ -100,13 +100,24 @@ namespace PritaRen.Core.Models
         public bool LogInputs { get; set; }
     }
 
-    public class RpmTelemetrySettings
+    /// <summary>
+    /// A telemetry sensor's range as the dashboard shows it, and whether it is shown.
+    /// </summary>
+    public class TelemetrySensorSettings
     {
         public bool ShowOnDashboard { get; set; } = true;
 
-        public int MinValue { get; set; }
+        public float MinValue { get; set; }
 
-        public int MaxValue { get; set; } = 100000;
+        public float MaxValue { get; set; }
+    }
+
+    public class RpmTelemetrySettings : TelemetrySensorSettings
+    {
+        public RpmTelemetrySettings()
+        {
+            MaxValue = 100000;
+        }
     }
 
     /// <summary>

@@ -11,6 +11,10 @@ namespace PritaRen.Core.Models
     /// </summary>
     public enum SensorType
     {
+        /// <summary>
+        /// The motor's own turns, counted over its poles (the model's pole count).
+        /// </summary>
+        Brushless,
     }
 
     /// <summary>

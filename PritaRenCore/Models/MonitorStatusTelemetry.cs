@@ -117,5 +117,26 @@ namespace PritaRen.Core.Models
         {
             GpsData = packet;
         }
+
+        /// <summary>
+        /// Starts the RPM statistics over: the RPM and ESC readings kept so far are dropped.
+        /// </summary>
+        public void ResetRpmStats()
+        {
+            RpmData = null;
+            EscData = null;
+        }
+
+        /// <summary>
+        /// Starts every sensor's statistics over: all the readings kept so far are dropped.
+        /// </summary>
+        public void ResetAllStats()
+        {
+            ResetRpmStats();
+            AmpsData = null;
+            QosData = null;
+            TextGenData = null;
+            GpsData = null;
+        }
     }
 }

@@ -98,5 +98,16 @@ namespace PritaRen.Core.Models
         {
             Save();
         }
+
+        private RollOutDisplay _rollOutDisplayType = RollOutDisplay.Inches;
+
+        /// <summary>
+        /// The unit the telemetry setup shows the roll-out in.
+        /// </summary>
+        public RollOutDisplay RollOutDisplayType
+        {
+            get => _rollOutDisplayType;
+            set => SetProperty(ref _rollOutDisplayType, value);
+        }
     }
 }

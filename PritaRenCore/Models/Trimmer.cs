@@ -89,5 +89,9 @@ namespace PritaRen.Core.Models
         /// A rate control that is bypassed: the full rate always applies.
         /// </summary>
         BYPASS_MODE,
+        /// <summary>
+        /// The launch sequencer's state: 0 ready, 1 running, 2 finished.
+        /// </summary>
+        LAUNCH_STATE,
     }
 }

@@ -58,6 +58,8 @@ namespace PritaRen.Core.Models
                     return Trimmer.DialPos3;
                 case ECPSIDS.kCPSID_IXDialPosition4:
                     return Trimmer.DialPos4;
+                case ECPSIDS.kCPSID_IXVirtualSwitchLaunch:
+                    return Trimmer.LAUNCH_STATE;
                 default:
                     return Trimmer.None;
             }

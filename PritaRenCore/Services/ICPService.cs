@@ -188,5 +188,11 @@ namespace PritaRen.Core.Services
         void SetComplianceProtocol(byte value);
         byte GetComplianceProtocol();
         void ComplianceResetRF(byte value);
+
+        /// <summary>
+        /// Where binding stands, and the protocol the receiver was bound with.
+        /// </summary>
+        EBindState GetBindStatus();
+        EBindType GetBindType();
     }
 }

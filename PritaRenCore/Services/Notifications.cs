@@ -23,6 +23,7 @@ namespace PritaRen.Core.Services
         FastJetRightBank,
         Notification,
         AlarmTone = Warning,
+        STANDARD_DOUBLE = Beep,
     }
 
     /// <summary>

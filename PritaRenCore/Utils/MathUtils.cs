@@ -22,5 +22,28 @@ namespace PritaRen.Core.Utils
         {
             return (int)Math.Round(Interpolate(toMin, toMax, fromMin, fromMax, (double)value));
         }
+
+        /// <summary>
+        /// Lengths between millimetres, centimetres and inches.
+        /// </summary>
+        public static float mm2in(float mm)
+        {
+            return mm / 25.4f;
+        }
+
+        public static float in2mm(float inches)
+        {
+            return inches * 25.4f;
+        }
+
+        public static float mm2cm(float mm)
+        {
+            return mm / 10f;
+        }
+
+        public static float cm2mm(float cm)
+        {
+            return cm * 10f;
+        }
     }
 }

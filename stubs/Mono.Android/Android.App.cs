@@ -695,4 +695,15 @@ namespace Android.App
             return 0;
         }
     }
+
+    /// <summary>The action bar; only its layout parameters are used, to size views.</summary>
+    public class ActionBar : Java.Lang.Object
+    {
+        public class LayoutParams : Android.Views.ViewGroup.MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+        }
+    }
 }

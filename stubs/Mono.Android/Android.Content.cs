@@ -124,6 +124,12 @@ namespace Android.Content
             Android.App.ActivityThread.StartActivity(this, intent, -1);
         }
 
+        /// <summary>Starts the activity of that type.</summary>
+        public void StartActivity(Type type)
+        {
+            StartActivity(new Intent(this, type));
+        }
+
         /// <summary>
         /// Registers a receiver for the broadcasts the filter matches, and returns the last sticky
         /// broadcast it matches (the receiver also gets that one). A null receiver only asks for it.

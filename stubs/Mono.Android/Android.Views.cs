@@ -792,6 +792,16 @@ namespace Android.Views
                 RemoveView(child);
         }
 
+        public void RemoveViewAt(int index)
+        {
+            var child = GetChildAt(index);
+            if (child != null)
+                RemoveView(child);
+        }
+
+        /// <summary>Adds the child at that position (-1 for the end).</summary>
+        public void AddView(View child, int index) => AddView(child, index, child.LayoutParameters);
+
         public int IndexOfChild(View child) => _children.IndexOf(child);
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
@@ -1244,6 +1254,12 @@ namespace Android.Views
             Attributes.Width = width;
             Attributes.Height = height;
         }
+    }
+
+    /// <summary>An item of a menu.</summary>
+    public interface IMenuItem
+    {
+        int ItemId { get; }
     }
 }
 

@@ -193,6 +193,11 @@ namespace Android.Widget
         {
             Background ??= new Drawable(0, -1, -1);
         }
+
+        /// <summary>The style only changes how the button is drawn, which does nothing here.</summary>
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
+        {
+        }
     }
 
     public class CompoundButton : Button
@@ -1009,6 +1014,87 @@ namespace Android.Widget
         {
             lock (_entries)
                 _entries.Add(text);
+        }
+    }
+
+    /// <summary>
+    /// A menu of a menu resource shown over the anchor view: shown, it is a dialog holding a row
+    /// for each item (a TextView with the item's id and title); tapping a row reports the item to
+    /// MenuItemClick and closes the menu.
+    /// </summary>
+    public class PopupMenu : Java.Lang.Object
+    {
+        private readonly Context _context;
+        private readonly List<MenuItem> _items = new List<MenuItem>();
+        private Android.App.Dialog _dialog;
+
+        public PopupMenu(Context context, View anchor)
+        {
+            _context = context;
+        }
+
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+
+        /// <summary>Adds the items of the menu resource.</summary>
+        public void Inflate(int menuRes)
+        {
+            var data = ResourceTable.File("menu", ResourceTable.EntryName(menuRes)) ?? throw new Resources.NotFoundException($"Menu resource ID #0x{menuRes:x}");
+            using var stream = new System.IO.MemoryStream(data);
+            foreach (var item in System.Xml.Linq.XDocument.Load(stream).Descendants("item"))
+            {
+                var id = (string)item.Attribute(View.AndroidNs + "id");
+                var title = (string)item.Attribute(View.AndroidNs + "title");
+                _items.Add(new MenuItem(id == null ? 0 : ResourceTable.Reference(id), ResourceTable.Resolve(title ?? "")));
+            }
+        }
+
+        public void Show()
+        {
+            var rows = new LinearLayout(_context) { Orientation = Orientation.Vertical };
+            foreach (var item in _items)
+            {
+                var row = new TextView(_context) { Id = item.ItemId, Text = item.Title };
+                row.Click += (s, e) =>
+                {
+                    Dismiss();
+                    MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
+                };
+                rows.AddView(row);
+            }
+            _dialog = new Android.App.Dialog(_context);
+            _dialog.SetContentView(rows);
+            _dialog.Show();
+        }
+
+        public void Dismiss()
+        {
+            _dialog?.Dismiss();
+            _dialog = null;
+        }
+
+        private class MenuItem : Java.Lang.Object, IMenuItem
+        {
+            public MenuItem(int itemId, string title)
+            {
+                ItemId = itemId;
+                Title = title;
+            }
+
+            public int ItemId { get; }
+
+            public string Title { get; }
+        }
+
+        public class MenuItemClickEventArgs : EventArgs
+        {
+            public MenuItemClickEventArgs(IMenuItem item)
+            {
+                Item = item;
+            }
+
+            public IMenuItem Item { get; }
+
+            public bool Handled { get; set; } = true;
         }
     }
 }

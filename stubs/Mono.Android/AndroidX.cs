@@ -70,6 +70,13 @@ namespace AndroidX.Fragment.App
             Android.App.ActivityThread.StartActivity(Activity, intent, requestCode, this);
         }
 
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public void StartActivity(Intent intent)
+        {
+            Android.App.ActivityThread.StartActivity(Activity, intent, -1, this);
+        }
+
         public virtual void OnAttach(Context context)
         {
         }

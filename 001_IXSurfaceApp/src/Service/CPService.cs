@@ -2486,5 +2486,27 @@ namespace IXSurfaceApp.Service
 			}
 		}
 
+		public EBindState GetBindStatus()
+		{
+			EBindState status;
+			lock (lockObj)
+			{
+				if (CPApi.getBindStatus(out status) == CPServiceError.NO_RESPONSE)
+					ExWrap(CPApi.getBindStatus(out status), _MAX_TIMEOUT_ALLOWED);
+			}
+			return status;
+		}
+
+		public EBindType GetBindType()
+		{
+			EBindType bindType;
+			lock (lockObj)
+			{
+				if (CPApi.getBindType(out bindType) == CPServiceError.NO_RESPONSE)
+					ExWrap(CPApi.getBindType(out bindType), _MAX_TIMEOUT_ALLOWED);
+			}
+			return bindType;
+		}
+
 	}
 }

@@ -3,6 +3,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using PritaRen.Core.Extensions;
 using PritaRen.Core.Models;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Dialogs;

@@ -14,7 +14,6 @@ using PritaRen.Core;
 using PritaRen.Core.Models;
 using PritaRen.Core.Utils;
 using PritaRen.Core.ViewModels;
-using PritaRen.UI.Utils;
 using PritaRen.UI.Views;
 
 namespace PritaRen.UI.Fragments

@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using static PritaRen.Core.Globals;
-using PritaRen.Core.Local;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Activities;

@@ -3,8 +3,6 @@ using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
-using PritaRen.Core.Delegates;
-using PritaRen.Core.Events;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
