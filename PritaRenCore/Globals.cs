@@ -151,6 +151,17 @@ namespace PritaRen.Core
             IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
             IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
             IoC.Register<FwdPgmEditActivityViewModel, FwdPgmEditActivityViewModel>(() => new FwdPgmEditActivityViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupBindingViewModel, SetupBindingViewModel>(() => new SetupBindingViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupDriveModesViewModel, SetupDriveModesViewModel>(() => new SetupDriveModesViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupLaunchControlViewModel, SetupLaunchControlViewModel>(() => new SetupLaunchControlViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupRossViewModel, SetupRossViewModel>(() => new SetupRossViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupUpdaterViewModel, SetupUpdaterViewModel>(() => new SetupUpdaterViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupVirtualSwitchesViewModel, SetupVirtualSwitchesViewModel>(() => new SetupVirtualSwitchesViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupTelemetryViewModel, SetupTelemetryViewModel>(() => new SetupTelemetryViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupTelemetryGaugesViewModel, SetupTelemetryGaugesViewModel>(() => new SetupTelemetryGaugesViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupEditGaugePanelViewModel, SetupEditGaugePanelViewModel>(() => new SetupEditGaugePanelViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<TestFragmentViewModel, TestFragmentViewModel>(() => new TestFragmentViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<DashboardLaunchViewModel, DashboardLaunchViewModel>(() => new DashboardLaunchViewModel(), LifecycleScope.Transient, true);
             IoC.Register<DashboardTelemetryViewModel, DashboardTelemetryViewModel>(() => new DashboardTelemetryViewModel(), LifecycleScope.Singleton, true);
             IoC.Register<TelemetryGPSViewModel, TelemetryGPSViewModel>(() => new TelemetryGPSViewModel(), LifecycleScope.Transient, true);
             IoC.Register<TelemetryGaugePanelViewModel, TelemetryGaugePanelViewModel>(() => new TelemetryGaugePanelViewModel(), LifecycleScope.Transient, true);

@@ -520,5 +520,17 @@ namespace PritaRen.Core.Models
         /// A text generator line came in; TextGenData holds the lines.
         /// </summary>
         public event PropertyChangedEventHandler TetxtGenPropertyChanged;
+
+        /// <summary>
+        /// Starts every reading's statistics over.
+        /// </summary>
+        public void ResetAllStats()
+        {
+            ResetRpmStats();
+            ResetTemperatureStats();
+            ResetRxVoltageStats();
+            ResetFlightPackVoltageStats();
+            ResetMotorCurrentStats();
+        }
     }
 }

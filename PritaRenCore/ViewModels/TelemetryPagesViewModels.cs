@@ -29,11 +29,11 @@ namespace PritaRen.Core.ViewModels
 
         public RpmTelemetrySettings RpmSettings => CurrentModel.RpmTelemetrySettings;
 
-        public TemperatureTelemetrySettings TemperatureSettings => CurrentModel.TemperatureTelemetrySettings;
+        public TelemetrySensorSettings TemperatureSettings => CurrentModel.TemperatureTelemetrySettings;
 
-        public VoltageTelemetrySettings RxVoltageSettings => CurrentModel.RxVoltageTelemetrySettings;
+        public TelemetrySensorSettings RxVoltageSettings => CurrentModel.RxVoltageTelemetrySettings;
 
-        public VoltageTelemetrySettings FlightPackVoltageSettings => CurrentModel.FlightPackVoltageTelemetrySettings;
+        public TelemetrySensorSettings FlightPackVoltageSettings => CurrentModel.FlightPackVoltageTelemetrySettings;
 
         public bool ShowRpmAsSpeed => CurrentModel.ShowRpmAsSpeed;
 

@@ -1279,6 +1279,12 @@ namespace Android.Views
             Attributes.Height = height;
         }
     }
+
+    /// <summary>An item of a menu.</summary>
+    public interface IMenuItem
+    {
+        int ItemId { get; }
+    }
 }
 
 namespace Android.Views.InputMethods
