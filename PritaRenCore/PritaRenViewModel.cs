@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PritaRen.Core.Models;
 using PritaRen.Core.Utilities;
 
 namespace PritaRen.Core
@@ -45,5 +46,11 @@ namespace PritaRen.Core
         {
             IsViewShowing = false;
         }
+
+        /// <summary>
+        /// The transmitter's live state, which the screens follow while they show.
+        /// </summary>
+        [JsonIgnore]
+        public MonitorStatus MonitorStatus => Globals.IoC.Resolve<MonitorStatus>();
     }
 }

@@ -35,5 +35,22 @@ namespace PritaRen.Core.Extensions
         {
             return trimmer == Trimmer.DMode;
         }
+
+        /// <summary>
+        /// The boat's trim positions (engine, hull, interceptor, lift, rudder), which the CP steps
+        /// through as a sequence; they are read, not assigned to functions.
+        /// </summary>
+        public static bool IsSequencer(this Trimmer trimmer)
+        {
+            return trimmer >= Trimmer.Engine && trimmer <= Trimmer.Rudder;
+        }
+
+        /// <summary>
+        /// This transmitter has no scroll wheel: no control is one.
+        /// </summary>
+        public static bool IsScrollWheel(this Trimmer trimmer)
+        {
+            return false;
+        }
     }
 }

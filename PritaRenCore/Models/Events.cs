@@ -17,6 +17,12 @@ namespace PritaRen.Core.Models
         /// A switch was moved to another position.
         /// </summary>
         Toggle,
+
+        /// <summary>
+        /// Other names of Click: a control's press, a trim's step.
+        /// </summary>
+        Press = Click,
+        TrimChanged = Click,
     }
 
     /// <summary>

@@ -165,5 +165,30 @@ namespace PritaRen.Core.Models
         /// The dashboard's telemetry gauge panels, in the order they are shown.
         /// </summary>
         public List<TelemetryPanel<SensorGaugeModel>> GaugePanels { get; set; } = new List<TelemetryPanel<SensorGaugeModel>>();
+
+        /// <summary>
+        /// The model's mixes, in the order they are listed and sent to the CP's mix slots.
+        /// </summary>
+        public List<Mix> Mixes { get; set; } = new List<Mix>();
+
+        /// <summary>
+        /// The control that selects the drive mode.
+        /// </summary>
+        public Trimmer DriveModeOtfButton { get; set; } = Trimmer.None;
+
+        /// <summary>
+        /// When the mixing function is on, adds the channel of its aux channel (1 is the first) to
+        /// the channels, unless they hold it already; true when it was added.
+        /// </summary>
+        public static bool TryAddChannel(bool enabled, List<Channel> channels, int auxChannel)
+        {
+            int servoNumber = auxChannel + 1;
+            if (!enabled || auxChannel < 1 || channels.Exists(c => c.ServoNumber == servoNumber))
+            {
+                return false;
+            }
+            channels.Add(new Channel { ServoNumber = servoNumber, AuxChannelNumber = auxChannel });
+            return true;
+        }
     }
 }

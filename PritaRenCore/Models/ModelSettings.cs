@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PritaRen.Core.Utilities;
 
 namespace PritaRen.Core.Models
 {
@@ -26,17 +27,78 @@ namespace PritaRen.Core.Models
         public List<AuxSettings> AuxFeatures { get; set; } = new List<AuxSettings>();
 
         public SteeringSettings Steering { get; set; } = new SteeringSettings();
+
+        public ThrottleBrakeSettings ThrottleBrake { get; set; } = new ThrottleBrakeSettings();
     }
 
     /// <summary>
-    /// The steering's rate (travel in percent) in a drive mode, and the control that sets it on
-    /// the fly.
+    /// The steering in a drive mode: its rate (travel in percent) and the control that sets it on
+    /// the fly, its curve, speed and trim, the override rate, and the rear steering of an
+    /// electronic all-wheel-steering model.
     /// </summary>
-    public class SteeringSettings
+    public class SteeringSettings : ServoCurveSettings
     {
-        public int Rate { get; set; } = 100;
+        private int _rate = 100;
+        private Trimmer _rateOtfButton = Trimmer.None;
+        private int _overrideRate = 100;
+        private Trimmer _overrideOtfButton = Trimmer.None;
+        private EAWSMode _awsMode = EAWSMode.Disabled;
+        private int _awsRearRate = 100;
+        private bool _matchRearWheelTrim;
 
-        public Trimmer RateOtfButton { get; set; } = Trimmer.None;
+        public int Rate
+        {
+            get => _rate;
+            set => SetProperty(ref _rate, value);
+        }
+
+        public Trimmer RateOtfButton
+        {
+            get => _rateOtfButton;
+            set => SetProperty(ref _rateOtfButton, value);
+        }
+
+        /// <summary>
+        /// The rate that applies while the override control is held, and that control.
+        /// </summary>
+        public int OverrideRate
+        {
+            get => _overrideRate;
+            set => SetProperty(ref _overrideRate, value);
+        }
+
+        public Trimmer OverrideOtfButton
+        {
+            get => _overrideOtfButton;
+            set => SetProperty(ref _overrideOtfButton, value);
+        }
+
+        /// <summary>
+        /// How the rear wheels of an electronic all-wheel-steering model steer.
+        /// </summary>
+        public EAWSMode AwsMode
+        {
+            get => _awsMode;
+            set => SetProperty(ref _awsMode, value);
+        }
+
+        /// <summary>
+        /// Travel of the rear steering servo, in percent of the front's.
+        /// </summary>
+        public int AwsRearRate
+        {
+            get => _awsRearRate;
+            set => SetProperty(ref _awsRearRate, value);
+        }
+
+        /// <summary>
+        /// The rear wheels take the steering trim too.
+        /// </summary>
+        public bool MatchRearWheelTrim
+        {
+            get => _matchRearWheelTrim;
+            set => SetProperty(ref _matchRearWheelTrim, value);
+        }
     }
 
     /// <summary>
@@ -60,6 +122,16 @@ namespace PritaRen.Core.Models
         /// How the channel follows its control.
         /// </summary>
         public TrimmerBehavior TrimmerType { get; set; } = TrimmerBehavior.TRIMMER_POSITION;
+
+        /// <summary>
+        /// What the channel does with its input, how a momentary input acts, and the steps of a
+        /// trimmer input.
+        /// </summary>
+        public AuxBehavior AuxType { get; set; }
+
+        public TrimmerMomentaryOption TrimmerMomentaryOption { get; set; } = TrimmerMomentaryOption.Off;
+
+        public int TrimSteps { get; set; } = ServoCurveSettings.DefaultTrimSteps;
     }
 
     /// <summary>

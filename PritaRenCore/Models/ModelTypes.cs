@@ -83,4 +83,24 @@ namespace PritaRen.Core.Models
         public int X { get; set; }
         public int Y { get; set; }
     }
+
+    /// <summary>
+    /// How a servo's trim is kept, in the order of the trim mode buttons: each drive mode its own,
+    /// or one trim common to all drive modes.
+    /// </summary>
+    public enum TrimTypes
+    {
+        Independent,
+        Common,
+    }
+
+    /// <summary>
+    /// The half of a custom curve that the curve graph shows, in the order of its tabs: the
+    /// negative inputs (left, brake) or the positive ones (right, throttle).
+    /// </summary>
+    public enum Quadrant
+    {
+        NegativeX,
+        PositiveX,
+    }
 }

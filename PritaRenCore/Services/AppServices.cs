@@ -10,6 +10,7 @@ namespace PritaRen.Core.Services
         string DefaultUsername { get; }
         string DefaultDriveModeName { get; }
         string DefaultModelName { get; }
+        string DefaultMixName { get; }
     }
 
     /// <summary>

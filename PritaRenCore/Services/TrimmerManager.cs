@@ -75,6 +75,11 @@ namespace PritaRen.Core.Services
                 yield return (TrimmerUse.AuxInput, () => aux.InputOtfButton, t => aux.InputOtfButton = t);
             }
             yield return (TrimmerUse.WarningClear, () => model.WarningClearButton, t => model.WarningClearButton = t);
+            foreach (var mix in model.Mixes)
+            {
+                yield return (TrimmerUse.MixActivation, () => mix.ActivationOtfButton, t => mix.ActivationOtfButton = t);
+                yield return (TrimmerUse.MixSource, () => mix.InputOtfButton, t => mix.InputOtfButton = t);
+            }
         }
     }
 }

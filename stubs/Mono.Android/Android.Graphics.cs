@@ -661,6 +661,7 @@ namespace Android.Graphics
     {
         Normal = 0,
         Bold = 1,
+        Italic = 2,
     }
 
     /// <summary>

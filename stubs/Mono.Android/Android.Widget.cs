@@ -37,6 +37,11 @@ namespace Android.Widget
                 _filters = new IInputFilter[] { new InputFilterLengthFilter(int.Parse(ResourceTable.Resolve(maxLength))) };
         }
 
+        /// <summary>A style's attributes are not read: as the two-argument constructor.</summary>
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
+        {
+        }
+
         /// <summary>Setting the text runs it through the filters, then fires TextChanged.</summary>
         public string Text
         {
@@ -82,6 +87,11 @@ namespace Android.Widget
 
         internal TypefaceStyle TypefaceStyle { get; private set; }
 
+        public Typeface Typeface { get; private set; } = Typeface.Default;
+
+        /// <summary>The text is shown in capitals.</summary>
+        internal bool AllCaps { get; private set; }
+
         /// <summary>The exact width in pixels that SetWidth gave, or 0.</summary>
         internal int FixedWidth { get; private set; }
 
@@ -93,6 +103,17 @@ namespace Android.Widget
         public void SetTypeface(Typeface tf, TypefaceStyle style)
         {
             TypefaceStyle = style;
+            Typeface = Typeface.Create(tf ?? Typeface.Default, style);
+        }
+
+        public void SetTextSize(ComplexUnitType unit, float size)
+        {
+            TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+        }
+
+        public void SetAllCaps(bool allCaps)
+        {
+            AllCaps = allCaps;
         }
 
         public void SetWidth(int pixels)
@@ -193,6 +214,11 @@ namespace Android.Widget
         {
             Background ??= new Drawable(0, -1, -1);
         }
+
+        /// <summary>A style's attributes are not read: as the two-argument constructor.</summary>
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
+        {
+        }
     }
 
     public class CompoundButton : Button
@@ -255,8 +281,39 @@ namespace Android.Widget
 
     public class Switch : CompoundButton
     {
+        public Switch(Context context) : this(context, null)
+        {
+        }
+
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+        }
+
+        /// <summary>The texts shown on the thumb when on and when off.</summary>
+        public string TextOn { get; set; }
+
+        public string TextOff { get; set; }
+
+        /// <summary>The style resource of the thumb's text, and the drawables of thumb and track.</summary>
+        internal int SwitchTextAppearance { get; private set; }
+
+        internal int ThumbResource { get; private set; }
+
+        internal int TrackResource { get; private set; }
+
+        public void SetSwitchTextAppearance(Context context, int resid)
+        {
+            SwitchTextAppearance = resid;
+        }
+
+        public void SetThumbResource(int resId)
+        {
+            ThumbResource = resId;
+        }
+
+        public void SetTrackResource(int resId)
+        {
+            TrackResource = resId;
         }
     }
 
@@ -440,6 +497,7 @@ namespace Android.Widget
 
     public enum LayoutRules
     {
+        Below = 3,
         AlignParentLeft = 9,
         AlignParentTop = 10,
         AlignParentRight = 11,
@@ -468,9 +526,18 @@ namespace Android.Widget
 
             internal HashSet<LayoutRules> Rules { get; } = new HashSet<LayoutRules>();
 
+            /// <summary>The view each rule that names one is relative to (Below: the view above).</summary>
+            internal Dictionary<LayoutRules, int> RuleAnchors { get; } = new Dictionary<LayoutRules, int>();
+
             public void AddRule(LayoutRules verb)
             {
                 Rules.Add(verb);
+            }
+
+            public void AddRule(LayoutRules verb, int subject)
+            {
+                Rules.Add(verb);
+                RuleAnchors[verb] = subject;
             }
         }
     }

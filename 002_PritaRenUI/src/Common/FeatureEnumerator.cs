@@ -19,6 +19,7 @@ namespace PritaRen.UI.Common
         private readonly List<int> _features = new List<int>();
         private readonly List<AuxSettings> _auxFeatures;
         private readonly bool _alwaysUseDefault;
+        private readonly Model _model;
 
         /// <param name="excludeNoneMonitors">Leave out the aux channels that no control drives.</param>
         /// <param name="alwaysUseDefault">Name the aux channels by their default names.</param>
@@ -32,6 +33,7 @@ namespace PritaRen.UI.Common
             _abbrs = resources.GetStringArray(Resource.Array.RxChannelAbbrs);
             _auxFeatures = model.CurrentDriveMode?.AuxFeatures ?? new List<AuxSettings>();
             _alwaysUseDefault = alwaysUseDefault;
+            _model = model;
             for (int index = 0; index < _abbrs.Length; index++)
             {
                 if (!excludeNoneMonitors || index < FirstAuxIndex || Aux(index)?.InputOtfButton is Trimmer control && control != Trimmer.None)
@@ -85,6 +87,43 @@ namespace PritaRen.UI.Common
         {
             int aux = channel - FirstAuxIndex;
             return aux >= 0 && aux < _auxFeatures.Count ? _auxFeatures[aux] : null;
+        }
+
+        /// <summary>
+        /// The feature is an aux channel that already has a function: a control drives it, or a
+        /// mixing function of the model (independent brake, dual motors, rear steering, dual
+        /// steering servo) takes it.
+        /// </summary>
+        public bool IsFeatureCustom(int index)
+        {
+            if (index >= Count || _features[index] < FirstAuxIndex)
+            {
+                return false;
+            }
+            int channel = _features[index];
+            int auxChannel = channel - FirstAuxIndex + 1;
+            return Aux(channel)?.InputOtfButton is Trimmer control && control != Trimmer.None
+                || (_model.IndependentBrake && _model.IndependentBrakeAuxChannel == auxChannel)
+                || (_model.DualElecMotors && _model.DualFrontMotorAuxChannel == auxChannel)
+                || (_model.ElecAws && _model.ElecAwsRearServoAuxChannel == auxChannel)
+                || (_model.GasDualServoSteering && _model.GasDualSteeringServoAuxChannel == auxChannel);
+        }
+
+        /// <summary>
+        /// The first aux channel (1 is the first) of the model's channels that has no function
+        /// yet; 0 when all have one.
+        /// </summary>
+        public int FirstAvailableAuxChannel()
+        {
+            int max = Math.Min(_model.MonitorCount, Count);
+            for (int index = 0; index < max; index++)
+            {
+                if (_features[index] >= FirstAuxIndex && !IsFeatureCustom(index))
+                {
+                    return _features[index] - FirstAuxIndex + 1;
+                }
+            }
+            return 0;
         }
     }
 }

@@ -296,6 +296,16 @@ namespace PritaRen.UI.Common
             return Utils.dpToPx(dp);
         }
 
+        public static void SetGroupSelectedIndex(this RadioGroup grp, int index)
+        {
+            Utils.SetGroupSelectedIndex(grp, index);
+        }
+
+        public static int GetGroupSelectedIndex(this RadioGroup grp)
+        {
+            return Utils.GetGroupSelectedIndex(grp);
+        }
+
         public static void SetDecorViewVisibility(this Activity activity, bool wireUpListener)
         {
             UIVisibilityChangeHelper.SetDecorViewVisibility(activity, wireUpListener);

@@ -6,7 +6,8 @@ using RadioGroup = Android.Widget.RadioGroup;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using PritaRen.Core.Base;
+using PritaRen.Core.Extensions;
+using PritaRen.Core.Services;
 using PritaRen.Core.Models;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Common;
@@ -331,7 +332,7 @@ public class SetupEditMixFragment : PritaRenFragmentBase<SetupEditMixViewModel>
             };
             dtfrag.Dismissed += (DialogResultEventArgs x) =>
             {
-                if (x.Result == DialogButtonResult.Yes)
+                if (x.Result == DialogResult.Yes)
                 {
                     ViewModel.DeleteMix();
                     // The mix has been deleted, so the screen leaves right away instead of staying

@@ -5,6 +5,7 @@ using Android.Widget;
 using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
+using PritaRen.Core.Extensions;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI.Common;
 using PritaRen.UI.Views;

@@ -1,5 +1,6 @@
 using AndroidX.Fragment.App;
 using PritaRen.Core;
+using static PritaRen.Core.Globals;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
