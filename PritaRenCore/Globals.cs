@@ -151,6 +151,14 @@ namespace PritaRen.Core
             IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
             IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
             IoC.Register<FwdPgmEditActivityViewModel, FwdPgmEditActivityViewModel>(() => new FwdPgmEditActivityViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupSteeringViewModel, SetupSteeringViewModel>(() => new SetupSteeringViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupThrottleBrakeViewModel, SetupThrottleBrakeViewModel>(() => new SetupThrottleBrakeViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupSteeringMixingViewModel, SetupSteeringMixingViewModel>(() => new SetupSteeringMixingViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupThrottleMixingViewModel, SetupThrottleMixingViewModel>(() => new SetupThrottleMixingViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupMixesViewModel, SetupMixesViewModel>(() => new SetupMixesViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupEditMixViewModel, SetupEditMixViewModel>(() => new SetupEditMixViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupMappingsViewModel, SetupMappingsViewModel>(() => new SetupMappingsViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<SetupMotorcycleViewModel, SetupMotorcycleViewModel>(() => new SetupMotorcycleViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SetupBindingViewModel, SetupBindingViewModel>(() => new SetupBindingViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SetupDriveModesViewModel, SetupDriveModesViewModel>(() => new SetupDriveModesViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SetupLaunchControlViewModel, SetupLaunchControlViewModel>(() => new SetupLaunchControlViewModel(), LifecycleScope.Transient, true);

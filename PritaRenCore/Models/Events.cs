@@ -24,6 +24,12 @@ namespace PritaRen.Core.Models
         /// The trims were read from the CP again.
         /// </summary>
         Initialized,
+
+        /// <summary>
+        /// Other names of Click: a control's press, a trim's step.
+        /// </summary>
+        Press = Click,
+        TrimChanged = Click,
     }
 
     /// <summary>

@@ -32,17 +32,77 @@ namespace PritaRen.Core.Models
         /// The stability control's gains and priority in this drive mode.
         /// </summary>
         public AvcSettings AvcSettings { get; set; } = new AvcSettings();
+        public ThrottleBrakeSettings ThrottleBrake { get; set; } = new ThrottleBrakeSettings();
     }
 
     /// <summary>
-    /// The steering's rate (travel in percent) in a drive mode, and the control that sets it on
-    /// the fly.
+    /// The steering in a drive mode: its rate (travel in percent) and the control that sets it on
+    /// the fly, its curve, speed and trim, the override rate, and the rear steering of an
+    /// electronic all-wheel-steering model.
     /// </summary>
-    public class SteeringSettings
+    public class SteeringSettings : ServoCurveSettings
     {
-        public int Rate { get; set; } = 100;
+        private int _rate = 100;
+        private Trimmer _rateOtfButton = Trimmer.None;
+        private int _overrideRate = 100;
+        private Trimmer _overrideOtfButton = Trimmer.None;
+        private EAWSMode _awsMode = EAWSMode.Disabled;
+        private int _awsRearRate = 100;
+        private bool _matchRearWheelTrim;
 
-        public Trimmer RateOtfButton { get; set; } = Trimmer.None;
+        public int Rate
+        {
+            get => _rate;
+            set => SetProperty(ref _rate, value);
+        }
+
+        public Trimmer RateOtfButton
+        {
+            get => _rateOtfButton;
+            set => SetProperty(ref _rateOtfButton, value);
+        }
+
+        /// <summary>
+        /// The rate that applies while the override control is held, and that control.
+        /// </summary>
+        public int OverrideRate
+        {
+            get => _overrideRate;
+            set => SetProperty(ref _overrideRate, value);
+        }
+
+        public Trimmer OverrideOtfButton
+        {
+            get => _overrideOtfButton;
+            set => SetProperty(ref _overrideOtfButton, value);
+        }
+
+        /// <summary>
+        /// How the rear wheels of an electronic all-wheel-steering model steer.
+        /// </summary>
+        public EAWSMode AwsMode
+        {
+            get => _awsMode;
+            set => SetProperty(ref _awsMode, value);
+        }
+
+        /// <summary>
+        /// Travel of the rear steering servo, in percent of the front's.
+        /// </summary>
+        public int AwsRearRate
+        {
+            get => _awsRearRate;
+            set => SetProperty(ref _awsRearRate, value);
+        }
+
+        /// <summary>
+        /// The rear wheels take the steering trim too.
+        /// </summary>
+        public bool MatchRearWheelTrim
+        {
+            get => _matchRearWheelTrim;
+            set => SetProperty(ref _matchRearWheelTrim, value);
+        }
     }
 
     /// <summary>
@@ -58,7 +118,7 @@ namespace PritaRen.Core.Models
         private TrimmerBehavior _trimmerType = TrimmerBehavior.TRIMMER_POSITION;
         private TrimmerMomentaryOption _trimmerMomentaryOption = TrimmerMomentaryOption.Off;
         private AuxBehavior _auxType = AuxBehavior.Button;
-        private int _trimSteps = 10;
+        private int _trimSteps = ServoCurveSettings.DefaultTrimSteps;
         private int _servoSpeed;
         private Trimmer _speedOtfButton = Trimmer.None;
 

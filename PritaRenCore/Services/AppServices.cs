@@ -11,6 +11,7 @@ namespace PritaRen.Core.Services
         string DefaultDriveModeName { get; }
         string DefaultModelName { get; }
         string DefaultVirtualSwitchName { get; }
+        string DefaultMixName { get; }
     }
 
     /// <summary>

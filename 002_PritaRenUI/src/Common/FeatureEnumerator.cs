@@ -83,29 +83,47 @@ namespace PritaRen.UI.Common
             return GetLongName(index);
         }
 
-        /// <summary>
-        /// The feature is an aux channel that a mixing function of the model takes (independent
-        /// brake, dual front motor, rear steering servo, dual steering servo), so it is not set up
-        /// as an aux channel.
-        /// </summary>
-        public bool IsFeatureCustom(int index)
-        {
-            if (index >= Count)
-            {
-                return false;
-            }
-            int aux = _features[index] - FirstAuxIndex + 1;
-            return aux >= 1
-                && ((_model.IndependentBrake && _model.IndependentBrakeAuxChannel == aux)
-                    || (_model.DualElecMotors && _model.DualFrontMotorAuxChannel == aux)
-                    || (_model.ElecAws && _model.ElecAwsRearServoAuxChannel == aux)
-                    || (_model.GasDualServoSteering && _model.GasDualSteeringServoAuxChannel == aux));
-        }
-
         private AuxSettings Aux(int channel)
         {
             int aux = channel - FirstAuxIndex;
             return aux >= 0 && aux < _auxFeatures.Count ? _auxFeatures[aux] : null;
+        }
+
+        /// <summary>
+        /// The feature is an aux channel that already has a function: a control drives it, or a
+        /// mixing function of the model (independent brake, dual motors, rear steering, dual
+        /// steering servo) takes it.
+        /// </summary>
+        public bool IsFeatureCustom(int index)
+        {
+            if (index >= Count || _features[index] < FirstAuxIndex)
+            {
+                return false;
+            }
+            int channel = _features[index];
+            int auxChannel = channel - FirstAuxIndex + 1;
+            return Aux(channel)?.InputOtfButton is Trimmer control && control != Trimmer.None
+                || (_model.IndependentBrake && _model.IndependentBrakeAuxChannel == auxChannel)
+                || (_model.DualElecMotors && _model.DualFrontMotorAuxChannel == auxChannel)
+                || (_model.ElecAws && _model.ElecAwsRearServoAuxChannel == auxChannel)
+                || (_model.GasDualServoSteering && _model.GasDualSteeringServoAuxChannel == auxChannel);
+        }
+
+        /// <summary>
+        /// The first aux channel (1 is the first) of the model's channels that has no function
+        /// yet; 0 when all have one.
+        /// </summary>
+        public int FirstAvailableAuxChannel()
+        {
+            int max = Math.Min(_model.MonitorCount, Count);
+            for (int index = 0; index < max; index++)
+            {
+                if (_features[index] >= FirstAuxIndex && !IsFeatureCustom(index))
+                {
+                    return _features[index] - FirstAuxIndex + 1;
+                }
+            }
+            return 0;
         }
     }
 }
