@@ -344,6 +344,12 @@ namespace Android.App
                 PickDocument(caller, requestCode, fragment);
                 return;
             }
+            if (intent.Component == null && intent.Action == Android.Bluetooth.BluetoothAdapter.ActionRequestDiscoverable)
+            {
+                // The system asks the user, who allows it.
+                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.MakeDiscoverable(intent.GetIntExtra(Android.Bluetooth.BluetoothAdapter.ExtraDiscoverableDuration, 120));
+                return;
+            }
             var type = intent.Component ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
             Looper.MainLooper.Post(() => Launch(type, intent, from as Activity, requestCode), 0);
         }

@@ -108,6 +108,9 @@ namespace Android.Content
             return SharedPreferences.Open(Path.Combine(DataFolder("shared_prefs").Path, name + ".xml"));
         }
 
+        /// <summary>The host grants the app every permission it asks for.</summary>
+        public Android.Content.PM.Permission CheckSelfPermission(string permission) => Android.Content.PM.Permission.Granted;
+
         public string GetString(int resId) => Resources.GetString(resId);
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
@@ -266,6 +269,8 @@ namespace Android.Content
         public string GetStringExtra(string name) => _extras.TryGetValue(name, out var value) ? value as string : null;
 
         public int GetIntExtra(string name, int defaultValue) => _extras.TryGetValue(name, out var value) && value is int i ? i : defaultValue;
+
+        public Java.Lang.Object GetParcelableExtra(string name) => _extras.TryGetValue(name, out var value) ? value as Java.Lang.Object : null;
 
         public Intent SetFlags(ActivityFlags flags)
         {

@@ -110,8 +110,47 @@ namespace Android.OS
         internal static Binder Window { get; } = new Binder();
     }
 
+    /// <summary>A message for a handler: what it is, two numbers and an object.</summary>
+    public sealed class Message : Java.Lang.Object
+    {
+        internal Message(Handler target, int what, int arg1, int arg2, Java.Lang.Object obj)
+        {
+            Target = target;
+            What = what;
+            Arg1 = arg1;
+            Arg2 = arg2;
+            Obj = obj;
+        }
+
+        public Handler Target { get; }
+
+        public int What { get; set; }
+
+        public int Arg1 { get; set; }
+
+        public int Arg2 { get; set; }
+
+        public Java.Lang.Object Obj { get; set; }
+
+        /// <summary>Queues the message on the main loop for its handler's HandleMessage.</summary>
+        public void SendToTarget()
+        {
+            Looper.MainLooper.Post(() => Target.HandleMessage(this), 0);
+        }
+    }
+
+    /// <summary>Runs callbacks and handles messages on the main loop, from any thread.</summary>
     public class Handler : Java.Lang.Object
     {
+        public Message ObtainMessage(int what, int arg1, int arg2) => new Message(this, what, arg1, arg2, null);
+
+        public Message ObtainMessage(int what, int arg1, int arg2, Java.Lang.Object obj) => new Message(this, what, arg1, arg2, obj);
+
+        /// <summary>Subclasses handle the messages sent to them here.</summary>
+        public virtual void HandleMessage(Message msg)
+        {
+        }
+
         public bool Post(Action action)
         {
             Looper.MainLooper.Post(action, 0);

@@ -132,6 +132,11 @@ namespace Android.Widget
             Text = Resources.GetString(resid);
         }
 
+        public void SetText(int resid, BufferType type)
+        {
+            Text = Resources.GetString(resid);
+        }
+
         /// <summary>The drawable resources beside the text: left, top, right, bottom (0 for none).</summary>
         internal int[] CompoundDrawables { get; private set; } = new int[4];
 

@@ -64,6 +64,18 @@ namespace AndroidX.Fragment.App
         /// <summary>The manager the fragment was added to.</summary>
         public FragmentManager FragmentManager { get; internal set; }
 
+        public void StartActivity(Intent intent)
+        {
+            Android.App.ActivityThread.StartActivity(Activity, intent, -1);
+        }
+
+        /// <summary>The host grants them: OnRequestPermissionsResult hears so from the main loop.</summary>
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            var granted = Array.ConvertAll(permissions, p => Android.Content.PM.Permission.Granted);
+            Android.OS.Looper.MainLooper.Post(() => OnRequestPermissionsResult(requestCode, permissions, granted), 0);
+        }
+
         /// <summary>Starts the activity; its result comes back to this fragment's OnActivityResult.</summary>
         public void StartActivityForResult(Intent intent, int requestCode)
         {
@@ -127,7 +139,7 @@ namespace AndroidX.Fragment.App
         {
         }
 
-        /// <summary>Called with the answer to a permission request; nothing asks one here.</summary>
+        /// <summary>Called with the answer to RequestPermissions.</summary>
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
         {
         }

@@ -37,6 +37,21 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Boxed(value);
 
         public static implicit operator Object(bool value) => new Boxed(value);
+
+        public static implicit operator Object(byte[] value) => value == null ? null : new JavaArray(value);
+
+        public static explicit operator byte[](Object value) => value == null ? null : ((JavaArray)value).Bytes;
+    }
+
+    /// <summary>A .NET byte array passed where a Java object is expected (a Java byte[]).</summary>
+    internal sealed class JavaArray : Object
+    {
+        public JavaArray(byte[] bytes)
+        {
+            Bytes = bytes;
+        }
+
+        public byte[] Bytes { get; }
     }
 
     /// <summary>A .NET value passed where a Java object is expected (as Integer, Double, Boolean do).</summary>
@@ -99,7 +114,25 @@ namespace Java.Lang
             _value = value ?? "";
         }
 
+        /// <summary>Decodes the bytes in the platform charset, UTF-8.</summary>
+        public String(byte[] data) : this(data, 0, data.Length)
+        {
+        }
+
+        public String(byte[] data, int offset, int byteCount)
+        {
+            _value = System.Text.Encoding.UTF8.GetString(data, offset, byteCount);
+        }
+
         public int Length() => _value.Length;
+
+        /// <summary>Encodes the text in the platform charset, UTF-8.</summary>
+        public byte[] GetBytes() => System.Text.Encoding.UTF8.GetBytes(_value);
+
+        /// <summary>Equal to a string of the same characters, as in Java.</summary>
+        public override bool Equals(object obj) => obj is String other && other._value == _value;
+
+        public override int GetHashCode() => _value.GetHashCode();
 
         public override string ToString() => _value;
     }

@@ -17,6 +17,31 @@ namespace Java.Util
 
         internal CultureInfo Culture { get; }
     }
+
+    /// <summary>A 128-bit id, as java.util.UUID.</summary>
+    public sealed class UUID : Java.Lang.Object
+    {
+        private readonly System.Guid _value;
+
+        private UUID(System.Guid value)
+        {
+            _value = value;
+        }
+
+        /// <summary>Parses the standard form; throws as Java does (IllegalArgumentException) on anything else.</summary>
+        public static UUID FromString(string name)
+        {
+            if (!System.Guid.TryParseExact(name, "D", out var value))
+                throw new System.ArgumentException("Invalid UUID string: " + name);
+            return new UUID(value);
+        }
+
+        public override bool Equals(object obj) => obj is UUID other && other._value == _value;
+
+        public override int GetHashCode() => _value.GetHashCode();
+
+        public override string ToString() => _value.ToString("D");
+    }
 }
 
 namespace Java.Util.Regex

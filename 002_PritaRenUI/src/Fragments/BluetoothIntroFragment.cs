@@ -6,7 +6,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using PritaRen.Core;
-using PritaRen.Core.Interfaces;
 using PritaRen.Core.ViewModels;
 using _Microsoft.Android.Resource.Designer;
 
