@@ -151,6 +151,7 @@ namespace PritaRen.Core
             IoC.Register<UpdaterViewModel, UpdaterViewModel>(() => new UpdaterViewModel(), LifecycleScope.Transient, true);
             IoC.Register<GaugeConfigurationViewModel, GaugeConfigurationViewModel>(() => new GaugeConfigurationViewModel(), LifecycleScope.Transient, true);
             IoC.Register<FwdPgmEditActivityViewModel, FwdPgmEditActivityViewModel>(() => new FwdPgmEditActivityViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<BluetoothViewModel, BluetoothViewModel>(() => new BluetoothViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SetupSteeringViewModel, SetupSteeringViewModel>(() => new SetupSteeringViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SetupThrottleBrakeViewModel, SetupThrottleBrakeViewModel>(() => new SetupThrottleBrakeViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SetupSteeringMixingViewModel, SetupSteeringMixingViewModel>(() => new SetupSteeringMixingViewModel(), LifecycleScope.Transient, true);

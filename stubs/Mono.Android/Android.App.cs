@@ -141,9 +141,6 @@ namespace Android.App
             public Display DefaultDisplay { get; } = new Display();
         }
 
-        /// <summary>Every permission is granted here.</summary>
-        public Android.Content.PM.Permission CheckSelfPermission(string permission) => Android.Content.PM.Permission.Granted;
-
         /// <summary>Grants the permissions; the answer comes from the main loop, as a user's would.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
@@ -366,6 +363,12 @@ namespace Android.App
             if (intent.Component == null && intent.Action == Intent.ActionOpenDocument && from is Activity caller)
             {
                 PickDocument(caller, requestCode, fragment);
+                return;
+            }
+            if (intent.Component == null && intent.Action == Android.Bluetooth.BluetoothAdapter.ActionRequestDiscoverable)
+            {
+                // The system asks the user, who allows it.
+                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.MakeDiscoverable(intent.GetIntExtra(Android.Bluetooth.BluetoothAdapter.ExtraDiscoverableDuration, 120));
                 return;
             }
             var type = intent.Component ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
