@@ -14,6 +14,7 @@ using Android.Graphics;
 using Android.Views;
 using Android.Views.InputMethods;
 using AndroidX.Fragment.App;
+using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 
 using Newtonsoft.Json;
 

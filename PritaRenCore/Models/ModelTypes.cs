@@ -108,3 +108,14 @@ namespace PritaRen.Core.Models
         PositiveX,
     }
 }
+
+namespace PritaRen.Core.Models
+{
+    /// <summary>The telemetry modules that have a dashboard page of their own.</summary>
+    public enum TelemModule
+    {
+        ESC,
+        BMS,
+        GPS,
+    }
+}

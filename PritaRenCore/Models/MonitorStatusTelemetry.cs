@@ -86,11 +86,48 @@ namespace PritaRen.Core.Models
                 return;
             }
             var battery = _smartBatteries[packet.BatteryIndex];
+            bool found;
             lock (_lock)
             {
+                found = _foundBatteries.Add(packet.BatteryIndex);
                 battery.Update(packet);
             }
             BatteryPropertyChanged?.Invoke(battery, new PropertyChangedEventArgs(packet.SensorType.ToString()));
+            if (found)
+            {
+                NewSmartBatteryFound?.Invoke(this, EventArgs.Empty);
+            }
+            ModuleReported(TelemModule.BMS);
+        }
+
+        private readonly HashSet<int> _foundBatteries = new HashSet<int>();
+        private readonly HashSet<TelemModule> _presentModules = new HashSet<TelemModule>();
+
+        /// <summary>A smart battery reported for the first time.</summary>
+        public event EventHandler NewSmartBatteryFound;
+
+        /// <summary>A telemetry module (smart ESC, smart battery, GPS) reported for the first time.</summary>
+        public event EventHandler<TelemModule> NewTelemetryModulePresent;
+
+        public bool IsModuleTelemetryPresent(TelemModule module)
+        {
+            lock (_lock)
+            {
+                return _presentModules.Contains(module);
+            }
+        }
+
+        private void ModuleReported(TelemModule module)
+        {
+            bool added;
+            lock (_lock)
+            {
+                added = _presentModules.Add(module);
+            }
+            if (added)
+            {
+                NewTelemetryModulePresent?.Invoke(this, module);
+            }
         }
 
         /// <summary>
@@ -138,6 +175,7 @@ namespace PritaRen.Core.Models
             TakeTemperature((float)data.TempFET);
             TakeFlightPackVoltage((float)data.VoltsInput);
             TakeMotorCurrent((float)data.CurrentMotor);
+            ModuleReported(TelemModule.ESC);
         }
 
         /// <summary>
@@ -181,6 +219,7 @@ namespace PritaRen.Core.Models
             GpsData = packet;
             Gps.Update(packet);
             GPSPropertyChanged?.Invoke(Gps, new PropertyChangedEventArgs(nameof(Gps)));
+            ModuleReported(TelemModule.GPS);
         }
 
         private const int MaxSignalBars = 7;

@@ -26,6 +26,9 @@ namespace PritaRen.Core.simple_ioc
         private readonly Dictionary<Type, Registration> _registrations = new Dictionary<Type, Registration>();
         private readonly object _lock = new object();
 
+        /// <summary>Registers the instance as its own type.</summary>
+        public void Register<T>(T instance, LifecycleScope scope = LifecycleScope.Singleton, bool replace = false) => Register<T, T>(instance, scope, replace);
+
         /// <summary>
         /// Registers an instance. An existing registration is replaced only when replace is true.
         /// </summary>

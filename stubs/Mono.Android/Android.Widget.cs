@@ -470,6 +470,18 @@ namespace Android.Widget
                 Weight = weight;
             }
 
+            /// <summary>A copy of the source's size, margins and weight.</summary>
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source.Width, source.Height)
+            {
+                if (source is MarginLayoutParams margins)
+                    SetMargins(margins.LeftMargin, margins.TopMargin, margins.RightMargin, margins.BottomMargin);
+                if (source is LayoutParams linear)
+                {
+                    Weight = linear.Weight;
+                    Gravity = linear.Gravity;
+                }
+            }
+
             public GravityFlags Gravity { get; set; }
 
             public float Weight { get; set; }

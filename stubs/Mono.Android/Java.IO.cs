@@ -90,9 +90,18 @@ namespace Java.IO
             }
         }
 
+        public FileOutputStream(string path) : this(new File(path), false)
+        {
+        }
+
         public void Write(byte[] buffer)
         {
             _stream.Write(buffer, 0, buffer.Length);
+        }
+
+        public void Write(byte[] buffer, int offset, int count)
+        {
+            _stream.Write(buffer, offset, count);
         }
 
         public void Flush()

@@ -3,6 +3,30 @@ using System.Globalization;
 
 namespace Java.Util
 {
+    /// <summary>Settings read from "key=value" lines; lines starting with # or ! are comments.</summary>
+    public class Properties : Java.Lang.Object
+    {
+        private readonly System.Collections.Generic.Dictionary<string, string> _values = new System.Collections.Generic.Dictionary<string, string>();
+
+        public void Load(System.IO.Stream stream)
+        {
+            using var reader = new System.IO.StreamReader(stream);
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                line = line.Trim();
+                int split = line.IndexOfAny(new[] { '=', ':' });
+                if (line.Length == 0 || line[0] == '#' || line[0] == '!' || split < 0)
+                    continue;
+                _values[line.Substring(0, split).Trim()] = line.Substring(split + 1).Trim();
+            }
+        }
+
+        public string GetProperty(string key) => _values.TryGetValue(key, out var value) ? value : null;
+
+        public override string ToString() => "{" + string.Join(", ", System.Linq.Enumerable.Select(_values, p => $"{p.Key}={p.Value}")) + "}";
+    }
+
     /// <summary>The device locale: English (United States).</summary>
     public sealed class Locale : Java.Lang.Object
     {

@@ -11,6 +11,18 @@ namespace Microsoft.Maui.ApplicationModel
             Application = application;
         }
     }
+
+    /// <summary>The system browser: the pages it was asked to open, in order.</summary>
+    public static class Browser
+    {
+        public static System.Collections.Generic.List<string> Opened { get; } = new System.Collections.Generic.List<string>();
+
+        public static System.Threading.Tasks.Task<bool> OpenAsync(string uri)
+        {
+            Opened.Add(uri);
+            return System.Threading.Tasks.Task.FromResult(true);
+        }
+    }
 }
 
 namespace Microsoft.Maui.Storage

@@ -159,7 +159,7 @@ namespace PritaRen.UI.Fragments
 
         private void HandleReceiveByBluetoothClicked(object sender, EventArgs e)
         {
-            var dialog = new DialogBluetoothFragment(receive: true, model: null);
+            var dialog = new DialogBluetoothFragment(isReceiver: true, modelJson: null);
             dialog.Dismissed += ReceiveBluetoothModel;
             dialog.Show(FragmentManager, "BluetoothImportDialog");
         }

@@ -270,7 +270,7 @@ namespace PritaRen.UI.Fragments
             dialog.Show(this.Activity.SupportFragmentManager, "SettingsDialog");
         }
 
-        protected virtual bool ShowFragment(FragmentId fragId, string jsonArgs)
+        protected virtual bool ShowFragment(FragmentId fragId, string jsonArgs = null)
         {
             MainActivity? activity = (MainActivity?)Activity;
             if (activity == null)

@@ -254,7 +254,7 @@ namespace PritaRen.UI.Pages
             yesNoDialog.Show(Activity.SupportFragmentManager, "SettingsDialog");
         }
 
-        protected virtual bool ShowFragment(FragmentId fragId, string jsonArgs)
+        protected virtual bool ShowFragment(FragmentId fragId, string jsonArgs = null)
         {
             // Activity is null once the page is detached, so navigation is skipped quietly rather
             // than throwing.

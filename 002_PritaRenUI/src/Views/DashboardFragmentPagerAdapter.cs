@@ -4,6 +4,7 @@ using AndroidX.Fragment.App;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using PritaRen.UI.Pages;
 using Java.Lang;
+using String = Java.Lang.String;
 using PritaRen.Core.Models;
 
 namespace PritaRen.UI.Views
