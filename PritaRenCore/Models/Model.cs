@@ -305,5 +305,20 @@ namespace PritaRen.Core.Models
             channels.Add(new Channel { ServoNumber = servoNumber, AuxChannelNumber = auxChannel });
             return true;
         }
+
+        /// <summary>The reverse override of steering is used; its servo is the aux channel RossAuxChannel.</summary>
+        public bool RossActive { get; set; }
+
+        public int RossAuxChannel { get; set; }
+
+        /// <summary>The capabilities the model's receiver reported (forward programming), 0 when none.</summary>
+        public uint RxCapabilities { get; set; }
+
+        /// <summary>The channels after steering and throttle: the aux channels there are to set up.</summary>
+        public int NumAuxSettings() => Math.Max(0, MonitorCount - 2);
+
+        /// <summary>The protocol the receiver is bound with, empty while there is none.</summary>
+        [JsonIgnore]
+        public string BindTypeString => BindingType == EBindType.Unknown || BindingType == EBindType.Detecting ? string.Empty : BindingType.ToString();
     }
 }

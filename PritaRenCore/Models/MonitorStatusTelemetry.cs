@@ -103,6 +103,9 @@ namespace PritaRen.Core.Models
         private readonly HashSet<int> _foundBatteries = new HashSet<int>();
         private readonly HashSet<TelemModule> _presentModules = new HashSet<TelemModule>();
 
+        /// <summary>The text generator has sent text (the setup page clears it when none comes for a while).</summary>
+        public bool TextGenReceived { get; set; }
+
         /// <summary>A smart battery reported for the first time.</summary>
         public event EventHandler NewSmartBatteryFound;
 
@@ -208,6 +211,7 @@ namespace PritaRen.Core.Models
         {
             data.UpdateLines(_textGenData);
             TextGenData = data;
+            TextGenReceived = true;
             TetxtGenPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TextGenData)));
         }
 

@@ -6,12 +6,19 @@ namespace PritaRen.Core.Services
     /// </summary>
     public class AlertManager
     {
+        private INotificationService _notificationService;
+
+        /// <summary>The service the alerts go through; until one is set, the registered one.</summary>
+        public void SetNotificationService(INotificationService service) => _notificationService = service;
+
+        private INotificationService Notifications => _notificationService ?? Globals.IoC.Resolve<INotificationService>();
+
         /// <summary>
         /// A timer reached its duration: the notification tone, then the time it ran, spoken.
         /// </summary>
         public void TimerCompleted(ITimer timer)
         {
-            var notifications = Globals.IoC.Resolve<INotificationService>();
+            var notifications = Notifications;
             if (notifications == null)
             {
                 return;
@@ -22,7 +29,7 @@ namespace PritaRen.Core.Services
 
         public void PlayTone(AlertSound tone, int numRepeats)
         {
-            Globals.IoC.Resolve<INotificationService>()?.PlayTone(tone, numRepeats);
+            Notifications?.PlayTone(tone, numRepeats);
         }
 
         /// <summary>
@@ -30,7 +37,7 @@ namespace PritaRen.Core.Services
         /// </summary>
         public void Vibrate(int numRepeats, int duration)
         {
-            Globals.IoC.Resolve<INotificationService>()?.Vibrate(numRepeats, duration);
+            Notifications?.Vibrate(numRepeats, duration);
         }
 
         public void PlayToneAndVibrate(AlertSound tone, int numRepeats, int duration)
@@ -44,7 +51,7 @@ namespace PritaRen.Core.Services
         /// </summary>
         public void PlayVoice(string text, double volume)
         {
-            Globals.IoC.Resolve<INotificationService>()?.SpeakText(text, volume * Globals.SystemVolume);
+            Notifications?.SpeakText(text, volume * Globals.SystemVolume);
         }
     }
 }

@@ -21,6 +21,13 @@ namespace PritaRen.Core.Services
 
         public event EventHandler DriveModeActivated;
 
+        /// <summary>The screens' name for DriveModeActivated: the drive mode shown must change.</summary>
+        public event EventHandler DriveModeUiUpdate
+        {
+            add => DriveModeActivated += value;
+            remove => DriveModeActivated -= value;
+        }
+
         /// <summary>
         /// The current model's drive mode.
         /// </summary>
