@@ -172,6 +172,13 @@ namespace AndroidHost
                         return $"{id} has no row {index}";
                     return ItemClick(list, row);
                 }
+                if (view is Google.Android.Material.Tabs.TabLayout tabs)
+                {
+                    if (index >= tabs.TabTitles.Count)
+                        return $"{id} has no tab {index}";
+                    tabs.SelectTab(index);
+                    return "";
+                }
                 if (view is Spinner spinner)
                 {
                     if (index >= (spinner.Adapter?.Count ?? 0))
@@ -422,7 +429,7 @@ namespace AndroidHost
                 return null;
             }
             var views = Descendants(root).Where(v => v.Id == resId).ToList();
-            if (views.FirstOrDefault() is AbsListView or Spinner)
+            if (views.FirstOrDefault() is AbsListView or Spinner or Google.Android.Material.Tabs.TabLayout)
                 return views[0];
             if (index >= views.Count)
             {
@@ -467,6 +474,8 @@ namespace AndroidHost
                     .Append(' ').Append(view.Id == -1 ? "-" : IdName(view.Id));
                 if (view is TextView textView)
                     text.Append(" \"").Append(textView.Text).Append('"');
+                if (view is Google.Android.Material.Tabs.TabLayout tabs)
+                    text.Append(" [").Append(string.Join(" | ", tabs.TabTitles)).Append(']');
                 if (view is CompoundButton button)
                     text.Append(button.Checked ? " checked" : " unchecked");
                 text.Append(' ').Append(view.Visibility.ToString().ToLowerInvariant())

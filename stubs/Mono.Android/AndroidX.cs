@@ -371,11 +371,20 @@ namespace AndroidX.Fragment.App
 
     public abstract class FragmentStatePagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
     {
+        private readonly FragmentManager _manager;
+
         protected FragmentStatePagerAdapter(FragmentManager fm)
         {
+            _manager = fm;
         }
 
         public abstract Fragment GetItem(int position);
+
+        /// <summary>The page's fragment shown in the pager, in place of the one shown before.</summary>
+        internal override void ShowPage(AndroidX.ViewPager.Widget.ViewPager pager, int position)
+        {
+            _manager.BeginTransaction().Replace(pager.Id, GetItem(position), $"page:{position}").Commit();
+        }
     }
 }
 
@@ -392,7 +401,15 @@ namespace AndroidX.ViewPager.Widget
 
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
 
+        internal AndroidX.ViewPager.Widget.ViewPager Pager { get; set; }
+
+        /// <summary>The pages changed: the pager shows its page again.</summary>
         public virtual void NotifyDataSetChanged()
+        {
+            Pager?.ShowCurrent();
+        }
+
+        internal virtual void ShowPage(AndroidX.ViewPager.Widget.ViewPager pager, int position)
         {
         }
     }
@@ -411,7 +428,23 @@ namespace AndroidX.ViewPager.Widget
         {
         }
 
-        public PagerAdapter Adapter { get; set; }
+        private PagerAdapter _adapter;
+
+        /// <summary>The pages; the pager shows one at a time, its current item.</summary>
+        public PagerAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                if (_adapter != null)
+                    _adapter.Pager = null;
+                _adapter = value;
+                if (_adapter != null)
+                    _adapter.Pager = this;
+                CurrentItem = 0;
+                ShowCurrent();
+            }
+        }
 
         public int OffscreenPageLimit { get; set; } = 1;
 
@@ -419,12 +452,26 @@ namespace AndroidX.ViewPager.Widget
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
 
+        /// <summary>Shows that page; a page other than the one shown is reported to PageSelected.</summary>
         public void SetCurrentItem(int item, bool smoothScroll)
         {
             if (item == CurrentItem)
                 return;
             CurrentItem = item;
+            ShowCurrent();
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+        }
+
+        internal void ShowCurrent()
+        {
+            int count = _adapter?.Count ?? 0;
+            if (count == 0)
+            {
+                RemoveAllViews();
+                return;
+            }
+            CurrentItem = Math.Clamp(CurrentItem, 0, count - 1);
+            _adapter.ShowPage(this, CurrentItem);
         }
 
         public class PageSelectedEventArgs : EventArgs

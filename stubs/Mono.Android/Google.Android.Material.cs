@@ -41,6 +41,22 @@ namespace Google.Android.Material.Tabs
 
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager) => ViewPager = viewPager;
 
+        /// <summary>The tabs: each page's title, as the pager's adapter gives it.</summary>
+        public IReadOnlyList<string> TabTitles
+        {
+            get
+            {
+                var adapter = ViewPager?.Adapter;
+                var titles = new List<string>();
+                for (int i = 0; i < (adapter?.Count ?? 0); i++)
+                    titles.Add(adapter.GetPageTitleFormatted(i)?.ToString());
+                return titles;
+            }
+        }
+
+        /// <summary>A tap on the tab: its page shows.</summary>
+        public void SelectTab(int position) => ViewPager?.SetCurrentItem(position, true);
+
         public void SetSelectedTabIndicatorColor(int color)
         {
             SelectedTabIndicatorColor = color;
