@@ -142,26 +142,35 @@ namespace PritaRen.Core.Services
         {
             var fresh = CreateModel();
             fresh.Name = model.Name;
-            fresh.ModelMatch = model.ModelMatch;
-            fresh.SortOrder = model.SortOrder;
+            return Replace(model, fresh) ? fresh : model;
+        }
+
+        /// <summary>
+        /// Puts the updated model in the place of the stored one (keeping its id and place), and
+        /// in use when that one was; false when the model is not one of these.
+        /// </summary>
+        public bool Replace(Model model, Model updated)
+        {
+            updated.ModelMatch = model.ModelMatch;
+            updated.SortOrder = model.SortOrder;
             lock (_lock)
             {
                 int index = _models.IndexOf(model);
                 if (index < 0)
                 {
-                    return model;
+                    return false;
                 }
-                _models[index] = fresh;
+                _models[index] = updated;
             }
             if (_settings.CurrentModel == model)
             {
-                Activate(fresh);
+                Activate(updated);
             }
             else
             {
                 Save();
             }
-            return fresh;
+            return true;
         }
 
         /// <summary>The model as the JSON of an export file.</summary>

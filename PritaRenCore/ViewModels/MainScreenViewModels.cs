@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using PritaRen.Core.CPComms;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 
@@ -36,8 +37,206 @@ namespace PritaRen.Core.ViewModels
         public SetupMode SetupMode { get; set; }
     }
 
+    /// <summary>
+    /// The model setup wizard: a page at a time, on a working copy of the model (a new one when a
+    /// model is added), which SetupModelFromChanges stores. Pages that do not apply to the choices
+    /// made are skipped: the user name page outside the first run, the electric or gas pages of
+    /// the other power system, and a function's servo page while the function is off.
+    /// </summary>
     public class ModelSetupViewModel : PritaRenViewModel
     {
+        private const int SETUP_PAGE_USERNAME = 0;
+        public const int SETUP_PAGE_MODEL_TYPE = 1;
+        private const int SETUP_PAGE_MODEL_NAME = 2;
+        public const int SETUP_PAGE_CHNL_COUNT = 3;
+        private const int SETUP_PAGE_MOTORS = 7;
+        public const int SETUP_PAGE_FRT_MOTOR_SRVO = 8;
+        private const int SETUP_PAGE_ELEC_STEER = 9;
+        public const int SETUP_PAGE_ELEC_STEER_SRVO = 10;
+        public const int SETUP_PAGE_ROSS_SRVO = 12;
+        public const int SETUP_PAGE_BRAKE_SRVO = 14;
+        private const int SETUP_PAGE_GAS_STEER = 15;
+        public const int SETUP_PAGE_GAS_STEER_SRVO = 16;
+        public const int SETUP_PAGE_MAPPINGS = 17;
+        private const int SETUP_PAGE_GO_TO_BINDING = 18;
+        private const int SETUP_PAGE_DONE_NO_BINDING = 19;
+
+        /// <summary>
+        /// The channel counts offered, in the order of the channel count choices: a basic
+        /// receiver, the model's default, and steering and throttle with all ten aux channels.
+        /// </summary>
+        private static readonly int[] ChannelCounts = { 4, 6, 12 };
+
+        /// <summary>A receiver channel's default name and abbreviation, and their motorcycle forms.</summary>
+        public class FeatureNames
+        {
+            public string Name { get; set; }
+
+            public string Abbr { get; set; }
+
+            public string MotorcycleName { get; set; }
+
+            public string MotorcycleAbbr { get; set; }
+        }
+
+        public SetupMode SetupMode { get; set; }
+
+        [JsonIgnore]
+        public bool IsOobe { get; set; }
+
+        [JsonIgnore]
+        public FeatureNames[] DefaultAuxFeatureNames { get; set; }
+
+        /// <summary>The model being set up.</summary>
+        [JsonIgnore]
+        public Model Model { get; private set; }
+
+        [JsonIgnore]
+        public int CurrentPage { get; private set; }
+
+        public event EventHandler<SetupPageChangedEventArgs> CurrentPageChanged;
+
+        /// <summary>The model's choices changed, so the screen shows them again.</summary>
+        public event EventHandler ModelChanged;
+
+        /// <summary>Back was asked for on the first page: the screen asks whether to leave.</summary>
+        public event EventHandler ExitClicked;
+
+        /// <summary>A name was left blank, so the page does not move on.</summary>
+        public event EventHandler ShowBlankTextError;
+
+        private ModelManager Manager => Globals.IoC.Resolve<ModelManager>();
+
+        public override void Start()
+        {
+            base.Start();
+            IsOobe = SetupMode == SetupMode.OobeSetup;
+            Model = SetupMode == SetupMode.General ? Manager.NewModel() : ModelManager.FromJson(ModelManager.ToJson(CurrentModel));
+            CurrentPage = IsOobe ? SETUP_PAGE_USERNAME : SETUP_PAGE_MODEL_TYPE;
+        }
+
+        [JsonIgnore]
+        public UiModelType CurUiModelType
+        {
+            get => Model.UiModelType;
+            set
+            {
+                if (Model.UiModelType == value)
+                {
+                    return;
+                }
+                Model.UiModelType = value;
+                ModelChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>The choice of the model's channel count; a count not offered shows as none.</summary>
+        [JsonIgnore]
+        public int ChannelCountIndex
+        {
+            get => Array.IndexOf(ChannelCounts, Model.MonitorCount);
+            set
+            {
+                if (value >= 0 && value < ChannelCounts.Length)
+                {
+                    Model.MonitorCount = ChannelCounts[value];
+                }
+            }
+        }
+
+        /// <summary>The aux channel (1 is the first) is among the model's channels.</summary>
+        public bool IsAuxAvailable(int auxChannel) => auxChannel >= 1 && auxChannel <= Model.NumAuxSettings();
+
+        public void NextPage()
+        {
+            if ((CurrentPage == SETUP_PAGE_USERNAME && string.IsNullOrWhiteSpace(Settings.Username))
+                || (CurrentPage == SETUP_PAGE_MODEL_NAME && string.IsNullOrWhiteSpace(Model.Name)))
+            {
+                ShowBlankTextError?.Invoke(this, EventArgs.Empty);
+                return;
+            }
+            for (int page = CurrentPage + 1; page <= SETUP_PAGE_DONE_NO_BINDING; page++)
+            {
+                if (PageApplies(page))
+                {
+                    ShowPage(page, true);
+                    return;
+                }
+            }
+        }
+
+        public void PreviousPage()
+        {
+            for (int page = CurrentPage - 1; page >= SETUP_PAGE_USERNAME; page--)
+            {
+                if (PageApplies(page))
+                {
+                    ShowPage(page, false);
+                    return;
+                }
+            }
+            ExitClicked?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void ShowPage(int page, bool forward)
+        {
+            CurrentPage = page;
+            CurrentPageChanged?.Invoke(this, new SetupPageChangedEventArgs { MovingForward = forward });
+        }
+
+        private bool PageApplies(int page)
+        {
+            bool electric = Model.Power == PowerSystem.Electric;
+            switch (page)
+            {
+                case SETUP_PAGE_USERNAME:
+                    return IsOobe;
+                case SETUP_PAGE_MOTORS:
+                case SETUP_PAGE_ELEC_STEER:
+                    return electric;
+                case SETUP_PAGE_FRT_MOTOR_SRVO:
+                    return electric && Model.DualElecMotors;
+                case SETUP_PAGE_ELEC_STEER_SRVO:
+                    return electric && Model.ElecAws;
+                case SETUP_PAGE_ROSS_SRVO:
+                    return Model.RossActive;
+                case SETUP_PAGE_BRAKE_SRVO:
+                    return Model.IndependentBrake;
+                case SETUP_PAGE_GAS_STEER:
+                    return !electric;
+                case SETUP_PAGE_GAS_STEER_SRVO:
+                    return !electric && Model.GasDualServoSteering;
+                case SETUP_PAGE_GO_TO_BINDING:
+                    return Model.BindingType == EBindType.Unknown;
+                case SETUP_PAGE_DONE_NO_BINDING:
+                    return Model.BindingType != EBindType.Unknown;
+                default:
+                    return true;
+            }
+        }
+
+        /// <summary>
+        /// Stores the model set up: a new one is added and put in use, else it takes the place of
+        /// the model it was copied from; the first run is then done. False when no more models fit.
+        /// </summary>
+        public bool SetupModelFromChanges()
+        {
+            if (SetupMode == SetupMode.General)
+            {
+                if (!Manager.Add(Model))
+                {
+                    return false;
+                }
+                Manager.Activate(Model);
+            }
+            else if (!Manager.Replace(CurrentModel, Model))
+            {
+                return false;
+            }
+            Settings.OobeCompleted = true;
+            Settings.SaveChanges(true);
+            return true;
+        }
     }
 
     /// <summary>
