@@ -12,7 +12,7 @@ namespace PritaRen.Core.Models
     /// <summary>
     /// One model's settings as stored and sent to the CP.
     /// </summary>
-    public class Model
+    public class Model : Utilities.PropertyChangedRepeater
     {
         public string Name { get; set; }
 
@@ -76,11 +76,19 @@ namespace PritaRen.Core.Models
         public int CurrentDriveModeIndex { get; set; }
 
         /// <summary>
-        /// The drive mode in use; an index past the last drive mode selects the last one.
+        /// The drive mode in use; an index past the last drive mode selects the last one. Its
+        /// changes are raised as the model's, named "CurrentDriveMode.…".
         /// </summary>
         [JsonIgnore]
-        public DriveMode CurrentDriveMode =>
-            DriveModes.Count == 0 ? null : DriveModes[Math.Clamp(CurrentDriveModeIndex, 0, DriveModes.Count - 1)];
+        public DriveMode CurrentDriveMode
+        {
+            get
+            {
+                var driveMode = DriveModes.Count == 0 ? null : DriveModes[Math.Clamp(CurrentDriveModeIndex, 0, DriveModes.Count - 1)];
+                Repeat(nameof(CurrentDriveMode), driveMode);
+                return driveMode;
+            }
+        }
 
         public TimerSettings Timer1Settings { get; set; } = new TimerSettings();
 

@@ -7,8 +7,17 @@ namespace PritaRen.Core.Models
     /// <summary>
     /// One drive mode of a model.
     /// </summary>
-    public class DriveMode
+    public class DriveMode : PropertyChangedRepeater
     {
+        private SteeringSettings _steering;
+        private ThrottleBrakeSettings _throttleBrake;
+
+        public DriveMode()
+        {
+            Steering = new SteeringSettings();
+            ThrottleBrake = new ThrottleBrakeSettings();
+        }
+
         public string Name { get; set; }
 
         /// <summary>
@@ -26,13 +35,29 @@ namespace PritaRen.Core.Models
         /// </summary>
         public List<AuxSettings> AuxFeatures { get; set; } = new List<AuxSettings>();
 
-        public SteeringSettings Steering { get; set; } = new SteeringSettings();
+        public SteeringSettings Steering
+        {
+            get => _steering;
+            set
+            {
+                _steering = value;
+                Repeat(nameof(Steering), value);
+            }
+        }
 
         /// <summary>
         /// The stability control's gains and priority in this drive mode.
         /// </summary>
         public AvcSettings AvcSettings { get; set; } = new AvcSettings();
-        public ThrottleBrakeSettings ThrottleBrake { get; set; } = new ThrottleBrakeSettings();
+        public ThrottleBrakeSettings ThrottleBrake
+        {
+            get => _throttleBrake;
+            set
+            {
+                _throttleBrake = value;
+                Repeat(nameof(ThrottleBrake), value);
+            }
+        }
     }
 
     /// <summary>

@@ -11,6 +11,33 @@ namespace PritaRen.Core.Utilities
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        private readonly Dictionary<string, (INotifyPropertyChanged Child, PropertyChangedEventHandler Handler)> _repeated =
+            new Dictionary<string, (INotifyPropertyChanged, PropertyChangedEventHandler)>();
+
+        /// <summary>
+        /// Raises the changes of the object held under that name as changes of this one, named
+        /// "name.Property" (so a change deep down reads "A.B.C"); a new object under the name takes
+        /// the place of the one before.
+        /// </summary>
+        protected void Repeat(string name, INotifyPropertyChanged child)
+        {
+            if (_repeated.TryGetValue(name, out var old))
+            {
+                if (ReferenceEquals(old.Child, child))
+                {
+                    return;
+                }
+                old.Child.PropertyChanged -= old.Handler;
+                _repeated.Remove(name);
+            }
+            if (child != null)
+            {
+                PropertyChangedEventHandler handler = (sender, e) => RaisePropertyChanged($"{name}.{e.PropertyName}");
+                child.PropertyChanged += handler;
+                _repeated[name] = (child, handler);
+            }
+        }
+
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

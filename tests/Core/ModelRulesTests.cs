@@ -57,5 +57,23 @@ namespace PritaRen.Tests.Core
             Assert.Single(manager.Models);
             Assert.Equal("Truggy", settings.CurrentModel.Name);
         }
+
+        [Fact]
+        public void ModelReportsTheDriveModeInUseChangesByTheirPath()
+        {
+            var model = new Model();
+            model.DriveModes.Add(new DriveMode());
+            model.DriveModes.Add(new DriveMode());
+            var first = model.CurrentDriveMode;
+            var changes = new List<string>();
+            model.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+
+            first.ThrottleBrake.ThrottleRate = 80;
+            model.CurrentDriveModeIndex = 1;
+            model.CurrentDriveMode.Steering.Rate = 70;
+            first.ThrottleBrake.ThrottleRate = 60;
+
+            Assert.Equal(new[] { "CurrentDriveMode.ThrottleBrake.ThrottleRate", "CurrentDriveMode.Steering.Rate" }, changes);
+        }
     }
 }
