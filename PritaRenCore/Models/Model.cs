@@ -328,5 +328,14 @@ namespace PritaRen.Core.Models
         /// <summary>The protocol the receiver is bound with, empty while there is none.</summary>
         [JsonIgnore]
         public string BindTypeString => BindingType == EBindType.Unknown || BindingType == EBindType.Detecting ? string.Empty : BindingType.ToString();
+
+        /// <summary>
+        /// The model's receiver sends telemetry: the telemetry screens and pages are offered (the
+        /// pages show while telemetry is active).
+        /// </summary>
+        public bool SupportsTelemetry { get; set; } = true;
+
+        /// <summary>The drive time on this model, as last written through.</summary>
+        public TimeSpan ModelDriveTime { get; set; }
     }
 }

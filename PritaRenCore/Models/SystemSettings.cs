@@ -84,6 +84,9 @@ namespace PritaRen.Core.Models
             set => SetProperty(ref _radioIsRegistered, value);
         }
 
+        /// <summary>The transmitter's drive time, as last written through.</summary>
+        public TimeSpan TotalDriveTime { get; set; }
+
         /// <summary>The first-run setup was finished: the app starts on the main screen.</summary>
         public bool OobeCompleted { get; set; }
 

@@ -5,7 +5,8 @@ namespace PritaRen.Core.Services
 {
     /// <summary>
     /// Runs the current model's timers: the three run timers as the model sets them (each started
-    /// and paused by its control), the total time since start, and the time on the current model.
+    /// and paused by its control), the total drive time, and the drive time on the current model.
+    /// The drive times go on from the values last written through to the settings and the model.
     /// A run timer that reaches its duration gives the timer alert.
     /// </summary>
     public class TimerManager
@@ -19,6 +20,7 @@ namespace PritaRen.Core.Services
         private readonly TimerService _timers;
         private readonly SystemSettings _settings;
         private readonly AlertManager _alerts;
+        private Model _timedModel;
 
         public TimerManager()
         {
@@ -31,6 +33,7 @@ namespace PritaRen.Core.Services
                 _timers.GetTimer(id).Completed += HandleTimerCompleted;
             }
             ApplyModel();
+            _timers.SetElapsed(TOTAL_ID, _settings.TotalDriveTime);
             _timers.StartTimer(TOTAL_ID, false);
 
             Globals.IoC.Resolve<MonitorStatus>().TrimmerClicked += HandleTrimmerClicked;
@@ -65,7 +68,12 @@ namespace PritaRen.Core.Services
                     _timers.ConfigureTimer(id, settings.Type, settings.Duration);
                 }
             }
-            _timers.ResetTimer(MODEL_ID);
+            if (_timedModel != null)
+            {
+                _timedModel.ModelDriveTime = _timers.GetTimer(MODEL_ID).Value;
+            }
+            _timedModel = _settings.CurrentModel;
+            _timers.SetElapsed(MODEL_ID, _timedModel?.ModelDriveTime ?? TimeSpan.Zero);
             _timers.StartTimer(MODEL_ID, false);
         }
 
@@ -105,6 +113,7 @@ namespace PritaRen.Core.Services
         public void ResetTotalDriveTime()
         {
             _timers.ResetTimer(TOTAL_ID);
+            _settings.TotalDriveTime = TimeSpan.Zero;
         }
 
         /// <summary>
@@ -113,6 +122,22 @@ namespace PritaRen.Core.Services
         public void ResetModelDriveTime()
         {
             _timers.ResetTimer(MODEL_ID);
+            if (_timedModel != null)
+            {
+                _timedModel.ModelDriveTime = TimeSpan.Zero;
+            }
+        }
+
+        /// <summary>
+        /// Writes the drive times so far to the settings and the model, to be stored with them.
+        /// </summary>
+        public void WriteThrough()
+        {
+            _settings.TotalDriveTime = _timers.GetTimer(TOTAL_ID).Value;
+            if (_timedModel != null)
+            {
+                _timedModel.ModelDriveTime = _timers.GetTimer(MODEL_ID).Value;
+            }
         }
     }
 }

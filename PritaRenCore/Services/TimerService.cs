@@ -89,6 +89,14 @@ namespace PritaRen.Core.Services
             Get(id).Reset();
         }
 
+        /// <summary>Resets the timer to have run for that long already.</summary>
+        public void SetElapsed(int id, TimeSpan elapsed)
+        {
+            var timer = Get(id);
+            timer.Reset();
+            timer.AddElapsed(elapsed);
+        }
+
         private RunTimer Get(int id)
         {
             lock (_timers)
@@ -224,6 +232,15 @@ namespace PritaRen.Core.Services
                     _elapsedBefore = TimeSpan.Zero;
                     _completed = false;
                     _startedAt = _startedAt == null ? (DateTime?)null : DateTime.UtcNow;
+                    ArmAlarm();
+                }
+            }
+
+            public void AddElapsed(TimeSpan elapsed)
+            {
+                lock (_lock)
+                {
+                    _elapsedBefore += elapsed;
                     ArmAlarm();
                 }
             }

@@ -75,5 +75,25 @@ namespace PritaRen.Tests.Core
 
             Assert.Equal(new[] { "CurrentDriveMode.ThrottleBrake.ThrottleRate", "CurrentDriveMode.Steering.Rate" }, changes);
         }
+
+        [Fact]
+        public void DriveTimesGoOnFromWhatWasWrittenThroughAndReset()
+        {
+            using var app = new AppSession();
+            var settings = Globals.IoC.Resolve<SystemSettings>();
+            settings.TotalDriveTime = TimeSpan.FromHours(2);
+            settings.CurrentModel.ModelDriveTime = TimeSpan.FromHours(1);
+            var timers = new TimerManager();
+            var service = Globals.IoC.Resolve<TimerService>();
+            Assert.True(service.GetTimer(TimerManager.TOTAL_ID).Value >= TimeSpan.FromHours(2));
+
+            timers.WriteThrough();
+            Assert.True(settings.TotalDriveTime >= TimeSpan.FromHours(2));
+            Assert.True(settings.CurrentModel.ModelDriveTime >= TimeSpan.FromHours(1));
+
+            timers.ResetModelDriveTime();
+            Assert.Equal(TimeSpan.Zero, settings.CurrentModel.ModelDriveTime);
+            Assert.True(service.GetTimer(TimerManager.MODEL_ID).Value < TimeSpan.FromMinutes(1));
+        }
     }
 }
