@@ -40,11 +40,12 @@ namespace PritaRen.Core.Services
 
         /// <summary>
         /// The motor's turns per minute from the electrical RPM an ESC reports: the field turns
-        /// once per pole pair. Poles of 0 or less leave the RPM as it is.
+        /// once per pole pair. The factor is twice the model's PoleCount value, as the screens
+        /// pass it (TWO is 0), so the motor has factor + 2 poles.
         /// </summary>
-        public static double CalcEscMecanicalRpm(double electricalRpm, double poles)
+        public static double CalcEscMecanicalRpm(double electricalRpm, double poleFactor)
         {
-            return poles > 0 ? electricalRpm * 2 / poles : electricalRpm;
+            return electricalRpm / (poleFactor / 2 + 1);
         }
 
         /// <summary>
