@@ -40,6 +40,9 @@ namespace Android.App
         }
 
         public string[] Actions { get; }
+
+        /// <summary>The order receivers of the same broadcast hear it in, highest first.</summary>
+        public int Priority { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
