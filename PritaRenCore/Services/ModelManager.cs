@@ -234,8 +234,8 @@ namespace PritaRen.Core.Services
         }
 
         /// <summary>
-        /// A new model with the default name and drive modes, and a model match id no other model
-        /// uses.
+        /// A new model with the default name and drive modes; Add gives it a model match id of
+        /// its own.
         /// </summary>
         private Model CreateModel()
         {
@@ -244,10 +244,6 @@ namespace PritaRen.Core.Services
             lock (_lock)
             {
                 model.Name = $"{strings?.DefaultModelName ?? "Model"} {_models.Count + 1}";
-                while (_models.Exists(m => m.ModelMatch == model.ModelMatch) && model.ModelMatch < byte.MaxValue)
-                {
-                    model.ModelMatch++;
-                }
             }
             for (int i = 1; i <= DefaultDriveModeCount; i++)
             {

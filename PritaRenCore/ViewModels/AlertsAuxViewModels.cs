@@ -23,7 +23,7 @@ namespace PritaRen.Core.ViewModels
         /// </summary>
         public void ApplyAlertSettings()
         {
-            Globals.IoC.Resolve<IMessageService>()?.Publish(new SettingsPersistedMessage());
+            Settings.SaveChanges(true);
         }
     }
 
@@ -171,7 +171,6 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class SetupTimersViewModel : PritaRenViewModel
     {
-
     }
 
     /// <summary>

@@ -10,8 +10,6 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class ChannelGroupViewModel : PritaRenViewModel
     {
-        private readonly MonitorStatus _monitor = Globals.IoC.Resolve<MonitorStatus>();
-
         public ChannelGroupViewModel()
         {
             PropertyChanged += HandleViewShowingChanged;
@@ -27,22 +25,22 @@ namespace PritaRen.Core.ViewModels
 
         private int OutputMonitor(int index)
         {
-            return index < Channels.Count ? _monitor.Percent(Channels[index].ServoNumber, true) : 0;
+            return index < Channels.Count ? MonitorStatus.Percent(Channels[index].ServoNumber, true) : 0;
         }
 
         private void HandleViewShowingChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(IsViewShowing))
             {
-                _monitor.PropertyChanged -= HandleMonitorChanged;
+                MonitorStatus.PropertyChanged -= HandleMonitorChanged;
                 if (IsViewShowing)
                 {
-                    _monitor.PropertyChanged += HandleMonitorChanged;
+                    MonitorStatus.PropertyChanged += HandleMonitorChanged;
                 }
             }
         }
 
-        private void HandleMonitorChanged(object sender, PropertyChangedEventArgs e)
+        protected virtual void HandleMonitorChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "MONITOR_DATA")
             {

@@ -14,18 +14,13 @@ namespace PritaRen.Core.ViewModels
     {
         private const int CurveLimit = 100;
 
-                private int _customCurveSelectedX;
+        private int _customCurveSelectedX;
         private int _customCurveSelectedY;
         private int _customCurveSelectedMinX = -CurveLimit;
         private int _customCurveSelectedMaxX = CurveLimit;
         private int _customCurveSelectedMinY = -CurveLimit;
         private int _customCurveSelectedMaxY = CurveLimit;
         private Quadrant _customCurveQuadrant = Quadrant.PositiveX;
-
-        protected ChannelGroupCurvesViewModel()
-        {
-            PropertyChanged += HandleViewShowingChanged;
-        }
 
         /// <summary>
         /// The curve, speed and trim settings of the group in the current drive mode.
@@ -89,20 +84,9 @@ namespace PritaRen.Core.ViewModels
             RaisePropertyChanged(nameof(Values));
         }
 
-        private void HandleViewShowingChanged(object sender, PropertyChangedEventArgs e)
+        protected override void HandleMonitorChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(IsViewShowing))
-            {
-                MonitorStatus.PropertyChanged -= HandleMonitorChanged;
-                if (IsViewShowing)
-                {
-                    MonitorStatus.PropertyChanged += HandleMonitorChanged;
-                }
-            }
-        }
-
-        private void HandleMonitorChanged(object sender, PropertyChangedEventArgs e)
-        {
+            base.HandleMonitorChanged(sender, e);
             if (e.PropertyName == "MONITOR_DATA")
             {
                 RaisePropertyChanged(nameof(InputMonitor));

@@ -20,7 +20,7 @@ namespace PritaRen.Core.ViewModels
         private const int BindPollMs = 250;
         private const int BindTimeoutMs = 30000;
 
-                private readonly ICPService _cp = Globals.IoC.Resolve<ICPService>();
+        private readonly ICPService _cp = Globals.IoC.Resolve<ICPService>();
         private CancellationTokenSource _binding;
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class SetupLaunchControlViewModel : PritaRenViewModel
     {
-                private int _selectedTime;
+        private int _selectedTime;
         private int _selectedTimeMin;
         private int _selectedTimeMax = 100;
         private int _selectedPower;
@@ -405,18 +405,16 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class SetupTelemetryViewModel : PritaRenViewModel
     {
-        private readonly MonitorStatus _monitor = Globals.IoC.Resolve<MonitorStatus>();
-
         public Units UnitsMode => SystemSettings.UnitsMode;
 
         public void ResetRpmStatistics()
         {
-            _monitor?.ResetRpmStats();
+            MonitorStatus.ResetRpmStats();
         }
 
         public void ResetAllStatistics()
         {
-            _monitor?.ResetAllStats();
+            MonitorStatus.ResetAllStats();
         }
     }
 

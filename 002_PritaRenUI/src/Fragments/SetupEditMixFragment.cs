@@ -332,7 +332,7 @@ public class SetupEditMixFragment : PritaRenFragmentBase<SetupEditMixViewModel>
             };
             dtfrag.Dismissed += (DialogResultEventArgs x) =>
             {
-                if (x.Result == DialogResult.Yes)
+                if (x.Result == DialogButtonResult.Yes)
                 {
                     ViewModel.DeleteMix();
                     // The mix has been deleted, so the screen leaves right away instead of staying
