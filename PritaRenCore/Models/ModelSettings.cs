@@ -21,9 +21,9 @@ namespace PritaRen.Core.Models
         public string Name { get; set; }
 
         /// <summary>
-        /// Colour of the drive mode's flag, "#RRGGBB".
+        /// Colour of the drive mode's flag, "#RRGGBB"; the first of the colours until one is chosen.
         /// </summary>
-        public string FlagColorHex { get; set; }
+        public string FlagColorHex { get; set; } = ThemeColorHelper.GetDefaultModelColorHex();
 
         /// <summary>
         /// Position of the drive mode in the drive mode list.

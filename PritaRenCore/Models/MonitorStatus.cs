@@ -19,6 +19,7 @@ namespace PritaRen.Core.Models
         private const int KnobChannel = 2;
         private const int MonitorCenter = 1024;
         private const int MonitorMaxPercent = 150;
+        private const int PowerDoubleClickMs = 400;
 
         private readonly object _lock = new object();
         private readonly Dictionary<Trimmer, int> _positions = new Dictionary<Trimmer, int>();
@@ -34,6 +35,7 @@ namespace PritaRen.Core.Models
         private int _steeringCurrentTrim;
         private bool _telemetryIsActive;
         private float _txVoltage;
+        private System.Threading.Timer _powerClickTimer;
 
         /// <summary>
         /// A control was clicked or let go, or a trim stepped (with the direction it stepped in).
@@ -338,8 +340,40 @@ namespace PritaRen.Core.Models
             TrimmerClicked?.Invoke(this, new ClickEventArgs(Trimmer.CenterReport, ClickType.Click));
         }
 
+        /// <summary>
+        /// Raises the press or release, and makes clicks of the presses: a second press within
+        /// PowerDoubleClickMs of the first is a double click; a press with none after it is a
+        /// single click once that time has passed.
+        /// </summary>
         public void HandlePowerButtonEvent(PwrClickType clickType)
         {
+            PowerButtonClicked?.Invoke(this, new PowerButtonEventArgs(clickType));
+            if (clickType != PwrClickType.Press)
+            {
+                return;
+            }
+            lock (_lock)
+            {
+                if (_powerClickTimer != null)
+                {
+                    _powerClickTimer.Dispose();
+                    _powerClickTimer = null;
+                    clickType = PwrClickType.DblClick;
+                }
+                else
+                {
+                    _powerClickTimer = new System.Threading.Timer(_ =>
+                    {
+                        lock (_lock)
+                        {
+                            _powerClickTimer?.Dispose();
+                            _powerClickTimer = null;
+                        }
+                        PowerButtonClicked?.Invoke(this, new PowerButtonEventArgs(PwrClickType.SgLClick));
+                    }, null, PowerDoubleClickMs, System.Threading.Timeout.Infinite);
+                    return;
+                }
+            }
             PowerButtonClicked?.Invoke(this, new PowerButtonEventArgs(clickType));
         }
     }

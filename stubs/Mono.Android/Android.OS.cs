@@ -173,8 +173,8 @@ namespace Android.OS
 
     public static class Build
     {
-        /// <summary>This transmitter's model.</summary>
-        public static string Model => "IXSR";
+        /// <summary>This transmitter's model (a host setting).</summary>
+        public static string Model { get; set; } = "IXSR";
 
         public static class VERSION
         {

@@ -362,18 +362,9 @@ namespace AndroidX.Fragment.App
 
     public abstract class FragmentPagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
     {
-        protected FragmentPagerAdapter(FragmentManager fm)
-        {
-        }
-
-        public abstract Fragment GetItem(int position);
-    }
-
-    public abstract class FragmentStatePagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
-    {
         private readonly FragmentManager _manager;
 
-        protected FragmentStatePagerAdapter(FragmentManager fm)
+        protected FragmentPagerAdapter(FragmentManager fm)
         {
             _manager = fm;
         }
@@ -384,6 +375,14 @@ namespace AndroidX.Fragment.App
         internal override void ShowPage(AndroidX.ViewPager.Widget.ViewPager pager, int position)
         {
             _manager.BeginTransaction().Replace(pager.Id, GetItem(position), $"page:{position}").Commit();
+        }
+    }
+
+    /// <summary>Shows its pages as FragmentPagerAdapter does (no page state is kept here).</summary>
+    public abstract class FragmentStatePagerAdapter : FragmentPagerAdapter
+    {
+        protected FragmentStatePagerAdapter(FragmentManager fm) : base(fm)
+        {
         }
     }
 }

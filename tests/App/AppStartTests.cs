@@ -38,5 +38,63 @@ namespace PritaRen.Tests.App
                 Assert.True(Globals.IoC.Resolve(service) != null, $"{service.Name} does not resolve");
             }
         }
-    }
+    
+        /// <summary>Walks the first-run wizard from the user name page to its last page.</summary>
+        private static void WalkWizard(AppSession app)
+        {
+            app.Host.Tap("ShowNextPageBtn");
+            for (int page = 0; page < 20 && !app.Host.Tap("FooterForwardButton").Contains("not visible"); page++)
+            {
+            }
+        }
+
+        [Fact]
+        public void FirstRunGoesThroughTheWizardToBindingAndTheNextStartStraightToTheDashboard()
+        {
+            Android.Provider.Settings.OverlayPermitted = true;
+            string home;
+            using (var app = new AppSession())
+            {
+                home = app.Host.HomeDirectory;
+                Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
+                app.Host.Text("UserNameText", "Sam");
+                app.Host.Text("ModelNameText", "Buggy");
+                WalkWizard(app);
+                app.Host.Tap("ModelSetupSaveButton");
+
+                Assert.IsType<MainActivity>(app.Host.CurrentActivity);
+                Assert.Contains("BindingButton", app.Host.Screen());
+                var settings = Globals.IoC.Resolve<SystemSettings>();
+                Assert.True(settings.OobeCompleted);
+                Assert.Equal("Buggy", settings.CurrentModel.Name);
+                Assert.Equal(settings.CurrentModel.ModelMatch, app.Cp.GetModelMatchId());
+            }
+
+            using var again = new AppSession(home);
+            Assert.IsType<MainActivity>(again.Host.CurrentActivity);
+            var screen = again.Host.Screen();
+            Assert.Contains("DashboardHomeSteeringRate", screen);
+            Assert.Contains("\"Buggy\"", screen);
+            Assert.Contains("\"Sam\"", screen);
+        }
+
+        [Fact]
+        public void UnknownHardwareModelStopsAtTheSplashScreensError()
+        {
+            Android.OS.Build.Model = "OTHER";
+            try
+            {
+                using var host = new Host();
+                host.Start();
+                host.Wait(5000);
+
+                Assert.IsType<SplashScreenActivity>(host.CurrentActivity);
+                Assert.Contains("The iXSR hardware was not found.", host.Screen());
+            }
+            finally
+            {
+                Android.OS.Build.Model = "IXSR";
+            }
+        }
+}
 }

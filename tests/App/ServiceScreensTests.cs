@@ -2,6 +2,8 @@ using PritaRen.Core;
 using PritaRen.Core.CPComms;
 using PritaRen.Core.Models;
 
+using PritaRen.UI;
+
 namespace PritaRen.Tests.App
 {
     /// <summary>
@@ -24,7 +26,7 @@ namespace PritaRen.Tests.App
             Assert.Contains("AirWareSpinnerText \"US-247\"", app.Host.Screen());
             Assert.Equal(0, app.Cp.GetSystemRegion());
             app.Host.Tap("btnExit");
-            Assert.Null(app.Host.CurrentActivity);
+            Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
         }
 
         [Fact]
@@ -63,7 +65,7 @@ namespace PritaRen.Tests.App
             app.SweepSticks();
             app.Host.Tap("btn_save");
 
-            Assert.Null(app.Host.CurrentActivity);
+            Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
             Assert.Equal((byte)CalibrationGroup.Has, app.Cp.GetCPField<byte>(new FieldDataX { GroupId = ConfigGroups.Calibration, SubGroupId = CalibrationGroups.Data }));
             Assert.Equal(8500, app.Cp.GetRadioRawCalibrationInputs()[(int)EGlueIndex.Glue2]);
         }

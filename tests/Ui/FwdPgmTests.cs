@@ -19,9 +19,6 @@ namespace PritaRen.Tests.Ui
         public FwdPgmSession()
         {
             App = new AppSession();
-            App.Cp.Terminate();
-            Globals.IoC.Resolve<ICPBackgroundMonitor>().Initialize();
-            Globals.IoC.Register<FwdPgmManager, FwdPgmManager>(() => new FwdPgmManager(), LifecycleScope.Singleton, true);
             Manager = Globals.IoC.Resolve<FwdPgmManager>();
         }
 

@@ -25,8 +25,6 @@ namespace PritaRen.Tests.Ui
         {
             App = new AppSession();
             typeof(TelemetryAttributes).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            Globals.IoC.Register<TelemFileManager, TelemFileManager>(new TelemFileManager(), LifecycleScope.Singleton, true);
-            Globals.IoC.Register<AudioEventManager, AudioEventManager>(new AudioEventManager(), LifecycleScope.Singleton, true);
             Globals.IoC.Register<INotificationService, TonePlayer>(new TonePlayer(App.Host.Application), LifecycleScope.Singleton, true);
             Monitor = Globals.IoC.Resolve<MonitorStatus>();
             Model = Globals.IoC.Resolve<SystemSettings>().CurrentModel;

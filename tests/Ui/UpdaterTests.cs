@@ -6,6 +6,8 @@ using PritaRen.Core.Services;
 using PritaRen.Tests.App;
 using PritaRen.UI.Activities;
 
+using PritaRen.UI;
+
 namespace PritaRen.Tests.Ui
 {
     /// <summary>
@@ -40,7 +42,7 @@ namespace PritaRen.Tests.Ui
             Assert.True(Toasted(app, "CP Update Successful"));
             Assert.Equal(100, progress.Last());
             Assert.Equal(3000, getFirmwareImageSize());
-            Assert.Null(app.Host.CurrentActivity);
+            Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
         }
 
         [Fact]
@@ -55,7 +57,7 @@ namespace PritaRen.Tests.Ui
             app.Open(typeof(UpdaterActivity));
             app.Host.Wait(200);
 
-            Assert.Null(app.Host.CurrentActivity);
+            Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
             Assert.Equal(before, getFirmwareImageSize());
             Assert.DoesNotContain("CP Update Successful", app.Host.Wait(100));
         }
