@@ -8,8 +8,119 @@ using PritaRen.Core.Services;
 
 namespace PritaRen.Core.ViewModels
 {
+    /// <summary>
+    /// The start's work behind the splash screen: the CP link, the firmware checks, the command
+    /// files' modes, and the push of the current model to the CP.
+    /// </summary>
     public class SplashScreenViewModel : PritaRenViewModel
     {
+        /// <summary>The CP firmware version this app is built against (major, minor, build).</summary>
+        private static readonly Version _requiredFirmwareVersion = new Version(1, 4, 7);
+
+        private const string CpUpdateWorkaroundKey = "CpUpdateWorkaround";
+
+        public enum VersionSupport
+        {
+            Supported,
+            UpdateRequired,
+        }
+
+        public bool IsUpdaterCmd { get; set; }
+
+        public bool IsServiceCmd { get; set; }
+
+        public bool IsFactoryCmd { get; set; }
+
+        public bool IsComplianceCmd { get; set; }
+
+        /// <summary>The CP link, once the splash screen has bound the service.</summary>
+        private ICPService CPService => Globals.IoC.Resolve<ICPService>();
+
+        public bool IsCPInitialized => CPService?.IsInitialized ?? false;
+
+        public bool IsFactoryMode => CPService?.IsFactoryMode ?? false;
+
+        public IFirmwareManager FirmwareManager => Globals.IoC.Resolve<IFirmwareManager>();
+
+        public IRfUpdater RfUpdater => Globals.IoC.Resolve<IRfUpdater>();
+
+        public string RequiredFirmwareVersion =>
+            $"{_requiredFirmwareVersion.Major}.{_requiredFirmwareVersion.Minor:D2}.{_requiredFirmwareVersion.Build:D2}";
+
+        public string RequiredRfFirmwareVersion => RfUpdater?.EmbeddedRfVersionString();
+
+        /// <summary>A missing updater has nothing to compare, so the RF module counts as up to date.</summary>
+        public bool RfVersionIsUpToDate => RfUpdater?.RfModIsUpToDate() ?? true;
+
+        public VersionSupport VersionIsSupported
+        {
+            get
+            {
+                var data = CPService.GetVersionData();
+                var version = new Version(data.FirmwareMajor, data.FirmwareMinor, data.FirmwareBuild);
+                return version >= _requiredFirmwareVersion ? VersionSupport.Supported : VersionSupport.UpdateRequired;
+            }
+        }
+
+        /// <summary>Set when a CP update failed, so the next start can use the sleep workaround.</summary>
+        public bool IsCpUpdateWorkaroundNeeded
+        {
+            get
+            {
+                var state = new CpUpdateState();
+                Globals.IoC.Resolve<IPersistenceService>()?.PopulateInto(CpUpdateWorkaroundKey, state);
+                return state.WorkaroundNeeded;
+            }
+        }
+
+        public void SetCpUpdateWorkaroundFlag(bool needed)
+        {
+            Globals.IoC.Resolve<IPersistenceService>()?.SavePublicValues(CpUpdateWorkaroundKey,
+                new CpUpdateState { WorkaroundNeeded = needed }, true);
+        }
+
+        public bool CheckRfVersion() => RfVersionIsUpToDate;
+
+        /// <summary>
+        /// Runs on the splash screen's background task: loads the models, then waits for the
+        /// service the splash screen binds and links the CP monitor to it.
+        /// </summary>
+        public void InitializeApp()
+        {
+            Globals.IoC.Resolve<ModelManager>();
+            Globals.IoC.Resolve<ICPBackgroundMonitor>().Initialize();
+        }
+
+        /// <summary>
+        /// Pushes the current model to the CP and keeps the CP in step with later changes;
+        /// false when the CP refused the push.
+        /// </summary>
+        public bool StartSettingsObserver()
+        {
+            try
+            {
+                var observer = new SettingsToCPObserver(CPService, Settings, Globals.IoC.Resolve<ModelManager>());
+                observer.PushModel(CurrentModel);
+                observer.Start();
+                return true;
+            }
+            catch (Exception e)
+            {
+                SollazaLogger.WriteLine($"Settings observer: {e}");
+                return false;
+            }
+        }
+
+        /// <summary>The start is done: the CP's inputs are watched from here on.</summary>
+        public void OnObserverStarted()
+        {
+            Globals.IoC.Resolve<ICPBackgroundMonitor>().StartMonitoring();
+        }
+
+        private class CpUpdateState
+        {
+            public bool WorkaroundNeeded { get; set; }
+        }
     }
 
     /// <summary>

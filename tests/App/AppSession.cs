@@ -8,21 +8,19 @@ using PritaRen.UI;
 namespace PritaRen.Tests.App
 {
     /// <summary>
-    /// The app started through the host, with the CP link bound and registered as the splash
-    /// screen does it.
+    /// The app started through the host, as Android starts it, and run until the splash screen
+    /// has linked the CP, pushed the model and opened the next screen.
     /// </summary>
     public sealed class AppSession : IDisposable
     {
-        public AppSession()
+        public AppSession(string home = null)
         {
-            Host = new Host();
+            Host = new Host(home);
             Assert.DoesNotContain("exception", Host.Start());
-            var factory = Globals.IoC.Resolve<IServiceFactory>();
-            factory.StartService(null);
-            Assert.True(factory.BindService(null));
-            Globals.IoC.Register<ICPService, ICPService>(factory.Comms, LifecycleScope.Singleton, true);
-            Globals.IoC.Register<LightingManager, LightingManager>(new LightingManager(), LifecycleScope.Singleton, true);
-            Cp = factory.Comms;
+            for (int waited = 0; Host.CurrentActivity is SplashScreenActivity && waited < 15000; waited += 100)
+                Host.Wait(100);
+            Assert.IsNotType<SplashScreenActivity>(Host.CurrentActivity);
+            Cp = Globals.IoC.Resolve<ICPService>();
         }
 
         public Host Host { get; }
