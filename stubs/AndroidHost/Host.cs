@@ -1,10 +1,12 @@
 // Stand-in for the Android host: starts the app the way Android does and carries out the typed
-// commands that stand in for the touch screen. Tests drive the app through this class.
+// commands that stand in for the touch screen, the transmitter's controls and the system's
+// broadcasts. Tests drive the app through this class.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using Android.App;
 using Android.Content;
@@ -12,6 +14,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using PritaRen.Core;
 
 namespace AndroidHost
 {
@@ -23,6 +26,9 @@ namespace AndroidHost
     public sealed class Host : IDisposable
     {
         private const string AppAssembly = "IXSurfaceApp";
+
+        /// <summary>The CP device stand-in, by the name CPApi imports it.</summary>
+        private const string DeviceLibrary = "libsg3v2surface";
 
         /// <summary>The screen, in pixels (1 a dp).</summary>
         public const int ScreenWidth = 1280;
@@ -60,9 +66,9 @@ namespace AndroidHost
         /// Starts the account server stand-in (once a process), creates the app's [Application]
         /// class through its (IntPtr, JniHandleOwnership) constructor, calls OnCreate, sends the
         /// battery state, and starts the [Activity(MainLauncher = true)] activity when the build
-        /// has one.
+        /// has one; or, for a device boot, sends BOOT_COMPLETED instead.
         /// </summary>
-        public string Start()
+        public string Start(bool boot = false)
         {
             AccountServer.AccountServer.Start();
             return Run(() =>
@@ -78,6 +84,11 @@ namespace AndroidHost
                 Android.App.Application.Context = Application;
                 SetBattery(100, 100, 8400);
                 Application.OnCreate();
+                if (boot)
+                {
+                    SendBroadcast("BOOT_COMPLETED");
+                    return "";
+                }
                 var launcher = assemblies.SelectMany(Types).FirstOrDefault(t =>
                     typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
                 if (launcher == null)
@@ -110,8 +121,9 @@ namespace AndroidHost
 
         /// <summary>
         /// Carries out one command line: "tap ID [N]", "text ID VALUE", "back", "screen",
-        /// "wait MS", "touch ID X Y", "hold ID [X Y [X2 Y2]]", "drag ID X1 Y1 X2 Y2" or
-        /// "pick PATH". Returns what it prints.
+        /// "wait MS", "touch ID X Y", "hold ID [X Y [X2 Y2]]", "drag ID X1 Y1 X2 Y2",
+        /// "pick PATH", "power [N]", "button ID POSITION", "trim ID VALUE", "drivemode N" or
+        /// "broadcast ACTION". Returns what it prints.
         /// </summary>
         public string Execute(string line)
         {
@@ -145,6 +157,18 @@ namespace AndroidHost
                     return Screen();
                 case "wait" when parts.Length == 2 && int.TryParse(parts[1], out var ms):
                     return Wait(ms);
+                case "power" when parts.Length == 1:
+                    return Power();
+                case "power" when parts.Length == 2 && int.TryParse(parts[1], out var clicks):
+                    return Power(clicks);
+                case "button" when parts.Length == 3 && byte.TryParse(parts[2], out var position):
+                    return Button(parts[1], position);
+                case "trim" when parts.Length == 3 && short.TryParse(parts[2], out var value):
+                    return Trim(parts[1], value);
+                case "drivemode" when parts.Length == 2 && byte.TryParse(parts[1], out var mode):
+                    return DriveMode(mode);
+                case "broadcast" when parts.Length == 2:
+                    return Broadcast(parts[1]);
                 default:
                     return $"unknown command: {line.Trim()}";
             }
@@ -347,6 +371,96 @@ namespace AndroidHost
                 Looper.MainLooper.RunFor(milliseconds);
                 return "";
             });
+        }
+
+        [DllImport(DeviceLibrary)]
+        private static extern CPServiceError standin_clickPower(int clicks);
+
+        [DllImport(DeviceLibrary)]
+        private static extern CPServiceError standin_setButton(byte switchId, byte position);
+
+        [DllImport(DeviceLibrary)]
+        private static extern CPServiceError standin_setTrim(byte trimId, short value);
+
+        [DllImport(DeviceLibrary)]
+        private static extern CPServiceError standin_setDriveMode(byte driveMode);
+
+        /// <summary>
+        /// The power button clicked that many times, 100 ms apart (2: a double click): each click
+        /// a press and a release, sent by the CP device as it sends them.
+        /// </summary>
+        public string Power(int clicks = 1) => Device(() => standin_clickPower(clicks));
+
+        /// <summary>
+        /// A button or switch of the transmitter moved to a position; id is an ECPSIDS value, by
+        /// number or by name.
+        /// </summary>
+        public string Button(string id, byte position) =>
+            DeviceId(id, out var switchId) ?? Device(() => standin_setButton(switchId, position));
+
+        /// <summary>A trim (an ECPSIDS value, by number or name) moved to a value in the current drive mode.</summary>
+        public string Trim(string id, short value) =>
+            DeviceId(id, out var trimId) ?? Device(() => standin_setTrim(trimId, value));
+
+        /// <summary>The drive mode switch moved to that drive mode (0 to 4).</summary>
+        public string DriveMode(byte mode) => Device(() => standin_setDriveMode(mode));
+
+        /// <summary>
+        /// A device id by number or by ECPSIDS name; null when it is one (the device's events
+        /// carry it in a byte), else what is wrong.
+        /// </summary>
+        private static string DeviceId(string id, out byte value)
+        {
+            if (byte.TryParse(id, out value))
+                return null;
+            if (Enum.TryParse<ECPSIDS>(id, true, out var named) && Enum.IsDefined(named) && (ushort)named <= byte.MaxValue)
+            {
+                value = (byte)named;
+                return null;
+            }
+            return $"no such control id: {id}";
+        }
+
+        /// <summary>
+        /// Gives the CP device an input, whose events then reach the app from the device's own
+        /// thread; prints what the device answered when it did not take it.
+        /// </summary>
+        private string Device(Func<CPServiceError> input) => Run(() => input() switch
+        {
+            CPServiceError.NO_ERROR => "",
+            CPServiceError.ERR_NOT_INITIALIZED => "the CP device is not started",
+            var error => $"the CP device refused it: {error}",
+        });
+
+        /// <summary>
+        /// Sends a broadcast as the system does: to the receivers the app registered, then to its
+        /// manifest receivers ([BroadcastReceiver] classes with an [IntentFilter] naming the
+        /// action), highest priority first, each a new instance. A short name (BOOT_COMPLETED)
+        /// is an android.intent.action one.
+        /// </summary>
+        public string Broadcast(string action)
+        {
+            return Run(() =>
+            {
+                if (Application == null)
+                    return "(no application)";
+                SendBroadcast(action);
+                return "";
+            });
+        }
+
+        private void SendBroadcast(string action)
+        {
+            var intent = new Intent(action.Contains('.') ? action : "android.intent.action." + action);
+            Application.SendBroadcast(intent);
+            var receivers = AppAssemblies().SelectMany(Types)
+                .Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && t.GetCustomAttribute<BroadcastReceiverAttribute>() != null)
+                .Select(t => (Type: t, Filters: t.GetCustomAttributes<IntentFilterAttribute>().Where(f => f.Actions.Contains(intent.Action)).ToList()))
+                .Where(r => r.Filters.Count > 0)
+                .OrderByDescending(r => r.Filters.Max(f => f.Priority));
+            var main = new Handler();
+            foreach (var (type, _) in receivers)
+                main.Post(() => ((BroadcastReceiver)Activator.CreateInstance(type, true)).OnReceive(Application, intent));
         }
 
         /// <summary>Finishes the activities still open, with their lifecycle.</summary>

@@ -346,8 +346,8 @@ namespace Android.App
     /// The app's activities, bottom to top, and its showing dialogs. Starting and finishing go
     /// through the main loop, as on Android: the activity below is paused, the new one created,
     /// started and resumed, then the one below stopped (unless the new one is a dialog-themed
-    /// activity that leaves it visible). Finishing runs the reverse and resumes the one below,
-    /// which first gets the result it asked for.
+    /// activity that leaves it visible), and finished when it is a NoHistory activity. Finishing
+    /// runs the reverse and resumes the one below, which first gets the result it asked for.
     /// </summary>
     public static class ActivityThread
     {
@@ -421,7 +421,12 @@ namespace Android.App
             activity.PerformResume();
             var theme = Attribute(activity)?.Theme ?? "";
             if (below != null && !theme.Contains("Dialog") && !theme.Contains("Translucent"))
+            {
                 below.PerformStop();
+                // An activity with no history is finished once it leaves the screen.
+                if (Attribute(below)?.NoHistory == true)
+                    Finish(below);
+            }
         }
 
         internal static void Finish(Activity activity)

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the CP device library (libsg3v2surface) that CPApi imports: keeps what is
- * written to it and answers reads from that; reports one fixed identity.
+ * written to it and answers reads from that; reports one fixed identity; sends the events of the
+ * transmitter's controls that the host works through its standin_ exports.
  */
 #define _POSIX_C_SOURCE 200809L
 
@@ -770,6 +771,161 @@ int setForwardProgrammingCallback(FwdPgmCb callback)
 {
     BEGIN;
     g_fwdPgmCb = callback;
+    END;
+}
+
+/* ---- The transmitter's controls (stand-in only) ----
+ * The host works the controls through the standin_ exports: each changes what the device
+ * reports, then queues the events a device sends for it. A worker thread sends them to the event
+ * callback, each after its delay, as the device's own thread would; calling back from the
+ * caller's thread could deadlock on the library's lock. */
+
+#define EVENT_PRIMARY_TRIM 1
+#define EVENT_BUTTON 2
+#define EVENT_DRIVE_MODE_CHG 3
+#define EVENT_SHUTDOWN_CONFIG 6
+#define INPUT_QUEUE 64
+#define CLICK_MS 100
+
+typedef struct
+{
+    int32_t eventId;
+    uint32_t delayMs;
+    uint8_t payload[8];
+} InputEvent;
+
+/* The app's TrimEvent: its first five bytes. */
+typedef struct
+{
+    uint8_t switchId;
+    int8_t direction;
+    int16_t value;
+    int8_t percent;
+} TrimEvent;
+
+static InputEvent g_inputQueue[INPUT_QUEUE];
+static int g_inputHead, g_inputCount, g_inputWorker;
+static pthread_cond_t g_inputWake = PTHREAD_COND_INITIALIZER;
+
+static void *input_main(void *unused)
+{
+    InputEvent event;
+    EventCb cb;
+
+    (void)unused;
+    pthread_mutex_lock(&g_lock);
+    for (;;)
+    {
+        while (g_inputCount == 0)
+        {
+            pthread_cond_wait(&g_inputWake, &g_lock);
+        }
+        event = g_inputQueue[g_inputHead];
+        g_inputHead = (g_inputHead + 1) % INPUT_QUEUE;
+        g_inputCount--;
+        pthread_mutex_unlock(&g_lock);
+        sleep_ms(event.delayMs);
+        pthread_mutex_lock(&g_lock);
+        cb = g_initialized ? g_eventCb : NULL;
+        pthread_mutex_unlock(&g_lock);
+        if (cb != NULL)
+        {
+            cb(event.eventId, event.payload);
+        }
+        pthread_mutex_lock(&g_lock);
+    }
+    return NULL;
+}
+
+/* Called with g_lock held: starts the worker the first time; true when count events fit. */
+static int input_room(int count)
+{
+    pthread_t worker;
+
+    if (!g_inputWorker)
+    {
+        g_inputWorker = pthread_create(&worker, NULL, input_main, NULL) == 0;
+        if (g_inputWorker)
+        {
+            pthread_detach(worker);
+        }
+    }
+    return g_inputWorker && count > 0 && count <= INPUT_QUEUE - g_inputCount;
+}
+
+/* Called with g_lock held, after input_room: queues one event, sent delayMs after the one before. */
+static void input_queue(int32_t eventId, uint32_t delayMs, const void *payload, size_t len)
+{
+    InputEvent *slot = &g_inputQueue[(g_inputHead + g_inputCount++) % INPUT_QUEUE];
+
+    slot->eventId = eventId;
+    slot->delayMs = delayMs;
+    memset(slot->payload, 0, sizeof slot->payload);
+    memcpy(slot->payload, payload, len);
+    pthread_cond_signal(&g_inputWake);
+}
+
+/* Stand-in only: the power button clicked clicks times, CLICK_MS apart; each click a press (0)
+ * and, half way to the next, a release (1). */
+int standin_clickPower(int32_t clicks)
+{
+    uint8_t state;
+    int32_t i;
+
+    BEGIN;
+    CHECK(clicks > 0 && clicks <= INPUT_QUEUE / 2 && input_room(2 * clicks));
+    for (i = 0; i < clicks; i++)
+    {
+        state = 0;
+        input_queue(EVENT_SHUTDOWN_CONFIG, i == 0 ? 0 : CLICK_MS / 2, &state, 1);
+        state = 1;
+        input_queue(EVENT_SHUTDOWN_CONFIG, CLICK_MS / 2, &state, 1);
+    }
+    END;
+}
+
+/* Stand-in only: a button or switch (a device id) moved to a position. */
+int standin_setButton(uint8_t switchId, uint8_t position)
+{
+    uint8_t payload[2];
+
+    BEGIN;
+    CHECK(input_room(1));
+    payload[0] = switchId;
+    payload[1] = position;
+    input_queue(EVENT_BUTTON, 0, payload, sizeof payload);
+    END;
+}
+
+/* Stand-in only: a trim moved to value in the current drive mode, where getTrimCurrentValue
+ * reads it. The event gives the direction it moved (1, -1 or 0) and the value, also as a
+ * percent (the value, within a signed byte). */
+int standin_setTrim(uint8_t trimId, int16_t value)
+{
+    IdState *s;
+    TrimEvent event;
+
+    BEGIN;
+    s = id_state(trimId);
+    CHECK(s != NULL && input_room(1));
+    memset(&event, 0, sizeof event);
+    event.switchId = trimId;
+    event.direction = (int8_t)(value > s->trimValue[dev.currentDriveMode] ? 1
+        : value < s->trimValue[dev.currentDriveMode] ? -1 : 0);
+    event.value = value;
+    event.percent = (int8_t)(value > INT8_MAX ? INT8_MAX : value < INT8_MIN ? INT8_MIN : value);
+    s->trimValue[dev.currentDriveMode] = value;
+    input_queue(EVENT_PRIMARY_TRIM, 0, &event, sizeof event);
+    END;
+}
+
+/* Stand-in only: the drive mode switch moved to driveMode (what getCurrentDriveMode answers). */
+int standin_setDriveMode(uint8_t driveMode)
+{
+    BEGIN;
+    CHECK(driveMode < NUM_DM && input_room(1));
+    dev.currentDriveMode = driveMode;
+    input_queue(EVENT_DRIVE_MODE_CHG, 0, &driveMode, 1);
     END;
 }
 
