@@ -165,6 +165,10 @@ namespace AndroidHost
                     return Button(parts[1], position);
                 case "trim" when parts.Length == 3 && short.TryParse(parts[2], out var value):
                     return Trim(parts[1], value);
+                case "switch" when parts.Length == 3 && byte.TryParse(parts[1], out var slot) && byte.TryParse(parts[2], out var switchPosition):
+                    return Switch(slot, switchPosition);
+                case "channel" when parts.Length == 3 && byte.TryParse(parts[1], out var channel) && ushort.TryParse(parts[2], out var output):
+                    return Channel(channel, output);
                 case "drivemode" when parts.Length == 2 && byte.TryParse(parts[1], out var mode):
                     return DriveMode(mode);
                 case "broadcast" when parts.Length == 2:
@@ -385,6 +389,12 @@ namespace AndroidHost
         [DllImport(DeviceLibrary)]
         private static extern CPServiceError standin_setDriveMode(byte driveMode);
 
+        [DllImport(DeviceLibrary)]
+        private static extern CPServiceError standin_setSwitch(byte slot, byte position);
+
+        [DllImport(DeviceLibrary)]
+        private static extern CPServiceError standin_setChannel(byte channel, ushort value);
+
         /// <summary>
         /// The power button clicked that many times, 100 ms apart (2: a double click): each click
         /// a press and a release, sent by the CP device as it sends them.
@@ -401,6 +411,12 @@ namespace AndroidHost
         /// <summary>A trim (an ECPSIDS value, by number or name) moved to a value in the current drive mode.</summary>
         public string Trim(string id, short value) =>
             DeviceId(id, out var trimId) ?? Device(() => standin_setTrim(trimId, value));
+
+        /// <summary>A switch (slot 0 to 5 of the switch data the CP reports) moved to a position.</summary>
+        public string Switch(byte slot, byte position) => Device(() => standin_setSwitch(slot, position));
+
+        /// <summary>The output the CP reports for a channel (0 to 15; 1024 is the centre).</summary>
+        public string Channel(byte channel, ushort value) => Device(() => standin_setChannel(channel, value));
 
         /// <summary>The drive mode switch moved to that drive mode (0 to 4).</summary>
         public string DriveMode(byte mode) => Device(() => standin_setDriveMode(mode));

@@ -1,7 +1,8 @@
 /*
  * Stand-in for the CP device library (libsg3v2surface) that CPApi imports: keeps what is
  * written to it and answers reads from that; reports one fixed identity; sends the events of the
- * transmitter's controls that the host works through its standin_ exports.
+ * transmitter's controls that the host works through its standin_ exports, and the telemetry of
+ * the file that SG3_TELEMETRY_FILE names, each time it is put there.
  */
 #define _POSIX_C_SOURCE 200809L
 
@@ -38,6 +39,7 @@
 #define RF_FIELD_ID ((209u << 24) | (12u << 8))
 #define TELEMETRY_PAYLOAD 16
 #define TELEMETRY_GAP_MS 20
+#define TELEMETRY_POLL_MS 50
 #define MONITOR_CENTER 1024
 
 #define SERIAL "IXSR0001234567"
@@ -636,37 +638,50 @@ static int copy_padded(const char *s, uint8_t *buf, int32_t len)
 
 typedef struct
 {
-    FILE *file;
+    char *path;
     unsigned generation;
 } TelemetryArg;
 
-/* Plays the telemetry file once: 1 byte event id, 16 bytes payload per record. */
+/* While the library runs, plays the telemetry file each time it is there, then removes it: 1 byte
+ * event id, 16 bytes payload per record. */
 static void *telemetry_main(void *p)
 {
     TelemetryArg *arg = p;
     uint8_t record[1 + TELEMETRY_PAYLOAD];
     uint8_t payload[TELEMETRY_PAYLOAD];
     EventCb cb;
-    int run;
+    FILE *file;
+    int run = 1;
 
-    while (fread(record, 1, sizeof record, arg->file) == sizeof record)
+    while (run)
     {
+        file = fopen(arg->path, "rb");
+        if (file != NULL)
+        {
+            remove(arg->path);
+        }
+        while (file != NULL && fread(record, 1, sizeof record, file) == sizeof record)
+        {
+            pthread_mutex_lock(&g_lock);
+            cb = g_telemetryCb;
+            pthread_mutex_unlock(&g_lock);
+            if (cb != NULL)
+            {
+                memcpy(payload, record + 1, sizeof payload);
+                cb((int32_t)record[0], payload);
+            }
+            sleep_ms(TELEMETRY_GAP_MS);
+        }
+        if (file != NULL)
+        {
+            fclose(file);
+        }
+        sleep_ms(TELEMETRY_POLL_MS);
         pthread_mutex_lock(&g_lock);
         run = g_initialized && g_generation == arg->generation;
-        cb = g_telemetryCb;
         pthread_mutex_unlock(&g_lock);
-        if (!run)
-        {
-            break;
-        }
-        if (cb != NULL)
-        {
-            memcpy(payload, record + 1, sizeof payload);
-            cb((int32_t)record[0], payload);
-        }
-        sleep_ms(TELEMETRY_GAP_MS);
     }
-    fclose(arg->file);
+    free(arg->path);
     free(arg);
     return NULL;
 }
@@ -675,7 +690,6 @@ static int lib_init(EventCb eventCb, EventCb telemetryCb)
 {
     const char *path = getenv("SG3_TELEMETRY_FILE");
     TelemetryArg *arg;
-    FILE *f;
 
     pthread_mutex_lock(&g_lock);
     g_eventCb = eventCb;
@@ -683,18 +697,17 @@ static int lib_init(EventCb eventCb, EventCb telemetryCb)
     if (!g_initialized)
     {
         g_initialized = 1;
-        f = (path != NULL && *path != '\0') ? fopen(path, "rb") : NULL;
-        arg = f != NULL ? malloc(sizeof *arg) : NULL;
+        arg = (path != NULL && *path != '\0') ? malloc(sizeof *arg) : NULL;
         if (arg != NULL)
         {
-            arg->file = f;
+            arg->path = strdup(path);
             arg->generation = g_generation;
-            g_threadActive = pthread_create(&g_thread, NULL, telemetry_main, arg) == 0;
-        }
-        if (f != NULL && !g_threadActive)
-        {
-            fclose(f);
-            free(arg);
+            g_threadActive = arg->path != NULL && pthread_create(&g_thread, NULL, telemetry_main, arg) == 0;
+            if (!g_threadActive)
+            {
+                free(arg->path);
+                free(arg);
+            }
         }
     }
     pthread_mutex_unlock(&g_lock);
@@ -926,6 +939,24 @@ int standin_setDriveMode(uint8_t driveMode)
     CHECK(driveMode < NUM_DM && input_room(1));
     dev.currentDriveMode = driveMode;
     input_queue(EVENT_DRIVE_MODE_CHG, 0, &driveMode, 1);
+    END;
+}
+
+/* Stand-in only: switch slot (0 to 5, as getAllSwitchTrimData reports them) at a position. */
+int standin_setSwitch(uint8_t slot, uint8_t position)
+{
+    BEGIN;
+    CHECK(slot < 6);
+    dev.switchBits = (dev.switchBits & ~((uint64_t)0xFF << (8 * slot))) | ((uint64_t)position << (8 * slot));
+    END;
+}
+
+/* Stand-in only: the output the device reports for a channel (getAllChannelMonitorData). */
+int standin_setChannel(uint8_t channel, uint16_t value)
+{
+    BEGIN;
+    CHECK(channel < NUM_SERVOS);
+    g_monitor[channel] = value;
     END;
 }
 

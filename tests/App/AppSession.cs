@@ -13,8 +13,23 @@ namespace PritaRen.Tests.App
     /// </summary>
     public sealed class AppSession : IDisposable
     {
+        /// <summary>Where the CP stand-in takes telemetry from, one file for the test run.</summary>
+        private static readonly string TelemetryFile = Path.Combine(Path.GetTempPath(), $"pritaren-telemetry-{Environment.ProcessId}.bin");
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        static AppSession()
+        {
+            setenv("SG3_TELEMETRY_FILE", TelemetryFile, 1);
+        }
+
         public AppSession(string home = null)
         {
+            // A start is a new process: nothing registered, the splash screen not yet started.
+            var registrations = typeof(SimpleIoC).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((System.Collections.IDictionary)registrations.GetValue(Globals.IoC)).Clear();
+            Globals.IsSplashStarted = false;
             Host = new Host(home);
             Assert.DoesNotContain("exception", Host.Start());
             for (int waited = 0; Host.CurrentActivity is SplashScreenActivity && waited < 15000; waited += 100)
@@ -45,6 +60,16 @@ namespace PritaRen.Tests.App
                 Host.Wait(300);
             }
             Host.Wait(900);
+        }
+
+        /// <summary>Has the CP stand-in send these telemetry records (an event id, then a 16-byte payload).</summary>
+        public void SendTelemetry(IEnumerable<byte[]> records)
+        {
+            File.WriteAllBytes(TelemetryFile + ".new", records.SelectMany(r => r).ToArray());
+            File.Move(TelemetryFile + ".new", TelemetryFile, true);
+            for (int waited = 0; File.Exists(TelemetryFile) && waited < 2000; waited += 50)
+                Host.Wait(50);
+            Host.Wait(200);
         }
 
         public void Dispose()

@@ -50,8 +50,9 @@ namespace PritaRen.Tests.App
         public void FactoryScreenTestsInputsThenSavesCalibrationToTheCp()
         {
             using var app = new AppSession();
-            var monitor = Globals.IoC.Resolve<MonitorStatus>();
-            monitor.SetSwitchValues(new byte[] { 0, 1, 2, 0, 1, 0 });
+            byte[] switches = { 0, 1, 2, 0, 1, 0 };
+            for (byte slot = 0; slot < switches.Length; slot++)
+                app.Host.Switch(slot, switches[slot]);
 
             app.Open(Globals.FactoryTestActivityType);
             app.Host.Wait(400);

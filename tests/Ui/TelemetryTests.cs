@@ -23,8 +23,8 @@ namespace PritaRen.Tests.Ui
     {
         public TelemetrySession()
         {
-            App = new AppSession();
             typeof(TelemetryAttributes).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            App = new AppSession();
             Globals.IoC.Register<INotificationService, TonePlayer>(new TonePlayer(App.Host.Application), LifecycleScope.Singleton, true);
             Monitor = Globals.IoC.Resolve<MonitorStatus>();
             Model = Globals.IoC.Resolve<SystemSettings>().CurrentModel;
@@ -53,9 +53,6 @@ namespace PritaRen.Tests.Ui
         {
             _session = session;
         }
-
-        [DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
 
         /// <summary>A smart-battery cells packet: six cells of the given millivolts.</summary>
         private static byte[] CellsPacket(int battery, ushort millivolts)
@@ -93,13 +90,7 @@ namespace PritaRen.Tests.Ui
             Assert.True(Globals.IoC.Resolve<TelemFileManager>().IsLogging);
 
             var packet = CellsPacket(0, 3000);
-            var telemetry = Path.Combine(_session.App.Host.HomeDirectory, "telemetry.bin");
-            File.WriteAllBytes(telemetry, Enumerable.Repeat(new[] { packet[0] }.Concat(packet), 5).SelectMany(b => b).ToArray());
-            setenv("SG3_TELEMETRY_FILE", telemetry, 1);
-            // The CP link restarts as the splash screen starts its monitor, now with telemetry.
-            _session.App.Cp.Terminate();
-            Globals.IoC.Resolve<ICPBackgroundMonitor>().Initialize();
-            setenv("SG3_TELEMETRY_FILE", "", 1);
+            _session.App.SendTelemetry(Enumerable.Repeat(new[] { packet[0] }.Concat(packet).ToArray(), 5));
 
             Assert.True(_session.Spoken("speak Battery one low"));
             Assert.Equal(18, _session.Monitor.SmartBatteries[0].Voltage.Value, 3);

@@ -59,8 +59,10 @@ namespace PritaRen.Tests.Ui
             Globals.IoC.Resolve<SystemSettings>().CurrentModel.MonitorCount = 3;
             ViewHostActivity.Show<HorizontalMonitorControl>(app, "<PritaRen.UI.Views.HorizontalMonitorControl android:layout_width=\"match_parent\" android:layout_height=\"wrap_content\" />");
 
-            Globals.IoC.Resolve<MonitorStatus>().SetServoValues(new ushort[] { 2048, 0, 1365 });
-            var screen = app.Host.Wait(50) + app.Host.Screen();
+            app.Host.Channel(0, 2048);
+            app.Host.Channel(1, 0);
+            app.Host.Channel(2, 1365);
+            var screen = app.Host.Wait(300) + app.Host.Screen();
 
             Assert.Contains("ProgressBar2 visible", screen);
             Assert.Contains("ProgressBar3 gone", screen);
