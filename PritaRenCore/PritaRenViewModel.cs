@@ -56,9 +56,13 @@ namespace PritaRen.Core
             IsViewShowing = true;
         }
 
+        /// <summary>
+        /// The screen closes: what was edited on it is stored (and so reaches the CP).
+        /// </summary>
         public void OnViewHiding()
         {
             IsViewShowing = false;
+            Settings?.SaveChanges(true);
         }
     }
 }

@@ -102,10 +102,12 @@ namespace PritaRen.Core.Services
         private void HandleLightbarTimer(object state)
         {
             CancelLightbarTimer();
-            var model = Globals.IoC.Resolve<SystemSettings>()?.CurrentModel;
+            var settings = Globals.IoC.Resolve<SystemSettings>();
+            var model = settings?.CurrentModel;
             if (model != null)
             {
                 model.LightbarSettings.Enabled = false;
+                settings.SaveChanges(true);
             }
             LightbarTimerElapsed?.Invoke(this, EventArgs.Empty);
         }

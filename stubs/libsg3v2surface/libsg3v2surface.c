@@ -26,7 +26,7 @@
 #define NUM_VSWITCH 16
 #define VSWITCH_FIRST 200
 #define NUM_SOFTSW 16
-#define NUM_LAUNCH 4
+#define NUM_LAUNCH 5
 #define LAUNCH_PTS 8
 #define CURVE_PTS 7
 #define NUM_LIGHTBAR 8
@@ -1134,6 +1134,15 @@ SET_SERVO(setServoTrimId, uint16_t, trimId)
 SET_SERVO(setServoSourceId, uint16_t, sourceId)
 SET_SERVO(setServoVSource, uint8_t, vSource)
 
+/* Stand-in only: a servo's direction, as last set. */
+int getServoReverse(uint8_t servo, uint8_t *pValue)
+{
+    BEGIN;
+    CHECK(servo < NUM_SERVOS && pValue != NULL);
+    *pValue = dev.servo[servo].reverse;
+    END;
+}
+
 int setServoSpeedValue(uint8_t servoIdx, uint8_t driveMode, int16_t speed)
 {
     BEGIN;
@@ -1286,6 +1295,24 @@ int setPMix(uint16_t pmixID, uint16_t inputID, uint8_t trimIncluded, uint16_t ou
     m->outChan = outChan;
     m->right = mixRight;
     m->left = mixLeft;
+    END;
+}
+
+/* Stand-in only: what a mix slot mixes, as last set. */
+int getPMix(uint16_t pmixID, uint16_t *inputID, uint8_t *trimIncluded, uint16_t *outChan, int16_t *mixRight,
+    int16_t *mixLeft)
+{
+    MixState *m;
+
+    BEGIN;
+    CHECK(MIX_OK(pmixID) && inputID != NULL && trimIncluded != NULL && outChan != NULL && mixRight != NULL
+        && mixLeft != NULL);
+    m = &dev.mix[pmixID - MIX_FIRST];
+    *inputID = m->inputId;
+    *trimIncluded = m->trimIncluded;
+    *outChan = m->outChan;
+    *mixRight = m->right;
+    *mixLeft = m->left;
     END;
 }
 
