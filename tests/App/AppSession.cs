@@ -1,6 +1,7 @@
 using Android.Content;
 using AndroidHost;
 using PritaRen.Core;
+using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.simple_ioc;
 using PritaRen.UI;
@@ -24,13 +25,21 @@ namespace PritaRen.Tests.App
             setenv("SG3_TELEMETRY_FILE", TelemetryFile, 1);
         }
 
-        public AppSession(string home = null)
+        /// <param name="setupDone">On a new device: the first-run setup was done before (the
+        /// start goes to the dashboard) and the overlay pages were seen.</param>
+        public AppSession(string home = null, bool setupDone = false)
         {
             // A start is a new process: nothing registered, the splash screen not yet started.
             var registrations = typeof(SimpleIoC).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             ((System.Collections.IDictionary)registrations.GetValue(Globals.IoC)).Clear();
             Globals.IsSplashStarted = false;
             Host = new Host(home);
+            if (setupDone)
+            {
+                var data = Path.Combine(Host.HomeDirectory, "storage", Android.OS.Environment.DirectoryDownloads, "PritaRenData");
+                Directory.CreateDirectory(data);
+                File.WriteAllText(Path.Combine(data, SystemSettings.FileName), "{\"OobeCompleted\":true,\"OverlayCheckRequired\":false}");
+            }
             Assert.DoesNotContain("exception", Host.Start());
             for (int waited = 0; Host.CurrentActivity is SplashScreenActivity && waited < 15000; waited += 100)
                 Host.Wait(100);

@@ -70,6 +70,7 @@ namespace PritaRen.Tests.App
                 Assert.Equal(settings.CurrentModel.ModelMatch, app.Cp.GetModelMatchId());
             }
 
+            Android.Provider.Settings.OverlayPermitted = false;
             using var again = new AppSession(home);
             Assert.IsType<MainActivity>(again.Host.CurrentActivity);
             var screen = again.Host.Screen();
