@@ -374,6 +374,18 @@ namespace Android.App
                 Android.Bluetooth.BluetoothAdapter.DefaultAdapter.MakeDiscoverable(intent.GetIntExtra(Android.Bluetooth.BluetoothAdapter.ExtraDiscoverableDuration, 120));
                 return;
             }
+            if (intent.Component == null && intent.Action == Android.Provider.Settings.ActionManageOverlayPermission && from is Activity asker)
+            {
+                // The system's settings screen: the user allows drawing over other apps and goes back.
+                asker.PerformPause();
+                Looper.MainLooper.Post(() =>
+                {
+                    Android.Provider.Settings.OverlayPermitted = true;
+                    asker.PerformActivityResult(requestCode, Result.Canceled, null);
+                    asker.PerformResume();
+                }, 0);
+                return;
+            }
             var type = intent.Component ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
             Looper.MainLooper.Post(() => Launch(type, intent, from as Activity, requestCode), 0);
         }

@@ -159,11 +159,17 @@ namespace Android.Content
         /// <summary>The app's folder on each storage volume; here there is one, the primary.</summary>
         public virtual Java.IO.File[] GetExternalFilesDirs(string type)
         {
-            var path = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Android", "data", PackageName, "files");
-            if (type != null)
-                path = Path.Combine(path, type);
-            Directory.CreateDirectory(path);
-            return new[] { new Java.IO.File(path) };
+            // The device's storage, then the removable card when one is in (the home folder's extsd).
+            var card = Path.Combine(Android.OS.Environment.HomeDirectory, "extsd");
+            var volumes = Directory.Exists(card) ? new[] { Android.OS.Environment.ExternalStorageDirectory.Path, card } : new[] { Android.OS.Environment.ExternalStorageDirectory.Path };
+            return volumes.Select(volume =>
+            {
+                var path = Path.Combine(volume, "Android", "data", PackageName, "files");
+                if (type != null)
+                    path = Path.Combine(path, type);
+                Directory.CreateDirectory(path);
+                return new Java.IO.File(path);
+            }).ToArray();
         }
     }
 

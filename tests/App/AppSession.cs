@@ -27,7 +27,8 @@ namespace PritaRen.Tests.App
 
         /// <param name="setupDone">On a new device: the first-run setup was done before (the
         /// start goes to the dashboard) and the overlay pages were seen.</param>
-        public AppSession(string home = null, bool setupDone = false)
+        /// <param name="boot">Started as after a device boot (the boot broadcast starts the app).</param>
+        public AppSession(string home = null, bool setupDone = false, bool boot = false)
         {
             // A start is a new process: nothing registered, the splash screen not yet started.
             var registrations = typeof(SimpleIoC).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -40,7 +41,7 @@ namespace PritaRen.Tests.App
                 Directory.CreateDirectory(data);
                 File.WriteAllText(Path.Combine(data, SystemSettings.FileName), "{\"OobeCompleted\":true,\"OverlayCheckRequired\":false}");
             }
-            Assert.DoesNotContain("exception", Host.Start());
+            Assert.DoesNotContain("exception", Host.Start(boot));
             for (int waited = 0; Host.CurrentActivity is SplashScreenActivity && waited < 15000; waited += 100)
                 Host.Wait(100);
             Assert.IsNotType<SplashScreenActivity>(Host.CurrentActivity);

@@ -6,6 +6,7 @@ using PritaRen.Core.RfMod;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI;
+using PritaRen.UI.Activities;
 using PritaRen.UI.Common;
 
 namespace PritaRen.Tests.App
@@ -96,6 +97,63 @@ namespace PritaRen.Tests.App
             {
                 Android.OS.Build.Model = "IXSR";
             }
+        }
+
+        [Fact]
+        public void BootStartsTheSplashOnceAndABootBroadcastAfterTheStartOpensNothing()
+        {
+            using var app = new AppSession(boot: true);
+            Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
+
+            app.Host.Broadcast("BOOT_COMPLETED");
+            app.Host.Wait(300);
+            Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
+        }
+
+        [Fact]
+        public void CommandFilesOnTheCardOpenTheirModeAndTheUpdaterComesFirst()
+        {
+            var home = Path.Combine(Path.GetTempPath(), "pritaren-" + Guid.NewGuid().ToString("N"));
+            var commands = Directory.CreateDirectory(Path.Combine(home, "extsd", "spmcommand")).FullName;
+            File.WriteAllText(Path.Combine(commands, "service1.cmd"), "");
+            using (var app = new AppSession(home))
+            {
+                Assert.IsType(Globals.ServiceActivityType, app.Host.CurrentActivity);
+            }
+
+            File.WriteAllText(Path.Combine(commands, "updater0.cmd"), "");
+            var firmware = Path.Combine(home, "CP.sax");
+            File.WriteAllBytes(firmware, new byte[1000]);
+            Microsoft.Maui.Storage.FilePicker.NextPick = firmware;
+            int toasts = Android.Widget.ToastLog.Entries.Count;
+            using var again = new AppSession(home);
+            for (int i = 0; i < 60 && !Android.Widget.ToastLog.Entries.Skip(toasts).Contains("CP Update Successful"); i++)
+                again.Host.Wait(100);
+            Assert.Contains("CP Update Successful", Android.Widget.ToastLog.Entries.Skip(toasts));
+        }
+
+        [Fact]
+        public void OverlayPagesLeadToTheSystemScreenAndAreNotShownOnceAllowed()
+        {
+            Android.Provider.Settings.OverlayPermitted = false;
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                Globals.IoC.Resolve<SystemSettings>().OverlayCheckRequired = true;
+                Globals.IoC.Resolve<SystemSettings>().SaveChanges(true);
+            }
+
+            using var again = new AppSession(home);
+            Assert.IsType<OverlayPermissionsActivity>(again.Host.CurrentActivity);
+            again.Host.Tap("SkipButton");
+            Assert.Contains("NextButton \"Continue\"", again.Host.Screen());
+            again.Host.Tap("NextButton");
+            again.Host.Wait(200);
+
+            Assert.IsType<MainActivity>(again.Host.CurrentActivity);
+            Assert.False(Globals.IoC.Resolve<SystemSettings>().OverlayCheckRequired);
+            Android.Provider.Settings.OverlayPermitted = false;
         }
 }
 }
