@@ -99,9 +99,17 @@ namespace PritaRen.Core.ViewModels
         {
             try
             {
-                var observer = new SettingsToCPObserver(CPService, Settings, Globals.IoC.Resolve<ModelManager>());
+                // A later start (after a restore) pushes through the observer already running.
+                var observer = Globals.IoC.Resolve<SettingsToCPObserver>();
+                if (observer != null)
+                {
+                    observer.PushModel(CurrentModel);
+                    return true;
+                }
+                observer = new SettingsToCPObserver(CPService, Settings, Globals.IoC.Resolve<ModelManager>());
                 observer.PushModel(CurrentModel);
                 observer.Start();
+                Globals.IoC.Register(observer);
                 return true;
             }
             catch (Exception e)
