@@ -88,9 +88,10 @@ namespace PritaRen.Core.Services
                 {
                     return false;
                 }
-                while (_models.Exists(m => m.ModelMatch == model.ModelMatch) && model.ModelMatch < byte.MaxValue)
+                if (_models.Exists(m => m.ModelMatch == model.ModelMatch))
                 {
-                    model.ModelMatch++;
+                    // The lowest id no model uses; there is one, as there are fewer models than ids.
+                    model.ModelMatch = (byte)Enumerable.Range(0, MaxModels).First(id => !_models.Exists(m => m.ModelMatch == id));
                 }
                 model.SortOrder = _models.Count + 1;
                 _models.Add(model);
@@ -176,12 +177,16 @@ namespace PritaRen.Core.Services
         /// <summary>The model as the JSON of an export file.</summary>
         public static string ToJson(Model model) => JsonConvert.SerializeObject(model, Formatting.Indented);
 
-        /// <summary>A model read from an export file, or null when the text is not one.</summary>
+        /// <summary>
+        /// A model read from an export file, or null when the text is not one (not JSON, or JSON
+        /// without a model's name and drive modes).
+        /// </summary>
         public static Model FromJson(string json)
         {
             try
             {
-                return string.IsNullOrWhiteSpace(json) ? null : JsonConvert.DeserializeObject<Model>(json, CopySettings);
+                var model = string.IsNullOrWhiteSpace(json) ? null : JsonConvert.DeserializeObject<Model>(json, CopySettings);
+                return model?.Name == null || model.DriveModes.Count == 0 ? null : model;
             }
             catch (JsonException)
             {

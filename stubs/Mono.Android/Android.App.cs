@@ -361,11 +361,22 @@ namespace Android.App
         /// <summary>The dialog showing on top, or null.</summary>
         public static Dialog CurrentDialog => _dialogs.LastOrDefault();
 
+        /// <summary>
+        /// What the system's viewers (browser, PDF reader) showed: the data URI of each
+        /// ACTION_VIEW intent the app started.
+        /// </summary>
+        public static List<string> Viewed { get; } = new List<string>();
+
         internal static void StartActivity(Context from, Intent intent, int requestCode, AndroidX.Fragment.App.Fragment fragment = null)
         {
-            if (intent.Component == null && intent.Action == Intent.ActionOpenDocument && from is Activity caller)
+            if (intent.Component == null && (intent.Action == Intent.ActionOpenDocument || intent.Action == Intent.ActionOpenDocumentTree) && from is Activity caller)
             {
-                PickDocument(caller, requestCode, fragment);
+                PickDocument(caller, requestCode, fragment, intent.Action == Intent.ActionOpenDocumentTree);
+                return;
+            }
+            if (intent.Component == null && intent.Action == Intent.ActionView && intent.Data != null)
+            {
+                Viewed.Add(intent.Data.ToString());
                 return;
             }
             if (intent.Component == null && intent.Action == Android.Bluetooth.BluetoothAdapter.ActionRequestDiscoverable)
@@ -379,10 +390,11 @@ namespace Android.App
         }
 
         /// <summary>
-        /// The system's document picker: the caller pauses, and gets back the file the host named
-        /// for the pick (Ok, as a file URI) or nothing (Canceled), then resumes.
+        /// The system's document picker (of a file, or of a folder for ACTION_OPEN_DOCUMENT_TREE):
+        /// the caller pauses, and gets back the path the host named for the pick (Ok, see
+        /// PickedUri) or nothing (Canceled), then resumes.
         /// </summary>
-        private static void PickDocument(Activity caller, int requestCode, AndroidX.Fragment.App.Fragment fragment)
+        private static void PickDocument(Activity caller, int requestCode, AndroidX.Fragment.App.Fragment fragment, bool folder)
         {
             var picked = Microsoft.Maui.Storage.FilePicker.NextPick;
             Microsoft.Maui.Storage.FilePicker.NextPick = null;
@@ -390,13 +402,28 @@ namespace Android.App
             Looper.MainLooper.Post(() =>
             {
                 var result = picked == null ? Result.Canceled : Result.Ok;
-                var data = picked == null ? null : new Intent { Data = Android.Net.Uri.Parse("file://" + picked) };
+                var data = picked == null ? null : new Intent { Data = PickedUri(picked, folder) };
                 if (fragment != null)
                     fragment.OnActivityResult(requestCode, (int)result, data);
                 else
                     caller.PerformActivityResult(requestCode, result, data);
                 caller.PerformResume();
             }, 0);
+        }
+
+        /// <summary>
+        /// What the picker gives for a path: a folder as its tree URI, a file of the external
+        /// storage as its document URI (both of the external storage provider), another file as a
+        /// file URI.
+        /// </summary>
+        private static Android.Net.Uri PickedUri(string path, bool folder)
+        {
+            var storage = Android.OS.Environment.ExternalStorageDirectory.Path;
+            if (folder)
+                return Android.Provider.DocumentsContract.BuildTreeDocumentUri(Android.Provider.DocumentsContract.DocumentId(path));
+            if (System.IO.Path.GetRelativePath(storage, path).StartsWith(".."))
+                return Android.Net.Uri.Parse("file://" + path);
+            return Android.Provider.DocumentsContract.BuildDocumentUri(Android.Provider.DocumentsContract.DocumentId(path));
         }
 
         private static ActivityAttribute Attribute(Activity activity) => activity.GetType().GetCustomAttribute<ActivityAttribute>();

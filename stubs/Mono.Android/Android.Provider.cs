@@ -93,6 +93,10 @@ namespace Android.Provider
         internal static Uri BuildDocumentUriUsingTree(Uri treeUri, string documentId) =>
             Uri.Parse($"content://{ExternalStorageAuthority}/tree/{System.Uri.EscapeDataString(TreeDocumentId(treeUri))}/document/{System.Uri.EscapeDataString(documentId)}");
 
+        /// <summary>The URI of a folder's tree, as the folder picker grants it.</summary>
+        internal static Uri BuildTreeDocumentUri(string documentId) =>
+            Uri.Parse($"content://{ExternalStorageAuthority}/tree/{System.Uri.EscapeDataString(documentId)}");
+
         internal static Uri BuildDocumentUri(string documentId) =>
             Uri.Parse($"content://{ExternalStorageAuthority}/document/{System.Uri.EscapeDataString(documentId)}");
 
