@@ -12,14 +12,15 @@ namespace PritaRen.Core.Models
     /// The latest reading of each telemetry sensor. Each new reading replaces the last and raises
     /// PropertyChanged with its property's name. The elapsed time the monitor passes with some
     /// readings is the gap since the previous telemetry packet. Smart battery packets update the
-    /// battery they come from (up to four) and raise BatteryPropertyChanged with it as sender.
+    /// battery they come from (battery 0 or 1: the two packs the dashboard pages show; packets of
+    /// other battery numbers are dropped) and raise BatteryPropertyChanged with it as sender.
     /// The ESC, RPM, current and QoS readings also feed the dashboard's readings (speed,
     /// temperature, voltages, motor current, each with its lowest and highest since its reset);
     /// QoS packets raise QosPropertyChanged and GPS readings GPSPropertyChanged.
     /// </summary>
     public partial class MonitorStatus
     {
-        private readonly SmartBattery[] _smartBatteries = Enumerable.Range(0, 4).Select(i => new SmartBattery(i)).ToArray();
+        private readonly SmartBattery[] _smartBatteries = Enumerable.Range(0, 2).Select(i => new SmartBattery(i)).ToArray();
         private TelemetryRpmData _rpmData;
         private TelemetryAmpsData _ampsData;
         private TelemetryEscData _escData;

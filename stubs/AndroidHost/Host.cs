@@ -41,6 +41,8 @@ namespace AndroidHost
             HomeDirectory = homeDirectory ?? Path.Combine(Path.GetTempPath(), "pritaren-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(HomeDirectory);
             Android.OS.Environment.HomeDirectory = HomeDirectory;
+            // A device starts with its screen on.
+            Android.OS.PowerManager.ScreenOn = true;
             Looper.PrepareMainLooper();
             _toastsShown = ToastLog.Entries.Count;
         }

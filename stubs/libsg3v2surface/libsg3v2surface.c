@@ -694,9 +694,10 @@ static int lib_init(EventCb eventCb, EventCb telemetryCb)
     pthread_mutex_lock(&g_lock);
     g_eventCb = eventCb;
     g_telemetryCb = telemetryCb;
-    if (!g_initialized)
+    g_initialized = 1;
+    /* The telemetry file is watched from the first start at which the variable names one. */
+    if (!g_threadActive)
     {
-        g_initialized = 1;
         arg = (path != NULL && *path != '\0') ? malloc(sizeof *arg) : NULL;
         if (arg != NULL)
         {

@@ -114,6 +114,15 @@ namespace PritaRen.UI.AudioEvents
                 case TeleAttributes.QOS_RxVoltage:
                     SetReading(ref obj, qos?.ReceiverVolts);
                     break;
+                case TeleAttributes.Voltage:
+                    SetReading(ref obj, _monitor.RxVoltageIsValid ? _monitor.RxVoltage : null);
+                    break;
+                case TeleAttributes.MinVoltage:
+                    SetReading(ref obj, _monitor.RxVoltageIsValid ? _monitor.MinRxVoltage : null);
+                    break;
+                case TeleAttributes.MaxVoltage:
+                    SetReading(ref obj, _monitor.RxVoltageIsValid ? _monitor.MaxRxVoltage : null);
+                    break;
                 case TeleAttributes.GpsLatitude:
                     SetReading(ref obj, gps?.Latitude);
                     break;

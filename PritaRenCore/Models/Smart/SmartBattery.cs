@@ -48,7 +48,7 @@ namespace PritaRen.Core.Models.Smart
         }
 
         /// <summary>
-        /// The battery number the packets carry (0 to 3).
+        /// The battery number the packets carry (0 or 1).
         /// </summary>
         public int Index { get; }
 
