@@ -211,14 +211,15 @@ namespace PritaRen.Core.Models
 
         /// <summary>
         /// The settings of that aux channel in the current drive mode; each drive mode that has
-        /// none yet gets them, with the input control and behaviour the other drive modes use.
+        /// none yet gets them, in aux channel order, with the input control and behaviour the
+        /// other drive modes use.
         /// </summary>
         public AuxSettings GetOrAddAuxChannelSettings(int auxChannelNumber)
         {
             var existing = DriveModes.SelectMany(d => d.AuxFeatures).FirstOrDefault(a => a.AuxChannelNumber == auxChannelNumber);
             foreach (var driveMode in DriveModes.Where(d => !d.AuxFeatures.Any(a => a.AuxChannelNumber == auxChannelNumber)))
             {
-                driveMode.AuxFeatures.Add(new AuxSettings
+                driveMode.AuxFeatures.Insert(driveMode.AuxFeatures.Count(a => a.AuxChannelNumber < auxChannelNumber), new AuxSettings
                 {
                     AuxChannelNumber = auxChannelNumber,
                     InputOtfButton = existing?.InputOtfButton ?? Trimmer.None,

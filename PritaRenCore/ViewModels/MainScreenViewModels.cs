@@ -237,7 +237,27 @@ namespace PritaRen.Core.ViewModels
                     return;
                 }
                 Model.UiModelType = value;
+                NameAuxChannels();
                 ModelChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Gives the aux channels, in every drive mode, the default names of the kind of model
+        /// chosen (a motorcycle's channels have functions of their own), aux channel 1 first.
+        /// </summary>
+        private void NameAuxChannels()
+        {
+            bool motorcycle = Model.VehicleSupportsMotorcycle;
+            for (int auxChannel = 1; auxChannel <= (DefaultAuxFeatureNames?.Length ?? 0); auxChannel++)
+            {
+                var names = DefaultAuxFeatureNames[auxChannel - 1];
+                Model.GetOrAddAuxChannelSettings(auxChannel);
+                foreach (var settings in Model.DriveModes.SelectMany(d => d.AuxFeatures).Where(a => a.AuxChannelNumber == auxChannel))
+                {
+                    settings.Name = motorcycle ? names.MotorcycleName : names.Name;
+                    settings.Abbr = motorcycle ? names.MotorcycleAbbr : names.Abbr;
+                }
             }
         }
 

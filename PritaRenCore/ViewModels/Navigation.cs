@@ -49,7 +49,7 @@ namespace PritaRen.Core.ViewModels
         DashboardSetupAudioEvents = setupAudioEvents,
         EditReport = setupEditReport,
         EditWarning = setupEditWarning,
-        DashboardSetupAux = setupAux,
+        DashboardSetupAux = setupDriveFlags,
         SetupAuxScreen = setupAux,
         DashboardSetupAvc = setupAvc,
         DashboardSetupBinding = setupBinding,

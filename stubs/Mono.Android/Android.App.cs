@@ -374,6 +374,20 @@ namespace Android.App
                 Android.Bluetooth.BluetoothAdapter.DefaultAdapter.MakeDiscoverable(intent.GetIntExtra(Android.Bluetooth.BluetoothAdapter.ExtraDiscoverableDuration, 120));
                 return;
             }
+            if (intent.Component == null && intent.Action == Intent.ActionMain && intent.Categories.Contains(Intent.CategoryHome))
+            {
+                // The home screen comes to the front: the app's activity showing goes to the
+                // background, stopped but not finished.
+                Looper.MainLooper.Post(() =>
+                {
+                    var top = CurrentActivity;
+                    if (top?.State == ActivityState.Resumed)
+                        top.PerformPause();
+                    if (top?.State == ActivityState.Paused)
+                        top.PerformStop();
+                }, 0);
+                return;
+            }
             var type = intent.Component ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
             Looper.MainLooper.Post(() => Launch(type, intent, from as Activity, requestCode), 0);
         }

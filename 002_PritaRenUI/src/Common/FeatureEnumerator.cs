@@ -83,10 +83,14 @@ namespace PritaRen.UI.Common
             return GetLongName(index);
         }
 
+        /// <summary>
+        /// The current drive mode's settings of the aux channel at that monitor index, found by
+        /// their aux channel number (a drive mode holds only the aux channels given settings).
+        /// </summary>
         private AuxSettings Aux(int channel)
         {
-            int aux = channel - FirstAuxIndex;
-            return aux >= 0 && aux < _auxFeatures.Count ? _auxFeatures[aux] : null;
+            int auxChannel = channel - FirstAuxIndex + 1;
+            return auxChannel >= 1 ? _auxFeatures.FirstOrDefault(a => a.AuxChannelNumber == auxChannel) : null;
         }
 
         /// <summary>
