@@ -1037,6 +1037,8 @@ GET_G(getBindType, uint8_t, dev.bindType)
 SET_G(setBindType, uint8_t, dev.bindType)
 GET_G(getRFMode, uint8_t, dev.bindType)
 SET_G(setFrameRate, uint8_t, dev.frameRate)
+/* Stand-in only: the frame rate, as last set. */
+GET_G(getFrameRate, uint8_t, dev.frameRate)
 
 int setDModeAnalog(uint8_t index, int16_t value)
 {
@@ -1212,6 +1214,9 @@ SET_G(setLaunchActivePositionsBoost, uint16_t, dev.launchActiveBoost)
 SET_G(setLaunchBoost, int16_t, dev.launchBoost)
 SET_G(setLaunchJumpToDisplay, uint8_t, dev.launchJumpToDisplay)
 SET_G(setLaunchAlert, uint8_t, dev.launchAlert)
+/* Stand-in only: the launch control and the curve picked without a control, as last set. */
+GET_G(getLaunchStartId, uint16_t, dev.launchStartId)
+GET_G(getLaunchCurveSelectManual, uint8_t, dev.launchCurveSelectManual)
 
 #define SET_LAUNCH(name, type, member) \
 int name(uint8_t curveIdx, type value) \
@@ -1253,6 +1258,18 @@ int setLightbarColor(uint8_t colorIdx, uint8_t red, uint8_t green, uint8_t blue,
     dev.lightbar[colorIdx][1] = green;
     dev.lightbar[colorIdx][2] = blue;
     dev.lightbar[colorIdx][3] = brightness;
+    END;
+}
+
+/* Stand-in only: a lightbar colour and its brightness, as last set. */
+int getLightbarColor(uint8_t colorIdx, uint8_t *pRed, uint8_t *pGreen, uint8_t *pBlue, uint8_t *pBrightness)
+{
+    BEGIN;
+    CHECK(colorIdx < NUM_LIGHTBAR && pRed != NULL && pGreen != NULL && pBlue != NULL && pBrightness != NULL);
+    *pRed = dev.lightbar[colorIdx][0];
+    *pGreen = dev.lightbar[colorIdx][1];
+    *pBlue = dev.lightbar[colorIdx][2];
+    *pBrightness = dev.lightbar[colorIdx][3];
     END;
 }
 
