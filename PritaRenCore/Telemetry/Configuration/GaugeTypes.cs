@@ -37,13 +37,9 @@ namespace PritaRen.Core.Telemetry.Configuration
     {
         None,
         /// <summary>
-        /// A sensor not chosen yet.
-        /// </summary>
-        Sensor,
-        /// <summary>
         /// A reading the gauge's owner feeds it.
         /// </summary>
-        Custom,
+        Custom = 2,
         Current,
         RPM,
         MPH,
@@ -65,6 +61,10 @@ namespace PritaRen.Core.Telemetry.Configuration
         Bat2Percent,
         EngineSpeed,
 
+        /// <summary>
+        /// A new gauge's sensor until another is chosen: the first the gauge configuration offers.
+        /// </summary>
+        Sensor = Current,
         Amps = Current,
         Rpm = RPM,
         Mph = MPH,
