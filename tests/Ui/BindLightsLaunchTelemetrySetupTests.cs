@@ -5,6 +5,8 @@ using Android.Widget;
 using AndroidHost;
 using PritaRen.Core;
 using PritaRen.Core.Models;
+using PritaRen.Core.Services;
+using PritaRen.Core.Telemetry.Configuration;
 using PritaRen.Tests.App;
 using PritaRen.UI;
 
@@ -78,6 +80,24 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal("", host.Text("TelemetryRpmMax", "42000"));
                 SetupPage.Back(host);
 
+                // Gauge panels: a new panel named, two rows, its first gauge on the receiver battery.
+                SetupPage.Open(host, "DashboardSetupTelemetryGauges");
+                Assert.Equal("", host.Tap("PanelsAddNew"));
+                SetupPage.Open(host, "PanelsList");
+                Assert.Equal("", host.Text("panelNameEdit", "Race"));
+                Assert.Equal("", host.Tap("layout_2x1_image"));
+                SetupPage.Open(host, "previewRow1Col1");
+                Assert.Equal("", host.Text("gaugeNameEditText", "Receiver"));
+                SetupPage.Open(host, "sensorTypeSpinner");
+                Assert.Equal("", host.Tap("SpinnerOptions", 5));
+                host.Wait(300);
+                Assert.Contains("AirWareSpinnerText \"RX Voltage\"", host.Screen());
+                SetupPage.Open(host, "BackButton");
+                host.Back();
+                host.Wait(300);
+                Assert.Contains("\"Race\"", host.Screen());
+                SetupPage.Back(host);
+
                 var model = Globals.IoC.Resolve<SystemSettings>().CurrentModel;
                 startId = AssertEdited(model);
                 Assert.Equal(Trimmer.Ch4_Trim_Up, (Trimmer)((int)model.LaunchSettings.StartOtfButton & ~1));
@@ -114,6 +134,10 @@ namespace PritaRen.Tests.Ui
 
             Assert.Equal((4.8f, 8.4f), (model.RxVoltageTelemetrySettings.MinValue, model.RxVoltageTelemetrySettings.MaxValue));
             Assert.Equal(42000f, model.RpmTelemetrySettings.MaxValue);
+
+            var panel = model.GaugePanels.Single(p => p.Name == "Race");
+            Assert.Equal(2, panel.RowCount);
+            Assert.Equal(("Receiver", GaugeInputType.RxVoltage), (panel.CellMap(0, 0).Name, panel.CellMap(0, 0).InputType));
             return startId;
         }
     }
@@ -151,6 +175,9 @@ namespace PritaRen.Tests.Ui
         [DllImport("libsg3v2surface")]
         private static extern int getFrameRate(out byte value);
 
+        [DllImport("libsg3v2surface")]
+        private static extern int getLaunchStartId(out ushort value);
+
         [Fact]
         public void EveryFrameRateIsOfferedAndOneNotKnownBecomes11ms()
         {
@@ -170,6 +197,40 @@ namespace PritaRen.Tests.Ui
             Host.Wait(500);
             SetupPage.Back(Host);
             Assert.Equal(EFrameRate.FrameRateSLT, Model.FrameRate);
+        }
+
+        [Fact]
+        public void AControlInUseIsTakenOnlyWhenTheUserAgrees()
+        {
+            Model.Timer1Settings.OtfButton = Trimmer.Ch3_Trim_Up;
+            Model.LaunchSettings.StartOtfButton = Trimmer.None;
+            SetupPage.Show(Host);
+            SetupPage.Open(Host, "DashboardSetupLaunchControl");
+
+            // No: the control stays with the timer.
+            SetupPage.Open(Host, "StartOtfButton");
+            var screen = SetupPage.Open(Host, "TrimmerSelectCh3Trim");
+            Assert.Contains("DialogMessageText", screen);
+            Assert.Equal("", Host.Tap("DialogCancelButton"));
+            Assert.Equal("", Host.Tap("DialogOkButton"));
+            Host.Wait(200);
+            Assert.Equal(Trimmer.Ch3_Trim_Up, Model.Timer1Settings.OtfButton);
+            Assert.Equal(Trimmer.None, Model.LaunchSettings.StartOtfButton);
+
+            // Yes: the timer lets it go, the launch takes it, and the CP gets it when the screen closes.
+            SetupPage.Open(Host, "StartOtfButton");
+            SetupPage.Open(Host, "TrimmerSelectCh3Trim");
+            Assert.Equal("", Host.Tap("DialogOkButton"));
+            Assert.Equal("", Host.Tap("DialogOkButton"));
+            Host.Wait(200);
+            Assert.Contains("StartOtfButton \"Aux Trim", Host.Screen());
+            Assert.Equal(Trimmer.None, Model.Timer1Settings.OtfButton);
+            Assert.Equal(Trimmer.Ch3_Trim_Up, (Trimmer)((int)Model.LaunchSettings.StartOtfButton & ~1));
+            getLaunchStartId(out var before);
+            SetupPage.Back(Host);
+            getLaunchStartId(out var after);
+            Assert.NotEqual(before, after);
+            Assert.Null(Globals.IoC.Resolve<TrimmerManager>().GetTrimmerAssignment(Trimmer.Ch3_Trim_Up));
         }
 
         [Fact]
