@@ -1214,9 +1214,10 @@ SET_G(setLaunchActivePositionsBoost, uint16_t, dev.launchActiveBoost)
 SET_G(setLaunchBoost, int16_t, dev.launchBoost)
 SET_G(setLaunchJumpToDisplay, uint8_t, dev.launchJumpToDisplay)
 SET_G(setLaunchAlert, uint8_t, dev.launchAlert)
-/* Stand-in only: the launch control and the curve picked without a control, as last set. */
+/* Stand-in only: the launch control, the curve picked without a control and the boost, as last set. */
 GET_G(getLaunchStartId, uint16_t, dev.launchStartId)
 GET_G(getLaunchCurveSelectManual, uint8_t, dev.launchCurveSelectManual)
+GET_G(getLaunchBoost, int16_t, dev.launchBoost)
 
 #define SET_LAUNCH(name, type, member) \
 int name(uint8_t curveIdx, type value) \
@@ -1231,6 +1232,15 @@ SET_LAUNCH(setLaunchCurveConditionId, uint16_t, conditionId)
 SET_LAUNCH(setLaunchCurveStepsActive, uint8_t, stepsActive)
 SET_LAUNCH(setLaunchCurveActivePositions, uint16_t, activePositions)
 SET_LAUNCH(setLaunchCurveSpeed, uint32_t, speed)
+
+/* Stand-in only: a launch curve's speed, as last set. */
+int getLaunchCurveSpeed(uint8_t curveIdx, uint32_t *pValue)
+{
+    BEGIN;
+    CHECK(curveIdx < NUM_LAUNCH && pValue != NULL);
+    *pValue = dev.launch[curveIdx].speed;
+    END;
+}
 
 int setLaunchCurveTripPosition(uint8_t curveIdx, const int16_t *pValue)
 {

@@ -31,16 +31,24 @@ namespace PritaRen.Tests.Ui
         [DllImport("libsg3v2surface")]
         private static extern int getLaunchCurveSelectManual(out byte value);
 
+        [DllImport("libsg3v2surface")]
+        private static extern int getLaunchBoost(out short value);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getLaunchCurveSpeed(byte curveIdx, out uint value);
+
         [Fact]
         public void EditsLandInTheModelAreStoredAndReachTheCp()
         {
             string home;
-            ushort startId;
+            (ushort, short) cpLaunch;
             using (var app = new AppSession(setupDone: true))
             {
                 var host = app.Host;
                 home = host.HomeDirectory;
                 SetupPage.Show(host);
+                // This model's features turn virtual switches off: the setup page doesn't offer them.
+                Assert.Contains("DashboardSetupVirtualSwitches \"\" gone", host.Screen());
 
                 // Binding: the frame rate picked; a bind begun, then aborted.
                 SetupPage.Open(host, "DashboardSetupBinding");
@@ -61,6 +69,11 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal(Android.Graphics.Color.ParseColor("#FF0000"), ((ColorDrawable)SetupPage.View<ImageView>(host, Resource.Id.LightbarColor).Background).Color);
                 Assert.Equal("", host.Tap("FlashlightSwitch"));
                 Assert.True(app.Cp.GetFlashlightState());
+                // Auto-off: the flashlight off after a minute, the lightbar after five.
+                Assert.Contains("The flashlight turns off after 1 minute.", host.Tap("FlashlightOffAfterSpinner", 1));
+                Assert.Contains("The lightbar turns off after 5 minutes.", host.Tap("LightbarOffAfterSpinner", 2));
+                var lights = Globals.IoC.Resolve<LightingManager>();
+                Assert.Equal((LightingTimeout.OneMinute, LightingTimeout.FiveMinutes), (lights.GetCurrentFlashlightTimer(), lights.GetCurrentLightbarTimer()));
                 SetupPage.Back(host);
 
                 // Launch control: a start control through the control dialog, curve 2.
@@ -71,6 +84,13 @@ namespace PritaRen.Tests.Ui
                 host.Wait(200);
                 Assert.Contains("StartOtfButton \"Channel 4 Trim\"", host.Screen());
                 Assert.Equal("", host.Tap("ActiveCurveSpinner", 2));
+                // Boost: a control, then a step up on its slider; a step on curve 2's speed.
+                SetupPage.Open(host, "BoostOtfButton");
+                Assert.Equal("", host.Tap("TrimmerSelectCh2Trim"));
+                Assert.Equal("", host.Tap("DialogOkButton"));
+                host.Wait(200);
+                Assert.Equal("", host.Touch("BoostSlider", 1270, 20));
+                Assert.Equal("", host.Touch("TimeSlider", 1270, 20));
                 SetupPage.Back(host);
 
                 // Telemetry: the receiver battery's range and the RPM's top.
@@ -99,7 +119,7 @@ namespace PritaRen.Tests.Ui
                 SetupPage.Back(host);
 
                 var model = Globals.IoC.Resolve<SystemSettings>().CurrentModel;
-                startId = AssertEdited(model);
+                cpLaunch = AssertEdited(model);
                 Assert.Equal(Trimmer.Ch4_Trim_Up, (Trimmer)((int)model.LaunchSettings.StartOtfButton & ~1));
 
                 // The CP loses them; the next start sends them again.
@@ -107,15 +127,17 @@ namespace PritaRen.Tests.Ui
                 app.Cp.SetLightbarColor(0, 0, 0, 0, 0);
                 app.Cp.SetLaunchStartId(Trimmer.None);
                 app.Cp.SetLaunchCurveSelectManual(0);
+                app.Cp.SetLaunchBoostPercent(0);
+                app.Cp.SetLaunchCurveSpeed(2, 0);
             }
             using (var app = new AppSession(home))
             {
-                Assert.Equal(startId, AssertEdited(Globals.IoC.Resolve<SystemSettings>().CurrentModel));
+                Assert.Equal(cpLaunch, AssertEdited(Globals.IoC.Resolve<SystemSettings>().CurrentModel));
             }
         }
 
-        /// <summary>Checks the edits in the model and the CP stand-in; returns the CP's launch start control.</summary>
-        private static ushort AssertEdited(Model model)
+        /// <summary>Checks the edits in the model and the CP stand-in; returns the CP's launch start control and boost.</summary>
+        private static (ushort, short) AssertEdited(Model model)
         {
             Assert.Equal(EFrameRate.FrameRate22ms, model.FrameRate);
             getFrameRate(out var frameRate);
@@ -131,6 +153,13 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(2, curve);
             getLaunchStartId(out var startId);
             Assert.NotEqual(0, startId);
+            Assert.Equal(Trimmer.Ch2_Trim_Up, (Trimmer)((int)model.LaunchSettings.BoostOtfButton & ~1));
+            Assert.Equal(1, model.LaunchSettings.BoostPercent);
+            getLaunchBoost(out var boost);
+            Assert.NotEqual(0, boost);
+            Assert.NotEqual(SpeedUtils.DefaultLaunchSpeed, model.LaunchSettings.LaunchSpeed(2));
+            getLaunchCurveSpeed(2, out var speed);
+            Assert.Equal(model.LaunchSettings.LaunchSpeed(2), (int)speed);
 
             Assert.Equal((4.8f, 8.4f), (model.RxVoltageTelemetrySettings.MinValue, model.RxVoltageTelemetrySettings.MaxValue));
             Assert.Equal(42000f, model.RpmTelemetrySettings.MaxValue);
@@ -138,7 +167,7 @@ namespace PritaRen.Tests.Ui
             var panel = model.GaugePanels.Single(p => p.Name == "Race");
             Assert.Equal(2, panel.RowCount);
             Assert.Equal(("Receiver", GaugeInputType.RxVoltage), (panel.CellMap(0, 0).Name, panel.CellMap(0, 0).InputType));
-            return startId;
+            return (startId, boost);
         }
     }
 
