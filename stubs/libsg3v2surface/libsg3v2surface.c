@@ -1233,12 +1233,13 @@ SET_LAUNCH(setLaunchCurveStepsActive, uint8_t, stepsActive)
 SET_LAUNCH(setLaunchCurveActivePositions, uint16_t, activePositions)
 SET_LAUNCH(setLaunchCurveSpeed, uint32_t, speed)
 
-/* Stand-in only: a launch curve's speed, as last set. */
-int getLaunchCurveSpeed(uint8_t curveIdx, uint32_t *pValue)
+/* Stand-in only: a launch curve's points in use and its speed, as last set. */
+int getLaunchCurve(uint8_t curveIdx, uint8_t *pStepsActive, uint32_t *pSpeed)
 {
     BEGIN;
-    CHECK(curveIdx < NUM_LAUNCH && pValue != NULL);
-    *pValue = dev.launch[curveIdx].speed;
+    CHECK(curveIdx < NUM_LAUNCH && pStepsActive != NULL && pSpeed != NULL);
+    *pStepsActive = dev.launch[curveIdx].stepsActive;
+    *pSpeed = dev.launch[curveIdx].speed;
     END;
 }
 

@@ -35,7 +35,7 @@ namespace PritaRen.Tests.Ui
         private static extern int getLaunchBoost(out short value);
 
         [DllImport("libsg3v2surface")]
-        private static extern int getLaunchCurveSpeed(byte curveIdx, out uint value);
+        private static extern int getLaunchCurve(byte curveIdx, out byte stepsActive, out uint speed);
 
         [Fact]
         public void EditsLandInTheModelAreStoredAndReachTheCp()
@@ -91,6 +91,10 @@ namespace PritaRen.Tests.Ui
                 host.Wait(200);
                 Assert.Equal("", host.Touch("BoostSlider", 1270, 20));
                 Assert.Equal("", host.Touch("TimeSlider", 1270, 20));
+                // A tap on the curve between its two points adds a point there; a step up on its power.
+                Assert.Equal("", host.Touch("LaunchCurveGraph", 500, 150));
+                Assert.Contains("CustomSurveYSlider visible enabled", host.Screen());
+                Assert.Equal("", host.Touch("CustomSurveYSlider", 1270, 20));
                 SetupPage.Back(host);
 
                 // Telemetry: the receiver battery's range and the RPM's top.
@@ -158,8 +162,9 @@ namespace PritaRen.Tests.Ui
             getLaunchBoost(out var boost);
             Assert.NotEqual(0, boost);
             Assert.NotEqual(SpeedUtils.DefaultLaunchSpeed, model.LaunchSettings.LaunchSpeed(2));
-            getLaunchCurveSpeed(2, out var speed);
-            Assert.Equal(model.LaunchSettings.LaunchSpeed(2), (int)speed);
+            Assert.Equal(new[] { (0, 0), (50, 51), (100, 100) }, model.LaunchSettings.LaunchCurve(2).OrderBy(p => p.X).Select(p => (p.X, p.Y)));
+            getLaunchCurve(2, out var steps, out var speed);
+            Assert.Equal((3, model.LaunchSettings.LaunchSpeed(2)), (steps, (int)speed));
 
             Assert.Equal((4.8f, 8.4f), (model.RxVoltageTelemetrySettings.MinValue, model.RxVoltageTelemetrySettings.MaxValue));
             Assert.Equal(42000f, model.RpmTelemetrySettings.MaxValue);
