@@ -239,6 +239,9 @@ namespace PritaRen.Tests.Ui
             Model.Timer1Settings.OtfButton = Trimmer.Ch3_Trim_Up;
             Model.LaunchSettings.StartOtfButton = Trimmer.None;
             SetupPage.Show(Host);
+            // The mappings show what the control is assigned to.
+            Assert.Matches(@"""Aux Trim"" visible enabled\n\s*TextView \S+ ""Timer 1""", SetupPage.Open(Host, "DashboardSetupMappings"));
+            SetupPage.Back(Host);
             SetupPage.Open(Host, "DashboardSetupLaunchControl");
 
             // No: the control stays with the timer.
