@@ -124,7 +124,6 @@ namespace PritaRen.Tests.Ui
 
                 var model = Globals.IoC.Resolve<SystemSettings>().CurrentModel;
                 cpLaunch = AssertEdited(model);
-                Assert.Equal(Trimmer.Ch4_Trim_Up, (Trimmer)((int)model.LaunchSettings.StartOtfButton & ~1));
 
                 // The CP loses them; the next start sends them again.
                 app.Cp.SetFrameRate(EFrameRate.FrameRate11ms);
@@ -155,6 +154,7 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(2, model.LaunchSettings.SelectedCurve);
             getLaunchCurveSelectManual(out var curve);
             Assert.Equal(2, curve);
+            Assert.Equal(Trimmer.Ch4_Trim_Up, (Trimmer)((int)model.LaunchSettings.StartOtfButton & ~1));
             getLaunchStartId(out var startId);
             Assert.NotEqual(0, startId);
             Assert.Equal(Trimmer.Ch2_Trim_Up, (Trimmer)((int)model.LaunchSettings.BoostOtfButton & ~1));
