@@ -1038,6 +1038,8 @@ GET_G(getBindType, uint8_t, dev.bindType)
 SET_G(setBindType, uint8_t, dev.bindType)
 GET_G(getRFMode, uint8_t, dev.bindType)
 SET_G(setFrameRate, uint8_t, dev.frameRate)
+/* Stand-in only: the frame rate, as last set. */
+GET_G(getFrameRate, uint8_t, dev.frameRate)
 
 int setDModeAnalog(uint8_t index, int16_t value)
 {
@@ -1213,6 +1215,10 @@ SET_G(setLaunchActivePositionsBoost, uint16_t, dev.launchActiveBoost)
 SET_G(setLaunchBoost, int16_t, dev.launchBoost)
 SET_G(setLaunchJumpToDisplay, uint8_t, dev.launchJumpToDisplay)
 SET_G(setLaunchAlert, uint8_t, dev.launchAlert)
+/* Stand-in only: the launch control, the curve picked without a control and the boost, as last set. */
+GET_G(getLaunchStartId, uint16_t, dev.launchStartId)
+GET_G(getLaunchCurveSelectManual, uint8_t, dev.launchCurveSelectManual)
+GET_G(getLaunchBoost, int16_t, dev.launchBoost)
 
 #define SET_LAUNCH(name, type, member) \
 int name(uint8_t curveIdx, type value) \
@@ -1227,6 +1233,16 @@ SET_LAUNCH(setLaunchCurveConditionId, uint16_t, conditionId)
 SET_LAUNCH(setLaunchCurveStepsActive, uint8_t, stepsActive)
 SET_LAUNCH(setLaunchCurveActivePositions, uint16_t, activePositions)
 SET_LAUNCH(setLaunchCurveSpeed, uint32_t, speed)
+
+/* Stand-in only: a launch curve's points in use and its speed, as last set. */
+int getLaunchCurve(uint8_t curveIdx, uint8_t *pStepsActive, uint32_t *pSpeed)
+{
+    BEGIN;
+    CHECK(curveIdx < NUM_LAUNCH && pStepsActive != NULL && pSpeed != NULL);
+    *pStepsActive = dev.launch[curveIdx].stepsActive;
+    *pSpeed = dev.launch[curveIdx].speed;
+    END;
+}
 
 int setLaunchCurveTripPosition(uint8_t curveIdx, const int16_t *pValue)
 {
@@ -1254,6 +1270,18 @@ int setLightbarColor(uint8_t colorIdx, uint8_t red, uint8_t green, uint8_t blue,
     dev.lightbar[colorIdx][1] = green;
     dev.lightbar[colorIdx][2] = blue;
     dev.lightbar[colorIdx][3] = brightness;
+    END;
+}
+
+/* Stand-in only: a lightbar colour and its brightness, as last set. */
+int getLightbarColor(uint8_t colorIdx, uint8_t *pRed, uint8_t *pGreen, uint8_t *pBlue, uint8_t *pBrightness)
+{
+    BEGIN;
+    CHECK(colorIdx < NUM_LIGHTBAR && pRed != NULL && pGreen != NULL && pBlue != NULL && pBrightness != NULL);
+    *pRed = dev.lightbar[colorIdx][0];
+    *pGreen = dev.lightbar[colorIdx][1];
+    *pBlue = dev.lightbar[colorIdx][2];
+    *pBrightness = dev.lightbar[colorIdx][3];
     END;
 }
 
