@@ -1,0 +1,102 @@
+using System.Runtime.InteropServices;
+using PritaRen.Core;
+using PritaRen.Core.Models;
+using PritaRen.Core.Services;
+using PritaRen.Tests.App;
+using PritaRen.UI;
+using PritaRen.UI.Views;
+
+namespace PritaRen.Tests.Ui
+{
+    /// <summary>
+    /// The steering, throttle/brake and mixing screens, reached from the dashboard's setup page
+    /// and edited as a user edits them: a slider's ends step its value by one.
+    /// </summary>
+    public class SteeringThrottleSetupTests
+    {
+        [DllImport("libsg3v2surface")]
+        private static extern int getServoReverse(byte servo, out byte value);
+
+        private static Model CurrentModel => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
+
+        /// <summary>Taps once the view shows (the main screen hides its content for a moment).</summary>
+        private static void Tap(AppSession app, string id, int index = 0)
+        {
+            var output = app.Host.Tap(id, index);
+            for (int i = 0; i < 10 && output.EndsWith("is not visible"); i++)
+            {
+                app.Host.Wait(100);
+                output = app.Host.Tap(id, index);
+            }
+            Assert.True(output == "", $"tap {id}: {output}\n{app.Host.Screen()}");
+        }
+
+        /// <summary>Opens a screen of the dashboard's setup page.</summary>
+        private static void OpenSetup(AppSession app, string button)
+        {
+            Tap(app, "DashboardTabLayout", 1);
+            Tap(app, button);
+        }
+
+        private static Slider Slider(AppSession app, string id) =>
+            app.Host.CurrentActivity.FindViewById<Slider>((int)typeof(Resource.Id).GetField(id).GetValue(null));
+
+        /// <summary>Touches the slider's right end (up) or left end (down): one step.</summary>
+        private static void Step(AppSession app, string id, bool up)
+        {
+            var slider = Slider(app, id);
+            Assert.Equal("", app.Host.Touch(id, up ? slider.Width - 5 : 5, slider.Height - 5));
+        }
+
+        [Fact]
+        public void SteeringAndThrottleEditsAreStoredAndReachTheCp()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetup(app, "DashboardSetupSteering");
+                Step(app, "SetupSteeringRateFront", false);
+                Step(app, "ServoSpeedSlider", true);
+                Tap(app, "CurveTypeSpinner", 1);
+                Step(app, "ExpoRightSlider", true);
+                Tap(app, "ChannelPropsReverse");
+                app.Host.Back();
+
+                OpenSetup(app, "DashboardSetupThrottleBrake");
+                Step(app, "ThrottleRateSlider", false);
+                Step(app, "SetupThrottleBrakeBrakeRateSlider", false);
+                Step(app, "TCRampRateSlider", true);
+                Tap(app, "AbsEnabledSwitch");
+                app.Host.Back();
+
+                var steering = CurrentModel.CurrentDriveMode.Steering;
+                var throttle = CurrentModel.CurrentDriveMode.ThrottleBrake;
+                Assert.Equal((99, ECurveType.Expo, 1), (steering.Rate, steering.CurveType, steering.Servo0Expo));
+                Assert.True(CurrentModel.SteeringChannels[0].ReverseChannel);
+                Assert.Equal((99, 99, true), (throttle.ThrottleRate, throttle.BrakeRate, throttle.AbsEnabled));
+
+                Assert.Equal(99, app.Cp.GetSteeringRate());
+                Assert.Equal(steering.ServoSpeed, app.Cp.GetServoSpeed(1));
+                app.Cp.GetExpoCurveRates(1, out var right, out _);
+                Assert.Equal(1, right);
+                getServoReverse(1, out var reversed);
+                Assert.Equal(1, reversed);
+                Assert.Equal((99, 99), (app.Cp.GetThrottleRate(), app.Cp.GetBrakeRate()));
+                Assert.Equal(throttle.TCRampRate, app.Cp.GetTractionRampRate());
+            }
+
+            using var again = new AppSession(home);
+            OpenSetup(again, "DashboardSetupSteering");
+            Assert.Contains("\"Expo\"", again.Host.Screen());
+            Assert.Equal(99, Slider(again, "SetupSteeringRateFront").CurrentValue);
+            Assert.Equal(1, Slider(again, "ExpoRightSlider").CurrentValue);
+            Assert.Contains("ChannelPropsReverse \"\" checked", again.Host.Screen());
+            again.Host.Back();
+            OpenSetup(again, "DashboardSetupThrottleBrake");
+            Assert.Equal(99, Slider(again, "SetupThrottleBrakeBrakeRateSlider").CurrentValue);
+            Assert.Contains("AbsEnabledSwitch \"\" checked", again.Host.Screen());
+            Assert.Equal(99, again.Cp.GetThrottleRate());
+        }
+    }
+}
