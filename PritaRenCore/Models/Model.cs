@@ -118,23 +118,64 @@ namespace PritaRen.Core.Models
 
         /// <summary>
         /// The mixing functions that take an aux channel, and the aux channel (1 is the first)
-        /// each takes.
+        /// each takes. When a function moves to another aux channel, the channel it added moves with
+        /// it, with its settings.
         /// </summary>
         public bool IndependentBrake { get; set; }
 
-        public int IndependentBrakeAuxChannel { get; set; }
+        public int IndependentBrakeAuxChannel
+        {
+            get => _independentBrakeAuxChannel;
+            set => _independentBrakeAuxChannel = MoveChannel(ThrottleBrakeChannels, _independentBrakeAuxChannel, value);
+        }
 
         public bool DualElecMotors { get; set; }
 
-        public int DualFrontMotorAuxChannel { get; set; }
+        public int DualFrontMotorAuxChannel
+        {
+            get => _dualFrontMotorAuxChannel;
+            set => _dualFrontMotorAuxChannel = MoveChannel(ThrottleBrakeChannels, _dualFrontMotorAuxChannel, value);
+        }
 
         public bool ElecAws { get; set; }
 
-        public int ElecAwsRearServoAuxChannel { get; set; }
+        public int ElecAwsRearServoAuxChannel
+        {
+            get => _elecAwsRearServoAuxChannel;
+            set => _elecAwsRearServoAuxChannel = MoveChannel(SteeringChannels, _elecAwsRearServoAuxChannel, value);
+        }
 
         public bool GasDualServoSteering { get; set; }
 
-        public int GasDualSteeringServoAuxChannel { get; set; }
+        public int GasDualSteeringServoAuxChannel
+        {
+            get => _gasDualSteeringServoAuxChannel;
+            set => _gasDualSteeringServoAuxChannel = MoveChannel(SteeringChannels, _gasDualSteeringServoAuxChannel, value);
+        }
+
+        private int _independentBrakeAuxChannel;
+        private int _dualFrontMotorAuxChannel;
+        private int _elecAwsRearServoAuxChannel;
+        private int _gasDualSteeringServoAuxChannel;
+
+        /// <summary>
+        /// Moves the channel of one aux channel among the channels to another aux channel (it is
+        /// taken out when there is none); returns the new aux channel.
+        /// </summary>
+        private static int MoveChannel(List<Channel> channels, int from, int to)
+        {
+            var channel = from >= 1 && from != to ? channels.Find(c => c.ServoNumber == from + 1) : null;
+            if (channel != null && to >= 1)
+            {
+                channel.ServoNumber = to + 1;
+                channel.AuxChannelNumber = to;
+            }
+            else if (channel != null)
+            {
+                channels.Remove(channel);
+            }
+            return to;
+        }
 
         /// <summary>
         /// The channel of that servo number among the throttle/brake and steering channels, or

@@ -1346,10 +1346,11 @@ int getServoSpeedValue(uint8_t servoIdx, uint8_t driveMode, int16_t *speed)
     END;
 }
 
+/* Servos 0 and 1 are the throttle's and the steering's, no aux channel's. */
 int resetAuxChannelToDefaults(uint8_t servo)
 {
     BEGIN;
-    CHECK(servo < NUM_SERVOS);
+    CHECK(servo >= 2 && servo < NUM_SERVOS);
     memset(&dev.servo[servo], 0, sizeof dev.servo[servo]);
     END;
 }
@@ -1577,6 +1578,21 @@ int getSteeringRates(uint8_t driveMode, int16_t *left, int16_t *right)
 SET_G(setSteeringRateOTFId, uint16_t, dev.steeringRateOtf)
 ENABLE_SERVO(enableDualSteering, disableDualSteering, dev.dualSteering)
 ENABLE_SERVO(enableAWS, disableAWS, dev.aws)
+
+/* Stand-in only: whether a mixing function is on, and the servo it drives. */
+#define GET_ASSIGNMENT(name, var) \
+int name(uint8_t *pEnabled, uint8_t *pServo) \
+{ \
+    BEGIN; \
+    CHECK(pEnabled != NULL && pServo != NULL); \
+    *pEnabled = var.enabled; \
+    *pServo = var.servo; \
+    END; \
+}
+GET_ASSIGNMENT(getMOA, dev.moa)
+GET_ASSIGNMENT(getIndependentBrake, dev.independentBrake)
+GET_ASSIGNMENT(getDualSteering, dev.dualSteering)
+GET_ASSIGNMENT(getAWS, dev.aws)
 
 int setAWSSettings(uint8_t driveMode, uint8_t awsMode, uint8_t trim, int16_t right, int16_t left)
 {

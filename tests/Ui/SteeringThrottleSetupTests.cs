@@ -17,6 +17,21 @@ namespace PritaRen.Tests.Ui
         [DllImport("libsg3v2surface")]
         private static extern int getServoReverse(byte servo, out byte value);
 
+        [DllImport("libsg3v2surface")]
+        private static extern int getDualSteering(out byte enabled, out byte servo);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getIndependentBrake(out byte enabled, out byte servo);
+
+        /// <summary>Whether the CP stand-in has the function on, and the servo it drives.</summary>
+        private delegate int Assignment(out byte enabled, out byte servo);
+
+        private static (bool, int) Cp(Assignment read)
+        {
+            read(out var enabled, out var servo);
+            return (enabled == 1, servo);
+        }
+
         private static Model CurrentModel => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
 
         /// <summary>Taps once the view shows (the main screen hides its content for a moment).</summary>
@@ -97,6 +112,58 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(99, Slider(again, "SetupThrottleBrakeBrakeRateSlider").CurrentValue);
             Assert.Contains("AbsEnabledSwitch \"\" checked", again.Host.Screen());
             Assert.Equal(99, again.Cp.GetThrottleRate());
+        }
+
+        [Fact]
+        public void MixingTakesAFreeAuxChannelWhoseSettingsFollowIt()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetup(app, "DashboardSetupSteering");
+                Tap(app, "ChannelPropsReverse");
+                app.Host.Back();
+                OpenSetup(app, "DashboardSetupMixes");
+                Tap(app, "MixesSteering");
+                // Two servos: the second takes the first free aux channel; then aux channel 3.
+                Tap(app, "MixTypeSpinner", 1);
+                Assert.Equal((true, 1), (CurrentModel.GasDualServoSteering, CurrentModel.GasDualSteeringServoAuxChannel));
+                Tap(app, "TargetSpinner", 3);
+                Assert.Equal(3, CurrentModel.GasDualSteeringServoAuxChannel);
+                // Sent when the screen closes (the edits are stored).
+                app.Host.Back();
+                Assert.Equal((true, 4), Cp(getDualSteering));
+
+                // A dual brake takes aux channel 1, the first free one; aux channel 3 is not offered.
+                Tap(app, "MixesThrottle");
+                Tap(app, "MixTypeSpinner", 1);
+                Assert.Equal((true, 1), (CurrentModel.IndependentBrake, CurrentModel.IndependentBrakeAuxChannel));
+                Assert.Equal("TargetSpinner has no item 4", app.Host.Tap("TargetSpinner", 4));
+                app.Host.Back();
+                Assert.Equal((true, 2), Cp(getIndependentBrake));
+                app.Host.Back();
+
+                // The steering screen's second channel is the second servo's.
+                OpenSetup(app, "DashboardSetupSteering");
+                app.Host.Touch("ChannelPropsTabs", 1000, 25);
+                Tap(app, "ChannelPropsReverse");
+                app.Host.Back();
+                Assert.True(CurrentModel.SteeringChannels.Single(c => c.ServoNumber == 4).ReverseChannel);
+                getServoReverse(4, out var reversed);
+                Assert.Equal(1, reversed);
+                // The steering's own servo kept its settings.
+                getServoReverse(1, out reversed);
+                Assert.Equal(1, reversed);
+            }
+
+            using var again = new AppSession(home);
+            Assert.Equal((true, 4), Cp(getDualSteering));
+            Assert.Equal((true, 2), Cp(getIndependentBrake));
+            OpenSetup(again, "DashboardSetupMixes");
+            Tap(again, "MixesSteering");
+            Assert.Contains("\"2 Servo\"", again.Host.Screen());
+            Assert.Contains("\"Aux 3\"", again.Host.Screen());
         }
     }
 }
