@@ -23,6 +23,12 @@ namespace PritaRen.Tests.Ui
         [DllImport("libsg3v2surface")]
         private static extern int getIndependentBrake(out byte enabled, out byte servo);
 
+        [DllImport("libsg3v2surface")]
+        private static extern int getROSS(out byte enabled, out byte servo);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getROSSOTFId(out ushort id);
+
         /// <summary>Whether the CP stand-in has the function on, and the servo it drives.</summary>
         private delegate int Assignment(out byte enabled, out byte servo);
 
@@ -164,6 +170,61 @@ namespace PritaRen.Tests.Ui
             Tap(again, "MixesSteering");
             Assert.Contains("\"2 Servo\"", again.Host.Screen());
             Assert.Contains("\"Aux 3\"", again.Host.Screen());
+        }
+
+        /// <summary>Picks a control in the control selection dialog that a control button opens.</summary>
+        private static void PickControl(AppSession app, string button, string control)
+        {
+            Tap(app, button);
+            Tap(app, control);
+            Tap(app, "DialogOkButton");
+        }
+
+        [Fact]
+        public void AvcAndRossScreensEditTheModelAndTheCp()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                // The model setup gives the model stability control and ROSS.
+                OpenSetup(app, "DashboardShowModelSetup");
+                for (int page = 0; page < 20 && app.Host.Tap("FooterForwardButton") == ""; page++)
+                {
+                    app.Host.Tap("AvcActiveGroupOption1");
+                    app.Host.Tap("RossActiveGroupOption1");
+                    // ROSS on aux channel 2 (the third of the aux channel selectors).
+                    app.Host.Tap("Btn2", 2);
+                }
+                // Saved, it goes on to the binding screen.
+                Tap(app, "ModelSetupSaveButton");
+                app.Host.Back();
+                Assert.Equal((true, 3), Cp(getROSS));
+
+                OpenSetup(app, "DashboardSetupAvc");
+                Step(app, "SteeringGainSlider", true);
+                Step(app, "PrioritySlider", false);
+                app.Host.Back();
+                OpenSetup(app, "DashboardSetupRoss");
+                PickControl(app, "RossOtfButton", "TrimmerSelectCh4Trim");
+                app.Host.Back();
+
+                var avc = CurrentModel.CurrentDriveMode.AvcSettings;
+                Assert.Equal((51, 49), (avc.SteeringGain, avc.Priority));
+                Assert.Equal(Trimmer.Ch4_Trim_Down, CurrentModel.RossOtfButton);
+                app.Cp.GetAvcSettings(out var priority, out var steeringGain, out _);
+                Assert.Equal((51, 49), (steeringGain, priority));
+                getROSSOTFId(out var ross);
+                Assert.Equal((ushort)ECPSIDS.kCPSID_ServoCh4Trim, ross);
+            }
+
+            using var again = new AppSession(home);
+            OpenSetup(again, "DashboardSetupRoss");
+            Assert.Contains("RossOtfButton \"Channel 4 Trim", again.Host.Screen());
+            again.Host.Back();
+            OpenSetup(again, "DashboardSetupAvc");
+            Assert.Equal(51, Slider(again, "SteeringGainSlider").CurrentValue);
+            Assert.Contains("AvcEnabledSwitch \"\" checked", again.Host.Screen());
         }
     }
 }
