@@ -252,19 +252,23 @@ namespace PritaRen.Core.Models
 
         /// <summary>
         /// The settings of that aux channel in the current drive mode; each drive mode that has
-        /// none yet gets them, with the input control and behaviour the other drive modes use.
+        /// none yet gets them, with the input control and behaviour the other drive modes use, and
+        /// those of the aux channels before it, so that the list holds aux channel 1 first.
         /// </summary>
         public AuxSettings GetOrAddAuxChannelSettings(int auxChannelNumber)
         {
-            var existing = DriveModes.SelectMany(d => d.AuxFeatures).FirstOrDefault(a => a.AuxChannelNumber == auxChannelNumber);
-            foreach (var driveMode in DriveModes.Where(d => !d.AuxFeatures.Any(a => a.AuxChannelNumber == auxChannelNumber)))
+            for (int aux = 1; aux <= auxChannelNumber; aux++)
             {
-                driveMode.AuxFeatures.Add(new AuxSettings
+                var existing = DriveModes.SelectMany(d => d.AuxFeatures).FirstOrDefault(a => a.AuxChannelNumber == aux);
+                foreach (var driveMode in DriveModes.Where(d => !d.AuxFeatures.Any(a => a.AuxChannelNumber == aux)))
                 {
-                    AuxChannelNumber = auxChannelNumber,
-                    InputOtfButton = existing?.InputOtfButton ?? Trimmer.None,
-                    TrimmerType = existing?.TrimmerType ?? TrimmerBehavior.TRIMMER_POSITION,
-                });
+                    driveMode.AuxFeatures.Add(new AuxSettings
+                    {
+                        AuxChannelNumber = aux,
+                        InputOtfButton = existing?.InputOtfButton ?? Trimmer.None,
+                        TrimmerType = existing?.TrimmerType ?? TrimmerBehavior.TRIMMER_POSITION,
+                    });
+                }
             }
             return GetAuxChannelSettings(auxChannelNumber);
         }

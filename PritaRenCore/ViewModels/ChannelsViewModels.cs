@@ -271,6 +271,15 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class SetupMotorcycleViewModel : PritaRenViewModel
     {
-        
+        /// <summary>
+        /// The motorcycle screen sets the functions of aux channels 2 to 5 (flywheel ESC, front
+        /// brake, MS6X gain, front brake travel) by their place in the drive mode's list, which
+        /// holds them from here on.
+        /// </summary>
+        public override void InitFromBundle(string json)
+        {
+            base.InitFromBundle(json);
+            CurrentModel.GetOrAddAuxChannelSettings(5);
+        }
     }
 }

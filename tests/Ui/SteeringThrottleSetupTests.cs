@@ -181,25 +181,26 @@ namespace PritaRen.Tests.Ui
         }
 
         [Fact]
-        public void AvcAndRossScreensEditTheModelAndTheCp()
+        public void AvcRossAndMotorcycleScreensEditTheModelAndTheCp()
         {
             string home;
             using (var app = new AppSession(setupDone: true))
             {
                 home = app.Host.HomeDirectory;
-                // The model setup gives the model stability control and ROSS.
+                // The model setup makes the model a motorcycle with stability control and ROSS.
                 OpenSetup(app, "DashboardShowModelSetup");
+                Tap(app, "SubType_SLT_Basic");
                 for (int page = 0; page < 20 && app.Host.Tap("FooterForwardButton") == ""; page++)
                 {
                     app.Host.Tap("AvcActiveGroupOption1");
                     app.Host.Tap("RossActiveGroupOption1");
-                    // ROSS on aux channel 2 (the third of the aux channel selectors).
-                    app.Host.Tap("Btn2", 2);
+                    // ROSS on aux channel 4 (the third of the aux channel selectors).
+                    app.Host.Tap("Btn4", 2);
                 }
                 // Saved, it goes on to the binding screen.
                 Tap(app, "ModelSetupSaveButton");
                 app.Host.Back();
-                Assert.Equal((true, 3), Cp(getROSS));
+                Assert.Equal((true, 5), Cp(getROSS));
 
                 OpenSetup(app, "DashboardSetupAvc");
                 Step(app, "SteeringGainSlider", true);
@@ -207,6 +208,11 @@ namespace PritaRen.Tests.Ui
                 app.Host.Back();
                 OpenSetup(app, "DashboardSetupRoss");
                 PickControl(app, "RossOtfButton", "TrimmerSelectCh4Trim");
+                app.Host.Back();
+                OpenSetup(app, "DashboardSetupMotorcycle");
+                Step(app, "ThrottleRateSlider", false);
+                Tap(app, "ChannelPropsReverse");
+                PickControl(app, "FrontBrakeTrimTrimmerButton", "TrimmerSelectCh3Trim");
                 app.Host.Back();
 
                 var avc = CurrentModel.CurrentDriveMode.AvcSettings;
@@ -216,6 +222,13 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal((51, 49), (steeringGain, priority));
                 getROSSOTFId(out var ross);
                 Assert.Equal((ushort)ECPSIDS.kCPSID_ServoCh4Trim, ross);
+                // The front brake is aux channel 3's function.
+                var frontBrake = CurrentModel.CurrentDriveMode.AuxFeatures.Single(a => a.AuxChannelNumber == 3);
+                Assert.Equal((Trimmer.Ch3_Trim_Down, AuxBehavior.LimitRate), (frontBrake.InputOtfButton, frontBrake.AuxType));
+                Assert.Equal(99, CurrentModel.CurrentDriveMode.ThrottleBrake.ThrottleRate);
+                Assert.Equal(99, app.Cp.GetThrottleRate());
+                getServoReverse(1, out var reversed);
+                Assert.Equal(1, reversed);
             }
 
             using var again = new AppSession(home);
@@ -225,6 +238,10 @@ namespace PritaRen.Tests.Ui
             OpenSetup(again, "DashboardSetupAvc");
             Assert.Equal(51, Slider(again, "SteeringGainSlider").CurrentValue);
             Assert.Contains("AvcEnabledSwitch \"\" checked", again.Host.Screen());
+            again.Host.Back();
+            OpenSetup(again, "DashboardSetupMotorcycle");
+            Assert.Equal(99, Slider(again, "ThrottleRateSlider").CurrentValue);
+            Assert.Contains("FrontBrakeTrimTrimmerButton \"Aux Trim", again.Host.Screen());
         }
     }
 }
