@@ -24,6 +24,9 @@ namespace PritaRen.Tests.Ui
         private static extern int getIndependentBrake(out byte enabled, out byte servo);
 
         [DllImport("libsg3v2surface")]
+        private static extern int getMOA(out byte enabled, out byte servo);
+
+        [DllImport("libsg3v2surface")]
         private static extern int getROSS(out byte enabled, out byte servo);
 
         [DllImport("libsg3v2surface")]
@@ -148,6 +151,16 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal("TargetSpinner has no item 4", app.Host.Tap("TargetSpinner", 4));
                 app.Host.Back();
                 Assert.Equal((true, 2), Cp(getIndependentBrake));
+
+                // Dual motors instead: the brake's channel is free again and the motors take it.
+                Tap(app, "MixesThrottle");
+                Tap(app, "MixTypeSpinner", 2);
+                Step(app, "AwdFrontPowerDistributionSlider", false);
+                app.Host.Back();
+                Assert.Equal((false, true, 1), (CurrentModel.IndependentBrake, CurrentModel.DualElecMotors, CurrentModel.DualFrontMotorAuxChannel));
+                Assert.False(Cp(getIndependentBrake).Item1);
+                Assert.Equal((true, 2), Cp(getMOA));
+                Assert.Equal(49, app.Cp.GetMoaRearRate());
                 app.Host.Back();
 
                 // The steering screen's second channel is the second servo's.
@@ -165,7 +178,7 @@ namespace PritaRen.Tests.Ui
 
             using var again = new AppSession(home);
             Assert.Equal((true, 4), Cp(getDualSteering));
-            Assert.Equal((true, 2), Cp(getIndependentBrake));
+            Assert.Equal((true, 2), Cp(getMOA));
             OpenSetup(again, "DashboardSetupMixes");
             Tap(again, "MixesSteering");
             Assert.Contains("\"2 Servo\"", again.Host.Screen());
