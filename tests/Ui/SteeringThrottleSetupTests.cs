@@ -9,8 +9,9 @@ using PritaRen.UI.Views;
 namespace PritaRen.Tests.Ui
 {
     /// <summary>
-    /// The steering, throttle/brake and mixing screens, reached from the dashboard's setup page
-    /// and edited as a user edits them: a slider's ends step its value by one.
+    /// The steering, throttle/brake, mixing, AVC, ROSS and motorcycle screens, reached from the
+    /// dashboard's setup page and edited as a user edits them: a slider's ends step its value by
+    /// one. Plain values of the model reach the CP when a screen closes (the edits are stored).
     /// </summary>
     public class SteeringThrottleSetupTests
     {
