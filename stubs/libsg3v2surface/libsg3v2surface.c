@@ -1593,7 +1593,6 @@ int name(uint8_t *pEnabled, uint8_t *pServo) \
 GET_ASSIGNMENT(getMOA, dev.moa)
 GET_ASSIGNMENT(getIndependentBrake, dev.independentBrake)
 GET_ASSIGNMENT(getDualSteering, dev.dualSteering)
-GET_ASSIGNMENT(getAWS, dev.aws)
 GET_ASSIGNMENT(getROSS, dev.ross)
 
 int setAWSSettings(uint8_t driveMode, uint8_t awsMode, uint8_t trim, int16_t right, int16_t left)
