@@ -1162,6 +1162,15 @@ int setDriveModeTable(const uint8_t *pValue)
     END;
 }
 
+/* The stand-in's own read-back of the drive mode table. */
+int getDriveModeTable(uint8_t *pValue)
+{
+    BEGIN;
+    CHECK(pValue != NULL);
+    memcpy(pValue, dev.driveModeTable, NUM_DM);
+    END;
+}
+
 int setSwitchIsToggle(uint8_t switchID, int32_t value)
 {
     BEGIN;
