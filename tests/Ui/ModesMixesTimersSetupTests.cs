@@ -2,6 +2,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using PritaRen.Core;
 using PritaRen.Core.Models;
+using PritaRen.Core.Services;
 using PritaRen.Tests.App;
 
 namespace PritaRen.Tests.Ui
@@ -14,6 +15,11 @@ namespace PritaRen.Tests.Ui
     {
         [DllImport("libsg3v2surface")]
         private static extern int getDriveModeTable([Out] byte[] value);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getPMix(ushort pmixID, out ushort inputID, out byte trimIncluded, out ushort outChan, out short mixRight, out short mixLeft);
+
+        private const ushort FirstMixSlot = 146;
 
         private static Model Model => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
 
@@ -42,6 +48,16 @@ namespace PritaRen.Tests.Ui
         private static string[] DriveModeRows(AppSession app) =>
             Regex.Matches(app.Host.Screen(), "EditText \\S+ \"(Drive Mode \\d)\"").Select(m => m.Groups[1].Value).ToArray();
 
+        /// <summary>Picks a control in the control selection that the trimmer button opens.</summary>
+        private static void PickControl(AppSession app, string trimmerButton, string control)
+        {
+            Tap(app, trimmerButton);
+            Tap(app, control);
+            Tap(app, "DialogOkButton");
+        }
+
+        private static TrimmerUse? UseOf(Trimmer control) => Globals.IoC.Resolve<TrimmerManager>().GetTrimmerAssignment(control);
+
         private static byte[] CpDriveModeTable(int count)
         {
             var table = new byte[5];
@@ -66,6 +82,7 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Drive Mode 4" }, Model.DriveModes.OrderBy(d => d.SortOrder).Select(d => d.Name));
                 // Each position of the switch selects the drive mode at that place of the list.
                 Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
+                app.Cp.SetDriveModeTable(new[] { EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal });
             }
 
             using (var app = new AppSession(home))
@@ -83,6 +100,74 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal(new[] { "Drive Mode 4" }, DriveModeRows(app));
                 Assert.Single(Model.DriveModes);
             }
+        }
+
+        [Fact]
+        public void AMixsControlsAreFreedByItsSourceActivationAndRemoval()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetupScreen(app, "DashboardSetupMixes");
+
+                // A removed mix frees its control.
+                Tap(app, "MixesAddNew");
+                Tap(app, "MixesList");
+                PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim3");
+                Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim3_Up));
+                Tap(app, "DeleteMix");
+                Tap(app, "DialogOkButton");
+                Assert.Null(UseOf(Trimmer.AuxTrim3_Up));
+
+                Tap(app, "MixesAddNew");
+                Tap(app, "MixesList");
+                PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim1");
+                Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim1_Up));
+
+                // A control in use is taken from its other use only when the user agrees.
+                Tap(app, "MixActTypeButton");
+                Tap(app, "MixActivationOtfButton");
+                Tap(app, "TrimmerSelectAuxTrim1");
+                Assert.Contains("DialogMessageText", app.Host.Screen());
+                Tap(app, "DialogOkButton");
+                Tap(app, "DialogOkButton");
+                var mix = Model.Mixes.Single();
+                Assert.Equal((Trimmer.None, TrimmerUse.MixActivation), (mix.InputOtfButton, UseOf(Trimmer.AuxTrim1_Up)));
+
+                // Activation no longer by button frees the activation control.
+                Tap(app, "MixActTypeAlways");
+                Assert.Null(UseOf(Trimmer.AuxTrim1_Up));
+
+                // A group as the source frees the input control.
+                PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim2");
+                Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim2_Up));
+                Tap(app, "MixSourceType");
+                Assert.Null(UseOf(Trimmer.AuxTrim2_Up));
+                Tap(app, "MixTargetGroup", 2);
+                app.Host.Back();
+                app.Host.Back();
+
+                Assert.Equal((MixSourceType.Group, 0, 2), (mix.SourceType, mix.SourceChannelGroup, mix.TargetChannelGroup));
+                Assert.Equal((Trimmer.None, Trimmer.None), (mix.InputOtfButton, mix.ActivationOtfButton));
+                AssertCpMixesSteeringIntoAux1();
+                // The start pushes the stored mix again.
+                app.Cp.SetMixDisabled(0);
+            }
+
+            using (var app = new AppSession(home))
+            {
+                var mix = Model.Mixes.Single();
+                Assert.Equal((MixSourceType.Group, 2, MixActivationType.Always), (mix.SourceType, mix.TargetChannelGroup, mix.ActivationType));
+                AssertCpMixesSteeringIntoAux1();
+            }
+        }
+
+        private static void AssertCpMixesSteeringIntoAux1()
+        {
+            getPMix(FirstMixSlot, out var input, out _, out var target, out _, out _);
+            // The steering expo output (2) into the servo output of aux channel 1 (32 + servo 2).
+            Assert.Equal((2, 34), (input, target));
         }
     }
 }
