@@ -17,6 +17,9 @@ namespace PritaRen.Tests.Ui
         private static extern int getDriveModeTable([Out] byte[] value);
 
         [DllImport("libsg3v2surface")]
+        private static extern int getServoReverse(byte servo, out byte value);
+
+        [DllImport("libsg3v2surface")]
         private static extern int getPMix(ushort pmixID, out ushort inputID, out byte trimIncluded, out ushort outChan, out short mixRight, out short mixLeft);
 
         private const ushort FirstMixSlot = 146;
@@ -168,6 +171,80 @@ namespace PritaRen.Tests.Ui
             getPMix(FirstMixSlot, out var input, out _, out var target, out _, out _);
             // The steering expo output (2) into the servo output of aux channel 1 (32 + servo 2).
             Assert.Equal((2, 34), (input, target));
+        }
+
+        [Fact]
+        public void TimersAlertsAudioEventsAndAuxEditsAreStored()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetupScreen(app, "DashboardSetupTimers");
+                // Minutes go to 599 and seconds to 59: a longer entry is refused.
+                app.Host.Text("SetupTimersTimer1Minutes", "600");
+                app.Host.Text("SetupTimersTimer1Seconds", "60");
+                app.Host.Text("SetupTimersTimer2Minutes", "599");
+                app.Host.Text("SetupTimersTimer2Seconds", "59");
+                app.Host.Back();
+                Assert.Equal(TimeSpan.FromMinutes(5), Model.Timer1Settings.Duration);
+                Assert.Equal(new TimeSpan(0, 599, 59), Model.Timer2Settings.Duration);
+
+                Tap(app, "DashboardSetupAlerts");
+                Tap(app, "Timer2EnabledSwitch");
+                Tap(app, "AlertsTimer1Notification", (int)AlertNotificationType.Tone);
+                app.Host.Back();
+
+                Tap(app, "DashboardSetupAudioEvents");
+                Tap(app, "ReportAddNew");
+                Tap(app, "ReportList");
+                Tap(app, "EnableldSwitch");
+                PickControl(app, "InputBtn", "TrimmerSelectCenterReport");
+                app.Host.Back();
+                app.Host.Touch("ContentTabs", 1000, 10);
+                Tap(app, "WarningAddNew");
+                Tap(app, "WarningList");
+                Tap(app, "EnableldSwitch");
+                app.Host.Text("WarningThreshold", "12.5");
+                app.Host.Back();
+                app.Host.Back();
+
+                Tap(app, "DashboardSetupAuxSettings");
+                Tap(app, "AuxChannelList");
+                app.Host.Text("AuxNameEditText", "Winch");
+                Tap(app, "ChannelPropsReverse");
+                app.Host.Back();
+                app.Host.Back();
+                Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
+                app.Cp.SetServoReverse((byte)Model.GetOrAddAuxChannel(1).ServoNumber, false);
+            }
+
+            using (var app = new AppSession(home))
+            {
+                OpenSetupScreen(app, "DashboardSetupTimers");
+                var screen = app.Host.Screen();
+                Assert.Contains("SetupTimersTimer1Minutes \"5\"", screen);
+                Assert.Contains("SetupTimersTimer2Minutes \"599\"", screen);
+                Assert.Contains("SetupTimersTimer2Seconds \"59\"", screen);
+                app.Host.Back();
+
+                Assert.Equal((true, false), (Model.Timer1Settings.Enabled, Model.Timer2Settings.Enabled));
+                Assert.Equal(AlertNotificationType.Tone, Model.Timer1Settings.Notification);
+                var report = Model.AudioEventSettings.SwitchReports.Single();
+                Assert.Equal((true, (int)Trimmer.CenterReport), (report.Enable, report.EventId));
+                var warning = Model.AudioEventSettings.TelemetryWarnings.Single();
+                Assert.Equal((true, 12.5f), (warning.Enable, warning.Trigger.Threshold));
+                Assert.Equal("Winch", Model.GetAuxChannelSettings(1).Name);
+                Assert.True(Model.GetOrAddAuxChannel(1).ReverseChannel);
+                // The start pushes the stored direction again.
+                Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
+            }
+        }
+
+        private static byte CpServoReverse(int servo)
+        {
+            getServoReverse((byte)servo, out var reversed);
+            return reversed;
         }
     }
 }
