@@ -553,6 +553,9 @@ namespace AndroidHost
                 return null;
             }
             int resId = Android.App.Application.Context.Resources.GetIdentifier(id, "id", Android.App.Application.Context.PackageName);
+            // A view whose id the app set at run time, by the number the screen shows.
+            if (resId == 0 && id.StartsWith("0x"))
+                int.TryParse(id.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out resId);
             if (resId == 0)
             {
                 error = $"no such id: {id}";

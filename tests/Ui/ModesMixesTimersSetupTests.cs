@@ -49,7 +49,7 @@ namespace PritaRen.Tests.Ui
 
         /// <summary>The drive mode names on the drive modes screen, top to bottom.</summary>
         private static string[] DriveModeRows(AppSession app) =>
-            Regex.Matches(app.Host.Screen(), "EditText \\S+ \"(Drive Mode \\d)\"").Select(m => m.Groups[1].Value).ToArray();
+            Regex.Matches(app.Host.Screen(), "EditText \\S+ \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
 
         /// <summary>Picks a control in the control selection that the trimmer button opens.</summary>
         private static void PickControl(AppSession app, string trimmerButton, string control)
@@ -69,7 +69,7 @@ namespace PritaRen.Tests.Ui
         }
 
         [Fact]
-        public void DriveModesAreAddedReorderedAndDeletedInTheModelAndTheCp()
+        public void DriveModesAreAddedReorderedDeletedRenamedAndColouredInTheModelAndTheCp()
         {
             string home;
             using (var app = new AppSession(setupDone: true))
@@ -80,9 +80,17 @@ namespace PritaRen.Tests.Ui
                 Tap(app, "DriveModeSortDown", 0);
                 Tap(app, "DriveModeDelete", 2);
                 Tap(app, "DialogOkButton");
+                // The name field's id is set at run time; the screen shows it as a number.
+                var nameField = Regex.Match(app.Host.Screen(), "EditText (0x[0-9a-f]+) \"Drive Mode 4\"").Groups[1].Value;
+                Assert.Equal("", app.Host.Text(nameField, "Crawl"));
+                Tap(app, "DriveModeFlagColor", 2);
+                // The third swatch of the colour dialog.
+                Assert.Equal("", app.Host.Touch("colorsContentArea", 110, 20));
+                Tap(app, "DialogOkButton");
                 app.Host.Back();
 
-                Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Drive Mode 4" }, Model.DriveModes.OrderBy(d => d.SortOrder).Select(d => d.Name));
+                Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Crawl" }, Model.DriveModes.OrderBy(d => d.SortOrder).Select(d => d.Name));
+                Assert.Equal(ThemeColorHelper.ColorsHexOrdered[2], Model.DriveModes.Last().FlagColorHex);
                 // Each position of the switch selects the drive mode at that place of the list.
                 Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
                 app.Cp.SetDriveModeTable(new[] { EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal });
@@ -91,7 +99,8 @@ namespace PritaRen.Tests.Ui
             using (var app = new AppSession(home))
             {
                 OpenSetupScreen(app, "DashboardSetupDriveModes");
-                Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Drive Mode 4" }, DriveModeRows(app));
+                Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Crawl" }, DriveModeRows(app));
+                Assert.Equal(ThemeColorHelper.ColorsHexOrdered[2], Model.DriveModes.Last().FlagColorHex);
                 Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
 
                 // The last drive mode can't be deleted.
@@ -100,7 +109,7 @@ namespace PritaRen.Tests.Ui
                     Tap(app, "DriveModeDelete", 0);
                     Tap(app, "DialogOkButton");
                 }
-                Assert.Equal(new[] { "Drive Mode 4" }, DriveModeRows(app));
+                Assert.Equal(new[] { "Crawl" }, DriveModeRows(app));
                 Assert.Single(Model.DriveModes);
             }
         }
