@@ -205,6 +205,8 @@ namespace PritaRen.Tests.Ui
                 app.Host.Back();
 
                 Tap(app, "DashboardSetupAudioEvents");
+                // The screen shows the tab last chosen while the app runs.
+                app.Host.Touch("ContentTabs", 100, 10);
                 Tap(app, "ReportAddNew");
                 Tap(app, "ReportList");
                 Tap(app, "EnableldSwitch");
@@ -216,6 +218,7 @@ namespace PritaRen.Tests.Ui
                 Tap(app, "EnableldSwitch");
                 app.Host.Text("WarningThreshold", "12.5");
                 app.Host.Back();
+                app.Host.Touch("ContentTabs", 100, 10);
                 app.Host.Back();
 
                 Tap(app, "DashboardSetupAuxSettings");
