@@ -1,0 +1,262 @@
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+using PritaRen.Core;
+using PritaRen.Core.Models;
+using PritaRen.Core.Services;
+using PritaRen.Tests.App;
+
+namespace PritaRen.Tests.Ui
+{
+    /// <summary>
+    /// The drive modes, mixes, timers, alerts, audio events and aux setup screens, each reached
+    /// from the dashboard's setup page and edited as a user edits them.
+    /// </summary>
+    public class ModesMixesTimersSetupTests
+    {
+        [DllImport("libsg3v2surface")]
+        private static extern int getDriveModeTable([Out] byte[] value);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getServoReverse(byte servo, out byte value);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getPMix(ushort pmixID, out ushort inputID, out byte trimIncluded, out ushort outChan, out short mixRight, out short mixLeft);
+
+        private const ushort FirstMixSlot = 146;
+
+        private static Model Model => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
+
+        /// <summary>
+        /// Taps once the view shows (the main screen hides its content for a moment while it takes
+        /// a model's colour), and fails when the tap did not reach the view.
+        /// </summary>
+        private static void Tap(AppSession app, string id, int index = 0)
+        {
+            var output = app.Host.Tap(id, index);
+            for (int i = 0; i < 10 && output.EndsWith("is not visible"); i++)
+            {
+                app.Host.Wait(100);
+                output = app.Host.Tap(id, index);
+            }
+            Assert.True(output == "" || output.StartsWith("toast:"), $"tap {id}: {output}\n{app.Host.Screen()}");
+        }
+
+        private static void OpenSetupScreen(AppSession app, string button)
+        {
+            Tap(app, "DashboardTabLayout", 1);
+            Tap(app, button);
+        }
+
+        /// <summary>The drive mode names on the drive modes screen, top to bottom.</summary>
+        private static string[] DriveModeRows(AppSession app) =>
+            Regex.Matches(app.Host.Screen(), "EditText \\S+ \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
+
+        /// <summary>Picks a control in the control selection that the trimmer button opens.</summary>
+        private static void PickControl(AppSession app, string trimmerButton, string control)
+        {
+            Tap(app, trimmerButton);
+            Tap(app, control);
+            Tap(app, "DialogOkButton");
+        }
+
+        private static TrimmerUse? UseOf(Trimmer control) => Globals.IoC.Resolve<TrimmerManager>().GetTrimmerAssignment(control);
+
+        private static byte[] CpDriveModeTable(int count)
+        {
+            var table = new byte[5];
+            getDriveModeTable(table);
+            return table.Take(count).ToArray();
+        }
+
+        [Fact]
+        public void DriveModesAreAddedReorderedDeletedRenamedAndColouredInTheModelAndTheCp()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetupScreen(app, "DashboardSetupDriveModes");
+                Tap(app, "DriveModesAddNew");
+                Tap(app, "DriveModeSortDown", 0);
+                Tap(app, "DriveModeDelete", 2);
+                Tap(app, "DialogOkButton");
+                // The name field's id is set at run time; the screen shows it as a number.
+                var nameField = Regex.Match(app.Host.Screen(), "EditText (0x[0-9a-f]+) \"Drive Mode 4\"").Groups[1].Value;
+                Assert.Equal("", app.Host.Text(nameField, "Crawl"));
+                Tap(app, "DriveModeFlagColor", 2);
+                // The third swatch of the colour dialog.
+                Assert.Equal("", app.Host.Touch("colorsContentArea", 110, 20));
+                Tap(app, "DialogOkButton");
+                app.Host.Back();
+
+                Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Crawl" }, Model.DriveModes.OrderBy(d => d.SortOrder).Select(d => d.Name));
+                Assert.Equal(ThemeColorHelper.ColorsHexOrdered[2], Model.DriveModes.Last().FlagColorHex);
+                // Each position of the switch selects the drive mode at that place of the list.
+                Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
+                app.Cp.SetDriveModeTable(new[] { EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal });
+            }
+
+            using (var app = new AppSession(home))
+            {
+                OpenSetupScreen(app, "DashboardSetupDriveModes");
+                Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Crawl" }, DriveModeRows(app));
+                Assert.Equal(ThemeColorHelper.ColorsHexOrdered[2], Model.DriveModes.Last().FlagColorHex);
+                Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
+
+                // The last drive mode can't be deleted.
+                for (int i = 0; i < 3; i++)
+                {
+                    Tap(app, "DriveModeDelete", 0);
+                    Tap(app, "DialogOkButton");
+                }
+                Assert.Equal(new[] { "Crawl" }, DriveModeRows(app));
+                Assert.Single(Model.DriveModes);
+            }
+        }
+
+        [Fact]
+        public void AMixsControlsAreFreedByItsSourceActivationAndRemoval()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetupScreen(app, "DashboardSetupMixes");
+
+                // A removed mix frees its control.
+                Tap(app, "MixesAddNew");
+                Tap(app, "MixesList");
+                PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim3");
+                Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim3_Up));
+                Tap(app, "DeleteMix");
+                Tap(app, "DialogOkButton");
+                Assert.Null(UseOf(Trimmer.AuxTrim3_Up));
+
+                Tap(app, "MixesAddNew");
+                Tap(app, "MixesList");
+                PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim1");
+                Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim1_Up));
+
+                // A control in use is taken from its other use only when the user agrees.
+                Tap(app, "MixActTypeButton");
+                Tap(app, "MixActivationOtfButton");
+                Tap(app, "TrimmerSelectAuxTrim1");
+                Assert.Contains("DialogMessageText", app.Host.Screen());
+                Tap(app, "DialogOkButton");
+                Tap(app, "DialogOkButton");
+                var mix = Model.Mixes.Single();
+                Assert.Equal((Trimmer.None, TrimmerUse.MixActivation), (mix.InputOtfButton, UseOf(Trimmer.AuxTrim1_Up)));
+
+                // Activation no longer by button frees the activation control.
+                Tap(app, "MixActTypeAlways");
+                Assert.Null(UseOf(Trimmer.AuxTrim1_Up));
+
+                // A group as the source frees the input control.
+                PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim2");
+                Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim2_Up));
+                Tap(app, "MixSourceType");
+                Assert.Null(UseOf(Trimmer.AuxTrim2_Up));
+                Tap(app, "MixTargetGroup", 2);
+                app.Host.Back();
+                app.Host.Back();
+
+                Assert.Equal((MixSourceType.Group, 0, 2), (mix.SourceType, mix.SourceChannelGroup, mix.TargetChannelGroup));
+                Assert.Equal((Trimmer.None, Trimmer.None), (mix.InputOtfButton, mix.ActivationOtfButton));
+                AssertCpMixesSteeringIntoAux1();
+                // The start pushes the stored mix again.
+                app.Cp.SetMixDisabled(0);
+            }
+
+            using (var app = new AppSession(home))
+            {
+                var mix = Model.Mixes.Single();
+                Assert.Equal((MixSourceType.Group, 2, MixActivationType.Always), (mix.SourceType, mix.TargetChannelGroup, mix.ActivationType));
+                AssertCpMixesSteeringIntoAux1();
+            }
+        }
+
+        private static void AssertCpMixesSteeringIntoAux1()
+        {
+            getPMix(FirstMixSlot, out var input, out _, out var target, out _, out _);
+            // The steering expo output (2) into the servo output of aux channel 1 (32 + servo 2).
+            Assert.Equal((2, 34), (input, target));
+        }
+
+        [Fact]
+        public void TimersAlertsAudioEventsAndAuxEditsAreStored()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetupScreen(app, "DashboardSetupTimers");
+                // Minutes go to 599 and seconds to 59: a longer entry is refused.
+                app.Host.Text("SetupTimersTimer1Minutes", "600");
+                app.Host.Text("SetupTimersTimer1Seconds", "60");
+                app.Host.Text("SetupTimersTimer2Minutes", "599");
+                app.Host.Text("SetupTimersTimer2Seconds", "59");
+                app.Host.Back();
+                Assert.Equal(TimeSpan.FromMinutes(5), Model.Timer1Settings.Duration);
+                Assert.Equal(new TimeSpan(0, 599, 59), Model.Timer2Settings.Duration);
+
+                Tap(app, "DashboardSetupAlerts");
+                Tap(app, "Timer2EnabledSwitch");
+                Tap(app, "AlertsTimer1Notification", (int)AlertNotificationType.Tone);
+                app.Host.Back();
+
+                Tap(app, "DashboardSetupAudioEvents");
+                // The screen shows the tab last chosen while the app runs.
+                app.Host.Touch("ContentTabs", 100, 10);
+                Tap(app, "ReportAddNew");
+                Tap(app, "ReportList");
+                Tap(app, "EnableldSwitch");
+                PickControl(app, "InputBtn", "TrimmerSelectCenterReport");
+                app.Host.Back();
+                app.Host.Touch("ContentTabs", 1000, 10);
+                Tap(app, "WarningAddNew");
+                Tap(app, "WarningList");
+                Tap(app, "EnableldSwitch");
+                app.Host.Text("WarningThreshold", "12.5");
+                app.Host.Back();
+                app.Host.Touch("ContentTabs", 100, 10);
+                app.Host.Back();
+
+                Tap(app, "DashboardSetupAuxSettings");
+                Tap(app, "AuxChannelList");
+                app.Host.Text("AuxNameEditText", "Winch");
+                Tap(app, "ChannelPropsReverse");
+                app.Host.Back();
+                app.Host.Back();
+                Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
+                app.Cp.SetServoReverse((byte)Model.GetOrAddAuxChannel(1).ServoNumber, false);
+            }
+
+            using (var app = new AppSession(home))
+            {
+                OpenSetupScreen(app, "DashboardSetupTimers");
+                var screen = app.Host.Screen();
+                Assert.Contains("SetupTimersTimer1Minutes \"5\"", screen);
+                Assert.Contains("SetupTimersTimer2Minutes \"599\"", screen);
+                Assert.Contains("SetupTimersTimer2Seconds \"59\"", screen);
+                app.Host.Back();
+
+                Assert.Equal((true, false), (Model.Timer1Settings.Enabled, Model.Timer2Settings.Enabled));
+                Assert.Equal(AlertNotificationType.Tone, Model.Timer1Settings.Notification);
+                var report = Model.AudioEventSettings.SwitchReports.Single();
+                Assert.Equal((true, (int)Trimmer.CenterReport), (report.Enable, report.EventId));
+                var warning = Model.AudioEventSettings.TelemetryWarnings.Single();
+                Assert.Equal((true, 12.5f), (warning.Enable, warning.Trigger.Threshold));
+                Assert.Equal("Winch", Model.GetAuxChannelSettings(1).Name);
+                Assert.True(Model.GetOrAddAuxChannel(1).ReverseChannel);
+                // The start pushes the stored direction again.
+                Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
+            }
+        }
+
+        private static byte CpServoReverse(int servo)
+        {
+            getServoReverse((byte)servo, out var reversed);
+            return reversed;
+        }
+    }
+}
