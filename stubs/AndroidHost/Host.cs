@@ -481,13 +481,16 @@ namespace AndroidHost
                 main.Post(() => ((BroadcastReceiver)Activator.CreateInstance(type, true)).OnReceive(Application, intent));
         }
 
-        /// <summary>Finishes the activities still open, with their lifecycle.</summary>
+        /// <summary>Finishes the activities still open, with their lifecycle, and closes the dialogs left.</summary>
         public void Dispose()
         {
             Run(() =>
             {
                 foreach (var activity in ActivityThread.Activities.Reverse())
                     activity.Finish();
+                // Dialogs of other contexts go with the app too.
+                for (int i = 0; i < 20 && ActivityThread.CurrentDialog != null; i++)
+                    ActivityThread.CurrentDialog.Dismiss();
                 return "";
             });
         }

@@ -40,6 +40,8 @@ namespace PritaRen.Tests.Ui
             app.Open(typeof(UpdaterActivity));
 
             Assert.True(Toasted(app, "CP Update Successful"));
+            for (int i = 0; i < 30 && app.Host.CurrentActivity is UpdaterActivity; i++)
+                app.Host.Wait(100);
             Assert.Equal(100, progress.Last());
             Assert.Equal(3000, getFirmwareImageSize());
             Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
