@@ -280,10 +280,6 @@ namespace PritaRen.Core.ViewModels
             {
                 MonitorStatus.PropertyChanged += HandleMonitorPropertyChanged;
             }
-            else
-            {
-                SendLaunchSettings();
-            }
         }
 
         private void HandleMonitorPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -291,32 +287,6 @@ namespace PritaRen.Core.ViewModels
             if (e.PropertyName == "MONITOR_DATA")
             {
                 RaisePropertyChanged(nameof(InputMonitor));
-            }
-        }
-
-        /// <summary>
-        /// The launch controls, the boost, the curve picked without a control, and each curve's
-        /// points (in time order) and speed.
-        /// </summary>
-        private void SendLaunchSettings()
-        {
-            var cp = Globals.IoC.Resolve<ICPService>();
-            var launch = CurrentModel?.LaunchSettings;
-            if (cp == null || launch == null)
-            {
-                return;
-            }
-            cp.SetLaunchStartId(launch.StartOtfButton);
-            cp.SetLaunchBoostId(launch.BoostOtfButton);
-            cp.SetLaunchBoostPercent(launch.BoostPercent);
-            cp.SetLaunchCurveSelectId(launch.CurveSelectOtfButton);
-            cp.SetLaunchCurveSelectManual(launch.SelectedCurve);
-            for (int i = 0; i < launch.Curves.Count; i++)
-            {
-                var points = launch.LaunchCurve(i).Where(p => p.X >= 0).OrderBy(p => p.X).ToArray();
-                cp.SetLaunchCurveStepsActive(i, points.Length);
-                cp.SetLaunchCurveSpeed(i, launch.LaunchSpeed(i));
-                cp.SetLaunchCurveArray(i, points);
             }
         }
     }
@@ -327,17 +297,6 @@ namespace PritaRen.Core.ViewModels
     /// </summary>
     public class SetupRossViewModel : PritaRenViewModel
     {
-        public SetupRossViewModel()
-        {
-            PropertyChanged += (s, e) =>
-            {
-                if (e.PropertyName == nameof(IsViewShowing) && !IsViewShowing && Settings.CurrentModel != null)
-                {
-                    Globals.IoC.Resolve<ICPService>()?.SetRossOtfButton(Settings.CurrentModel.RossOtfButton);
-                }
-            };
-        }
-
     }
 
     /// <summary>
