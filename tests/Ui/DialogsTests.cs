@@ -40,9 +40,10 @@ namespace PritaRen.Tests.Ui
             Assert.Contains("already assigned", app.Host.Screen());
             app.Host.Tap("DialogOkButton");
             Assert.Equal(Trimmer.None, model.Timer1Settings.OtfButton);
+            // A picked control starts in its own direction; its switch turns it the other way.
+            app.Host.Tap("TrimmerSelectCh3TrimDirection");
             app.Host.Tap("DialogOkButton");
 
-            // The control's direction switch was off: its reversed direction is the one taken.
             Assert.Equal(Trimmer.Ch3_Trim_Down, button.SelectedTrimmer);
             Assert.Equal("Aux Trim (Down)", button.Text);
         }

@@ -46,6 +46,13 @@ namespace PritaRen.Tests.Ui
             App.Host.Wait(100);
         }
 
+        /// <summary>Runs the main loop until the condition holds (at most five seconds).</summary>
+        public void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++)
+                App.Host.Wait(100);
+        }
+
         public void Dispose() => App.Dispose();
     }
 
@@ -84,7 +91,7 @@ namespace PritaRen.Tests.Ui
 
             // Back at the root ends the session and closes the screen.
             _session.App.Host.Tap("BackButton");
-            _session.App.Host.Wait(200);
+            _session.WaitFor(() => !_session.App.Host.Screen().Contains("FwdPgmEditActivity"));
             Assert.Equal(FwdPgmManager.EUIState.Idle, _session.Manager.UIState);
             Assert.DoesNotContain("FwdPgmEditActivity", _session.App.Host.Screen());
         }
@@ -98,9 +105,12 @@ namespace PritaRen.Tests.Ui
             _session.App.Host.Tap("lineList", row);
             _session.App.Host.Wait(300);
             Assert.Contains(editor, _session.App.Host.Screen());
+            // A user's taps are apart: each value's echo from the receiver comes before the next tap.
             foreach (var button in buttons.Append("okButton"))
+            {
                 _session.App.Host.Tap(button);
-            _session.App.Host.Wait(300);
+                _session.App.Host.Wait(300);
+            }
             _session.App.Host.Tap("BackButton");
             _session.App.Host.Wait(300);
             return _session.Connect();

@@ -106,7 +106,7 @@ namespace PritaRen.Tests.Ui
             // The control's dialog opens on the control assigned, its direction showing.
             screen = Open("SetupSteeringRateTrimmer");
             Assert.Contains("TrimmerSelectCh3TrimDirection \"\" unchecked visible", screen);
-            Assert.Contains("TrimmerSelectCh1TrimDirection \"\" unchecked gone", screen);
+            Assert.Contains("TrimmerSelectCh1TrimDirection \"\" checked gone", screen);
             Open("DialogCancelButton");
             Back();
 

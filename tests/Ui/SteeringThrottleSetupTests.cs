@@ -221,7 +221,7 @@ namespace PritaRen.Tests.Ui
                 Step(app, "PrioritySlider", false);
                 app.Host.Back();
                 OpenSetup(app, "DashboardSetupRoss");
-                PickControl(app, "RossOtfButton", "TrimmerSelectCh4Trim");
+                PickControl(app, "RossOtfButton", "TrimmerSelectAuxTrim1");
                 app.Host.Back();
                 OpenSetup(app, "DashboardSetupMotorcycle");
                 Step(app, "ThrottleRateSlider", false);
@@ -231,14 +231,14 @@ namespace PritaRen.Tests.Ui
 
                 var avc = CurrentModel.CurrentDriveMode.AvcSettings;
                 Assert.Equal((51, 49), (avc.SteeringGain, avc.Priority));
-                Assert.Equal(Trimmer.Ch4_Trim_Down, CurrentModel.RossOtfButton);
+                Assert.Equal(Trimmer.AuxTrim1_Up, CurrentModel.RossOtfButton);
                 app.Cp.GetAvcSettings(out var priority, out var steeringGain, out _);
                 Assert.Equal((51, 49), (steeringGain, priority));
                 getROSSOTFId(out var ross);
-                Assert.Equal((ushort)ECPSIDS.kCPSID_ServoCh4Trim, ross);
+                Assert.Equal((ushort)ECPSIDS.kCPSID_LeftSmokeSelect, ross);
                 // The front brake is aux channel 3's function.
                 var frontBrake = CurrentModel.CurrentDriveMode.AuxFeatures.Single(a => a.AuxChannelNumber == 3);
-                Assert.Equal((Trimmer.Ch3_Trim_Down, AuxBehavior.LimitRate), (frontBrake.InputOtfButton, frontBrake.AuxType));
+                Assert.Equal((Trimmer.Ch3_Trim_Up, AuxBehavior.LimitRate), (frontBrake.InputOtfButton, frontBrake.AuxType));
                 Assert.Equal(99, CurrentModel.CurrentDriveMode.ThrottleBrake.ThrottleRate);
                 Assert.Equal(99, app.Cp.GetThrottleRate());
                 getServoReverse(1, out var reversed);
@@ -247,7 +247,7 @@ namespace PritaRen.Tests.Ui
 
             using var again = new AppSession(home);
             OpenSetup(again, "DashboardSetupRoss");
-            Assert.Contains("RossOtfButton \"Channel 4 Trim", again.Host.Screen());
+            Assert.Contains("RossOtfButton \"Left Button (Up)\"", again.Host.Screen());
             again.Host.Back();
             OpenSetup(again, "DashboardSetupAvc");
             Assert.Equal(51, Slider(again, "SteeringGainSlider").CurrentValue);
