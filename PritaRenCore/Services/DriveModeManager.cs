@@ -6,9 +6,10 @@ namespace PritaRen.Core.Services
     /// <summary>
     /// Follows the CP's drive mode: on a drive mode change the current model's drive mode is set
     /// to the CP's, the monitor is asked to read the drive mode position and the trims again, and
-    /// DriveModeActivated is raised.
+    /// DriveModeActivated is raised. DriveModeUiUpdate is raised then too, and when settings are
+    /// stored, as a drive mode's name or colour may have been edited.
     /// </summary>
-    public class DriveModeManager
+    public class DriveModeManager : IListener<SettingsPersistedMessage>
     {
         private readonly SystemSettings _settings;
         private readonly MonitorStatus _monitor;
@@ -17,15 +18,17 @@ namespace PritaRen.Core.Services
         {
             _settings = Globals.IoC.Resolve<SystemSettings>();
             _monitor = Globals.IoC.Resolve<MonitorStatus>();
+            Globals.IoC.Resolve<IMessageService>()?.AddListener(this);
         }
 
         public event EventHandler DriveModeActivated;
 
-        /// <summary>The screens' name for DriveModeActivated: the drive mode shown must change.</summary>
-        public event EventHandler DriveModeUiUpdate
+        /// <summary>The drive mode shown must change.</summary>
+        public event EventHandler DriveModeUiUpdate;
+
+        public void MessageReceived(SettingsPersistedMessage message)
         {
-            add => DriveModeActivated += value;
-            remove => DriveModeActivated -= value;
+            DriveModeUiUpdate?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -55,6 +58,7 @@ namespace PritaRen.Core.Services
             _monitor.DMUpdateNeeded = true;
             _monitor.TrimValuesUpdateNeeded = true;
             DriveModeActivated?.Invoke(this, EventArgs.Empty);
+            DriveModeUiUpdate?.Invoke(this, EventArgs.Empty);
         }
     }
 }

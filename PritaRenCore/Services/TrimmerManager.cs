@@ -19,12 +19,36 @@ namespace PritaRen.Core.Services
         WarningClear,
         MixActivation,
         MixSource,
+        SteeringRate,
+        SteeringOverride,
+        SteeringExpo,
+        SteeringSpeed,
+        SteeringTrim,
+        ThrottleRate,
+        BrakeRate,
+        ThrottleExpo,
+        ThrottleSpeed,
+        ThrottleTrim,
+        IdleUp,
+        TractionControl,
+        Awd,
+        AvcSteeringGain,
+        AvcThrottleGain,
+        AvcPriority,
+        AuxSpeed,
+        LaunchStart,
+        LaunchBoost,
+        LaunchCurveSelect,
+        IdleUpAlert,
+        DriveMode,
+        Ross,
     }
 
     /// <summary>
     /// Which function of the current model each control of the transmitter is assigned to, found
-    /// across the model's settings, and the releasing of a control from a function. A control is
-    /// taken whichever direction it is assigned in.
+    /// across the model's settings (those of a drive mode in the current drive mode), and the
+    /// releasing of a control from a function. A control is taken whichever direction it is
+    /// assigned in.
     /// </summary>
     public class TrimmerManager
     {
@@ -80,6 +104,36 @@ namespace PritaRen.Core.Services
                 yield return (TrimmerUse.MixActivation, () => mix.ActivationOtfButton, t => mix.ActivationOtfButton = t);
                 yield return (TrimmerUse.MixSource, () => mix.InputOtfButton, t => mix.InputOtfButton = t);
             }
+            var steering = model.CurrentDriveMode.Steering;
+            yield return (TrimmerUse.SteeringRate, () => steering.RateOtfButton, t => steering.RateOtfButton = t);
+            yield return (TrimmerUse.SteeringOverride, () => steering.OverrideOtfButton, t => steering.OverrideOtfButton = t);
+            yield return (TrimmerUse.SteeringExpo, () => steering.ExpoOtfButton, t => steering.ExpoOtfButton = t);
+            yield return (TrimmerUse.SteeringSpeed, () => steering.SpeedOtfButton, t => steering.SpeedOtfButton = t);
+            yield return (TrimmerUse.SteeringTrim, () => steering.TrimOtfButton, t => steering.TrimOtfButton = t);
+            var throttle = model.CurrentDriveMode.ThrottleBrake;
+            yield return (TrimmerUse.ThrottleRate, () => throttle.ThrottleRateOtfButton, t => throttle.ThrottleRateOtfButton = t);
+            yield return (TrimmerUse.BrakeRate, () => throttle.BrakeRateOtfButton, t => throttle.BrakeRateOtfButton = t);
+            yield return (TrimmerUse.ThrottleExpo, () => throttle.ExpoOtfButton, t => throttle.ExpoOtfButton = t);
+            yield return (TrimmerUse.ThrottleSpeed, () => throttle.SpeedOtfButton, t => throttle.SpeedOtfButton = t);
+            yield return (TrimmerUse.ThrottleTrim, () => throttle.TrimOtfButton, t => throttle.TrimOtfButton = t);
+            yield return (TrimmerUse.IdleUp, () => throttle.IdleUpOtfButton, t => throttle.IdleUpOtfButton = t);
+            yield return (TrimmerUse.TractionControl, () => throttle.TCOtfButton, t => throttle.TCOtfButton = t);
+            yield return (TrimmerUse.Awd, () => throttle.AwdOtfButton, t => throttle.AwdOtfButton = t);
+            var avc = model.CurrentDriveMode.AvcSettings;
+            yield return (TrimmerUse.AvcSteeringGain, () => avc.SteeringOtfButton, t => avc.SteeringOtfButton = t);
+            yield return (TrimmerUse.AvcThrottleGain, () => avc.ThrottleOtfButton, t => avc.ThrottleOtfButton = t);
+            yield return (TrimmerUse.AvcPriority, () => avc.PriorityOtfButton, t => avc.PriorityOtfButton = t);
+            foreach (var aux in model.CurrentDriveMode.AuxFeatures)
+            {
+                yield return (TrimmerUse.AuxSpeed, () => aux.SpeedOtfButton, t => aux.SpeedOtfButton = t);
+            }
+            var launch = model.LaunchSettings;
+            yield return (TrimmerUse.LaunchStart, () => launch.StartOtfButton, t => launch.StartOtfButton = t);
+            yield return (TrimmerUse.LaunchBoost, () => launch.BoostOtfButton, t => launch.BoostOtfButton = t);
+            yield return (TrimmerUse.LaunchCurveSelect, () => launch.CurveSelectOtfButton, t => launch.CurveSelectOtfButton = t);
+            yield return (TrimmerUse.IdleUpAlert, () => model.IdleUpAlertSettings.OtfButton, t => model.IdleUpAlertSettings.OtfButton = t);
+            yield return (TrimmerUse.DriveMode, () => model.DriveModeOtfButton, t => model.DriveModeOtfButton = t);
+            yield return (TrimmerUse.Ross, () => model.RossOtfButton, t => model.RossOtfButton = t);
         }
     }
 }

@@ -262,12 +262,13 @@ namespace PritaRen.Tests.Ui
             Host.Wait(200);
             Assert.Contains("StartOtfButton \"Aux Trim", Host.Screen());
             Assert.Equal(Trimmer.None, Model.Timer1Settings.OtfButton);
-            Assert.Equal(Trimmer.Ch3_Trim_Up, (Trimmer)((int)Model.LaunchSettings.StartOtfButton & ~1));
+            Assert.Equal(Trimmer.Ch3_Trim_Up, Model.LaunchSettings.StartOtfButton);
             getLaunchStartId(out var before);
             SetupPage.Back(Host);
             getLaunchStartId(out var after);
             Assert.NotEqual(before, after);
-            Assert.Null(Globals.IoC.Resolve<TrimmerManager>().GetTrimmerAssignment(Trimmer.Ch3_Trim_Up));
+            Assert.Matches(@"""Aux Trim"" visible enabled\n\s*TextView \S+ ""Launch Start""", SetupPage.Open(Host, "DashboardSetupMappings"));
+            SetupPage.Back(Host);
         }
 
         [Fact]

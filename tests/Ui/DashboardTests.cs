@@ -147,7 +147,9 @@ namespace PritaRen.Tests.Ui
             Globals.IoC.Resolve<SystemSettings>().Username = "Ann";
             model.Name = "Buggy";
             model.BindingType = EBindType.DSMX;
+            model.CurrentDriveMode.Name = "Dry";
             app.Host.Back();
+            Assert.True(Shows(app, "DriveModeTextView", "  Dry"));
             Assert.True(Shows(app, "UsernameTextView", "Ann"));
             Assert.True(Shows(app, "ModelTextView", "Buggy"));
             Assert.True(Shows(app, "BindTypeTextView", "DSMX"));
