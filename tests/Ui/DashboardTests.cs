@@ -76,7 +76,13 @@ namespace PritaRen.Tests.Ui
         private static byte[] Identity(int battery) => Packet(ETelemetryId.TELEM_SMARTBATT, (2, 0x50 | battery, 1), (4, 42, 2), (6, 5000, 2));
 
         /// <summary>Whether the screen (or the dialog) shows that view with that text.</summary>
-        private static bool Shows(AppSession app, string id, string text) => app.Host.Screen().Contains($" {id} \"{text}\"");
+        /// <summary>Whether the view shows the text, looked at for up to five seconds (a device event reaches the screen a moment later).</summary>
+        private static bool Shows(AppSession app, string id, string text)
+        {
+            for (int i = 0; i < 50 && !app.Host.Screen().Contains($" {id} \"{text}\""); i++)
+                app.Host.Wait(100);
+            return app.Host.Screen().Contains($" {id} \"{text}\"");
+        }
 
         private static T View<T>(AppSession app, int id) where T : Android.Views.View =>
             app.Host.CurrentActivity.FindViewById<T>(id);
