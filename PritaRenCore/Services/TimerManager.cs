@@ -7,9 +7,10 @@ namespace PritaRen.Core.Services
     /// Runs the current model's timers: the three run timers as the model sets them (each started
     /// and paused by its control), the total drive time, and the drive time on the current model.
     /// The drive times go on from the values last written through to the settings and the model.
-    /// A run timer that reaches its duration gives the timer alert.
+    /// A run timer that reaches its duration gives the timer alert. A run timer whose count or
+    /// duration the stored settings change is set up again.
     /// </summary>
-    public class TimerManager
+    public class TimerManager : IListener<SettingsPersistedMessage>
     {
         public const int TIMER1_ID = 1;
         public const int TIMER2_ID = 2;
@@ -38,6 +39,21 @@ namespace PritaRen.Core.Services
 
             Globals.IoC.Resolve<MonitorStatus>().TrimmerClicked += HandleTrimmerClicked;
             Globals.IoC.Resolve<ModelManager>().ModelActivated += (s, e) => ApplyModel();
+            Globals.IoC.Resolve<IMessageService>()?.AddListener(this);
+        }
+
+        public void MessageReceived(SettingsPersistedMessage message)
+        {
+            foreach (var id in new[] { TIMER1_ID, TIMER2_ID, TIMER3_ID })
+            {
+                var settings = SettingsOf(id);
+                var timer = _timers.GetTimer(id);
+                if (settings != null && (timer.Type != settings.Type || timer.Duration != settings.Duration))
+                {
+                    _timers.PauseTimer(id, false);
+                    _timers.ConfigureTimer(id, settings.Type, settings.Duration);
+                }
+            }
         }
 
         private TimerSettings SettingsOf(int id)

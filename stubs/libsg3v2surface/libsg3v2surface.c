@@ -1155,6 +1155,8 @@ int32_t getFirmwareImageSize(void)
 SET_G(setModelMatchID, uint8_t, dev.modelMatchId)
 GET_G(getModelMatchID, uint8_t, dev.modelMatchId)
 SET_G(setDriveModeSwitch, uint16_t, dev.driveModeSwitch)
+/* Stand-in only: the drive mode switch's control, as last set. */
+GET_G(getDriveModeSwitch, uint16_t, dev.driveModeSwitch)
 GET_G(getCurrentDriveMode, uint8_t, dev.currentDriveMode)
 
 int setDriveModeTable(const uint8_t *pValue)
@@ -1365,6 +1367,15 @@ int getServoReverse(uint8_t servo, uint8_t *pValue)
     BEGIN;
     CHECK(servo < NUM_SERVOS && pValue != NULL);
     *pValue = dev.servo[servo].reverse;
+    END;
+}
+
+/* Stand-in only: a servo's source control, as last set. */
+int getServoSourceId(uint8_t servo, uint16_t *pValue)
+{
+    BEGIN;
+    CHECK(servo < NUM_SERVOS && pValue != NULL);
+    *pValue = dev.servo[servo].sourceId;
     END;
 }
 

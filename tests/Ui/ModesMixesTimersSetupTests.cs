@@ -1,8 +1,10 @@
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
+using Android.Media;
 using PritaRen.Core;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
+using PritaRen.Core.Telemetry;
 using PritaRen.Tests.App;
 
 namespace PritaRen.Tests.Ui
@@ -22,7 +24,16 @@ namespace PritaRen.Tests.Ui
         [DllImport("libsg3v2surface")]
         private static extern int getPMix(ushort pmixID, out ushort inputID, out byte trimIncluded, out ushort outChan, out short mixRight, out short mixLeft);
 
+        [DllImport("libsg3v2surface")]
+        private static extern int getDriveModeSwitch(out ushort value);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getServoSourceId(byte servo, out ushort value);
+
         private const ushort FirstMixSlot = 146;
+
+        /// <summary>The aux speed the slider's drag and tap give.</summary>
+        private const int AuxSpeed = 99;
 
         private static Model Model => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
 
@@ -61,6 +72,12 @@ namespace PritaRen.Tests.Ui
 
         private static TrimmerUse? UseOf(Trimmer control) => Globals.IoC.Resolve<TrimmerManager>().GetTrimmerAssignment(control);
 
+        private static ECPSIDS CpDriveModeSwitch()
+        {
+            getDriveModeSwitch(out var control);
+            return (ECPSIDS)control;
+        }
+
         private static byte[] CpDriveModeTable(int count)
         {
             var table = new byte[5];
@@ -76,6 +93,8 @@ namespace PritaRen.Tests.Ui
             {
                 home = app.Host.HomeDirectory;
                 OpenSetupScreen(app, "DashboardSetupDriveModes");
+                Tap(app, "SpokenEnabledSwitch");
+                PickControl(app, "OtfButton", "TrimmerSelectCh3Trim");
                 Tap(app, "DriveModesAddNew");
                 Tap(app, "DriveModeSortDown", 0);
                 Tap(app, "DriveModeDelete", 2);
@@ -93,15 +112,31 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal(ThemeColorHelper.ColorsHexOrdered[2], Model.DriveModes.Last().FlagColorHex);
                 // Each position of the switch selects the drive mode at that place of the list.
                 Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
+                Assert.Equal((true, Trimmer.Ch3_Trim_Up), (Model.SpokenDriveModeEnabled, Model.DriveModeOtfButton));
+                Assert.Equal(ECPSIDS.kCPSID_AuxTrim, CpDriveModeSwitch());
                 app.Cp.SetDriveModeTable(new[] { EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal, EDriveMode.Normal });
+                app.Cp.SetDriveModeSwitch(Trimmer.None, 1);
             }
 
             using (var app = new AppSession(home))
             {
+                // The switch moved to the second drive mode of the list: its name is spoken.
+                PlaybackLog.Clear();
+                app.Host.DriveMode(1);
+                for (int i = 0; i < 50 && !PlaybackLog.Entries.Any(e => e.Contains("Drive Mode 2")); i++)
+                {
+                    app.Host.Wait(100);
+                }
+                Assert.Contains(PlaybackLog.Entries, e => e.Contains("Drive Mode 2"));
+
                 OpenSetupScreen(app, "DashboardSetupDriveModes");
                 Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Crawl" }, DriveModeRows(app));
                 Assert.Equal(ThemeColorHelper.ColorsHexOrdered[2], Model.DriveModes.Last().FlagColorHex);
                 Assert.Equal(new byte[] { 1, 0, 2 }, CpDriveModeTable(3));
+                var screen = app.Host.Screen();
+                Assert.Contains("TrimmerButton OtfButton \"Aux Trim (Up)\"", screen);
+                Assert.Contains("Switch SpokenEnabledSwitch \"\" checked", screen);
+                Assert.Equal(ECPSIDS.kCPSID_AuxTrim, CpDriveModeSwitch());
 
                 // The last drive mode can't be deleted.
                 for (int i = 0; i < 3; i++)
@@ -195,9 +230,24 @@ namespace PritaRen.Tests.Ui
                 app.Host.Text("SetupTimersTimer1Seconds", "60");
                 app.Host.Text("SetupTimersTimer2Minutes", "599");
                 app.Host.Text("SetupTimersTimer2Seconds", "59");
+                PickControl(app, "Timer1SettingsOft", "TrimmerSelectAuxTrim1");
+                Tap(app, "Timer1Ascending");
+                Tap(app, "SetupTimersResetTotalDriveTime");
+                Tap(app, "DialogOkButton");
                 app.Host.Back();
                 Assert.Equal(TimeSpan.FromMinutes(5), Model.Timer1Settings.Duration);
                 Assert.Equal(new TimeSpan(0, 599, 59), Model.Timer2Settings.Duration);
+                Assert.Equal((Trimmer.AuxTrim1_Up, TimerType.Ascending), (Model.Timer1Settings.OtfButton, Model.Timer1Settings.Type));
+                // The total drive time started again; the model's drive time went on.
+                Assert.True(Timer(TimerManager.TOTAL_ID).Value < Timer(TimerManager.MODEL_ID).Value);
+                // Timer 1 counts up from now on, and its control starts it.
+                app.Host.Button("kCPSID_LeftSmokeSelect", 1);
+                app.Host.Button("kCPSID_LeftSmokeSelect", 0);
+                for (int i = 0; i < 50 && !Timer(TimerManager.TIMER1_ID).IsRunning; i++)
+                {
+                    app.Host.Wait(100);
+                }
+                Assert.Equal((TimerType.Ascending, true), (Timer(TimerManager.TIMER1_ID).Type, Timer(TimerManager.TIMER1_ID).IsRunning));
 
                 Tap(app, "DashboardSetupAlerts");
                 Tap(app, "Timer2EnabledSwitch");
@@ -215,6 +265,10 @@ namespace PritaRen.Tests.Ui
                 app.Host.Touch("ContentTabs", 1000, 10);
                 Tap(app, "WarningAddNew");
                 Tap(app, "WarningList");
+                // The reading is picked first: a new reading takes its defaults, the warning off.
+                Tap(app, "InputAttribute");
+                Tap(app, "attributeList", 11);
+                Tap(app, "DialogOkButton");
                 Tap(app, "EnableldSwitch");
                 app.Host.Text("WarningThreshold", "12.5");
                 app.Host.Back();
@@ -225,10 +279,21 @@ namespace PritaRen.Tests.Ui
                 Tap(app, "AuxChannelList");
                 app.Host.Text("AuxNameEditText", "Winch");
                 Tap(app, "ChannelPropsReverse");
+                PickControl(app, "InputOtfBtn", "TrimmerSelectAuxTrim3");
+                // The handle (at 0, the track's left end) dragged past the right end, then the
+                // left end tapped: one step down from the top.
+                Assert.Equal("", app.Host.Drag("AuxServoSpeedSlider", 59, 40, 1280, 40));
+                Assert.Equal("", app.Host.Touch("AuxServoSpeedSlider", 20, 40));
                 app.Host.Back();
                 app.Host.Back();
-                Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
-                app.Cp.SetServoReverse((byte)Model.GetOrAddAuxChannel(1).ServoNumber, false);
+                // The screens closed since stored unchanged timers: timer 1 runs on.
+                Assert.True(Timer(TimerManager.TIMER1_ID).IsRunning);
+                var servo = Model.GetOrAddAuxChannel(1).ServoNumber;
+                Assert.Equal(1, CpServoReverse(servo));
+                AssertAux1InputAndSpeed(app, servo);
+                app.Cp.SetServoReverse((byte)servo, false);
+                app.Cp.SetServoSourceId(servo, Trimmer.None, false);
+                app.Cp.SetServoSpeed(EDriveMode.Normal, servo, 0);
             }
 
             using (var app = new AppSession(home))
@@ -238,7 +303,14 @@ namespace PritaRen.Tests.Ui
                 Assert.Contains("SetupTimersTimer1Minutes \"5\"", screen);
                 Assert.Contains("SetupTimersTimer2Minutes \"599\"", screen);
                 Assert.Contains("SetupTimersTimer2Seconds \"59\"", screen);
+                Assert.Contains("TrimmerButton Timer1SettingsOft \"Left Button (Up)\"", screen);
+                Assert.Contains("RadioButton Timer1Ascending \"\" checked", screen);
                 app.Host.Back();
+
+                Tap(app, "DashboardSetupAudioEvents");
+                app.Host.Touch("ContentTabs", 1000, 10);
+                Tap(app, "WarningList");
+                Assert.Contains("TeleAttributeButton InputAttribute \"ESC Motor Current\"", app.Host.Screen());
 
                 Assert.Equal((true, false), (Model.Timer1Settings.Enabled, Model.Timer2Settings.Enabled));
                 Assert.Equal(AlertNotificationType.Tone, Model.Timer1Settings.Notification);
@@ -246,11 +318,27 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal((true, (int)Trimmer.CenterReport), (report.Enable, report.EventId));
                 var warning = Model.AudioEventSettings.TelemetryWarnings.Single();
                 Assert.Equal((true, 12.5f), (warning.Enable, warning.Trigger.Threshold));
+                Assert.Equal(TeleAttributes.ESC_MotorCurrent, (TeleAttributes)warning.EventId);
                 Assert.Equal("Winch", Model.GetAuxChannelSettings(1).Name);
                 Assert.True(Model.GetOrAddAuxChannel(1).ReverseChannel);
-                // The start pushes the stored direction again.
+                // The start pushes the stored direction, input and speed again.
                 Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
+                AssertAux1InputAndSpeed(app, Model.GetOrAddAuxChannel(1).ServoNumber);
             }
+        }
+
+        private static PritaRen.Core.Services.ITimer Timer(int id) => Globals.IoC.Resolve<TimerService>().GetTimer(id);
+
+        /// <summary>
+        /// Aux channel 1 follows the right button, at the speed the slider's touch gave, in the
+        /// model and in the CP.
+        /// </summary>
+        private static void AssertAux1InputAndSpeed(AppSession app, int servo)
+        {
+            var aux = Model.GetAuxChannelSettings(1);
+            Assert.Equal((Trimmer.AuxTrim3_Up, AuxSpeed), (aux.InputOtfButton, aux.ServoSpeed));
+            getServoSourceId((byte)servo, out var source);
+            Assert.Equal((ECPSIDS.kCPSID_RightSmokeSelect, AuxSpeed), ((ECPSIDS)source, app.Cp.GetServoSpeed(servo)));
         }
 
         private static byte CpServoReverse(int servo)
