@@ -77,7 +77,8 @@ namespace PritaRen.Tests.Ui
         public void TxInputPacketsAlternateSwitchesAndTrimsWithSticks()
         {
             using var app = new AppSession();
-            var monitor = Globals.IoC.Resolve<MonitorStatus>();
+            // A monitor of its own: the app's is written by the CP polling meanwhile.
+            var monitor = new MonitorStatus();
             monitor.SetSwitchValues(new byte[] { 1, 2, 0, 0, 1 });
             monitor.SetTrimValues(new byte[] { 1, 0, 2, 0, 0, 3 });
             monitor.SetServoValues(new ushort[] { 1500, 500, 1024 });

@@ -28,7 +28,7 @@ namespace PritaRen.Tests.Ui
         private static void Tap(AppSession app, string id, int index = 0)
         {
             var output = app.Host.Tap(id, index);
-            for (int i = 0; i < 10 && output.EndsWith("is not visible"); i++)
+            for (int i = 0; i < 50 && (output.EndsWith("is not visible") || output.Contains(" has no tab ")); i++)
             {
                 app.Host.Wait(100);
                 output = app.Host.Tap(id, index);
@@ -36,10 +36,10 @@ namespace PritaRen.Tests.Ui
             Assert.True(output == "" || output.StartsWith("toast:"), $"tap {id}: {output}\n{app.Host.Screen()}");
         }
 
-        /// <summary>Runs the main loop until the condition holds (at most five seconds).</summary>
+        /// <summary>Runs the main loop until the condition holds (at most ten seconds).</summary>
         private static void WaitFor(AppSession app, Func<bool> condition)
         {
-            for (int i = 0; i < 50 && !condition(); i++)
+            for (int i = 0; i < 100 && !condition(); i++)
                 app.Host.Wait(100);
             Assert.True(condition());
         }

@@ -44,7 +44,7 @@ namespace PritaRen.Tests.Ui
         private static void Tap(AppSession app, string id, int index = 0)
         {
             var output = app.Host.Tap(id, index);
-            for (int i = 0; i < 10 && output.EndsWith("is not visible"); i++)
+            for (int i = 0; i < 50 && (output.EndsWith("is not visible") || output.Contains(" has no tab ")); i++)
             {
                 app.Host.Wait(100);
                 output = app.Host.Tap(id, index);

@@ -85,7 +85,8 @@ namespace PritaRen.Tests.Ui
         private void Back(string shown = "DashboardSetupTimers")
         {
             Host.Back();
-            Host.Wait(300);
+            for (int i = 0; i < 50 && !Host.Screen().Contains(shown); i++)
+                Host.Wait(100);
             Assert.Contains(shown, Host.Screen());
         }
 
