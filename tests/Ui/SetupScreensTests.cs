@@ -329,11 +329,19 @@ namespace PritaRen.Tests.Ui
                 var screen = Open("DashboardSetupVirtualSwitches");
                 Assert.Contains("TitleLabel \"Horn\"", screen);
                 Assert.Contains("RadioButton2 \"\" checked", screen);
+                // A switch added takes the first free id; a position picked reaches the CP.
+                Open("VirtualSwitchesAddNew");
+                Assert.Equal(new[] { 1, 0 }, Model.VirtualSwitches.Select(v => v.ID));
+                Assert.Equal("", Host.Tap("RadioButton3", 1));
+                Assert.Equal(3, _session.App.Cp.GetVSwitchPosition(0));
+                Assert.Equal("", Host.Tap("RadioButton4"));
+                Assert.Equal(4, _session.App.Cp.GetVSwitchPosition(1));
                 Back();
             }
             finally
             {
                 features.VirtualSwitchesSupported = false;
+                Model.VirtualSwitches.Clear();
                 ShowSetupPage();
             }
         }
