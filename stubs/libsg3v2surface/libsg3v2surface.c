@@ -1359,6 +1359,15 @@ SET_SERVO(setServoTrimId, uint16_t, trimId)
 SET_SERVO(setServoSourceId, uint16_t, sourceId)
 SET_SERVO(setServoVSource, uint8_t, vSource)
 
+/* Stand-in only: the control that sets a servo's speed on the fly. */
+int getServoSpeedOTFId(uint8_t servo, uint16_t *pValue)
+{
+    BEGIN;
+    CHECK(servo < NUM_SERVOS && pValue != NULL);
+    *pValue = dev.servo[servo].speedOtf;
+    END;
+}
+
 /* Stand-in only: a servo's direction, as last set. */
 int getServoReverse(uint8_t servo, uint8_t *pValue)
 {
@@ -1412,7 +1421,47 @@ int setChannelCurve(uint16_t curveId, uint8_t driveMode, uint8_t points, const i
     END;
 }
 
+/* Stand-in only: a channel's curve type and custom curve, as last set. */
+int getChannelCurveType(uint16_t id, uint8_t driveMode, uint8_t *pValue)
+{
+    IdState *s;
+
+    BEGIN;
+    CHECK(driveMode < NUM_DM && pValue != NULL);
+    s = id_state(id);
+    CHECK(s != NULL);
+    *pValue = s->curveType[driveMode];
+    END;
+}
+
+int getChannelCurve(uint16_t curveId, uint8_t driveMode, uint8_t *pPoints, int16_t *xValues, int16_t *yValues)
+{
+    IdState *s;
+
+    BEGIN;
+    CHECK(driveMode < NUM_DM && pPoints != NULL && xValues != NULL && yValues != NULL);
+    s = id_state(curveId);
+    CHECK(s != NULL);
+    *pPoints = s->curve[driveMode].points;
+    memcpy(xValues, s->curve[driveMode].x, sizeof s->curve[driveMode].x);
+    memcpy(yValues, s->curve[driveMode].y, sizeof s->curve[driveMode].y);
+    END;
+}
+
 SET_ID(setExpoOTFId, uint16_t, expoOtf)
+
+/* Stand-in only: the control that sets a channel's expo on the fly. */
+int getExpoOTFId(uint16_t id, uint16_t *pValue)
+{
+    IdState *s;
+
+    BEGIN;
+    CHECK(pValue != NULL);
+    s = id_state(id);
+    CHECK(s != NULL);
+    *pValue = s->expoOtf;
+    END;
+}
 
 int setExpoRates(uint16_t expoID, uint8_t driveMode, int16_t rightThrottle, int16_t leftBrake)
 {
@@ -1550,6 +1599,8 @@ SET_DM(setBrakeRate, int16_t, brakeRate)
 GET_DM(getBrakeRate, int16_t, brakeRate)
 SET_G(setThrottleRateOTFId, uint16_t, dev.throttleRateOtf)
 SET_G(setBrakeRateOTFId, uint16_t, dev.brakeRateOtf)
+GET_G(getThrottleRateOTFId, uint16_t, dev.throttleRateOtf)
+GET_G(getBrakeRateOTFId, uint16_t, dev.brakeRateOtf)
 SET_G(setSteeringOverrideRate, int16_t, dev.steeringOverrideRate)
 GET_G(getSteeringOverrideRate, int16_t, dev.steeringOverrideRate)
 SET_G(setSteeringOverrideOTFId, uint16_t, dev.steeringOverrideOtf)
@@ -1615,6 +1666,7 @@ int getSteeringRates(uint8_t driveMode, int16_t *left, int16_t *right)
 }
 
 SET_G(setSteeringRateOTFId, uint16_t, dev.steeringRateOtf)
+GET_G(getSteeringRateOTFId, uint16_t, dev.steeringRateOtf)
 ENABLE_SERVO(enableDualSteering, disableDualSteering, dev.dualSteering)
 ENABLE_SERVO(enableAWS, disableAWS, dev.aws)
 
@@ -1632,6 +1684,7 @@ GET_ASSIGNMENT(getMOA, dev.moa)
 GET_ASSIGNMENT(getIndependentBrake, dev.independentBrake)
 GET_ASSIGNMENT(getDualSteering, dev.dualSteering)
 GET_ASSIGNMENT(getROSS, dev.ross)
+GET_ASSIGNMENT(getAWS, dev.aws)
 
 int setAWSSettings(uint8_t driveMode, uint8_t awsMode, uint8_t trim, int16_t right, int16_t left)
 {

@@ -33,6 +33,42 @@ namespace PritaRen.Tests.Ui
         [DllImport("libsg3v2surface")]
         private static extern int getROSSOTFId(out ushort id);
 
+        [DllImport("libsg3v2surface")]
+        private static extern int getSteeringRateOTFId(out ushort id);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getThrottleRateOTFId(out ushort id);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getBrakeRateOTFId(out ushort id);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getExpoOTFId(ushort expoId, out ushort id);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getServoSpeedOTFId(byte servo, out ushort id);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getAWS(out byte enabled, out byte servo);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getAWSSettings(byte driveMode, out byte awsMode, out byte trim, out short right, out short left);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getChannelCurveType(ushort id, byte driveMode, out byte curveType);
+
+        [DllImport("libsg3v2surface")]
+        private static extern int getChannelCurve(ushort id, byte driveMode, out byte points, short[] x, short[] y);
+
+        /// <summary>The control the CP stand-in took through a read-back of one control id.</summary>
+        private delegate int ControlId(out ushort id);
+
+        private static ECPSIDS Cp(ControlId read)
+        {
+            read(out var id);
+            return (ECPSIDS)id;
+        }
+
         /// <summary>Whether the CP stand-in has the function on, and the servo it drives.</summary>
         private delegate int Assignment(out byte enabled, out byte servo);
 
@@ -44,11 +80,11 @@ namespace PritaRen.Tests.Ui
 
         private static Model CurrentModel => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
 
-        /// <summary>Taps once the view shows (the main screen hides its content for a moment).</summary>
+        /// <summary>Taps once the view shows (the main screen hides its content and fills its tabs a moment later).</summary>
         private static void Tap(AppSession app, string id, int index = 0)
         {
             var output = app.Host.Tap(id, index);
-            for (int i = 0; i < 10 && output.EndsWith("is not visible"); i++)
+            for (int i = 0; i < 30 && (output.EndsWith("is not visible") || output.Contains("has no tab")); i++)
             {
                 app.Host.Wait(100);
                 output = app.Host.Tap(id, index);
@@ -86,6 +122,9 @@ namespace PritaRen.Tests.Ui
                 Tap(app, "CurveTypeSpinner", 1);
                 Step(app, "ExpoRightSlider", true);
                 Tap(app, "ChannelPropsReverse");
+                PickControl(app, "ExpoOtfButton", "TrimmerSelectAuxTrim2");
+                PickControl(app, "SetupSteeringRateTrimmer", "TrimmerSelectAuxTrim1");
+                PickControl(app, "SpeedOtfButton", "TrimmerSelectAuxTrim3");
                 app.Host.Back();
 
                 OpenSetup(app, "DashboardSetupThrottleBrake");
@@ -93,6 +132,8 @@ namespace PritaRen.Tests.Ui
                 Step(app, "SetupThrottleBrakeBrakeRateSlider", false);
                 Step(app, "TCRampRateSlider", true);
                 Tap(app, "AbsEnabledSwitch");
+                PickControl(app, "ThrottleRateOtfButton", "TrimmerSelectCh3Trim");
+                PickControl(app, "BrakeRateOtfButton", "TrimmerSelectCh4Trim");
                 app.Host.Back();
 
                 var steering = CurrentModel.CurrentDriveMode.Steering;
@@ -100,6 +141,8 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal((99, ECurveType.Expo, 1), (steering.Rate, steering.CurveType, steering.Servo0Expo));
                 Assert.True(CurrentModel.SteeringChannels[0].ReverseChannel);
                 Assert.Equal((99, 99, true), (throttle.ThrottleRate, throttle.BrakeRate, throttle.AbsEnabled));
+                Assert.Equal((Trimmer.AuxTrim2_Up, Trimmer.AuxTrim1_Up, Trimmer.AuxTrim3_Up), (steering.ExpoOtfButton, steering.RateOtfButton, steering.SpeedOtfButton));
+                Assert.Equal((Trimmer.Ch3_Trim_Up, Trimmer.Ch4_Trim_Up), (throttle.ThrottleRateOtfButton, throttle.BrakeRateOtfButton));
 
                 Assert.Equal(99, app.Cp.GetSteeringRate());
                 Assert.Equal(steering.ServoSpeed, app.Cp.GetServoSpeed(1));
@@ -109,6 +152,10 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal(1, reversed);
                 Assert.Equal((99, 99), (app.Cp.GetThrottleRate(), app.Cp.GetBrakeRate()));
                 Assert.Equal(throttle.TCRampRate, app.Cp.GetTractionRampRate());
+                Assert.Equal(ECPSIDS.kCPSID_CenterSmokeSelect, Cp((out ushort id) => getExpoOTFId((ushort)ECPSIDS.kCPSID_SteeringExpo, out id)));
+                Assert.Equal(ECPSIDS.kCPSID_LeftSmokeSelect, Cp(getSteeringRateOTFId));
+                Assert.Equal(ECPSIDS.kCPSID_RightSmokeSelect, Cp((out ushort id) => getServoSpeedOTFId(1, out id)));
+                Assert.Equal((ECPSIDS.kCPSID_AuxTrim, ECPSIDS.kCPSID_ServoCh4Trim), (Cp(getThrottleRateOTFId), Cp(getBrakeRateOTFId)));
             }
 
             using var again = new AppSession(home);
@@ -117,10 +164,15 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(99, Slider(again, "SetupSteeringRateFront").CurrentValue);
             Assert.Equal(1, Slider(again, "ExpoRightSlider").CurrentValue);
             Assert.Contains("ChannelPropsReverse \"\" checked", again.Host.Screen());
+            Assert.Contains("ExpoOtfButton \"Center Button (Up)\"", again.Host.Screen());
+            Assert.Contains("SetupSteeringRateTrimmer \"Left Button (Up)\"", again.Host.Screen());
+            Assert.Contains("SpeedOtfButton \"Right Button (Up)\"", again.Host.Screen());
             again.Host.Back();
             OpenSetup(again, "DashboardSetupThrottleBrake");
             Assert.Equal(99, Slider(again, "SetupThrottleBrakeBrakeRateSlider").CurrentValue);
             Assert.Contains("AbsEnabledSwitch \"\" checked", again.Host.Screen());
+            Assert.Contains("ThrottleRateOtfButton \"Aux Trim (Up)\"", again.Host.Screen());
+            Assert.Contains("BrakeRateOtfButton \"Channel 4 Trim (Up)\"", again.Host.Screen());
             Assert.Equal(99, again.Cp.GetThrottleRate());
         }
 
@@ -184,6 +236,105 @@ namespace PritaRen.Tests.Ui
             Tap(again, "MixesSteering");
             Assert.Contains("\"2 Servo\"", again.Host.Screen());
             Assert.Contains("\"Aux 3\"", again.Host.Screen());
+        }
+
+        /// <summary>Touches the custom curve graph at a point of the curve (input, output in percent) of the half shown.</summary>
+        private static void TouchCurve(AppSession app, int x, int y)
+        {
+            var graph = app.Host.CurrentActivity.FindViewById<ServoCustomCurveGraph>(Resource.Id.ServoCustomCurveGraph);
+            // The graph's margins: 40 pixels each side, 25 above and below.
+            Assert.Equal("", app.Host.Touch("ServoCustomCurveGraph", 40 + x * (graph.Width - 80) / 100, graph.Height - 25 - (y + 100) * (graph.Height - 50) / 200));
+        }
+
+        [Fact]
+        public void AllWheelSteeringAndTheCustomCurveAreStoredAndReachTheCp()
+        {
+            string home;
+            using (var app = new AppSession(setupDone: true))
+            {
+                home = app.Host.HomeDirectory;
+                OpenSetup(app, "DashboardSetupMixes");
+                Tap(app, "MixesSteering");
+                // All-wheel steering: the rear servo takes the first free aux channel.
+                Tap(app, "MixTypeSpinner", 2);
+                Tap(app, "AwsModeSpinner", (int)EAWSMode.Symmetric);
+                Step(app, "SetupSteeringMixingRateRear", false);
+                Tap(app, "MatchRearWheelTrim");
+                app.Host.Back();
+                app.Host.Back();
+
+                // A custom steering curve: two points added between the centre and the end, the
+                // first moved up and out, the second deleted; a concave shape.
+                OpenSetup(app, "DashboardSetupSteering");
+                Tap(app, "CurveTypeSpinner", (int)ECurveType.Custom);
+                TouchCurve(app, 50, 50);
+                Step(app, "CustomSurveXSlider", true);
+                Step(app, "CustomSurveYSlider", true);
+                TouchCurve(app, 75, 75);
+                Assert.Contains("DeletePointButton \"Delete P2\"", app.Host.Screen());
+                Tap(app, "DeletePointButtonClickable");
+                Tap(app, "CurveShapeConcave");
+                app.Host.Back();
+
+                Assert.Equal((true, 1), (CurrentModel.ElecAws, CurrentModel.ElecAwsRearServoAuxChannel));
+                var steering = CurrentModel.CurrentDriveMode.Steering;
+                Assert.Equal((EAWSMode.Symmetric, 99, true), (steering.AwsMode, steering.AwsRearRate, steering.MatchRearWheelTrim));
+                Assert.Equal((ECurveType.Custom, CurveShape.Concave), (steering.CurveType, steering.CustomCurveShape));
+                Assert.Equal("-100:-100 0:0 51:51 100:100", string.Join(" ", steering.CustomCurvePoints.OrderBy(p => p.X).Select(p => $"{p.X}:{p.Y}")));
+
+                Assert.Equal((true, 2), Cp(getAWS));
+                getAWSSettings(0, out var mode, out var trim, out var right, out var left);
+                Assert.Equal(((byte)EAWSMode.Symmetric, (byte)EAWSTrim.MatchTrims, 99, -99), (mode, trim, (int)right, (int)left));
+                getChannelCurveType((ushort)ECPSIDS.kCPSID_SteeringCurveSelect, 0, out var curveType);
+                Assert.Equal((byte)ECurveType.Custom, curveType);
+                var x = new short[7];
+                var y = new short[7];
+                getChannelCurve((ushort)ECPSIDS.kCPSID_SteeringCurveSelect, 0, out var points, x, y);
+                Assert.Equal((byte)(4 | (byte)ECurvePoints._ECurve6OrMoreMask), points);
+                Assert.Equal(new short[] { -100, 0, 51, 100, 0, 0, 0 }, x);
+                Assert.Equal(new short[] { -100, 0, 51, 100, 0, 0, 0 }, y);
+            }
+
+            using var again = new AppSession(home);
+            Assert.Equal((true, 2), Cp(getAWS));
+            OpenSetup(again, "DashboardSetupMixes");
+            Tap(again, "MixesSteering");
+            var screen = again.Host.Screen();
+            Assert.Contains("\"AWS\"", screen);
+            Assert.Contains("\"Symmetric\"", screen);
+            Assert.Contains("MatchRearWheelTrim \"\" checked", screen);
+            Assert.Equal(99, Slider(again, "SetupSteeringMixingRateRear").CurrentValue);
+            again.Host.Back();
+            again.Host.Back();
+            OpenSetup(again, "DashboardSetupSteering");
+            Assert.Contains("CurveShapeConcave \"\" checked", again.Host.Screen());
+            // The first point out from the centre is the one moved.
+            TouchCurve(again, 51, 51);
+            Assert.Equal((51, 51), ((int)Slider(again, "CustomSurveXSlider").CurrentValue, (int)Slider(again, "CustomSurveYSlider").CurrentValue));
+        }
+
+        [Fact]
+        public void ACustomCurveTakesNoMorePointsThanTheCpHolds()
+        {
+            using var app = new AppSession(setupDone: true);
+            OpenSetup(app, "DashboardSetupThrottleBrake");
+            Tap(app, "CurveTypeSpinner", (int)ECurveType.Custom);
+            // Each tap adds a point halfway between its neighbours: seven points in all.
+            foreach (var input in new[] { 50, 25, 75, 12 })
+            {
+                TouchCurve(app, input, input);
+            }
+            TouchCurve(app, 62, 62);
+            Assert.Contains("maximum number of points", app.Host.Screen());
+            Tap(app, "DialogOkButton");
+            app.Host.Back();
+
+            Assert.Equal(7, CurrentModel.CurrentDriveMode.ThrottleBrake.CustomCurvePoints.Count);
+            var x = new short[7];
+            var y = new short[7];
+            getChannelCurve((ushort)ECPSIDS.kCPSID_ThrottleCurveSelect, 0, out var points, x, y);
+            Assert.Equal(7, points);
+            Assert.Equal(new short[] { -100, 0, 12, 25, 50, 75, 100 }, x);
         }
 
         /// <summary>Picks a control in the control selection dialog that a control button opens.</summary>

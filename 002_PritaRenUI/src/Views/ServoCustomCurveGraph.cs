@@ -26,7 +26,10 @@ namespace PritaRen.UI.Views
         /// this gap to fit.
         /// </summary>
         const int _POINT_X_MARGIN = 10;
-        const int _MAX_POINTS = 8;
+        /// <summary>
+        /// The CP takes a custom curve of seven points at most (CPService.SetCustomChannelCurve).
+        /// </summary>
+        const int _MAX_POINTS = 7;
         const int _TAP_DISTANCE = 30;
 
         Paint _axesPaint, _outlinePaint, _curvePaint;
