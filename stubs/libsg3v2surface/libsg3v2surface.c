@@ -1379,6 +1379,17 @@ int getServoReverse(uint8_t servo, uint8_t *pValue)
     END;
 }
 
+/* Stand-in only: a servo's subtrim and travel limits, as last set. */
+int getServoTravel(uint8_t servo, int16_t *pSubTrim, int16_t *pHigh, int16_t *pLow)
+{
+    BEGIN;
+    CHECK(servo < NUM_SERVOS && pSubTrim != NULL && pHigh != NULL && pLow != NULL);
+    *pSubTrim = dev.servo[servo].subTrim;
+    *pHigh = dev.servo[servo].limitHigh;
+    *pLow = dev.servo[servo].limitLow;
+    END;
+}
+
 /* Stand-in only: a servo's source control, as last set. */
 int getServoSourceId(uint8_t servo, uint16_t *pValue)
 {

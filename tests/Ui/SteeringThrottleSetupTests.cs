@@ -19,6 +19,9 @@ namespace PritaRen.Tests.Ui
         private static extern int getServoReverse(byte servo, out byte value);
 
         [DllImport("libsg3v2surface")]
+        private static extern int getServoTravel(byte servo, out short subtrim, out short high, out short low);
+
+        [DllImport("libsg3v2surface")]
         private static extern int getDualSteering(out byte enabled, out byte servo);
 
         [DllImport("libsg3v2surface")]
@@ -122,6 +125,8 @@ namespace PritaRen.Tests.Ui
                 Tap(app, "CurveTypeSpinner", 1);
                 Step(app, "ExpoRightSlider", true);
                 Tap(app, "ChannelPropsReverse");
+                Step(app, "ChannelPropsSubtrimSlider", true);
+                Step(app, "ChannelPropsHighSlider", false);
                 PickControl(app, "ExpoOtfButton", "TrimmerSelectAuxTrim2");
                 PickControl(app, "SetupSteeringRateTrimmer", "TrimmerSelectAuxTrim1");
                 PickControl(app, "SpeedOtfButton", "TrimmerSelectAuxTrim3");
@@ -140,6 +145,8 @@ namespace PritaRen.Tests.Ui
                 var throttle = CurrentModel.CurrentDriveMode.ThrottleBrake;
                 Assert.Equal((99, ECurveType.Expo, 1), (steering.Rate, steering.CurveType, steering.Servo0Expo));
                 Assert.True(CurrentModel.SteeringChannels[0].ReverseChannel);
+                var channel = CurrentModel.SteeringChannels[0];
+                Assert.Equal((1, 99), (channel.SubtrimValue, channel.HighPercent));
                 Assert.Equal((99, 99, true), (throttle.ThrottleRate, throttle.BrakeRate, throttle.AbsEnabled));
                 Assert.Equal((Trimmer.AuxTrim2_Up, Trimmer.AuxTrim1_Up, Trimmer.AuxTrim3_Up), (steering.ExpoOtfButton, steering.RateOtfButton, steering.SpeedOtfButton));
                 Assert.Equal((Trimmer.Ch3_Trim_Up, Trimmer.Ch4_Trim_Up), (throttle.ThrottleRateOtfButton, throttle.BrakeRateOtfButton));
@@ -150,6 +157,8 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal(1, right);
                 getServoReverse(1, out var reversed);
                 Assert.Equal(1, reversed);
+                getServoTravel(1, out var subtrim, out var high, out _);
+                Assert.Equal((1, 99), (subtrim, high));
                 Assert.Equal((99, 99), (app.Cp.GetThrottleRate(), app.Cp.GetBrakeRate()));
                 Assert.Equal(throttle.TCRampRate, app.Cp.GetTractionRampRate());
                 Assert.Equal(ECPSIDS.kCPSID_CenterSmokeSelect, Cp((out ushort id) => getExpoOTFId((ushort)ECPSIDS.kCPSID_SteeringExpo, out id)));
@@ -164,6 +173,7 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(99, Slider(again, "SetupSteeringRateFront").CurrentValue);
             Assert.Equal(1, Slider(again, "ExpoRightSlider").CurrentValue);
             Assert.Contains("ChannelPropsReverse \"\" checked", again.Host.Screen());
+            Assert.Equal((1, 99), (Slider(again, "ChannelPropsSubtrimSlider").CurrentValue, Slider(again, "ChannelPropsHighSlider").CurrentValue));
             Assert.Contains("ExpoOtfButton \"Center Button (Up)\"", again.Host.Screen());
             Assert.Contains("SetupSteeringRateTrimmer \"Left Button (Up)\"", again.Host.Screen());
             Assert.Contains("SpeedOtfButton \"Right Button (Up)\"", again.Host.Screen());
