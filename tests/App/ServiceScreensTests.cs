@@ -54,6 +54,8 @@ namespace PritaRen.Tests.App
             for (byte slot = 0; slot < switches.Length; slot++)
                 app.Host.Switch(slot, switches[slot]);
 
+            // The device keeps its flashlight from earlier sessions: the screen starts with it off.
+            app.Cp.SetFlashlightState(false);
             app.Open(Globals.FactoryTestActivityType);
             app.Host.Wait(400);
             Assert.Equal(new[] { 0, 1, 2, 0, 1 }, ActivePositions(app.Host.Screen()));
