@@ -450,7 +450,8 @@ namespace PritaRen.Core.Services
                     continue;
                 }
                 cp.SetServoSpeed(driveMode, servo, aux.ServoSpeed);
-                if (aux.TrimmerType == TrimmerBehavior.TrimStepping && aux.InputOtfButton.IsTrimmer())
+                // A trim input's steps (the aux setup's trim stepping, the motorcycle's front brake trim).
+                if (aux.InputOtfButton.IsTrimmer())
                 {
                     cp.SetTrimSteps(driveMode, aux.InputOtfButton, aux.TrimSteps);
                 }

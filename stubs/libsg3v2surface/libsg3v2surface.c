@@ -1473,6 +1473,19 @@ int getChannelCurve(uint16_t curveId, uint8_t driveMode, uint8_t *pPoints, int16
 SET_ID(setExpoOTFId, uint16_t, expoOtf)
 
 /* Stand-in only: the control that sets a channel's expo on the fly. */
+/* Stand-in only: a trim's steps in a drive mode, as last set. */
+int getTrimSteps(uint16_t id, uint8_t driveMode, uint8_t *pValue)
+{
+    IdState *s;
+
+    BEGIN;
+    CHECK(pValue != NULL && driveMode < NUM_DM);
+    s = id_state(id);
+    CHECK(s != NULL);
+    *pValue = s->trimSteps[driveMode];
+    END;
+}
+
 int getExpoOTFId(uint16_t id, uint16_t *pValue)
 {
     IdState *s;

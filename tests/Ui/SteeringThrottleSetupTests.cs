@@ -19,6 +19,9 @@ namespace PritaRen.Tests.Ui
         private static extern int getServoReverse(byte servo, out byte value);
 
         [DllImport("libsg3v2surface")]
+        private static extern int getTrimSteps(ushort id, byte driveMode, out byte steps);
+
+        [DllImport("libsg3v2surface")]
         private static extern int getServoTravel(byte servo, out short subtrim, out short high, out short low);
 
         [DllImport("libsg3v2surface")]
@@ -388,6 +391,7 @@ namespace PritaRen.Tests.Ui
                 Step(app, "ThrottleRateSlider", false);
                 Tap(app, "ChannelPropsReverse");
                 PickControl(app, "FrontBrakeTrimTrimmerButton", "TrimmerSelectCh3Trim");
+                Step(app, "FrontBrakeTrimStepsSlider", true);
                 app.Host.Back();
 
                 var avc = CurrentModel.CurrentDriveMode.AvcSettings;
@@ -400,6 +404,8 @@ namespace PritaRen.Tests.Ui
                 // The front brake is aux channel 3's function.
                 var frontBrake = CurrentModel.CurrentDriveMode.AuxFeatures.Single(a => a.AuxChannelNumber == 3);
                 Assert.Equal((Trimmer.Ch3_Trim_Up, AuxBehavior.LimitRate), (frontBrake.InputOtfButton, frontBrake.AuxType));
+                getTrimSteps((ushort)ECPSIDS.kCPSID_AuxTrim, (byte)CurrentModel.CurrentDriveModeIndex, out var steps);
+                Assert.Equal(frontBrake.TrimSteps, steps);
                 Assert.Equal(99, CurrentModel.CurrentDriveMode.ThrottleBrake.ThrottleRate);
                 Assert.Equal(99, app.Cp.GetThrottleRate());
                 getServoReverse(1, out var reversed);
