@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -187,6 +188,19 @@ namespace AndroidHost
         /// an item click. Tapping a list taps its Nth row; tapping a spinner picks its Nth item.
         /// </summary>
         public string Tap(string id, int index = 0)
+        {
+            // As a user waits for what to tap (a screen fills its views a moment after it opens),
+            // a tap waits up to three seconds for the view, its row, tab or item to show.
+            var output = TapShown(id, index);
+            for (int waited = 0; waited < 3000 && (output.StartsWith("no view ") || output.EndsWith(" is not visible") || Regex.IsMatch(output, " has no (row|tab|item) \\d+$")); waited += 100)
+            {
+                Wait(100);
+                output = TapShown(id, index);
+            }
+            return output;
+        }
+
+        private string TapShown(string id, int index)
         {
             return Run(() =>
             {

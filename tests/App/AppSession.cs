@@ -45,6 +45,9 @@ namespace PritaRen.Tests.App
             for (int waited = 0; Host.CurrentActivity is SplashScreenActivity && waited < 15000; waited += 100)
                 Host.Wait(100);
             Assert.IsNotType<SplashScreenActivity>(Host.CurrentActivity);
+            // The main screen fills the dashboard's tabs a moment after it shows.
+            for (int waited = 0; Host.CurrentActivity is MainActivity && Host.Screen().Contains("DashboardTabLayout [] ") && waited < 5000; waited += 100)
+                Host.Wait(100);
             Cp = Globals.IoC.Resolve<ICPService>();
         }
 

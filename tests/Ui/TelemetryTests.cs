@@ -119,12 +119,17 @@ namespace PritaRen.Tests.Ui
         [Fact]
         public void VoiceMacrosAreFilledFromTheMonitorAndTelemetry()
         {
-            _session.Monitor.HandleTrimEvent(Trimmer.Ch1_Trim_Up, -5);
+            // The throttle trim moved on the transmitter; the CP reports it.
+            _session.App.Host.Trim("kCPSID_ThrottleTrim", -5);
+            for (int i = 0; i < 50 && _session.Monitor.ThrottleCurrentTrim != -5; i++)
+                _session.App.Host.Wait(100);
             _session.Monitor.TxVoltage = 8.4f;
 
             VoiceEventProcessor.ProcessVoiceEvent("Throttle $THROTTLETRIM battery $TxVoltage", 1);
 
             Assert.True(_session.Spoken("speak Throttle 5Down battery 8.4"));
+            // The device keeps its trim where it was left, for the tests that follow.
+            _session.App.Host.Trim("kCPSID_ThrottleTrim", 0);
         }
     }
 }
