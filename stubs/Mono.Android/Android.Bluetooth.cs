@@ -71,11 +71,12 @@ namespace Android.Bluetooth
         internal static string DevicesFolder => Path.Combine(Android.OS.Environment.HomeDirectory, "bluetooth");
 
         /// <summary>The devices in range, by name.</summary>
-        internal static List<BluetoothDevice> DevicesInRange()
+        internal static List<BluetoothDevice> DevicesInRange(string folder = null)
         {
-            if (!Directory.Exists(DevicesFolder))
+            folder ??= DevicesFolder;
+            if (!Directory.Exists(folder))
                 return new List<BluetoothDevice>();
-            return Directory.GetDirectories(DevicesFolder).OrderBy(d => d, StringComparer.Ordinal).Select(BluetoothDevice.InFolder).ToList();
+            return Directory.GetDirectories(folder).OrderBy(d => d, StringComparer.Ordinal).Select(BluetoothDevice.InFolder).ToList();
         }
 
         public bool IsEnabled { get; private set; }
@@ -138,6 +139,9 @@ namespace Android.Bluetooth
 
         private readonly ManualResetEventSlim _closed = new ManualResetEventSlim(false);
 
+        /// <summary>The devices around the transmitter that listens (a later start has its own home).</summary>
+        private readonly string _devicesFolder = BluetoothAdapter.DevicesFolder;
+
         internal BluetoothServerSocket()
         {
         }
@@ -149,7 +153,7 @@ namespace Android.Bluetooth
             {
                 if (_closed.IsSet)
                     throw new Java.IO.IOException("Socket closed");
-                var device = BluetoothAdapter.DevicesInRange().FirstOrDefault(d => File.Exists(Path.Combine(d.Folder, BluetoothSocket.InFile)));
+                var device = BluetoothAdapter.DevicesInRange(_devicesFolder).FirstOrDefault(d => File.Exists(Path.Combine(d.Folder, BluetoothSocket.InFile)));
                 if (device != null)
                     return new BluetoothSocket(device, true);
                 _closed.Wait(PollMillis);
