@@ -75,11 +75,12 @@ namespace PritaRen.Core.ViewModels
         }
 
         /// <summary>
-        /// Adds a report with no control yet to the current model.
+        /// Adds a report with no control yet to the current model, with its two messages (a
+        /// trimmer's two directions) for the edit screen to offer.
         /// </summary>
         public SwitchReport AddReport()
         {
-            var report = new SwitchReport { EventId = (int)Trimmer.None };
+            var report = new SwitchReport { EventId = (int)Trimmer.None, Entries = { new IContent(), new IContent() } };
             AudioEventSettings.SwitchReports.Add(report);
             return report;
         }

@@ -261,6 +261,9 @@ namespace PritaRen.Tests.Ui
                 Tap(app, "ReportList");
                 Tap(app, "EnableldSwitch");
                 PickControl(app, "InputBtn", "TrimmerSelectCenterReport");
+                // A new report offers the notification of its message.
+                Tap(app, "ReportSpinner0", (int)AlertNotificationType.Voice);
+                Assert.Equal("", app.Host.Text("ReportExitText0", "Centre"));
                 app.Host.Back();
                 app.Host.Touch("ContentTabs", 1000, 10);
                 Tap(app, "WarningAddNew");
@@ -311,11 +314,15 @@ namespace PritaRen.Tests.Ui
                 app.Host.Touch("ContentTabs", 1000, 10);
                 Tap(app, "WarningList");
                 Assert.Contains("TeleAttributeButton InputAttribute \"ESC Motor Current\"", app.Host.Screen());
+                // The tab chosen stays for the next session in this process: the reports tab again.
+                app.Host.Back();
+                app.Host.Touch("ContentTabs", 100, 10);
 
                 Assert.Equal((true, false), (Model.Timer1Settings.Enabled, Model.Timer2Settings.Enabled));
                 Assert.Equal(AlertNotificationType.Tone, Model.Timer1Settings.Notification);
                 var report = Model.AudioEventSettings.SwitchReports.Single();
                 Assert.Equal((true, (int)Trimmer.CenterReport), (report.Enable, report.EventId));
+                Assert.Equal((AlertNotificationType.Voice, "Centre"), (report.Entries[0].type, report.Entries[0].data));
                 var warning = Model.AudioEventSettings.TelemetryWarnings.Single();
                 Assert.Equal((true, 12.5f), (warning.Enable, warning.Trigger.Threshold));
                 Assert.Equal(TeleAttributes.ESC_MotorCurrent, (TeleAttributes)warning.EventId);
