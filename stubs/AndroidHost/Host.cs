@@ -189,13 +189,21 @@ namespace AndroidHost
         /// </summary>
         public string Tap(string id, int index = 0)
         {
-            // As a user waits for what to tap (a screen fills its views a moment after it opens),
-            // a tap waits up to three seconds for the view, its row, tab or item to show.
-            var output = TapShown(id, index);
+            return WhenShown(() => TapShown(id, index));
+        }
+
+        /// <summary>
+        /// As a user waits for what to touch (a screen fills its views a moment after it opens),
+        /// the step is tried again for up to three seconds while its view, row, tab or item is not
+        /// there yet.
+        /// </summary>
+        private string WhenShown(Func<string> step)
+        {
+            var output = step();
             for (int waited = 0; waited < 3000 && (output.StartsWith("no view ") || output.EndsWith(" is not visible") || Regex.IsMatch(output, " has no (row|tab|item) \\d+$")); waited += 100)
             {
                 Wait(100);
-                output = TapShown(id, index);
+                output = step();
             }
             return output;
         }
@@ -275,7 +283,7 @@ namespace AndroidHost
 
         private string Gesture(string id, float x1, float y1, float x2, float y2, int holdMillis, int moves, int settleMillis)
         {
-            return Run(() =>
+            return WhenShown(() => Run(() =>
             {
                 LayoutWindows();
                 var view = FindView(id, 0, out var error);
@@ -302,7 +310,7 @@ namespace AndroidHost
                 Send(MotionEventActions.Up, x2, y2);
                 Looper.MainLooper.RunFor(settleMillis);
                 return "";
-            });
+            }));
         }
 
         /// <summary>
@@ -333,7 +341,7 @@ namespace AndroidHost
         /// <summary>Types a text into the EditText or TextView with that Resource.Id name.</summary>
         public string Text(string id, string value)
         {
-            return Run(() =>
+            return WhenShown(() => Run(() =>
             {
                 var view = FindView(id, 0, out var error);
                 if (view == null)
@@ -342,7 +350,7 @@ namespace AndroidHost
                     return $"{id} is a {view.GetType().Name}, not a text view";
                 textView.Text = value;
                 return "";
-            });
+            }));
         }
 
         /// <summary>The back key: OnBackPressed on the dialog showing, else on the current activity.</summary>
