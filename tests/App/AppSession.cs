@@ -34,6 +34,9 @@ namespace PritaRen.Tests.App
             var registrations = typeof(SimpleIoC).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             ((System.Collections.IDictionary)registrations.GetValue(Globals.IoC)).Clear();
             Globals.IsSplashStarted = false;
+            // Nor has the voice macro processor taken the services it keeps (it takes them at its first use).
+            foreach (var field in new[] { "_settings", "_monitor", "_soundService" })
+                typeof(PritaRen.UI.AudioEvents.VoiceEventProcessor).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Host = new Host(home);
             if (setupDone)
             {

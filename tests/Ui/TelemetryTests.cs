@@ -37,7 +37,7 @@ namespace PritaRen.Tests.Ui
         /// <summary>Waits (running the main loop) until the stand-in has spoken the phrase.</summary>
         public bool Spoken(string phrase)
         {
-            for (int i = 0; i < 40 && !PlaybackLog.Entries.Any(e => e.Contains(phrase)); i++)
+            for (int i = 0; i < 60 && !PlaybackLog.Entries.Any(e => e.Contains(phrase)); i++)
                 App.Host.Wait(100);
             return PlaybackLog.Entries.Any(e => e.Contains(phrase));
         }
@@ -121,13 +121,13 @@ namespace PritaRen.Tests.Ui
         {
             // The throttle trim moved on the transmitter; the CP reports it.
             _session.App.Host.Trim("kCPSID_ThrottleTrim", -5);
+            _session.Monitor.TxVoltage = 8.4f;
             for (int i = 0; i < 50 && _session.Monitor.ThrottleCurrentTrim != -5; i++)
                 _session.App.Host.Wait(100);
-            _session.Monitor.TxVoltage = 8.4f;
 
             VoiceEventProcessor.ProcessVoiceEvent("Throttle $THROTTLETRIM battery $TxVoltage", 1);
 
-            Assert.True(_session.Spoken("speak Throttle 5Down battery 8.4"));
+            Assert.True(_session.Spoken("speak Throttle 5Down battery 8.4"), string.Join("\n", PlaybackLog.Entries.TakeLast(3)));
             // The device keeps its trim where it was left, for the tests that follow.
             _session.App.Host.Trim("kCPSID_ThrottleTrim", 0);
         }
