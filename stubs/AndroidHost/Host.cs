@@ -195,12 +195,12 @@ namespace AndroidHost
         /// <summary>
         /// As a user waits for what to touch (a screen fills its views a moment after it opens),
         /// the step is tried again for up to three seconds while its view, row, tab or item is not
-        /// there yet.
+        /// there yet (a view there but hidden is answered at once).
         /// </summary>
         private string WhenShown(Func<string> step)
         {
             var output = step();
-            for (int waited = 0; waited < 3000 && (output.StartsWith("no view ") || output.EndsWith(" is not visible") || Regex.IsMatch(output, " has no (row|tab|item) \\d+$")); waited += 100)
+            for (int waited = 0; waited < 3000 && (output.StartsWith("no view ") || Regex.IsMatch(output, " has no (row|tab|item) \\d+$")); waited += 100)
             {
                 Wait(100);
                 output = step();
