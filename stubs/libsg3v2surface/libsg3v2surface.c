@@ -239,6 +239,15 @@ int name(uint8_t servo, type value) \
     dev.servo[servo].member = value; \
     END; \
 }
+/* Stand-in only: reads back a servo's value, as last set. */
+#define GET_SERVO(name, type, member) \
+int name(uint8_t servo, type *pValue) \
+{ \
+    BEGIN; \
+    CHECK(servo < NUM_SERVOS && pValue != NULL); \
+    *pValue = dev.servo[servo].member; \
+    END; \
+}
 #define GET_CONST(name, value) \
 int name(uint8_t *pValue) \
 { \
@@ -255,6 +264,29 @@ int name(uint16_t id, type value) \
     s = id_state(id); \
     CHECK(s != NULL); \
     s->member = value; \
+    END; \
+}
+/* Stand-in only: reads back a control's or channel's value, as last set (in a drive mode). */
+#define GET_ID(name, type, member) \
+int name(uint16_t id, type *pValue) \
+{ \
+    IdState *s; \
+    BEGIN; \
+    CHECK(pValue != NULL); \
+    s = id_state(id); \
+    CHECK(s != NULL); \
+    *pValue = s->member; \
+    END; \
+}
+#define GET_ID_DM(name, type, member) \
+int name(uint16_t id, uint8_t driveMode, type *pValue) \
+{ \
+    IdState *s; \
+    BEGIN; \
+    CHECK(driveMode < NUM_DM && pValue != NULL); \
+    s = id_state(id); \
+    CHECK(s != NULL); \
+    *pValue = s->member[driveMode]; \
     END; \
 }
 #define SET_ID_DM(name, type, member) \
@@ -1361,23 +1393,9 @@ SET_SERVO(setServoTrimId, uint16_t, trimId)
 SET_SERVO(setServoSourceId, uint16_t, sourceId)
 SET_SERVO(setServoVSource, uint8_t, vSource)
 
-/* Stand-in only: the control that sets a servo's speed on the fly. */
-int getServoSpeedOTFId(uint8_t servo, uint16_t *pValue)
-{
-    BEGIN;
-    CHECK(servo < NUM_SERVOS && pValue != NULL);
-    *pValue = dev.servo[servo].speedOtf;
-    END;
-}
-
-/* Stand-in only: a servo's direction, as last set. */
-int getServoReverse(uint8_t servo, uint8_t *pValue)
-{
-    BEGIN;
-    CHECK(servo < NUM_SERVOS && pValue != NULL);
-    *pValue = dev.servo[servo].reverse;
-    END;
-}
+GET_SERVO(getServoSpeedOTFId, uint16_t, speedOtf)
+GET_SERVO(getServoReverse, uint8_t, reverse)
+GET_SERVO(getServoSourceId, uint16_t, sourceId)
 
 /* Stand-in only: a servo's subtrim and travel limits, as last set. */
 int getServoTravel(uint8_t servo, int16_t *pSubTrim, int16_t *pHigh, int16_t *pLow)
@@ -1387,15 +1405,6 @@ int getServoTravel(uint8_t servo, int16_t *pSubTrim, int16_t *pHigh, int16_t *pL
     *pSubTrim = dev.servo[servo].subTrim;
     *pHigh = dev.servo[servo].limitHigh;
     *pLow = dev.servo[servo].limitLow;
-    END;
-}
-
-/* Stand-in only: a servo's source control, as last set. */
-int getServoSourceId(uint8_t servo, uint16_t *pValue)
-{
-    BEGIN;
-    CHECK(servo < NUM_SERVOS && pValue != NULL);
-    *pValue = dev.servo[servo].sourceId;
     END;
 }
 
@@ -1443,19 +1452,9 @@ int setChannelCurve(uint16_t curveId, uint8_t driveMode, uint8_t points, const i
     END;
 }
 
-/* Stand-in only: a channel's curve type and custom curve, as last set. */
-int getChannelCurveType(uint16_t id, uint8_t driveMode, uint8_t *pValue)
-{
-    IdState *s;
+GET_ID_DM(getChannelCurveType, uint8_t, curveType)
 
-    BEGIN;
-    CHECK(driveMode < NUM_DM && pValue != NULL);
-    s = id_state(id);
-    CHECK(s != NULL);
-    *pValue = s->curveType[driveMode];
-    END;
-}
-
+/* Stand-in only: a channel's custom curve, as last set. */
 int getChannelCurve(uint16_t curveId, uint8_t driveMode, uint8_t *pPoints, int16_t *xValues, int16_t *yValues)
 {
     IdState *s;
@@ -1472,31 +1471,8 @@ int getChannelCurve(uint16_t curveId, uint8_t driveMode, uint8_t *pPoints, int16
 
 SET_ID(setExpoOTFId, uint16_t, expoOtf)
 
-/* Stand-in only: the control that sets a channel's expo on the fly. */
-/* Stand-in only: a trim's steps in a drive mode, as last set. */
-int getTrimSteps(uint16_t id, uint8_t driveMode, uint8_t *pValue)
-{
-    IdState *s;
-
-    BEGIN;
-    CHECK(pValue != NULL && driveMode < NUM_DM);
-    s = id_state(id);
-    CHECK(s != NULL);
-    *pValue = s->trimSteps[driveMode];
-    END;
-}
-
-int getExpoOTFId(uint16_t id, uint16_t *pValue)
-{
-    IdState *s;
-
-    BEGIN;
-    CHECK(pValue != NULL);
-    s = id_state(id);
-    CHECK(s != NULL);
-    *pValue = s->expoOtf;
-    END;
-}
+GET_ID_DM(getTrimSteps, uint8_t, trimSteps)
+GET_ID(getExpoOTFId, uint16_t, expoOtf)
 
 int setExpoRates(uint16_t expoID, uint8_t driveMode, int16_t rightThrottle, int16_t leftBrake)
 {

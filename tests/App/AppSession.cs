@@ -58,6 +58,29 @@ namespace PritaRen.Tests.App
 
         public ICPService Cp { get; }
 
+        /// <summary>
+        /// Taps once the view shows (the main screen hides its content for a moment while it takes
+        /// a model's colour), and fails when the tap did not reach the view (a toast may show).
+        /// </summary>
+        public void Tap(string id, int index = 0)
+        {
+            var output = Host.Tap(id, index);
+            for (int i = 0; i < 50 && (output.EndsWith("is not visible") || output.Contains(" has no tab ")); i++)
+            {
+                Host.Wait(100);
+                output = Host.Tap(id, index);
+            }
+            Assert.True(output == "" || output.StartsWith("toast:"), $"tap {id}: {output}\n{Host.Screen()}");
+        }
+
+        /// <summary>Runs the main loop until the condition holds (at most ten seconds); whether it holds.</summary>
+        public bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Host.Wait(100);
+            return condition();
+        }
+
         public string Open(Type activityType)
         {
             return Host.StartActivity(new Intent(Host.Application, activityType)) + Host.Screen();

@@ -75,14 +75,8 @@ namespace PritaRen.Tests.Ui
         /// <summary>Smart battery identity: 42 charge cycles, 5000 mAh rated.</summary>
         private static byte[] Identity(int battery) => Packet(ETelemetryId.TELEM_SMARTBATT, (2, 0x50 | battery, 1), (4, 42, 2), (6, 5000, 2));
 
-        /// <summary>Whether the screen (or the dialog) shows that view with that text.</summary>
-        /// <summary>Whether the view shows the text, looked at for up to five seconds (a device event reaches the screen a moment later).</summary>
-        private static bool Shows(AppSession app, string id, string text)
-        {
-            for (int i = 0; i < 50 && !app.Host.Screen().Contains($" {id} \"{text}\""); i++)
-                app.Host.Wait(100);
-            return app.Host.Screen().Contains($" {id} \"{text}\"");
-        }
+        /// <summary>Whether the screen (or the dialog) shows that view with that text, looked at for a while (a device event reaches the screen a moment later).</summary>
+        private static bool Shows(AppSession app, string id, string text) => app.WaitFor(() => app.Host.Screen().Contains($" {id} \"{text}\""));
 
         private static T View<T>(AppSession app, int id) where T : Android.Views.View =>
             app.Host.CurrentActivity.FindViewById<T>(id);

@@ -46,13 +46,6 @@ namespace PritaRen.Tests.Ui
             App.Host.Wait(100);
         }
 
-        /// <summary>Runs the main loop until the condition holds (at most five seconds).</summary>
-        public void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 50 && !condition(); i++)
-                App.Host.Wait(100);
-        }
-
         public void Dispose() => App.Dispose();
     }
 
@@ -91,7 +84,7 @@ namespace PritaRen.Tests.Ui
 
             // Back at the root ends the session and closes the screen.
             _session.App.Host.Tap("BackButton");
-            _session.WaitFor(() => !_session.App.Host.Screen().Contains("FwdPgmEditActivity"));
+            _session.App.WaitFor(() => !_session.App.Host.Screen().Contains("FwdPgmEditActivity"));
             Assert.Equal(FwdPgmManager.EUIState.Idle, _session.Manager.UIState);
             Assert.DoesNotContain("FwdPgmEditActivity", _session.App.Host.Screen());
         }

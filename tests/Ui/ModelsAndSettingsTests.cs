@@ -21,28 +21,7 @@ namespace PritaRen.Tests.Ui
 
         private static SystemSettings Settings => Globals.IoC.Resolve<SystemSettings>();
 
-        /// <summary>
-        /// Taps once the view shows (the main screen hides its content for a moment while it takes
-        /// a model's colour), and fails when the tap did not reach the view (a toast may show).
-        /// </summary>
-        private static void Tap(AppSession app, string id, int index = 0)
-        {
-            var output = app.Host.Tap(id, index);
-            for (int i = 0; i < 50 && (output.EndsWith("is not visible") || output.Contains(" has no tab ")); i++)
-            {
-                app.Host.Wait(100);
-                output = app.Host.Tap(id, index);
-            }
-            Assert.True(output == "" || output.StartsWith("toast:"), $"tap {id}: {output}\n{app.Host.Screen()}");
-        }
-
-        /// <summary>Runs the main loop until the condition holds (at most ten seconds).</summary>
-        private static void WaitFor(AppSession app, Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-                app.Host.Wait(100);
-            Assert.True(condition());
-        }
+        private static void WaitFor(AppSession app, Func<bool> condition) => Assert.True(app.WaitFor(condition));
 
         private static bool Shows(AppSession app, string text) => app.Host.Screen().Contains(text);
 
@@ -50,30 +29,30 @@ namespace PritaRen.Tests.Ui
         private static string[] ModelNames(AppSession app) =>
             Regex.Matches(app.Host.Screen(), "ModelName \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
 
-        private static void OpenModelList(AppSession app) => Tap(app, "MainModelThumbnail");
+        private static void OpenModelList(AppSession app) => app.Tap("MainModelThumbnail");
 
         private static void OpenProperties(AppSession app, int row)
         {
             OpenModelList(app);
-            Tap(app, "ModelEditButton", row);
+            app.Tap("ModelEditButton", row);
         }
 
         private static void OpenSetupPage(AppSession app)
         {
-            Tap(app, "DashboardTabLayout", 1);
+            app.Tap("DashboardTabLayout", 1);
         }
 
         private static void OpenSettings(AppSession app)
         {
             OpenSetupPage(app);
-            Tap(app, "DashboardShowSettings");
+            app.Tap("DashboardShowSettings");
         }
 
         /// <summary>Answers the storage permission notice by picking the Download folder.</summary>
         private static void GrantDownloadFolder(AppSession app)
         {
             app.Host.Pick("storage/Download");
-            Tap(app, "DialogOkButton");
+            app.Tap("DialogOkButton");
         }
 
         /// <summary>What a phone in range sends over the link (its "in" file, put there whole).</summary>
@@ -101,23 +80,23 @@ namespace PritaRen.Tests.Ui
             {
                 home = app.Host.HomeDirectory;
                 OpenModelList(app);
-                Tap(app, "ModelCreateNewBtn");
+                app.Tap("ModelCreateNewBtn");
                 Assert.IsType<ModelSetupActivity>(app.Host.CurrentActivity);
                 app.Host.Text("ModelNameText", "Truck");
                 WalkWizard(app);
-                Tap(app, "ModelSetupSaveButton");
+                app.Tap("ModelSetupSaveButton");
                 Assert.Equal("Truck", Settings.CurrentModel.Name);
                 Assert.Equal(1, app.Cp.GetModelMatchId());
 
                 OpenModelList(app);
                 Assert.Equal(new[] { "Model 1", "Truck" }, ModelNames(app));
-                Tap(app, "ModelActivateButton", 0);
+                app.Tap("ModelActivateButton", 0);
                 WaitFor(app, () => Shows(app, "DashboardTabLayout"));
                 Assert.Contains("ModelTextView \"Model 1\"", app.Host.Screen());
                 Assert.Equal(0, app.Cp.GetModelMatchId());
 
                 OpenModelList(app);
-                Tap(app, "ModelSortDown", 0);
+                app.Tap("ModelSortDown", 0);
                 Assert.Equal(new[] { "Truck", "Model 1" }, ModelNames(app));
                 app.Host.Back();
             }
@@ -139,19 +118,19 @@ namespace PritaRen.Tests.Ui
                 File.WriteAllText(Path.Combine(home, "storage", "Pictures", "car.png"), "picture");
                 OpenProperties(app, 0);
                 app.Host.Text("ModelNameText", "Buggy");
-                Tap(app, "ModelPropertiesColorButton");
+                app.Tap("ModelPropertiesColorButton");
                 app.Host.Touch("colorsContentArea", 120, 20);
-                Tap(app, "DialogOkButton");
-                Tap(app, "ModelPropertiesThumbnailButton");
+                app.Tap("DialogOkButton");
+                app.Tap("ModelPropertiesThumbnailButton");
                 app.Host.Pick("storage/Pictures/car.png");
-                Tap(app, "ModelImageSelectionButton", 1);
-                Tap(app, "DialogOkButton");
-                Tap(app, "ModelDuplicate");
-                Tap(app, "DialogOkButton");
-                Tap(app, "ModelExport");
+                app.Tap("ModelImageSelectionButton", 1);
+                app.Tap("DialogOkButton");
+                app.Tap("ModelDuplicate");
+                app.Tap("DialogOkButton");
+                app.Tap("ModelExport");
                 GrantDownloadFolder(app);
                 Assert.Contains("Model saved to SD card", app.Host.Screen());
-                Tap(app, "DialogOkButton");
+                app.Tap("DialogOkButton");
             }
             var export = Assert.Single(Directory.GetFiles(Path.Combine(home, "storage", "Download", "model_exports")));
             Assert.StartsWith("Buggy", Path.GetFileName(export));
@@ -164,17 +143,17 @@ namespace PritaRen.Tests.Ui
             Assert.NotEqual(models[0].ModelMatch, models[1].ModelMatch);
 
             OpenModelList(again);
-            Tap(again, "ModelImportFromSDBtn");
-            Tap(again, "ModelImportButtonUnchecked");
-            Tap(again, "DialogOkButton");
+            again.Tap("ModelImportFromSDBtn");
+            again.Tap("ModelImportButtonUnchecked");
+            again.Tap("DialogOkButton");
             Assert.Equal(new[] { "Buggy", "Buggy", "Buggy" }, ModelNames(again));
             Assert.Equal(3, Manager.Models.Select(m => m.ModelMatch).Distinct().Count());
 
             // A reset puts the defaults back; the model keeps its name, id and place.
             var first = Manager.Models[0];
-            Tap(again, "ModelEditButton", 0);
-            Tap(again, "ModelReset");
-            Tap(again, "DialogOkButton");
+            again.Tap("ModelEditButton", 0);
+            again.Tap("ModelReset");
+            again.Tap("DialogOkButton");
             Assert.IsType<ModelSetupActivity>(again.Host.CurrentActivity);
             var reset = Manager.Models[0];
             Assert.Equal(("Buggy", first.ModelMatch, 1), (reset.Name, reset.ModelMatch, reset.SortOrder));
@@ -191,23 +170,23 @@ namespace PritaRen.Tests.Ui
                 var phone = NearbyPhone(app);
                 OpenProperties(app, 0);
                 app.Host.Text("ModelNameText", "Buggy");
-                Tap(app, "ModelBluetoothTransfer");
+                app.Tap("ModelBluetoothTransfer");
                 WaitFor(app, () => Shows(app, "BluetoothStatusHeader \"Connected\""));
-                Tap(app, "BluetoothStatusButton");
+                app.Tap("BluetoothStatusButton");
                 var output = Path.Combine(phone, "out");
                 WaitFor(app, () => File.Exists(output) && File.ReadAllText(output).EndsWith(EndMarker));
                 sent = File.ReadAllText(output);
                 Assert.Equal("Buggy", ModelManager.FromJson(sent.Replace(EndMarker, "")).Name);
                 SendFromPhone(phone, "TRANSMISSION_SUCCESSFUL");
                 WaitFor(app, () => Shows(app, "\"Transfer complete\""));
-                Tap(app, "DialogOkButton");
+                app.Tap("DialogOkButton");
 
                 // The Bluetooth test finds the phone.
                 app.Host.Back();
                 app.Host.Back();
                 OpenSetupPage(app);
-                Tap(app, "DashboardTestFragment");
-                Tap(app, "TestButton");
+                app.Tap("DashboardTestFragment");
+                app.Tap("TestButton");
                 WaitFor(app, () => Shows(app, "Device Found!  Name = PritaRen Phone"));
             }
 
@@ -215,10 +194,10 @@ namespace PritaRen.Tests.Ui
             var sender = NearbyPhone(second);
             SendFromPhone(sender, sent);
             OpenModelList(second);
-            Tap(second, "ModelReceiveByBTBtn");
+            second.Tap("ModelReceiveByBTBtn");
             WaitFor(second, () => Shows(second, "wants to send you models."));
-            Tap(second, "BluetoothStatusButton");
-            Tap(second, "DialogOkButton");
+            second.Tap("BluetoothStatusButton");
+            second.Tap("DialogOkButton");
             Assert.Equal("TRANSMISSION_SUCCESSFUL", File.ReadAllText(Path.Combine(sender, "out")));
             Assert.Equal(new[] { "Model 1", "Buggy" }, ModelNames(second));
             Assert.NotEqual(Manager.Models[0].ModelMatch, Manager.Models[1].ModelMatch);
@@ -236,23 +215,23 @@ namespace PritaRen.Tests.Ui
             {
                 OpenSettings(app);
                 app.Host.Text("UserNameText", "Driver");
-                Tap(app, "UnitsGroupMetric");
-                Tap(app, "spinnerLayout");
-                Tap(app, "SpinnerOptions", 1);
+                app.Tap("UnitsGroupMetric");
+                app.Tap("spinnerLayout");
+                app.Tap("SpinnerOptions", 1);
                 var screen = app.Host.Screen();
                 Assert.Contains("UsernameTextView \"Driver\"", screen);
                 Assert.Contains("TransmitterRegisteredLabel \"\" visible", screen);
                 Assert.Contains("RegisterTransmitterBtn \"\" gone", screen);
 
-                Tap(app, "ManualButton");
+                app.Tap("ManualButton");
                 Assert.EndsWith("/manual_en.pdf", ActivityThread.Viewed.Last());
-                Tap(app, "ELabelButton");
+                app.Tap("ELabelButton");
                 Assert.Contains("CenterView", app.Host.Screen());
-                Tap(app, "DialogCloseButton");
-                Tap(app, "RecalibrateButton");
+                app.Tap("DialogCloseButton");
+                app.Tap("RecalibrateButton");
                 Assert.Contains("CalibrateView", app.Host.Screen());
                 app.SweepSticks();
-                Tap(app, "DialogOkButton");
+                app.Tap("DialogOkButton");
                 Assert.Null(ActivityThread.CurrentDialog);
                 app.Host.Back();
             }
@@ -271,15 +250,15 @@ namespace PritaRen.Tests.Ui
         {
             using var app = new AppSession(setupDone: true);
             OpenProperties(app, 0);
-            Tap(app, "ModelDelete");
+            app.Tap("ModelDelete");
             Assert.Contains("There must be at least one model.", app.Host.Screen());
-            Tap(app, "DialogOkButton");
+            app.Tap("DialogOkButton");
             Assert.Single(Manager.Models);
 
-            Tap(app, "ModelDuplicate");
-            Tap(app, "DialogOkButton");
-            Tap(app, "ModelDelete");
-            Tap(app, "DialogOkButton");
+            app.Tap("ModelDuplicate");
+            app.Tap("DialogOkButton");
+            app.Tap("ModelDelete");
+            app.Tap("DialogOkButton");
             WaitFor(app, () => Manager.Models.Count == 1 && ActivityThread.CurrentDialog == null);
             var left = Manager.Models[0];
             Assert.Same(left, Settings.CurrentModel);
@@ -302,18 +281,18 @@ namespace PritaRen.Tests.Ui
             File.WriteAllBytes(Path.Combine(exports, "C-Other.mjson.txt"), Encoding.Unicode.GetBytes(ModelManager.ToJson(other)));
 
             OpenModelList(app);
-            Tap(app, "ModelImportFromSDBtn");
+            app.Tap("ModelImportFromSDBtn");
             GrantDownloadFolder(app);
             for (int row = 0; row < 3; row++)
-                Tap(app, "ModelImportButtonUnchecked", row);
-            Tap(app, "DialogOkButton");
+                app.Tap("ModelImportButtonUnchecked", row);
+            app.Tap("DialogOkButton");
             Assert.Contains("The model could not be imported.", app.Host.Screen());
-            Tap(app, "DialogOkButton");
+            app.Tap("DialogOkButton");
             for (int again = 0; again < 2; again++)
             {
-                Tap(app, "ModelImportFromSDBtn");
-                Tap(app, "ModelImportButtonUnchecked", 2);
-                Tap(app, "DialogOkButton");
+                app.Tap("ModelImportFromSDBtn");
+                app.Tap("ModelImportButtonUnchecked", 2);
+                app.Tap("DialogOkButton");
             }
 
             Assert.Null(ActivityThread.CurrentDialog);
@@ -327,26 +306,26 @@ namespace PritaRen.Tests.Ui
             using var app = new AppSession(setupDone: true);
             OpenSettings(app);
             app.Host.Text("UserNameText", "Driver");
-            Tap(app, "BackupButton");
+            app.Tap("BackupButton");
             GrantDownloadFolder(app);
             Assert.Contains("Backup completed:", app.Host.Screen());
-            Tap(app, "DialogOkButton");
+            app.Tap("DialogOkButton");
             app.Host.Text("UserNameText", "Someone");
             app.Host.Back();
 
             // Another model, in use.
             OpenProperties(app, 0);
-            Tap(app, "ModelDuplicate");
-            Tap(app, "DialogOkButton");
+            app.Tap("ModelDuplicate");
+            app.Tap("DialogOkButton");
             app.Host.Back();
-            Tap(app, "ModelActivateButton", 1);
+            app.Tap("ModelActivateButton", 1);
             WaitFor(app, () => app.Cp.GetModelMatchId() == 1 && ActivityThread.CurrentDialog == null);
 
             OpenSettings(app);
             var before = app.Host.CurrentActivity;
-            Tap(app, "RestoreButton");
-            Tap(app, "ModelImportButtonUnchecked");
-            Tap(app, "DialogOkButton");
+            app.Tap("RestoreButton");
+            app.Tap("ModelImportButtonUnchecked");
+            app.Tap("DialogOkButton");
             WaitFor(app, () => app.Host.CurrentActivity is MainActivity main && main != before);
             Assert.Contains("UsernameTextView \"Driver\"", app.Host.Screen());
             Assert.Single(Manager.Models);

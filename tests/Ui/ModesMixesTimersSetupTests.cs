@@ -37,25 +37,10 @@ namespace PritaRen.Tests.Ui
 
         private static Model Model => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
 
-        /// <summary>
-        /// Taps once the view shows (the main screen hides its content for a moment while it takes
-        /// a model's colour), and fails when the tap did not reach the view.
-        /// </summary>
-        private static void Tap(AppSession app, string id, int index = 0)
-        {
-            var output = app.Host.Tap(id, index);
-            for (int i = 0; i < 50 && (output.EndsWith("is not visible") || output.Contains(" has no tab ")); i++)
-            {
-                app.Host.Wait(100);
-                output = app.Host.Tap(id, index);
-            }
-            Assert.True(output == "" || output.StartsWith("toast:"), $"tap {id}: {output}\n{app.Host.Screen()}");
-        }
-
         private static void OpenSetupScreen(AppSession app, string button)
         {
-            Tap(app, "DashboardTabLayout", 1);
-            Tap(app, button);
+            app.Tap("DashboardTabLayout", 1);
+            app.Tap(button);
         }
 
         /// <summary>The drive mode names on the drive modes screen, top to bottom.</summary>
@@ -65,9 +50,9 @@ namespace PritaRen.Tests.Ui
         /// <summary>Picks a control in the control selection that the trimmer button opens.</summary>
         private static void PickControl(AppSession app, string trimmerButton, string control)
         {
-            Tap(app, trimmerButton);
-            Tap(app, control);
-            Tap(app, "DialogOkButton");
+            app.Tap(trimmerButton);
+            app.Tap(control);
+            app.Tap("DialogOkButton");
         }
 
         private static TrimmerUse? UseOf(Trimmer control) => Globals.IoC.Resolve<TrimmerManager>().GetTrimmerAssignment(control);
@@ -93,19 +78,19 @@ namespace PritaRen.Tests.Ui
             {
                 home = app.Host.HomeDirectory;
                 OpenSetupScreen(app, "DashboardSetupDriveModes");
-                Tap(app, "SpokenEnabledSwitch");
+                app.Tap("SpokenEnabledSwitch");
                 PickControl(app, "OtfButton", "TrimmerSelectCh3Trim");
-                Tap(app, "DriveModesAddNew");
-                Tap(app, "DriveModeSortDown", 0);
-                Tap(app, "DriveModeDelete", 2);
-                Tap(app, "DialogOkButton");
+                app.Tap("DriveModesAddNew");
+                app.Tap("DriveModeSortDown", 0);
+                app.Tap("DriveModeDelete", 2);
+                app.Tap("DialogOkButton");
                 // The name field's id is set at run time; the screen shows it as a number.
                 var nameField = Regex.Match(app.Host.Screen(), "EditText (0x[0-9a-f]+) \"Drive Mode 4\"").Groups[1].Value;
                 Assert.Equal("", app.Host.Text(nameField, "Crawl"));
-                Tap(app, "DriveModeFlagColor", 2);
+                app.Tap("DriveModeFlagColor", 2);
                 // The third swatch of the colour dialog.
                 Assert.Equal("", app.Host.Touch("colorsContentArea", 110, 20));
-                Tap(app, "DialogOkButton");
+                app.Tap("DialogOkButton");
                 app.Host.Back();
 
                 Assert.Equal(new[] { "Drive Mode 2", "Drive Mode 1", "Crawl" }, Model.DriveModes.OrderBy(d => d.SortOrder).Select(d => d.Name));
@@ -123,10 +108,7 @@ namespace PritaRen.Tests.Ui
                 // The switch moved to the second drive mode of the list: its name is spoken.
                 PlaybackLog.Clear();
                 app.Host.DriveMode(1);
-                for (int i = 0; i < 50 && !PlaybackLog.Entries.Any(e => e.Contains("Drive Mode 2")); i++)
-                {
-                    app.Host.Wait(100);
-                }
+                app.WaitFor(() => PlaybackLog.Entries.Any(e => e.Contains("Drive Mode 2")));
                 Assert.Contains(PlaybackLog.Entries, e => e.Contains("Drive Mode 2"));
 
                 OpenSetupScreen(app, "DashboardSetupDriveModes");
@@ -141,8 +123,8 @@ namespace PritaRen.Tests.Ui
                 // The last drive mode can't be deleted.
                 for (int i = 0; i < 3; i++)
                 {
-                    Tap(app, "DriveModeDelete", 0);
-                    Tap(app, "DialogOkButton");
+                    app.Tap("DriveModeDelete", 0);
+                    app.Tap("DialogOkButton");
                 }
                 Assert.Equal(new[] { "Crawl" }, DriveModeRows(app));
                 Assert.Single(Model.DriveModes);
@@ -159,39 +141,39 @@ namespace PritaRen.Tests.Ui
                 OpenSetupScreen(app, "DashboardSetupMixes");
 
                 // A removed mix frees its control.
-                Tap(app, "MixesAddNew");
-                Tap(app, "MixesList");
+                app.Tap("MixesAddNew");
+                app.Tap("MixesList");
                 PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim3");
                 Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim3_Up));
-                Tap(app, "DeleteMix");
-                Tap(app, "DialogOkButton");
+                app.Tap("DeleteMix");
+                app.Tap("DialogOkButton");
                 Assert.Null(UseOf(Trimmer.AuxTrim3_Up));
 
-                Tap(app, "MixesAddNew");
-                Tap(app, "MixesList");
+                app.Tap("MixesAddNew");
+                app.Tap("MixesList");
                 PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim1");
                 Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim1_Up));
 
                 // A control in use is taken from its other use only when the user agrees.
-                Tap(app, "MixActTypeButton");
-                Tap(app, "MixActivationOtfButton");
-                Tap(app, "TrimmerSelectAuxTrim1");
+                app.Tap("MixActTypeButton");
+                app.Tap("MixActivationOtfButton");
+                app.Tap("TrimmerSelectAuxTrim1");
                 Assert.Contains("DialogMessageText", app.Host.Screen());
-                Tap(app, "DialogOkButton");
-                Tap(app, "DialogOkButton");
+                app.Tap("DialogOkButton");
+                app.Tap("DialogOkButton");
                 var mix = Model.Mixes.Single();
                 Assert.Equal((Trimmer.None, TrimmerUse.MixActivation), (mix.InputOtfButton, UseOf(Trimmer.AuxTrim1_Up)));
 
                 // Activation no longer by button frees the activation control.
-                Tap(app, "MixActTypeAlways");
+                app.Tap("MixActTypeAlways");
                 Assert.Null(UseOf(Trimmer.AuxTrim1_Up));
 
                 // A group as the source frees the input control.
                 PickControl(app, "MixInputOtfButton", "TrimmerSelectAuxTrim2");
                 Assert.Equal(TrimmerUse.MixSource, UseOf(Trimmer.AuxTrim2_Up));
-                Tap(app, "MixSourceType");
+                app.Tap("MixSourceType");
                 Assert.Null(UseOf(Trimmer.AuxTrim2_Up));
-                Tap(app, "MixTargetGroup", 2);
+                app.Tap("MixTargetGroup", 2);
                 app.Host.Back();
                 app.Host.Back();
 
@@ -231,9 +213,9 @@ namespace PritaRen.Tests.Ui
                 app.Host.Text("SetupTimersTimer2Minutes", "599");
                 app.Host.Text("SetupTimersTimer2Seconds", "59");
                 PickControl(app, "Timer1SettingsOft", "TrimmerSelectAuxTrim1");
-                Tap(app, "Timer1Ascending");
-                Tap(app, "SetupTimersResetTotalDriveTime");
-                Tap(app, "DialogOkButton");
+                app.Tap("Timer1Ascending");
+                app.Tap("SetupTimersResetTotalDriveTime");
+                app.Tap("DialogOkButton");
                 app.Host.Back();
                 Assert.Equal(TimeSpan.FromMinutes(5), Model.Timer1Settings.Duration);
                 Assert.Equal(new TimeSpan(0, 599, 59), Model.Timer2Settings.Duration);
@@ -243,45 +225,42 @@ namespace PritaRen.Tests.Ui
                 // Timer 1 counts up from now on, and its control starts it.
                 app.Host.Button("kCPSID_LeftSmokeSelect", 1);
                 app.Host.Button("kCPSID_LeftSmokeSelect", 0);
-                for (int i = 0; i < 50 && !Timer(TimerManager.TIMER1_ID).IsRunning; i++)
-                {
-                    app.Host.Wait(100);
-                }
+                app.WaitFor(() => Timer(TimerManager.TIMER1_ID).IsRunning);
                 Assert.Equal((TimerType.Ascending, true), (Timer(TimerManager.TIMER1_ID).Type, Timer(TimerManager.TIMER1_ID).IsRunning));
 
-                Tap(app, "DashboardSetupAlerts");
-                Tap(app, "Timer2EnabledSwitch");
-                Tap(app, "AlertsTimer1Notification", (int)AlertNotificationType.Tone);
+                app.Tap("DashboardSetupAlerts");
+                app.Tap("Timer2EnabledSwitch");
+                app.Tap("AlertsTimer1Notification", (int)AlertNotificationType.Tone);
                 app.Host.Back();
 
-                Tap(app, "DashboardSetupAudioEvents");
+                app.Tap("DashboardSetupAudioEvents");
                 // The screen shows the tab last chosen while the app runs.
                 app.Host.Touch("ContentTabs", 100, 10);
-                Tap(app, "ReportAddNew");
-                Tap(app, "ReportList");
-                Tap(app, "EnableldSwitch");
+                app.Tap("ReportAddNew");
+                app.Tap("ReportList");
+                app.Tap("EnableldSwitch");
                 PickControl(app, "InputBtn", "TrimmerSelectCenterReport");
                 // A new report offers the notification of its message.
-                Tap(app, "ReportSpinner0", (int)AlertNotificationType.Voice);
+                app.Tap("ReportSpinner0", (int)AlertNotificationType.Voice);
                 Assert.Equal("", app.Host.Text("ReportExitText0", "Centre"));
                 app.Host.Back();
                 app.Host.Touch("ContentTabs", 1000, 10);
-                Tap(app, "WarningAddNew");
-                Tap(app, "WarningList");
+                app.Tap("WarningAddNew");
+                app.Tap("WarningList");
                 // The reading is picked first: a new reading takes its defaults, the warning off.
-                Tap(app, "InputAttribute");
-                Tap(app, "attributeList", 11);
-                Tap(app, "DialogOkButton");
-                Tap(app, "EnableldSwitch");
+                app.Tap("InputAttribute");
+                app.Tap("attributeList", 11);
+                app.Tap("DialogOkButton");
+                app.Tap("EnableldSwitch");
                 app.Host.Text("WarningThreshold", "12.5");
                 app.Host.Back();
                 app.Host.Touch("ContentTabs", 100, 10);
                 app.Host.Back();
 
-                Tap(app, "DashboardSetupAuxSettings");
-                Tap(app, "AuxChannelList");
+                app.Tap("DashboardSetupAuxSettings");
+                app.Tap("AuxChannelList");
                 app.Host.Text("AuxNameEditText", "Winch");
-                Tap(app, "ChannelPropsReverse");
+                app.Tap("ChannelPropsReverse");
                 PickControl(app, "InputOtfBtn", "TrimmerSelectAuxTrim3");
                 // The handle (at 0, the track's left end) dragged past the right end, then the
                 // left end tapped: one step down from the top.
@@ -310,9 +289,9 @@ namespace PritaRen.Tests.Ui
                 Assert.Contains("RadioButton Timer1Ascending \"\" checked", screen);
                 app.Host.Back();
 
-                Tap(app, "DashboardSetupAudioEvents");
+                app.Tap("DashboardSetupAudioEvents");
                 app.Host.Touch("ContentTabs", 1000, 10);
-                Tap(app, "WarningList");
+                app.Tap("WarningList");
                 Assert.Contains("TeleAttributeButton InputAttribute \"ESC Motor Current\"", app.Host.Screen());
                 // The tab chosen stays for the next session in this process: the reports tab again.
                 app.Host.Back();

@@ -85,8 +85,7 @@ namespace PritaRen.Tests.Ui
         private void Back(string shown = "DashboardSetupTimers")
         {
             Host.Back();
-            for (int i = 0; i < 50 && !Host.Screen().Contains(shown); i++)
-                Host.Wait(100);
+            _session.App.WaitFor(() => Host.Screen().Contains(shown));
             Assert.Contains(shown, Host.Screen());
         }
 

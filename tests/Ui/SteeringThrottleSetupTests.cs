@@ -86,23 +86,11 @@ namespace PritaRen.Tests.Ui
 
         private static Model CurrentModel => Globals.IoC.Resolve<SystemSettings>().CurrentModel;
 
-        /// <summary>Taps once the view shows (the main screen hides its content and fills its tabs a moment later).</summary>
-        private static void Tap(AppSession app, string id, int index = 0)
-        {
-            var output = app.Host.Tap(id, index);
-            for (int i = 0; i < 30 && (output.EndsWith("is not visible") || output.Contains("has no tab")); i++)
-            {
-                app.Host.Wait(100);
-                output = app.Host.Tap(id, index);
-            }
-            Assert.True(output == "", $"tap {id}: {output}\n{app.Host.Screen()}");
-        }
-
         /// <summary>Opens a screen of the dashboard's setup page.</summary>
         private static void OpenSetup(AppSession app, string button)
         {
-            Tap(app, "DashboardTabLayout", 1);
-            Tap(app, button);
+            app.Tap("DashboardTabLayout", 1);
+            app.Tap(button);
         }
 
         private static Slider Slider(AppSession app, string id) =>
@@ -125,9 +113,9 @@ namespace PritaRen.Tests.Ui
                 OpenSetup(app, "DashboardSetupSteering");
                 Step(app, "SetupSteeringRateFront", false);
                 Step(app, "ServoSpeedSlider", true);
-                Tap(app, "CurveTypeSpinner", 1);
+                app.Tap("CurveTypeSpinner", 1);
                 Step(app, "ExpoRightSlider", true);
-                Tap(app, "ChannelPropsReverse");
+                app.Tap("ChannelPropsReverse");
                 Step(app, "ChannelPropsSubtrimSlider", true);
                 Step(app, "ChannelPropsHighSlider", false);
                 PickControl(app, "ExpoOtfButton", "TrimmerSelectAuxTrim2");
@@ -139,7 +127,7 @@ namespace PritaRen.Tests.Ui
                 Step(app, "ThrottleRateSlider", false);
                 Step(app, "SetupThrottleBrakeBrakeRateSlider", false);
                 Step(app, "TCRampRateSlider", true);
-                Tap(app, "AbsEnabledSwitch");
+                app.Tap("AbsEnabledSwitch");
                 PickControl(app, "ThrottleRateOtfButton", "TrimmerSelectCh3Trim");
                 PickControl(app, "BrakeRateOtfButton", "TrimmerSelectCh4Trim");
                 app.Host.Back();
@@ -197,30 +185,30 @@ namespace PritaRen.Tests.Ui
             {
                 home = app.Host.HomeDirectory;
                 OpenSetup(app, "DashboardSetupSteering");
-                Tap(app, "ChannelPropsReverse");
+                app.Tap("ChannelPropsReverse");
                 app.Host.Back();
                 OpenSetup(app, "DashboardSetupMixes");
-                Tap(app, "MixesSteering");
+                app.Tap("MixesSteering");
                 // Two servos: the second takes the first free aux channel; then aux channel 3.
-                Tap(app, "MixTypeSpinner", 1);
+                app.Tap("MixTypeSpinner", 1);
                 Assert.Equal((true, 1), (CurrentModel.GasDualServoSteering, CurrentModel.GasDualSteeringServoAuxChannel));
-                Tap(app, "TargetSpinner", 3);
+                app.Tap("TargetSpinner", 3);
                 Assert.Equal(3, CurrentModel.GasDualSteeringServoAuxChannel);
                 // Sent when the screen closes (the edits are stored).
                 app.Host.Back();
                 Assert.Equal((true, 4), Cp(getDualSteering));
 
                 // A dual brake takes aux channel 1, the first free one; aux channel 3 is not offered.
-                Tap(app, "MixesThrottle");
-                Tap(app, "MixTypeSpinner", 1);
+                app.Tap("MixesThrottle");
+                app.Tap("MixTypeSpinner", 1);
                 Assert.Equal((true, 1), (CurrentModel.IndependentBrake, CurrentModel.IndependentBrakeAuxChannel));
                 Assert.Equal("TargetSpinner has no item 4", app.Host.Tap("TargetSpinner", 4));
                 app.Host.Back();
                 Assert.Equal((true, 2), Cp(getIndependentBrake));
 
                 // Dual motors instead: the brake's channel is free again and the motors take it.
-                Tap(app, "MixesThrottle");
-                Tap(app, "MixTypeSpinner", 2);
+                app.Tap("MixesThrottle");
+                app.Tap("MixTypeSpinner", 2);
                 Step(app, "AwdFrontPowerDistributionSlider", false);
                 app.Host.Back();
                 Assert.Equal((false, true, 1), (CurrentModel.IndependentBrake, CurrentModel.DualElecMotors, CurrentModel.DualFrontMotorAuxChannel));
@@ -232,7 +220,7 @@ namespace PritaRen.Tests.Ui
                 // The steering screen's second channel is the second servo's.
                 OpenSetup(app, "DashboardSetupSteering");
                 app.Host.Touch("ChannelPropsTabs", 1000, 25);
-                Tap(app, "ChannelPropsReverse");
+                app.Tap("ChannelPropsReverse");
                 app.Host.Back();
                 Assert.True(CurrentModel.SteeringChannels.Single(c => c.ServoNumber == 4).ReverseChannel);
                 getServoReverse(4, out var reversed);
@@ -246,7 +234,7 @@ namespace PritaRen.Tests.Ui
             Assert.Equal((true, 4), Cp(getDualSteering));
             Assert.Equal((true, 2), Cp(getMOA));
             OpenSetup(again, "DashboardSetupMixes");
-            Tap(again, "MixesSteering");
+            again.Tap("MixesSteering");
             Assert.Contains("\"2 Servo\"", again.Host.Screen());
             Assert.Contains("\"Aux 3\"", again.Host.Screen());
         }
@@ -267,26 +255,26 @@ namespace PritaRen.Tests.Ui
             {
                 home = app.Host.HomeDirectory;
                 OpenSetup(app, "DashboardSetupMixes");
-                Tap(app, "MixesSteering");
+                app.Tap("MixesSteering");
                 // All-wheel steering: the rear servo takes the first free aux channel.
-                Tap(app, "MixTypeSpinner", 2);
-                Tap(app, "AwsModeSpinner", (int)EAWSMode.Symmetric);
+                app.Tap("MixTypeSpinner", 2);
+                app.Tap("AwsModeSpinner", (int)EAWSMode.Symmetric);
                 Step(app, "SetupSteeringMixingRateRear", false);
-                Tap(app, "MatchRearWheelTrim");
+                app.Tap("MatchRearWheelTrim");
                 app.Host.Back();
                 app.Host.Back();
 
                 // A custom steering curve: two points added between the centre and the end, the
                 // first moved up and out, the second deleted; a concave shape.
                 OpenSetup(app, "DashboardSetupSteering");
-                Tap(app, "CurveTypeSpinner", (int)ECurveType.Custom);
+                app.Tap("CurveTypeSpinner", (int)ECurveType.Custom);
                 TouchCurve(app, 50, 50);
                 Step(app, "CustomSurveXSlider", true);
                 Step(app, "CustomSurveYSlider", true);
                 TouchCurve(app, 75, 75);
                 Assert.Contains("DeletePointButton \"Delete P2\"", app.Host.Screen());
-                Tap(app, "DeletePointButtonClickable");
-                Tap(app, "CurveShapeConcave");
+                app.Tap("DeletePointButtonClickable");
+                app.Tap("CurveShapeConcave");
                 app.Host.Back();
 
                 Assert.Equal((true, 1), (CurrentModel.ElecAws, CurrentModel.ElecAwsRearServoAuxChannel));
@@ -311,7 +299,7 @@ namespace PritaRen.Tests.Ui
             using var again = new AppSession(home);
             Assert.Equal((true, 2), Cp(getAWS));
             OpenSetup(again, "DashboardSetupMixes");
-            Tap(again, "MixesSteering");
+            again.Tap("MixesSteering");
             var screen = again.Host.Screen();
             Assert.Contains("\"AWS\"", screen);
             Assert.Contains("\"Symmetric\"", screen);
@@ -331,7 +319,7 @@ namespace PritaRen.Tests.Ui
         {
             using var app = new AppSession(setupDone: true);
             OpenSetup(app, "DashboardSetupThrottleBrake");
-            Tap(app, "CurveTypeSpinner", (int)ECurveType.Custom);
+            app.Tap("CurveTypeSpinner", (int)ECurveType.Custom);
             // Each tap adds a point halfway between its neighbours: seven points in all.
             foreach (var input in new[] { 50, 25, 75, 12 })
             {
@@ -339,7 +327,7 @@ namespace PritaRen.Tests.Ui
             }
             TouchCurve(app, 62, 62);
             Assert.Contains("maximum number of points", app.Host.Screen());
-            Tap(app, "DialogOkButton");
+            app.Tap("DialogOkButton");
             app.Host.Back();
 
             Assert.Equal(7, CurrentModel.CurrentDriveMode.ThrottleBrake.CustomCurvePoints.Count);
@@ -353,9 +341,9 @@ namespace PritaRen.Tests.Ui
         /// <summary>Picks a control in the control selection dialog that a control button opens.</summary>
         private static void PickControl(AppSession app, string button, string control)
         {
-            Tap(app, button);
-            Tap(app, control);
-            Tap(app, "DialogOkButton");
+            app.Tap(button);
+            app.Tap(control);
+            app.Tap("DialogOkButton");
         }
 
         [Fact]
@@ -367,7 +355,7 @@ namespace PritaRen.Tests.Ui
                 home = app.Host.HomeDirectory;
                 // The model setup makes the model a motorcycle with stability control and ROSS.
                 OpenSetup(app, "DashboardShowModelSetup");
-                Tap(app, "SubType_SLT_Basic");
+                app.Tap("SubType_SLT_Basic");
                 for (int page = 0; page < 20 && app.Host.Tap("FooterForwardButton") == ""; page++)
                 {
                     app.Host.Tap("AvcActiveGroupOption1");
@@ -376,7 +364,7 @@ namespace PritaRen.Tests.Ui
                     app.Host.Tap("Btn4", 2);
                 }
                 // Saved, it goes on to the binding screen.
-                Tap(app, "ModelSetupSaveButton");
+                app.Tap("ModelSetupSaveButton");
                 app.Host.Back();
                 Assert.Equal((true, 5), Cp(getROSS));
 
@@ -389,7 +377,7 @@ namespace PritaRen.Tests.Ui
                 app.Host.Back();
                 OpenSetup(app, "DashboardSetupMotorcycle");
                 Step(app, "ThrottleRateSlider", false);
-                Tap(app, "ChannelPropsReverse");
+                app.Tap("ChannelPropsReverse");
                 PickControl(app, "FrontBrakeTrimTrimmerButton", "TrimmerSelectCh3Trim");
                 Step(app, "FrontBrakeTrimStepsSlider", true);
                 app.Host.Back();

@@ -122,8 +122,7 @@ namespace PritaRen.Tests.Ui
             // The throttle trim moved on the transmitter; the CP reports it.
             _session.App.Host.Trim("kCPSID_ThrottleTrim", -5);
             _session.Monitor.TxVoltage = 8.4f;
-            for (int i = 0; i < 50 && _session.Monitor.ThrottleCurrentTrim != -5; i++)
-                _session.App.Host.Wait(100);
+            _session.App.WaitFor(() => _session.Monitor.ThrottleCurrentTrim == -5);
 
             VoiceEventProcessor.ProcessVoiceEvent("Throttle $THROTTLETRIM battery $TxVoltage", 1);
 
