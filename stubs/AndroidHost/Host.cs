@@ -125,8 +125,8 @@ namespace AndroidHost
         /// <summary>
         /// Carries out one command line: "tap ID [N]", "text ID VALUE", "back", "screen",
         /// "wait MS", "touch ID X Y", "hold ID [X Y [X2 Y2]]", "drag ID X1 Y1 X2 Y2",
-        /// "pick PATH", "power [N]", "button ID POSITION", "trim ID VALUE", "drivemode N" or
-        /// "broadcast ACTION". Returns what it prints.
+        /// "pick PATH", "power [N]", "button ID POSITION", "trim ID VALUE", "drivemode N",
+        /// "broadcast ACTION", "battery PERCENT MILLIVOLTS" or "wifi on|off". Returns what it prints.
         /// </summary>
         public string Execute(string line)
         {
@@ -176,6 +176,11 @@ namespace AndroidHost
                     return DriveMode(mode);
                 case "broadcast" when parts.Length == 2:
                     return Broadcast(parts[1]);
+                case "battery" when parts.Length == 3 && int.TryParse(parts[1], out var percent) && int.TryParse(parts[2], out var millivolts):
+                    return Run(() => { SetBattery(percent, 100, millivolts); return ""; });
+                case "wifi" when parts.Length == 2 && (parts[1] == "on" || parts[1] == "off"):
+                    Android.Net.Wifi.WifiManager.Enabled = parts[1] == "on";
+                    return "";
                 default:
                     return $"unknown command: {line.Trim()}";
             }

@@ -9,10 +9,12 @@ namespace AndroidHost
     {
         /// <summary>
         /// The device's home folder is $PRITAREN_HOME when set, else a fresh one; with --boot the
-        /// app starts as after a device boot (BOOT_COMPLETED, not the launcher).
+        /// app starts as after a device boot (BOOT_COMPLETED, not the launcher). The transmitter's
+        /// model is $PRITAREN_MODEL when set.
         /// </summary>
         public static int Main(string[] args)
         {
+            Android.OS.Build.Model = Environment.GetEnvironmentVariable("PRITAREN_MODEL") ?? Android.OS.Build.Model;
             using var host = new Host(Environment.GetEnvironmentVariable("PRITAREN_HOME")) { RaiseUnhandledExceptions = true };
             Console.WriteLine($"home: {host.HomeDirectory}");
             Print(host.Start(Array.IndexOf(args, "--boot") >= 0));
@@ -22,10 +24,16 @@ namespace AndroidHost
             return 0;
         }
 
+        private static int _playbackShown;
+
+        /// <summary>Prints a command's output, then what was played, spoken or vibrated since the last command.</summary>
         private static void Print(string output)
         {
             if (output.Length > 0)
                 Console.WriteLine(output);
+            var playback = Android.Media.PlaybackLog.Entries;
+            for (; _playbackShown < playback.Count; _playbackShown++)
+                Console.WriteLine($"playback: {playback[_playbackShown]}");
         }
     }
 }

@@ -55,17 +55,18 @@ namespace Android.Net.Wifi
     /// <summary>The Wi-Fi radio: a switch that remembers its state (there is no network to join).</summary>
     public class WifiManager : Java.Lang.Object
     {
-        private static bool _enabled;
-
         internal WifiManager()
         {
         }
 
-        public bool IsWifiEnabled => _enabled;
+        /// <summary>Whether Wi-Fi is on: a host setting, off until set, as the user sets it in the system settings.</summary>
+        public static bool Enabled { get; set; }
+
+        public bool IsWifiEnabled => Enabled;
 
         public bool SetWifiEnabled(bool enabled)
         {
-            _enabled = enabled;
+            Enabled = enabled;
             return true;
         }
     }

@@ -161,7 +161,8 @@ static struct
 } dev;
 
 static IdState g_ids[MAX_IDS];
-static Field g_fields[MAX_FIELDS];
+/* RF is on at the device's power-up. */
+static Field g_fields[MAX_FIELDS] = { { 1, RF_FIELD_ID, 1, { 1 } } };
 static uint16_t g_monitor[NUM_SERVOS] =
 {
     MONITOR_CENTER, MONITOR_CENTER, MONITOR_CENTER, MONITOR_CENTER,
@@ -1058,9 +1059,16 @@ void libsg3_waitMilliseconds(uint32_t inTimeout)
 
 /* ---- Binding and RF ---- */
 
+/* The receiver binds with the type that the frame rate asked for names. */
 int startBind(void)
 {
+    static const uint8_t bindTypes[] = { 5 /* Spektrum5 */, 4 /* Spektrum11 */, 2 /* DSMX */, 7 /* FuturusTrans */ };
+
     BEGIN;
+    if (dev.frameRate < sizeof bindTypes)
+    {
+        dev.bindType = bindTypes[dev.frameRate];
+    }
     dev.bindState = 2;
     END;
 }
