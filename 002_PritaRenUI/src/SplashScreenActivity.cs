@@ -496,6 +496,7 @@ namespace PritaRen.UI
         }
         public void EnterFactoryMode()
         {
+			Globals.IoC.Resolve<ICPBackgroundMonitor>().StartMonitoring();
 			StartActivity(Globals.FactoryTestActivityType);
 			this.Finish();
         }

@@ -73,6 +73,28 @@ namespace PritaRen.Tests.App
             Assert.Equal(8500, app.Cp.GetRadioRawCalibrationInputs()[(int)EGlueIndex.Glue2]);
         }
 
+        [Fact]
+        public void FactoryScreenFromTheSplashFollowsTheSwitches()
+        {
+            setenv("SG3_FACTORY_TEST", "1", 1);
+            try
+            {
+                using var app = new AppSession();
+                Assert.IsType(Globals.FactoryTestActivityType, app.Host.CurrentActivity);
+                app.Host.Switch(0, 1);
+                app.Host.Switch(1, 2);
+                app.Host.Switch(2, 1);
+                Assert.True(app.WaitFor(() => ActivePositions(app.Host.Screen()).Take(3).SequenceEqual(new[] { 1, 2, 1 })), app.Host.Screen());
+            }
+            finally
+            {
+                setenv("SG3_FACTORY_TEST", "0", 1);
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
         /// <summary>
         /// The position each switch test control shows as active, from the screen's view tree.
         /// </summary>
