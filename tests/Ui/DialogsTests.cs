@@ -35,6 +35,9 @@ namespace PritaRen.Tests.Ui
                 "<PritaRen.UI.Views.TrimmerButton android:id=\"@+id/RootLayout\" android:layout_width=\"wrap_content\" android:layout_height=\"wrap_content\" />");
 
             app.Host.Tap("RootLayout");
+            // A button that takes any control picks the trim that is moved.
+            app.Host.Trim("kCPSID_ServoCh4Trim", 5);
+            Assert.True(app.WaitFor(() => System.Text.RegularExpressions.Regex.IsMatch(app.Host.Screen(), "TrimmerSelectCh4TrimDirection [^\n]* visible")), app.Host.Screen());
             app.Host.Tap("TrimmerSelectKnob");
             app.Host.Tap("TrimmerSelectCh3Trim");
             Assert.Contains("already assigned", app.Host.Screen());

@@ -283,27 +283,29 @@ namespace PritaRen.UI.Dialogs
 			{
 				return;
 			}
-			if ((e.Trimmer == Trimmer.Knob) && !_trimmerTypes.HasFlag(TrimmerTypes.Knob))
+			// All admits every kind, as LimitTrimmerTypes treats it.
+			bool allTypes = _trimmerTypes.HasFlag(TrimmerTypes.All);
+			if ((e.Trimmer == Trimmer.Knob) && !allTypes && !_trimmerTypes.HasFlag(TrimmerTypes.Knob))
 			{
 				return;
 			}
-			if (TrimmerHelper.IsTrimmer(e.Trimmer) && !_trimmerTypes.HasFlag(TrimmerTypes.Trimmers))
+			if (TrimmerHelper.IsTrimmer(e.Trimmer) && !allTypes && !_trimmerTypes.HasFlag(TrimmerTypes.Trimmers))
 			{
 				return;
 			}
-			if (TrimmerHelper.IsButton(e.Trimmer) && !_trimmerTypes.HasFlag(TrimmerTypes.Buttons))
+			if (TrimmerHelper.IsButton(e.Trimmer) && !allTypes && !_trimmerTypes.HasFlag(TrimmerTypes.Buttons))
 			{
 				return;
 			}
-			if (e.Trimmer == Trimmer.Switch && !_trimmerTypes.HasFlag(TrimmerTypes.Switch))
+			if (e.Trimmer == Trimmer.Switch && !allTypes && !_trimmerTypes.HasFlag(TrimmerTypes.Switch))
 			{
 				return;
 			}
-			if (e.Trimmer == Trimmer.DMode && !_trimmerTypes.HasFlag(TrimmerTypes.DMode))
+			if (e.Trimmer == Trimmer.DMode && !allTypes && !_trimmerTypes.HasFlag(TrimmerTypes.DMode))
 			{
 				return;
             }
-			if (TrimmerHelper.IsVirtualSwitch(e.Trimmer) && !_trimmerTypes.HasFlag(TrimmerTypes.VSwitch))
+			if (TrimmerHelper.IsVirtualSwitch(e.Trimmer) && !allTypes && !_trimmerTypes.HasFlag(TrimmerTypes.VSwitch))
 			{
 				return;
 			}
