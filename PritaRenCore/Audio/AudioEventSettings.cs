@@ -74,7 +74,7 @@ namespace PritaRen.Core.Audio
     {
         public CompareableState ComparableState { get; set; }
 
-        public double Threshold { get; set; }
+        public float Threshold { get; set; }
 
         public int RepeatTime { get; set; }
     }

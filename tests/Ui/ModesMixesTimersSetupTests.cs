@@ -252,7 +252,7 @@ namespace PritaRen.Tests.Ui
                 app.Tap("attributeList", 11);
                 app.Tap("DialogOkButton");
                 app.Tap("EnableldSwitch");
-                app.Host.Text("WarningThreshold", "12.5");
+                app.Host.Text("WarningThreshold", "7.2");
                 app.Host.Back();
                 app.Host.Touch("ContentTabs", 100, 10);
                 app.Host.Back();
@@ -293,6 +293,7 @@ namespace PritaRen.Tests.Ui
                 app.Host.Touch("ContentTabs", 1000, 10);
                 app.Tap("WarningList");
                 Assert.Contains("TeleAttributeButton InputAttribute \"ESC Motor Current\"", app.Host.Screen());
+                Assert.Contains("WarningThreshold \"7.2\"", app.Host.Screen());
                 // The tab chosen stays for the next session in this process: the reports tab again.
                 app.Host.Back();
                 app.Host.Touch("ContentTabs", 100, 10);
@@ -303,7 +304,7 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal((true, (int)Trimmer.CenterReport), (report.Enable, report.EventId));
                 Assert.Equal((AlertNotificationType.Voice, "Centre"), (report.Entries[0].type, report.Entries[0].data));
                 var warning = Model.AudioEventSettings.TelemetryWarnings.Single();
-                Assert.Equal((true, 12.5f), (warning.Enable, warning.Trigger.Threshold));
+                Assert.Equal((true, 7.2f), (warning.Enable, warning.Trigger.Threshold));
                 Assert.Equal(TeleAttributes.ESC_MotorCurrent, (TeleAttributes)warning.EventId);
                 Assert.Equal("Winch", Model.GetAuxChannelSettings(1).Name);
                 Assert.True(Model.GetOrAddAuxChannel(1).ReverseChannel);

@@ -168,7 +168,7 @@ namespace PritaRen.Tests.Ui
                 EventId = (int)TeleAttributes.BatVoltage,
                 Enable = true,
                 Content = new IContent { type = AlertNotificationType.Voice, data = "Battery low" },
-                Trigger = new WarningTrigger { ComparableState = CompareableState.LessThan, Threshold = 4.8 },
+                Trigger = new WarningTrigger { ComparableState = CompareableState.LessThan, Threshold = 4.8f },
             });
             ShowSetupPage();
 
