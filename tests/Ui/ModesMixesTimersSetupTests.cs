@@ -267,6 +267,10 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal("", app.Host.Drag("AuxServoSpeedSlider", 59, 40, 1280, 40));
                 Assert.Equal("", app.Host.Touch("AuxServoSpeedSlider", 20, 40));
                 app.Host.Back();
+                // A channel given a control opens again from the list.
+                app.Tap("AuxChannelList");
+                Assert.Contains("AuxNameEditText \"Winch\"", app.Host.Screen());
+                app.Host.Back();
                 app.Host.Back();
                 // The screens closed since stored unchanged timers: timer 1 runs on.
                 Assert.True(Timer(TimerManager.TIMER1_ID).IsRunning);

@@ -216,6 +216,11 @@ namespace PritaRen.Tests.Ui
                 Assert.Equal((true, 2), Cp(getMOA));
                 Assert.Equal(49, app.Cp.GetMoaRearRate());
                 app.Host.Back();
+                // In the aux list the motors' channel is inactive: its row opens nothing.
+                OpenSetup(app, "DashboardSetupAuxSettings");
+                app.Tap("AuxChannelList");
+                Assert.DoesNotContain("AuxNameEditText", app.Host.Screen());
+                app.Host.Back();
 
                 // The steering screen's second channel is the second servo's.
                 OpenSetup(app, "DashboardSetupSteering");

@@ -98,7 +98,8 @@ namespace PritaRen.UI.Common
         /// mixing function of the model (independent brake, dual motors, rear steering, dual
         /// steering servo) takes it.
         /// </summary>
-        public bool IsFeatureCustom(int index)
+        /// <param name="countControls">Count a control driving the channel as a function.</param>
+        public bool IsFeatureCustom(int index, bool countControls = true)
         {
             if (index >= Count || _features[index] < FirstAuxIndex)
             {
@@ -106,7 +107,7 @@ namespace PritaRen.UI.Common
             }
             int channel = _features[index];
             int auxChannel = channel - FirstAuxIndex + 1;
-            return Aux(channel)?.InputOtfButton is Trimmer control && control != Trimmer.None
+            return countControls && Aux(channel)?.InputOtfButton is Trimmer control && control != Trimmer.None
                 || (_model.IndependentBrake && _model.IndependentBrakeAuxChannel == auxChannel)
                 || (_model.DualElecMotors && _model.DualFrontMotorAuxChannel == auxChannel)
                 || (_model.ElecAws && _model.ElecAwsRearServoAuxChannel == auxChannel)

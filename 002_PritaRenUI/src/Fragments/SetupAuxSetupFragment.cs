@@ -64,7 +64,7 @@ namespace PritaRen.UI.Fragments
             for (var i = 2; i < ViewModel.CurrentModel.MonitorCount; i++)
             {
                 var channelNum = i - 1;
-                var isCustom = enumerator.IsFeatureCustom(i);
+                var isCustom = enumerator.IsFeatureCustom(i, countControls: false);
 				var desc = enumerator.GetDescription(i);
 				var desc2 = $"{(i + 1)}: {desc}";
 
