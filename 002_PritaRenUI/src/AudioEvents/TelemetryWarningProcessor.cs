@@ -181,7 +181,7 @@ namespace PritaRen.UI.AudioEvents
                                     // The configured threshold is in display units, so it is
                                     // turned into metric to match the reading. For example, 100 °F
                                     // becomes about 37.8 °C.
-                                    float threshold = GetProperValue(telemetryWarnings[i].Trigger.Threshold, true, attrKeyValue.Units);
+                                    float threshold = GetProperValue((float)telemetryWarnings[i].Trigger.Threshold, true, attrKeyValue.Units);
                                     bool showOnScreen = ShowWarningOnScreen.GetInstance().IsPopupEnabled();
 
                                     if (attribute == TeleAttributes.RX_Amp)   // multiply current threshold by mule config
