@@ -110,7 +110,7 @@ namespace PritaRen.Core.Models
         /// <summary>A smart battery reported for the first time.</summary>
         public event EventHandler NewSmartBatteryFound;
 
-        /// <summary>A telemetry module (smart ESC, smart battery, GPS) reported for the first time.</summary>
+        /// <summary>A telemetry module (smart ESC, smart battery, GPS) reported for the first time; telemetry is active by then.</summary>
         public event EventHandler<TelemModule> NewTelemetryModulePresent;
 
         public bool IsModuleTelemetryPresent(TelemModule module)
@@ -130,6 +130,7 @@ namespace PritaRen.Core.Models
             }
             if (added)
             {
+                TelemetryIsActive = true;
                 NewTelemetryModulePresent?.Invoke(this, module);
             }
         }

@@ -183,13 +183,14 @@ namespace PritaRen.Tests.Ui
             using var app = StartOnDashboard();
             var model = CurrentModel;
             model.WarningClearButton = Trimmer.AuxTrim2_Up;
-            model.AudioEventSettings.TelemetryWarnings.Add(new TelemetryWarning
-            {
-                EventId = (int)TeleAttributes.BatVoltage,
-                Enable = true,
-                Content = new IContent { type = AlertNotificationType.Voice, data = "Pack low" },
-                Trigger = new WarningTrigger { ComparableState = CompareableState.LessThan, Threshold = 10 },
-            });
+            foreach (var (text, compare, threshold) in new[] { ("Pack low", CompareableState.LessThan, 10), ("Pack high", CompareableState.GreaterThan, 12.5f) })
+                model.AudioEventSettings.TelemetryWarnings.Add(new TelemetryWarning
+                {
+                    EventId = (int)TeleAttributes.BatVoltage,
+                    Enable = true,
+                    Content = new IContent { type = AlertNotificationType.Voice, data = text },
+                    Trigger = new WarningTrigger { ComparableState = compare, Threshold = threshold },
+                });
 
             Send(app, Identity(0), Cells(0, 3500));
             Assert.DoesNotContain("DialogClearButton", app.Host.Screen());
@@ -209,6 +210,9 @@ namespace PritaRen.Tests.Ui
             Assert.Contains("Pack low: 9 V", app.Host.Screen());
             app.Host.Tap("DialogClearButton");
             Assert.Null(Android.App.ActivityThread.CurrentDialog);
+            // The pack's volts are the cells' whole millivolts: three 4.2 V cells make 12.6 V.
+            Send(app, Cells(0, 4200));
+            Assert.Contains("Pack high: 12.6 V", app.Host.Screen());
         }
 
         [Fact]
@@ -267,8 +271,14 @@ namespace PritaRen.Tests.Ui
             var model = CurrentModel;
             Assert.Equal("[Dashboard | Setup | Monitor]", Tabs(app));
 
-            Send(app, Esc());
-            Assert.Equal("[Dashboard | Setup | Monitor | Telemetry | Smart ESC]", Tabs(app));
+            // The first packet comes from a smart battery alone: its pages appear on the dashboard,
+            // even when the rebuild the new module posts runs before the CP thread goes on.
+            var monitor = Globals.IoC.Resolve<MonitorStatus>();
+            EventHandler<TelemModule> uiRunsFirst = (_, _) => Android.App.Application.SynchronizationContext.Send(_ => { }, null);
+            monitor.NewTelemetryModulePresent += uiRunsFirst;
+            Send(app, Cells(0, 4000));
+            monitor.NewTelemetryModulePresent -= uiRunsFirst;
+            Assert.Equal("[Dashboard | Setup | Monitor | Telemetry | Smart Battery]", Tabs(app));
 
             // The pages are made again when another module reports: a launch button and gauge
             // panels set meanwhile are taken in; a panel switched off has no page.
@@ -280,11 +290,11 @@ namespace PritaRen.Tests.Ui
                 model.GaugePanels.Add(panel);
             }
             Send(app, Gps());
-            Assert.Equal("[Dashboard | Setup | Launch | Monitor | Telemetry | Receiver | Smart ESC | GPS]", Tabs(app));
+            Assert.Equal("[Dashboard | Setup | Launch | Monitor | Telemetry | Receiver | Smart Battery | GPS]", Tabs(app));
 
             // A model without telemetry has no telemetry pages, whatever reports.
             model.SupportsTelemetry = false;
-            Send(app, Identity(0), Cells(0, 4000));
+            Send(app, Esc());
             Assert.Equal("[Dashboard | Setup | Launch | Monitor]", Tabs(app));
         }
 

@@ -82,7 +82,7 @@ namespace PritaRen.Core.Models.Smart
         public VerifiableField<int> Cycles { get; } = new VerifiableField<int>();
 
         /// <summary>
-        /// Pack volts: the sum of the cells reported.
+        /// Pack volts: the sum of the cells reported, in whole millivolts as the cells are.
         /// </summary>
         public VerifiableField<double> Voltage { get; } = new VerifiableField<double>();
 
@@ -137,7 +137,7 @@ namespace PritaRen.Core.Models.Smart
                 CellCount = present.Length;
                 if (CellCount > 0)
                 {
-                    Voltage.Set(present.Sum());
+                    Voltage.Set(Math.Round(present.Sum(), 3));
                     Imbalance.Set(present.Max() - present.Min());
                 }
                 LatestType = SmartBatterySensorType.VoltsTemp;
