@@ -452,7 +452,7 @@ namespace PritaRen.Core.ViewModels
 
         public bool Duplicate() => Manager.Duplicate(EditingModel);
 
-        public void Reset() => Editing = Manager.Reset(EditingModel);
+        public void Reset() => Manager.Activate(Editing = Manager.Reset(EditingModel));
     }
 
     /// <summary>The app's settings screen: the settings themselves, and their backup and restore.</summary>

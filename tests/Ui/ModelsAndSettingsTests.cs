@@ -149,16 +149,22 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(new[] { "Buggy", "Buggy", "Buggy" }, ModelNames(again));
             Assert.Equal(3, Manager.Models.Select(m => m.ModelMatch).Distinct().Count());
 
-            // A reset puts the defaults back; the model keeps its name, id and place.
-            var first = Manager.Models[0];
-            again.Tap("ModelEditButton", 0);
+            // A reset puts the defaults back; the model keeps its name, id and place. A model not
+            // in use becomes the one in use, and the wizard that follows sets it up.
+            var last = Manager.Models[2];
+            again.Tap("ModelEditButton", 2);
             again.Tap("ModelReset");
             again.Tap("DialogOkButton");
             Assert.IsType<ModelSetupActivity>(again.Host.CurrentActivity);
-            var reset = Manager.Models[0];
-            Assert.Equal(("Buggy", first.ModelMatch, 1), (reset.Name, reset.ModelMatch, reset.SortOrder));
+            var reset = Manager.Models[2];
+            Assert.Equal(("Buggy", last.ModelMatch, 3), (reset.Name, reset.ModelMatch, reset.SortOrder));
             Assert.Equal(ThemeColorHelper.GetDefaultModelColorHex(), reset.ModelColorHex);
             Assert.Null(reset.ModelImagePath);
+            Assert.Same(reset, Settings.CurrentModel);
+            again.Host.Text("ModelNameText", "Fresh");
+            WalkWizard(again);
+            again.Tap("ModelSetupSaveButton");
+            Assert.Equal(new[] { "Buggy", "Buggy", "Fresh" }, Manager.Models.Select(m => m.Name));
         }
 
         [Fact]
