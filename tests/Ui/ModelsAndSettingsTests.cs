@@ -196,17 +196,22 @@ namespace PritaRen.Tests.Ui
                 WaitFor(app, () => Shows(app, "Device Found!  Name = PritaRen Phone"));
             }
 
+            // The phone's data is there before the dialog links, so the link reads it at once; the
+            // request shows all the same (the read races the link's start: five receives).
             using var second = new AppSession(setupDone: true);
             var sender = NearbyPhone(second);
-            SendFromPhone(sender, sent);
             OpenModelList(second);
-            second.Tap("ModelReceiveByBTBtn");
-            WaitFor(second, () => Shows(second, "wants to send you models."));
-            second.Tap("BluetoothStatusButton");
-            second.Tap("DialogOkButton");
-            Assert.Equal("TRANSMISSION_SUCCESSFUL", File.ReadAllText(Path.Combine(sender, "out")));
-            Assert.Equal(new[] { "Model 1", "Buggy" }, ModelNames(second));
-            Assert.NotEqual(Manager.Models[0].ModelMatch, Manager.Models[1].ModelMatch);
+            for (int i = 0; i < 5; i++)
+            {
+                SendFromPhone(sender, sent);
+                second.Tap("ModelReceiveByBTBtn");
+                WaitFor(second, () => Shows(second, "wants to send you models."));
+                second.Tap("BluetoothStatusButton");
+                second.Tap("DialogOkButton");
+            }
+            Assert.Equal(string.Concat(Enumerable.Repeat("TRANSMISSION_SUCCESSFUL", 5)), File.ReadAllText(Path.Combine(sender, "out")));
+            Assert.Equal(new[] { "Model 1" }.Concat(Enumerable.Repeat("Buggy", 5)), ModelNames(second));
+            Assert.Equal(6, Manager.Models.Select(m => m.ModelMatch).Distinct().Count());
         }
 
         [Fact]

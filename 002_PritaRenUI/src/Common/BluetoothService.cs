@@ -123,8 +123,8 @@ namespace PritaRen.UI.Common
 
                 BluetoothDeviceName = device.Name ?? "";
                 _connectedThread = new ConnectedThread(this, socket);
-                _connectedThread.Start();
                 SetState(BluetoothServiceStates.STATE_CONNECTED);
+                _connectedThread.Start();
             }
         }
 
