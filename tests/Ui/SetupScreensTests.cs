@@ -431,6 +431,7 @@ namespace PritaRen.Tests.Ui
                 var screen = host.Screen();
                 Assert.Contains("DashboardSetupMotorcycle \"\" visible", screen);
                 Assert.Contains("DashboardSetupSteering \"\" gone", screen);
+                Assert.Contains("DashboardSetupMixes \"\" gone", screen);
                 Assert.Equal("", host.Tap("DashboardSetupMotorcycle"));
                 host.Wait(300);
                 Assert.Equal(80, host.CurrentActivity.FindViewById<Slider>(Resource.Id.ThrottleRateSlider).CurrentValue);
