@@ -17,8 +17,9 @@ namespace PritaRen.Tests.App
         /// <summary>Where the CP stand-in takes telemetry from, one file for the test run.</summary>
         private static readonly string TelemetryFile = Path.Combine(Path.GetTempPath(), $"pritaren-telemetry-{Environment.ProcessId}.bin");
 
+        /// <summary>Sets a variable of the process's environment, where the CP stand-in reads it.</summary>
         [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
+        internal static extern int setenv(string name, string value, int overwrite);
 
         static AppSession()
         {

@@ -76,7 +76,7 @@ namespace PritaRen.Tests.App
         [Fact]
         public void FactoryScreenFromTheSplashFollowsTheSwitches()
         {
-            setenv("SG3_FACTORY_TEST", "1", 1);
+            AppSession.setenv("SG3_FACTORY_TEST", "1", 1);
             try
             {
                 using var app = new AppSession();
@@ -88,12 +88,9 @@ namespace PritaRen.Tests.App
             }
             finally
             {
-                setenv("SG3_FACTORY_TEST", "0", 1);
+                AppSession.setenv("SG3_FACTORY_TEST", "0", 1);
             }
         }
-
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
 
         /// <summary>
         /// The position each switch test control shows as active, from the screen's view tree.
