@@ -356,10 +356,9 @@ namespace IXSurfaceApp.Service
 		public int EnableRFCommunications(bool enabled)
 		{
 			var result = CPApi.enableRFCommunications(Convert.ToByte(enabled));
-			if (result == CPServiceError.NO_RESPONSE)
-				ExWrap(CPApi.enableRFCommunications(Convert.ToByte(enabled)), _MAX_TIMEOUT_ALLOWED);
-			// The cache is updated only when the first call returns NO_ERROR. The returned int is
-			// also that first result.
+			if (result == CPServiceError.NO_RESPONSE) { result = CPApi.enableRFCommunications(Convert.ToByte(enabled)); ExWrap(result, _MAX_TIMEOUT_ALLOWED); }
+			// The cache is updated only when the call, or its retry, returns NO_ERROR. The returned
+			// int is also that result.
 			if (result == CPServiceError.NO_ERROR)
 			{
 				byte rfStatus = (byte)(enabled ? 1 : 0);
@@ -1714,7 +1713,7 @@ namespace IXSurfaceApp.Service
 			{
 				byte value;
 				var er = CPApi.getFlashlightState(out value);
-				if (er == CPServiceError.NO_RESPONSE) ExWrap(CPApi.getFlashlightState(out value), _MAX_TIMEOUT_ALLOWED);
+				if (er == CPServiceError.NO_RESPONSE) { er = CPApi.getFlashlightState(out value); ExWrap(er, _MAX_TIMEOUT_ALLOWED); }
 				if (er == CPServiceError.NO_ERROR)
 				{
 					state = value == 1 ? true : false;
