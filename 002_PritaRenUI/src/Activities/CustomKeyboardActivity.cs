@@ -151,7 +151,7 @@ namespace PritaRen.UI.Activities
         {
             _targetEditText.ClearFocus();
             InputMethodManager imm = (InputMethodManager)this.GetSystemService(InputMethodService);
-            imm.HideSoftInputFromInputMethod(_targetEditText.WindowToken, HideSoftInputFlags.ImplicitOnly);
+            imm.HideSoftInputFromWindow(_targetEditText.WindowToken, HideSoftInputFlags.None);
             // Hides input on whichever activity is current, which may not be this one while the
             // dialog is showing.
             Activity current = (Activity)PritaRenActivityManager.CurrentActivity;
