@@ -151,7 +151,12 @@ namespace PritaRen.UI.Activities
             {
                 var list = new List<string>();
                 // Returns paths in dictionary order, with duplicate paths removed. Confirming with
-                // nothing selected passes an empty array.
+                // nothing selected passes an empty array, except in directory mode, which passes
+                // the current folder.
+                if (_mode == Mode.DirectoriesOnly)
+                {
+                    list.Add(_searchPath);
+                }
                 foreach (var item in _selectedFiles.Keys)
                 {
                     if (!list.Contains(_selectedFiles[item]))
@@ -173,7 +178,7 @@ namespace PritaRen.UI.Activities
                     if (filsystemItem.IsDirectory)
                     {
                         _selectedFiles.Clear();
-                        _confirmButton.Enabled = false;
+                        _confirmButton.Enabled = _mode == Mode.DirectoriesOnly;
                         ShowDirectory(filsystemItem.Path);
                     }
                     else if (_mode != Mode.DirectoriesOnly)
@@ -193,9 +198,9 @@ namespace PritaRen.UI.Activities
 
                             _lastSelected = filsystemItem;
 
-                            // Add throws if the name is already a key, for example after
-                            // select-all followed by tapping a file.
-                            _selectedFiles.Add(filsystemItem.FileName, filsystemItem.Path);
+                            // Assigning by name replaces an entry already held under the same
+                            // name, for example one kept from another folder after Up.
+                            _selectedFiles[filsystemItem.FileName] = filsystemItem.Path;
                             _confirmButton.Enabled = true;
                         }
                         else
