@@ -93,6 +93,7 @@ namespace PritaRen.UI.Activities.Telemetry
             {
                 SollazaLogger.WriteLine($"Gauge configuration - invalid intent value {_rowIndex} {_columnIndex}");
                 Finish();
+                return;
             }
 
             _curPanel       = ViewModel.Panel;
