@@ -91,7 +91,7 @@ namespace PritaRen.UI.Activities
 
         protected override void OnDestroy()
         {
-            _waitHelper.Stop();
+            _waitHelper?.Stop();
             base.OnDestroy();
         }
 
@@ -129,7 +129,7 @@ namespace PritaRen.UI.Activities
         private void PerformUpdateViaSAF(FileResult fileResult)
         {
             List<string> selectedFileList = new List<string>();
-            if (AcceptedFileName(fileResult.FileName))
+            if (fileResult != null && AcceptedFileName(fileResult.FileName))
             {
                 SollazaLogger.WriteLine("Accepted Filename: " + fileResult.FileName);
                 selectedFileList.Add(fileResult.FullPath);
