@@ -181,11 +181,11 @@ namespace PritaRen.UI.AudioEvents
             AddMapEntry(TeleAttributes.MaxPack_voltage, "$PackVoltage_max", "Max Pack Volts", UnitType.VOLTAGE, TeleAttributesDataType.Numeric, 8, CompareableState.GREATER_THAN, string.Empty, new Range(.2f, 60), new Range(.2f, 60));
 
             // The TX battery row uses a narrow 3.0 to 3.6 range around its 3.3 default. The
-            // percent row below keeps those same bounds even though its trigger is 15.
+            // percent row below uses a 0 to 100 range around its trigger of 15.
             AddMapEntry(TeleAttributes.Tx_voltage, "$TxVoltage", "TX Battery", UnitType.VOLTAGE, TeleAttributesDataType.Numeric, 3.3f, CompareableState.LESS_THAN, "Transmitter Battery $TxVoltage", new Range(3.0f, 3.6f), new Range(3.0f, 3.6f));
-            AddMapEntry(TeleAttributes.Tx_voltage_percent, "$TxVoltagePercent", "TX Battery%", UnitType.PERCENT, TeleAttributesDataType.Numeric, 15, CompareableState.LESS_THAN, "Transmitter Battery $TxVoltagePercent", new Range(3.0f, 3.6f), new Range(3.0f, 3.6f));
+            AddMapEntry(TeleAttributes.Tx_voltage_percent, "$TxVoltagePercent", "TX Battery%", UnitType.PERCENT, TeleAttributesDataType.Numeric, 15, CompareableState.LESS_THAN, "Transmitter Battery $TxVoltagePercent", new Range(0, 100), new Range(0, 100));
 
-            AddMapEntry(TeleAttributes.RPM_Volts, "$RPM_volts", "Pack Voltage", UnitType.VOLTAGE, TeleAttributesDataType.Numeric, 5, CompareableState.LESS_THAN, "Receiver Voltage $PackVoltage", new Range(.2f, 60), new Range(.2f, 60));
+            AddMapEntry(TeleAttributes.RPM_Volts, "$RPM_volts", "Pack Voltage", UnitType.VOLTAGE, TeleAttributesDataType.Numeric, 5, CompareableState.LESS_THAN, "Receiver Voltage $RPM_volts", new Range(.2f, 60), new Range(.2f, 60));
             AddMapEntry(TeleAttributes.RPM_Temperature, "$RPM_temperature", "Temperature", UnitType.TEMPERATURE, TeleAttributesDataType.Numeric, 100, CompareableState.GREATER_THAN, "Temperature $RPM_temperature", new Range(-40, 600), new Range(-40, 600));
             AddMapEntry(TeleAttributes.RPM_RPM, "$RPM_RPM", "RPM", UnitType.RPM, TeleAttributesDataType.Numeric, 500, CompareableState.GREATER_THAN, string.Empty, new Range(0, 65000), new Range(0, 65000));
             AddMapEntry(TeleAttributes.RPM_Speed, "$RPM_Speed", "Speed", UnitType.MPH, TeleAttributesDataType.Numeric, 50, CompareableState.GREATER_THAN, string.Empty, new Range(0, 650), new Range(0, 650));
@@ -241,14 +241,14 @@ namespace PritaRen.UI.AudioEvents
             AddMapEntry(TeleAttributes.BATTERY_1_temp, "$BATTERY_1_temp", "Batt 1 Temp", UnitType.TEMPERATURE, TeleAttributesDataType.Numeric, 100, CompareableState.GREATER_THAN, "Battery 1 temperature $BATTERY_1_temp", new Range(-40, 600), new Range(-40, 600));
             AddMapEntry(TeleAttributes.BATTERY_1_volts, "$BATTERY_1_volts", "Batt 1 Voltage", UnitType.VOLTAGE, TeleAttributesDataType.Numeric, defaultVoltsPerCell, CompareableState.LESS_THAN, "Battery 1 Voltage $BATTERY_1_volts", new Range(.2f, 60), new Range(.2f, 60));
             AddMapEntry(TeleAttributes.BATTERY_1_voltsPerCell, "$BATTERY_1_voltsPerCell", "Batt 1 Startup Voltage", UnitType.STARTUP_VOLTAGE, TeleAttributesDataType.Numeric, defaultVoltsPerCell, CompareableState.LESS_THAN, "Battery 1 Volts Per Cell $BATTERY_1_voltsPerCell", new Range(.2f, 60), new Range(.2f, 60));
-            AddMapEntry(TeleAttributes.BATTERY_1_percent, "$BATTERY_1_percent", "Batt 1 Percent", UnitType.PERCENT, TeleAttributesDataType.Numeric, 25, CompareableState.LESS_THAN, "Battery 1 Voltage $BATTERY_1_percent", new Range(.2f, 60), new Range(.2f, 60));
+            AddMapEntry(TeleAttributes.BATTERY_1_percent, "$BATTERY_1_percent", "Batt 1 Percent", UnitType.PERCENT, TeleAttributesDataType.Numeric, 25, CompareableState.LESS_THAN, "Battery 1 Voltage $BATTERY_1_percent", new Range(0, 100), new Range(0, 100));
 
             AddMapEntry(TeleAttributes.BATTERY_2_current, "$BATTERY_2_current", "Batt 2 Current", UnitType.AMP, TeleAttributesDataType.Numeric, 4, CompareableState.GREATER_THAN, "Battery 2 Current $BATTERY_2_current", new Range(0, 300), new Range(0, 300));
             AddMapEntry(TeleAttributes.BATTERY_2_imbalance, "$BATTERY_2_imbalance", "Batt 2 Imb", UnitType.NONE, TeleAttributesDataType.Numeric, 0.3f, CompareableState.GREATER_THAN, "Battery 2 imbalance $BATTERY_2_imbalance", new Range(0, 0.5f), new Range(0, 0.5f));
             AddMapEntry(TeleAttributes.BATTERY_2_temp, "$BATTERY_2_temp", "Batt 2 Temp", UnitType.TEMPERATURE, TeleAttributesDataType.Numeric, 100, CompareableState.GREATER_THAN, "Battery 2 temperature $BATTERY_2_temp", new Range(-40, 600), new Range(-40, 600));
             AddMapEntry(TeleAttributes.BATTERY_2_voltsPerCell, "$BATTERY_2_voltsPerCell", "Batt 2 Startup Voltage", UnitType.STARTUP_VOLTAGE, TeleAttributesDataType.Numeric, defaultVoltsPerCell, CompareableState.LESS_THAN, "Battery 2 Volts Per Cell $BATTERY_2_voltsPerCell", new Range(.2f, 60), new Range(.2f, 60));
             AddMapEntry(TeleAttributes.BATTERY_2_volts, "$BATTERY_2_volts", "Batt 2 Voltage", UnitType.VOLTAGE, TeleAttributesDataType.Numeric, defaultVoltsPerCell, CompareableState.LESS_THAN, "Battery 2 Voltage $BATTERY_2_volts", new Range(.2f, 60), new Range(.2f, 60));
-            AddMapEntry(TeleAttributes.BATTERY_2_percent, "$BATTERY_2_percent", "Batt 2 Percent", UnitType.PERCENT, TeleAttributesDataType.Numeric, 25, CompareableState.LESS_THAN, "Battery 2 Voltage $BATTERY_2_percent", new Range(.2f, 60), new Range(.2f, 60));
+            AddMapEntry(TeleAttributes.BATTERY_2_percent, "$BATTERY_2_percent", "Batt 2 Percent", UnitType.PERCENT, TeleAttributesDataType.Numeric, 25, CompareableState.LESS_THAN, "Battery 2 Voltage $BATTERY_2_percent", new Range(0, 100), new Range(0, 100));
 
             AddMapEntry(TeleAttributes.BATTERY_imbalance, "$BATTERY_imbalance", "Battery Imbalance", UnitType.NONE, TeleAttributesDataType.Numeric, 0.3f, CompareableState.GREATER_THAN, "Battery Imbalance $BATTERY_imbalance", new Range(0, 0.5f), new Range(0, 0.5f));
             // This is the only row whose spoken text has no macro, so the warning is spoken as a
