@@ -57,7 +57,7 @@ namespace PritaRen.UI.Common
                 {
                     context.RunOnUiThread(() => BusyIndicator.showBusyIndicator(context, Application.Context.Resources.GetString(Resource.String.Label_FileDownloading)));
                     SollazaLogger.WriteLine($"Downloading File: {info.Value}");
-                    return await (downloadFile(new Uri(info.Value), context, language));
+                    return await (downloadFile(new Uri(info.Value), context, info.Key));
                 }).ContinueWith((Task<string> filepath) => {
                     context.RunOnUiThread(() => BusyIndicator.DismissBusyIndicator());
                     // Result is null when the download failed; OpenFile returns early on null, and
@@ -82,9 +82,8 @@ namespace PritaRen.UI.Common
            
             KeyValuePair<string, string> info = currentManualInfo(language);
 
-            // Unlike HandleMenuClick, the file is saved under the raw device language code, not
-            // the resolved key.
-            string filepath = await(downloadFile(new Uri(info.Value), context, language));
+            // As in HandleMenuClick, the file is saved under the resolved key.
+            string filepath = await(downloadFile(new Uri(info.Value), context, info.Key));
             if ( filepath != null && filepath != "")
             {
                 context.RunOnUiThread(() => BusyIndicator.DismissBusyIndicator());
