@@ -64,21 +64,21 @@ namespace PritaRen.UI.Common
             List<WeakReference> listeners = null;
             Type listenerType = typeof(IListener<>).MakeGenericType(typeof(TListener));
             List<WeakReference> deadWeakRefList = new List<WeakReference>();
+            List<WeakReference> snapshot;
 
             lock (this.eventListeners)
             {
                 listeners = GetListeners(listenerType);
+                snapshot = listeners.ToList();
             }
 
-            // The list is enumerated outside the lock, so an AddListener running at the same time
-            // can modify it during iteration.
-            foreach (var weakListener in listeners)
+            // A copy taken under the lock is enumerated, so an AddListener running at the same
+            // time cannot modify it during iteration.
+            foreach (var weakListener in snapshot)
             {
-                if (weakListener.IsAlive)
+                if (weakListener.Target is IListener<TListener> listener)
                 {
-                    // Target is read after IsAlive; the object can still be collected in between,
-                    // leaving listener null.
-                    IListener<TListener> listener = (IListener<TListener>)weakListener.Target;
+                    // Target is read once; a strong reference is held for the posted callback.
 
                     var myContext = SynchronizationContext.Current;
                     if (myContext == null)
@@ -103,12 +103,15 @@ namespace PritaRen.UI.Common
 
             if (deadWeakRefList.Any())
             {
-                // Clean up any garbage collected listeners. This is better than doing this during 
-                // Add because we don't have to worry about locking. The GC should be clean up every
+                // Clean up any garbage collected listeners under the lock, since AddListener may
+                // modify the same list. The GC should be clean up every
                 // time Publish gets called.
-                foreach (var weakRef in deadWeakRefList)
+                lock (this.eventListeners)
                 {
-                    listeners.Remove(weakRef);
+                    foreach (var weakRef in deadWeakRefList)
+                    {
+                        listeners.Remove(weakRef);
+                    }
                 }
             }
         }
