@@ -47,9 +47,9 @@ namespace PritaRen.UI.Common
                 // Check to see if this is within the defined range.
                 float clampingValue = GetClampingControlValue();
 
-                if ((parsedValue < _minValue) || (parsedValue > _maxValue) ||
+                if ((parsedValue >= 0 && parsedValue > _maxValue) || (parsedValue < 0 && parsedValue < _minValue) ||
                         (_lessThan && parsedValue >= clampingValue) ||
-                        (!_lessThan && parsedValue <= clampingValue))
+                        (!_lessThan && parsedValue <= clampingValue && parsedValue * 10 > _maxValue))
                 {
                     return new Java.Lang.String("");
                 }
