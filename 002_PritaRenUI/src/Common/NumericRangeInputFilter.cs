@@ -65,7 +65,7 @@ namespace PritaRen.UI.Common
             if (float.TryParse(sourceString + parsingSource + remainder, out parsedValue))
             {
                 // Check to see if this is within the defined range.
-                if ((parsedValue < _minValueFloat) || (parsedValue > _maxValueFloat))
+                if ((parsedValue >= 0 && parsedValue > _maxValueFloat) || (parsedValue < 0 && parsedValue < _minValueFloat))
                 {
                     return new Java.Lang.String("");
                 }
@@ -86,12 +86,12 @@ namespace PritaRen.UI.Common
                 remainder = dest.SubSequence(dend, dest.Length());
             }
 
-            // With min 10, typing the first digit "5" is rejected, so a range above 9 cannot be
+            // With min 10, typing the first digit "5" is accepted, so a range above 9 can be
             // entered digit by digit.
             if (int.TryParse(sourceString + parsingSource + remainder, out parsedValue))
             {
                 // Check to see if this is within the defined range.
-                if ((parsedValue < _minValueInt) || (parsedValue > _maxValueInt))
+                if ((parsedValue >= 0 && parsedValue > _maxValueInt) || (parsedValue < 0 && parsedValue < _minValueInt))
                 {
                     return new Java.Lang.String("");
                 }
