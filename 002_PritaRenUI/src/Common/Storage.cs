@@ -497,9 +497,11 @@ namespace PritaRen.UI.Common
                     if (IsDownloadsDocument(uri))
                     {
                         string documentId = DocumentsContract.GetDocumentId(uri);
-                        // long.Parse throws for download IDs that are not numbers, such as "raw:"
-                        // or "msf:" forms.
-                        Uri contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), long.Parse(documentId));
+                        // Download IDs that are not numbers, such as "raw:" or "msf:" forms, are
+                        // not mapped to a path.
+                        if (!long.TryParse(documentId, out long downloadId))
+                            return null;
+                        Uri contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), downloadId);
                         return GetDataColumn(context, contentUri, null, null);
                     }
                     if (IsMediaDocument(uri))
