@@ -77,7 +77,7 @@ namespace PritaRen.UI.Common
             // An existing file is reused, and StartSession appends to it instead of starting a new
             // one.
             if (!_logFile.Exists()) 
-                CreateLogFile();
+                res = CreateLogFile();
 
 			return res;
         }
@@ -162,9 +162,16 @@ namespace PritaRen.UI.Common
 
 		private bool CreateLogFile()
         {
-            // CreateNewFile throws if the downloads folder is missing, and that is not caught in
-            // StartFile.
-            return _logFile.CreateNewFile();
+            // CreateNewFile throws if the downloads folder is missing; that is reported as false.
+            try
+            {
+                return _logFile.CreateNewFile();
+            }
+            catch (Exception ex)
+            {
+                SollazaLogger.WriteLine("ERROR(" + ex.GetType().FullName + ") " + ex.Message);
+                return false;
+            }
         }
 
         private void WriteModelInfoRecord()
