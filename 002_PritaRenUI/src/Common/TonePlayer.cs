@@ -607,7 +607,7 @@ namespace PritaRen.UI.Common
             Task task = Task.Factory.StartNew(() =>
             {
                 // The alert text key is the type name plus a suffix. The idle-up timer case uses
-                // the bare type name as the key instead.
+                // the idle-up key instead.
                 string suffix = _EXCEEDED;
                 if (type == VoiceAlertType.TimerAlert && timerType == TimerAlertType.TIMER_TIMEUP_IDLEUP)
                 {
@@ -615,7 +615,7 @@ namespace PritaRen.UI.Common
                     suffix = "";
                 }
 
-                string theString = type.ToString() + suffix;
+                string theString = suffix.Length == 0 ? _IDLE_UP_EXCEEDED : type.ToString() + suffix;
                 if (_text.ContainsKey(theString))
                 {
                     _tts.Speak(_text[theString], QueueMode.Flush, null, null);
