@@ -158,9 +158,9 @@ namespace PritaRen.UI.Dialogs
                     }
                 }
             }
-            // Hidden, not dismissed; the dialog object stays until the next group click replaces
+            // Dismissed; the next group click makes a new sub dialog to replace
             // it.
-            _dialog.Hide();
+            _dialog.Dismiss();
         }
     }
 }
