@@ -51,6 +51,7 @@ namespace PritaRen.UI.Dialogs
         private string _modelJson;         // Gets pased into the constructor.  Will be empty if we are receiving, or full if we are transmitting.
         private string _receivedModelJson = "";  // This gets built when it's received.  After the transfer is accepted, we'll return this in the callback.
         private string _deviceName = Globals.IoC.Resolve<SystemSettings>().Username;
+        private string _originalAdapterName;  // The adapter name before it was renamed, restored on shutdown.
 
         /// <summary>
         /// Appended to the outgoing JSON so the receiver can tell where a model ends, because reads
@@ -100,6 +101,8 @@ namespace PritaRen.UI.Dialogs
         public override void OnDestroyView()
         {
             ((MainActivity)Activity).ActivityResultHandler -= HandleActivityResult;
+            // Back or a touch outside closes the dialog without Cancel or OK; the name is put back then too.
+            _adapter?.SetName(_originalAdapterName);
             base.OnDestroyView();
         }
 
@@ -129,6 +132,7 @@ namespace PritaRen.UI.Dialogs
         private void InitializeBluetoothObjects()
         {
             _adapter = BluetoothAdapter.DefaultAdapter;
+            _originalAdapterName = _adapter?.Name;
             // The "PritaRen " prefix is stripped again on the receiver when the sender name is
             // shown in the transfer request.
             _adapter?.SetName("PritaRen " + _deviceName);
@@ -189,7 +193,7 @@ namespace PritaRen.UI.Dialogs
             // Both objects are still null if permissions were refused or no adapter exists.
             if(_adapter != null)
             {
-                _adapter.SetName("Hidden");
+                _adapter.SetName(_originalAdapterName);
             }
             if(_bluetoothService != null)
             {
@@ -343,6 +347,7 @@ namespace PritaRen.UI.Dialogs
         private class MyHandler : Handler
         {
             DialogBluetoothFragment _dialogBluetoothFragment;
+            readonly System.Text.Decoder _readDecoder = System.Text.Encoding.UTF8.GetDecoder();
 
             public MyHandler(DialogBluetoothFragment chat)
             {
@@ -364,7 +369,10 @@ namespace PritaRen.UI.Dialogs
                         var writeBuffer = new Java.Lang.String((byte[])msg.Obj);
                         break;
                     case 2:
-                        var readMessage = new Java.Lang.String((byte[])msg.Obj, 0, msg.Arg1);
+                        var readBytes = (byte[])msg.Obj;
+                        var readChars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(msg.Arg1)];
+                        int readCharCount = _readDecoder.GetChars(readBytes, 0, msg.Arg1, readChars, 0);
+                        var readMessage = new Java.Lang.String(new string(readChars, 0, readCharCount));
                         _dialogBluetoothFragment.receiveModelInformation(readMessage);
 
                         break;
