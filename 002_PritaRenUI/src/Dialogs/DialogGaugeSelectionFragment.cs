@@ -72,7 +72,7 @@ namespace PritaRen.UI.Dialogs
             // Two gauges per row, each with a margin on both sides, plus extra room. With a width
             // of 360 dp and an 8 dp margin, each gauge gets (360 - 48) / 2 = 156 dp before scaling
             // by density.
-            var pixelWidth = (_screenWidth - 6 * _margin) / 2;
+            var pixelWidth = (_screenWidth - 6 * _margin / this.Resources.DisplayMetrics.Density) / 2;
             _gaugeDimension = (int)((pixelWidth) * this.Resources.DisplayMetrics.Density);
 
             var rowContainer = _mainView.FindViewById<LinearLayout>(Resource.Id.rowContainer);
