@@ -129,10 +129,11 @@ namespace PritaRen.UI.Dialogs
         {
             var selectedResource = resources.FirstOrDefault(x => x == _currentImage);
 
-            var imageSelView = new ImageSelectionView(this.Activity, true, _currentImage);
+            var currentUri = _currentImage;
+            var imageSelView = new ImageSelectionView(this.Activity, true, currentUri);
             imageSelView.ImageClicked += (s, e) =>
             {
-                SetSelectedView(imageSelView, _currentImage);
+                SetSelectedView(imageSelView, currentUri);
             };
 
             _views.Add(imageSelView);
