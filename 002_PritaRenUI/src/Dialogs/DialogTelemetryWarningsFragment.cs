@@ -40,7 +40,7 @@ namespace PritaRen.UI.Dialogs
 
 		public override void OnDestroyView()
 		{
-			base.OnDestroy();
+			base.OnDestroyView();
 			if (_monitor != null)
 			{
 				// The monitor outlives this dialog, so the handler is removed here to stop it
