@@ -321,7 +321,7 @@ namespace PritaRen.UI.Dialogs
 
 		public override void OnDestroyView()
 		{
-			base.OnDestroy();
+			base.OnDestroyView();
 			// Unsubscribes from the long-lived monitor so clicks do not reach a destroyed view.
 			_monitor.TrimmerClicked -= HandleTrimmerClicked;
 		}
