@@ -30,6 +30,10 @@ namespace PritaRen.UI.Fragments
             _imageResId = imageResId;
         }
 
+        public BluetoothStepDescriptionFragment() : base("{}")
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
