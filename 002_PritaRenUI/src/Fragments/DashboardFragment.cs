@@ -110,6 +110,7 @@ namespace PritaRen.UI.Fragments
                     {
                         Globals.PriorityMon?.Reset();
                         UpdateFragmentPager();      // Call here to build all there fragment pages.
+                        _currentPageIndex = -1;     // The rebuilt pages have not been signalled yet.
                         DashboardPage page = ViewModel.CurrentPage;
                         if (ViewModel.DefaultPage != null) 
                             page = ViewModel.DefaultPage.GetValueOrDefault();
