@@ -82,7 +82,8 @@ namespace PritaRen.UI.Fragments
         private void HandleCreateNewModelClicked(object sender, EventArgs e)
         {
             // The buttons are unhooked right away, so a second tap before navigation cannot open
-            // another setup or dialog. They are wired again only when the view is recreated.
+            // another setup or dialog. They are wired again when the view is recreated, or at once
+            // when only the limit notice is shown.
             ClearViewModelEvents();
             if (ViewModel.CanCreate())
             {
@@ -92,6 +93,7 @@ namespace PritaRen.UI.Fragments
             {
                 // With confirmRequired false there is no No button, so the dialog works as a plain
                 // notice and the empty action does nothing.
+                WireViewModelEvents();
                 ShowConfirmDialog(Resource.String.MaximumModelsReached, Resource.String.DialogOkButton, false, () => {} );
             }
         }
