@@ -70,6 +70,14 @@ namespace PritaRen.UI.Fragments
 		{
 			base.OnDestroyView();
 			_isDisposed = true;
+			lock (ViewModel)
+			{
+				if (_timer != null)
+				{
+					StopBindingButton();
+					_isBinding = false;
+				}
+			}
 		}
 
 		private int GetFrameRateIndex()
