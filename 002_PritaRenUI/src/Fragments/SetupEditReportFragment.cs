@@ -51,8 +51,8 @@ namespace PritaRen.UI.Fragments
             _trimmerMgr = IoC.Resolve<TrimmerManager>();
 
             FindViews();
-            SetupDropDowns();
             ApplySettings();
+            SetupDropDowns();
             RegisterEventHandlers();
             UpdateVisibility();
 
@@ -78,8 +78,8 @@ namespace PritaRen.UI.Fragments
 
         private void SetupDropDowns()
         {
-            // Runs before ApplySettings pads the list, so a slot with no entry gets an
-            // adapter-less spinner and the SetSelection in ApplySettings has nothing to select.
+            // Runs after ApplySettings pads the list, so both slots have an entry and each
+            // spinner gets its adapter and initial selection here.
             if (ViewModel.Report.Entries.Count > 0)
             {
                 SetSpinnerAdapter(
@@ -136,7 +136,7 @@ namespace PritaRen.UI.Fragments
 
         private void RegisterEventHandlers()
         {
-            _mixEnabledSwitch.Click += (s, a) => ViewModel.Report.Enable = _mixEnabledSwitch.Checked;
+            _mixEnabledSwitch.CheckedChange += (s, a) => ViewModel.Report.Enable = _mixEnabledSwitch.Checked;
             _inputOtfButton.SelectedTrimmerChanged += (sender, args) => { ViewModel.Report.EventId = (int)_inputOtfButton.SelectedTrimmer; UpdateVisibility(); };
             _deleteBtn.Click += (s, e) =>
                 {
