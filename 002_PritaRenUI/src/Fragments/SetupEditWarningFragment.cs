@@ -137,6 +137,7 @@ namespace PritaRen.UI.Fragments
         private void ApplyDefaults(TeleAttributes attrib)
         {
             _enabledSwitch.Checked = false;
+            ViewModel.Warning.Enable = false;
             _inputButton.SelectedAttribute = attrib;
 
             TelemAttributeInfo info;
