@@ -33,6 +33,7 @@ namespace PritaRen.UI.Fragments
         private Slider _stepsSlider;
         private TrimmerButton _stepsOtfButton;
         private bool _updateInProgress;
+        private INotifyPropertyChanged _awsSteering;
 
         /// <summary>
         /// Constructor for the setup steering fragment.
@@ -82,9 +83,13 @@ namespace PritaRen.UI.Fragments
         {
             base.OnDestroyView();
 
-            // Removing a handler that was never added does nothing in C#, so this is also correct
-            // when the model has no electronic AWS.
-            this.ViewModel.CurrentModel.CurrentDriveMode.Steering.PropertyChanged -= HandleAwsModeChangedEvent;
+            // The steering object is only stored when the model has electronic AWS, so the handler
+            // is removed from the object it was added to.
+            if (_awsSteering != null)
+            {
+                _awsSteering.PropertyChanged -= HandleAwsModeChangedEvent;
+                _awsSteering = null;
+            }
 
             // Clears the request made in OnCreateView so input values are only needed while the
             // page is visible.
@@ -105,7 +110,8 @@ namespace PritaRen.UI.Fragments
                 HandleAwsModeChanged(ViewModel.CurrentModel.CurrentDriveMode.Steering.AwsMode);
                 // Subscribes to the current drive mode's steering object. A drive mode change
                 // replaces that object, but this subscription stays on the old one.
-                this.ViewModel.CurrentModel.CurrentDriveMode.Steering.PropertyChanged += HandleAwsModeChangedEvent;
+                _awsSteering = this.ViewModel.CurrentModel.CurrentDriveMode.Steering;
+                _awsSteering.PropertyChanged += HandleAwsModeChangedEvent;
             }
         }
 
