@@ -50,6 +50,7 @@ namespace PritaRen.UI.Fragments
         int _currentTargetIndex = MixTypeIndex_Unknown;
         int _mixTypeIndex = MixTypeIndex_Unknown;
         bool _updateInProgress;
+        private INotifyPropertyChanged _awsModeSource;
 
         public SetupSteeringMixingFragment(string jsonParams) : base(jsonParams) { }
 
@@ -85,9 +86,12 @@ namespace PritaRen.UI.Fragments
         {
             base.OnDestroyView();
 
-            // Detaches from the Steering of the drive mode that is current now. A handler added to
-            // an earlier drive mode's Steering is not removed here.
-            ViewModel.CurrentModel.CurrentDriveMode.Steering.PropertyChanged -= HandleAwsModeChangedEvent;
+            // Detaches from the Steering that the handler was last attached to.
+            if (_awsModeSource != null)
+            {
+                _awsModeSource.PropertyChanged -= HandleAwsModeChangedEvent;
+                _awsModeSource = null;
+            }
 
             if (_dmManager != null)
             {
@@ -102,13 +106,15 @@ namespace PritaRen.UI.Fragments
             {
                 _awsLayout.Visibility = ViewStates.Visible;
 
-                // While ElecAws is set, the handler is added on every call, and this method runs
-                // on each mix-type change as well as at view creation. OnDestroyView removes it
-                // only once.
+                // While ElecAws is set, the handler is moved to the current Steering on every call,
+                // and this method runs on each mix-type change as well as at view creation.
                 HandleAwsModeChanged(ViewModel.CurrentModel.CurrentDriveMode.Steering.AwsMode);
 
                 // Watch for AWS mode changing and apply to the spinner, to avoid potential update loops.
-                ViewModel.CurrentModel.CurrentDriveMode.Steering.PropertyChanged += HandleAwsModeChangedEvent;
+                if (_awsModeSource != null)
+                    _awsModeSource.PropertyChanged -= HandleAwsModeChangedEvent;
+                _awsModeSource = ViewModel.CurrentModel.CurrentDriveMode.Steering;
+                _awsModeSource.PropertyChanged += HandleAwsModeChangedEvent;
             }
             else
             {
@@ -255,10 +261,9 @@ namespace PritaRen.UI.Fragments
         {
             List<string> names = GetGroupNames();
 
-            // The position is read before the adapter is cleared, and the same position is
-            // selected again afterwards, so the selection follows position rather than the channel
-            // number.
-            int currentPosition = _targetSpinner.SelectedItemPosition;
+            // The position is looked up from the channel stored in the model, so the selection
+            // follows the channel number rather than the old position.
+            int currentPosition = GetTargetIndex();
 
             // clear & refresh names
             ArrayAdapter<string> targetAdapter = _targetSpinner.Adapter as ArrayAdapter<string>;
@@ -483,9 +488,10 @@ namespace PritaRen.UI.Fragments
                 if (_updateInProgress)
                     return;
 
-                // The change test always compares with AwsRearRate, even in the modes where the
-                // slider writes Rate.
-                if (ViewModel.Values.AwsRearRate != _rearRate.CurrentValue)
+                // The change test compares with the field that the slider writes in the current mode.
+                if ((ViewModel.Values.AwsMode == EAWSMode.Disabled || ViewModel.Values.AwsMode == EAWSMode.Symmetric)
+                    ? ViewModel.Values.AwsRearRate != _rearRate.CurrentValue
+                    : ViewModel.Values.Rate != _rearRate.CurrentValue)
                 {
                     if (ViewModel.Values.AwsMode == EAWSMode.Disabled || ViewModel.Values.AwsMode == EAWSMode.Symmetric)
                     {
