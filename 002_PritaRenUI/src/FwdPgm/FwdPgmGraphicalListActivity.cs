@@ -341,14 +341,18 @@ namespace PritaRen.UI.FwdPgm
             try
             {
                 // First throws when no item matches. The fallback then selects defaultValue, which
-                // is compared directly with the absolute Value. If that value is also missing, the
-                // exception escapes.
+                // is compared directly with the absolute Value. If that value is also missing, no
+                // item is selected.
                 items.First(x => x.Value == _preSelectedKey).IsSelected = true;
             }
             catch (Exception)
             {
                 var selectedKey = _lineOptions.defaultValue;
-                items.First(x => x.Value == selectedKey).IsSelected = true;
+                var fallbackItem = items.FirstOrDefault(x => x.Value == selectedKey);
+                if (fallbackItem != null)
+                {
+                    fallbackItem.IsSelected = true;
+                }
             }
 
             return items;
