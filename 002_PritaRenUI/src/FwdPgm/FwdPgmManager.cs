@@ -209,9 +209,10 @@ namespace PritaRen.UI.FwdPgm
 		private void HandleNavTimerExpire(object state)
 		{
 			SollazaLogger.WriteLine("Nav request timed out.  Resending");
-			if (_navMsg != null)
+			var navMsg = _navMsg;
+			if (navMsg != null)
 			{
-				FwdSimple(_navMsg.reply, _navMsg.bytesUsed, _navMsg.field1, _navMsg.field2);
+				FwdSimple(navMsg.reply, navMsg.bytesUsed, navMsg.field1, navMsg.field2);
 			}
 		}
 
