@@ -97,6 +97,11 @@ namespace PritaRen.UI.FwdPgm
         protected override void OnResume()
         {
             base.OnResume();
+            if (_sliderObservable == null)
+            {
+                _sliderObservable = _slider.ValueObservable.Subscribe(args =>
+                    HandleSeekBarProgressChanged(args));
+            }
             StartOpenEditTimer(100);
         }
 
@@ -116,7 +121,7 @@ namespace PritaRen.UI.FwdPgm
             _fwdPgmManager.FwdSimple(27, 4, _line, 0);
             _fwdPgmManager.FwdSimple(27, 4, _line, 0);
 
-			// Disposing the subscription lets RegisterEventHandlers subscribe again, since it only
+			// Disposing the subscription lets OnResume subscribe again, since it only
 			// does so while the field is null.
 			_sliderObservable?.Dispose();
 			_sliderObservable = null;
