@@ -516,9 +516,9 @@ namespace PritaRen.UI
                 IoC.Register(batteryService, LifecycleScope.Singleton, true);
 
                 var batteryFilter = new IntentFilter(Intent.ActionBatteryChanged);
-                // The battery receiver is registered on the activity context passed in, yet it is
+                // The battery receiver is registered on the application context, because it is
                 // registered only once across the app's life.
-                context.RegisterReceiver(batteryService, batteryFilter);
+                context.ApplicationContext.RegisterReceiver(batteryService, batteryFilter);
             }
 
             // setup sensor delegates for macro system
@@ -847,6 +847,12 @@ namespace PritaRen.UI
                     var curFrag = SupportFragmentManager.FindFragmentByTag(prevFragInfo.Tag);
                     (curFrag as IFragmentBase)?.RemovingFragment();
                 }
+            }
+
+            if (!string.IsNullOrEmpty(_curFragInfo.Tag))
+            {
+                var visibleFrag = SupportFragmentManager.FindFragmentByTag(_curFragInfo.Tag);
+                (visibleFrag as IFragmentBase)?.RemovingFragment();
             }
 
             // clear current
