@@ -324,9 +324,9 @@ namespace PritaRen.UI.Pages
             var curve = ViewModel.CurrentModel.LaunchSettings;
             var normalizedTrimmer = _monitor.NormalizeTrimmer(e.Trimmer);
 
-            // This offset is the curve index times 2, while GetLaunchState adds the index unscaled
-            // to the Trimmer value. Both agree only for curve 0.
-            var stateTrimmer = (int)Trimmer.LAUNCH_STATE + (_currentCurveIdx * 2);
+            // This offset is the curve index, the same amount GetLaunchState adds
+            // to the Trimmer value.
+            var stateTrimmer = (int)Trimmer.LAUNCH_STATE + _currentCurveIdx;
 
             // Let's see if the custom curve selection button has been pressed
             var curveTrimmer = _monitor.NormalizeTrimmer(curve.CurveSelectOtfButton);
