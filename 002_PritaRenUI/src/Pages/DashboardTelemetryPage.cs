@@ -203,6 +203,7 @@ namespace PritaRen.UI.Pages
         {
             _curSignalBars = 1;
             _cts = new CancellationTokenSource();
+            var token = _cts.Token;
 
             // StartNew with an async lambda returns a Task<Task>, so _monitorTask completes at the
             // first await rather than when the loop ends. The token is checked only once per pass,
@@ -211,7 +212,7 @@ namespace PritaRen.UI.Pages
             {
                 // The loop stops only through _cts, which OnDestroyView cancels. Nothing else ends
                 // it.
-                while (!_cts.IsCancellationRequested)
+                while (!token.IsCancellationRequested)
                 {
                     int throttle = ViewModel.MonitorStatus.ThrottleInputPercent;
                     int newSignalBars = 1;
