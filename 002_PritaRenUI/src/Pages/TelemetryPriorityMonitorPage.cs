@@ -54,6 +54,11 @@ public class TelemetryPriorityMonitorPage : DashboardPageBase<TelemetryPriorityM
   {
     base.OnCreateView(inflater, container, savedInstanceState);
 
+    if (_timerUI == null)
+    {
+      Initialize();
+    }
+
     MainView = inflater.Inflate(Resource.Layout.TelemetryPriorityMonitorPage, null);
     FindControls(MainView);
     UpdateShading(MainView);
@@ -104,7 +109,7 @@ public class TelemetryPriorityMonitorPage : DashboardPageBase<TelemetryPriorityM
 
       _timerUI.Elapsed -= TimerUI_Elapsed;
       _timerUI.Enabled = false;
-      // Clearing the field means a later resume on the same instance would find no timer.
+      // Clearing the field releases the timer; OnCreateView creates a new one if the view returns.
       _timerUI = null;
     }
 
