@@ -25,8 +25,8 @@ namespace PritaRen.UI.Pages
         private System.Timers.Timer[] _batteryTimers;
         private int[] _battIndexToIndicator;
         /// <summary>
-        /// Count of indicators already assigned, from 0 to 2. It is never reset while the page
-        /// exists.
+        /// Count of indicators already assigned, from 0 to 2. It is reset whenever the view is
+        /// built.
         /// </summary>
         private int _batteryToIndicatorIndex;
         private bool _isInEvent = false;
@@ -94,6 +94,10 @@ namespace PritaRen.UI.Pages
         public override void OnDestroyView()
         {
             PauseModule();
+            _batteryTimers[0].Elapsed -= InhibitBattery1;
+            _batteryTimers[0].Stop();
+            _batteryTimers[1].Elapsed -= InhibitBattery2;
+            _batteryTimers[1].Stop();
 			base.OnDestroyView();
         }
 
@@ -175,6 +179,7 @@ namespace PritaRen.UI.Pages
             // -1 marks a battery index that has no indicator yet. The array holds two entries, so
             // battery indices must be 0 or 1.
             _battIndexToIndicator = new int[] { -1, -1 };
+            _batteryToIndicatorIndex = 0;
             _batteryTimers = new System.Timers.Timer[2];
 			_batteryTimers[0] = new System.Timers.Timer(TimerDuration);
 			_batteryTimers[0].Elapsed += InhibitBattery1;
@@ -303,7 +308,7 @@ namespace PritaRen.UI.Pages
                         _batteryTimers[batteryNumber].Start();
                     }
 
-                    int batteryIndex = battery.Index;
+                    int batteryIndex = batteryNumber;
                     if (battery.LatestType == SmartBatterySensorType.VoltsTemp)
                     {
                         string voltageString = battery.Voltage.IsValid ? battery.Voltage.Value.ToString("0.00") : _invalid;
