@@ -127,6 +127,10 @@ namespace PritaRen.UI.Pages
         public override void OnDestroyView()
 		{
 			PauseModule();
+			_batteryTimers[0].Elapsed -= InhibitBattery1;
+			_batteryTimers[0].Stop();
+			_batteryTimers[1].Elapsed -= InhibitBattery2;
+			_batteryTimers[1].Stop();
 			base.OnDestroyView();
 		}
 		#endregion
@@ -202,6 +206,7 @@ namespace PritaRen.UI.Pages
 			// Maps a battery's Index to its indicator slot; -1 means no slot has been assigned
 			// yet. Battery.Index must be 0 or 1 to fit this array.
 			_battIndexToIndicator = new[] { -1, -1 };
+			_batteryToIndicatorIndex = 0;
 
             _batteryTimers = new Timer[2];
             _batteryTimers[0] = new Timer(TelemetrySmartEscPage.TimerDuration);
@@ -508,10 +513,9 @@ namespace PritaRen.UI.Pages
                 return;
             }
 
-            // "DisplayedMinSpeed" is listed twice, so the duplicate check has no effect. Both
-            // speed labels are refreshed together.
+            // Both speed labels are refreshed together.
             if (e.PropertyName.Contains("DisplayedRPM") ||
-                e.PropertyName.Contains("DisplayedMinSpeed") ||
+                e.PropertyName.Contains("DisplayedSpeed") ||
                 e.PropertyName.Contains("DisplayedMinSpeed") ||
                 e.PropertyName.Contains("DisplayedMaxSpeed") ||
                 e.PropertyName.Contains("RpmSettings") ||
