@@ -187,7 +187,11 @@ namespace PritaRen.UI
                     if (!_rfUddatePerformed && ViewModel.IsCPInitialized && !_modelPushStarted)
                     {
                         _modelPushStarted = true;
-                        CheckFirmwareVersionAndUpdate();
+                        CheckFirmwareVersionAndUpdate().ContinueWith(t =>
+                        {
+                            SollazaLogger.WriteLine("**** CP update or model push failed: " + t.Exception?.GetBaseException().Message);
+                            RunOnUiThread(() => ShowMessageCloseApp(Resource.String.UpdatingCPCompletedError));
+                        }, TaskContinuationOptions.OnlyOnFaulted);
                     }
                     else if (_pushTask != null && _pushTask.IsCompleted)
                     {
@@ -534,8 +538,17 @@ namespace PritaRen.UI
             Utils.TurnOffRfDeck();
 
             int msgId;
-            // A missing updater counts as a failed update.
-            var success = ViewModel.RfUpdater != null && await ViewModel.RfUpdater.UpdateFirmware();
+            // A missing updater counts as a failed update, as does one that throws.
+            bool success;
+            try
+            {
+                success = ViewModel.RfUpdater != null && await ViewModel.RfUpdater.UpdateFirmware();
+            }
+            catch (Exception ex)
+            {
+                SollazaLogger.WriteLine("**** RF Firmware update failed: " + ex.Message);
+                success = false;
+            }
             if (success)
             {
                 msgId = Resource.String.UpdatingCPCompletedOK;
