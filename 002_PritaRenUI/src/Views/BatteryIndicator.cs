@@ -171,13 +171,13 @@ namespace PritaRen.UI.Views
         {
             if (_display == BatteryIndicatorDisplay.Percent)
             {
-                // The x value Width / 2 is also scaled by the canvas, so it lands at Width * scale
-                // / 2 in pixels.
-                canvas.DrawText(string.Format(_pctString, _currentPercent), Width / 2f, _labelOffset + 20, _valueText);
+                // The x value 69 / 2 is also scaled by the canvas, so it lands at Width / 2 in
+                // pixels.
+                canvas.DrawText(string.Format(_pctString, _currentPercent), 69f / 2f, _labelOffset + 20, _valueText);
             }
             else
             {
-                canvas.DrawText(string.Format(_voltString, _currentVoltage), Width / 2f, _labelOffset + 20, _valueText);
+                canvas.DrawText(string.Format(_voltString, _currentVoltage), 69f / 2f, _labelOffset + 20, _valueText);
             }
         }
         #endregion
