@@ -133,16 +133,21 @@ namespace PritaRen.UI.Views
 
     public void ClearCalibration()
     {
+      // The running sampling task is stopped first so it cannot touch the arrays being reset.
+      if(_threadCancelToken != null)
+        _threadCancelToken.Cancel();
+      if(_rawValuesTask != null)
+        _rawValuesTask.Wait();
+      _rawValuesTask = null;
       // Resetting the count makes the median filters refill before new limits are seeded.
       _sampleCount = 0;
       // Clear min, max and center collections
       _mins = _maxes = _centers = _lastVal = null;
       _dirs = null;
-      // These buffers are 11 long, not FILTER_COUNT, so after a reset the median runs over a wider
-      // window.
-      _raw1 = new short[11];
-      _raw2 = new short[11];
-      _raw3 = new short[11];
+      // These buffers are FILTER_COUNT long, matching the initial filter window.
+      _raw1 = new short[FILTER_COUNT];
+      _raw2 = new short[FILTER_COUNT];
+      _raw3 = new short[FILTER_COUNT];
       _checkImages.ForEach(v => Post(() => v.Visibility = ViewStates.Invisible));
       CheckEnableSaveButton();
 
