@@ -56,7 +56,8 @@ namespace PritaRen.UI.Views
 			_theme = theme;
 			// Reloads the overlay with the theme and redraws the current selection with it.
 			_checkOverlay = Resources.GetDrawable(Resource.Drawable.ColorPickerSelectedOverlay, _theme);
-			SelectButton(_selectedButtonIndex);
+			if(_selectedButtonIndex != 0)
+				SelectButton(_selectedButtonIndex);
 		}
 
 
