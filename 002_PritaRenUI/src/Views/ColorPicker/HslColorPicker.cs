@@ -45,12 +45,12 @@ namespace PritaRen.UI.Views.ColorPicker
 
             TypedArray a = context.ObtainStyledAttributes(attrs, Resource.Styleable.HSLColorPicker);
 
-            // GetDimension returns pixels, and the fallback is divided by density: at density 2, a
-            // fallback of 5 gives 2.5 px.
-            float defaultArcWidth = a.GetDimension(Resource.Styleable.HSLColorPicker_arc_width, PxToDp(5));
-            float defaultStrokeWidth = a.GetDimension(Resource.Styleable.HSLColorPicker_stroke_width, PxToDp(2));
-            float defaultIndicatorRadius = a.GetDimension(Resource.Styleable.HSLColorPicker_indicator_radius, PxToDp(15));
-            float defaultIndicatorStrokeWidth = a.GetDimension(Resource.Styleable.HSLColorPicker_indicator_stroke_width, PxToDp(2));
+            // GetDimension returns pixels, and the fallback is multiplied by density: at density 2, a
+            // fallback of 5 gives 10 px.
+            float defaultArcWidth = a.GetDimension(Resource.Styleable.HSLColorPicker_arc_width, 5 * _dpFactor);
+            float defaultStrokeWidth = a.GetDimension(Resource.Styleable.HSLColorPicker_stroke_width, 2 * _dpFactor);
+            float defaultIndicatorRadius = a.GetDimension(Resource.Styleable.HSLColorPicker_indicator_radius, 15 * _dpFactor);
+            float defaultIndicatorStrokeWidth = a.GetDimension(Resource.Styleable.HSLColorPicker_indicator_stroke_width, 2 * _dpFactor);
 
             Color strokeColor = a.GetColor(Resource.Styleable.HSLColorPicker_stroke_color, Color.Transparent);
             Color indicatorStrokeColor = a.GetColor(Resource.Styleable.HSLColorPicker_indicator_stroke_color, Color.Transparent);
@@ -63,9 +63,9 @@ namespace PritaRen.UI.Views.ColorPicker
             // The hue arc defaults to 155 degrees. The saturation and lightness arcs default to
             // the same length.
             float defaultHueArcLength = defaultArcLength == 0 ? 155 : defaultArcLength;
-            // An unset general offset gives saturation and lightness an offset of 25 / density. An
+            // An unset general offset gives saturation and lightness an offset of 25 dp. An
             // explicit offset applies to all three arcs.
-            float defaultSatLightOffset = defaultRadiusOffset == 0 ? PxToDp(25) : defaultRadiusOffset;
+            float defaultSatLightOffset = defaultRadiusOffset == 0 ? 25 * _dpFactor : defaultRadiusOffset;
 
             float hueArcLength = a.GetFloat(Resource.Styleable.HSLColorPicker_hue_arc_length, defaultHueArcLength);
             float hueStartAngle = a.GetFloat(Resource.Styleable.HSLColorPicker_hue_start_angle, 0);
@@ -108,9 +108,9 @@ namespace PritaRen.UI.Views.ColorPicker
                 IndicatorRadius = a.GetDimension(Resource.Styleable.HSLColorPicker_lightness_indicator_radius, defaultIndicatorRadius)
             };
 
-            // Hue gets its own fallback of 1 / density so it sits further out than the 25 /
-            // density used by the other two arcs.
-            _hueRadiusOffset = a.GetDimension(Resource.Styleable.HSLColorPicker_hue_radius_offset, defaultRadiusOffset == 0 ? PxToDp(1) : defaultRadiusOffset);
+            // Hue gets its own fallback of 1 dp so it sits further out than the 25 dp used by the
+            // other two arcs.
+            _hueRadiusOffset = a.GetDimension(Resource.Styleable.HSLColorPicker_hue_radius_offset, defaultRadiusOffset == 0 ? 1 * _dpFactor : defaultRadiusOffset);
             _saturationRadiusOffset = a.GetDimension(Resource.Styleable.HSLColorPicker_saturation_radius_offset, defaultSatLightOffset);
             _lightnessRadiusOffset = a.GetDimension(Resource.Styleable.HSLColorPicker_lightness_radius_offset, defaultSatLightOffset);
             // The picker re-raises each component's events with itself as the sender. Subscribers
