@@ -216,7 +216,7 @@ namespace PritaRen.UI.Views
 
             // Float accumulation can land just past end, so the last evenly spaced tick may be
             // skipped on some track lengths.
-            for (float position = start; position <= end; position += interval)
+            for (float position = start; NumberOfTickMarks > 0 && position <= end; position += interval)
             {
                 DrawTickMark(canvas, position);
             }
