@@ -51,7 +51,7 @@ namespace PritaRen.UI.Views
         /// </summary>
         public void ReplaceItem(GenericPagerItem pagerItem, int index)
         {
-            _telemetryConfigPagerItemList.Remove(pagerItem);
+            _telemetryConfigPagerItemList.RemoveAt(index);
             _telemetryConfigPagerItemList.Insert(index, pagerItem);
             _pagerItemList.RemoveAt(index);
             _pagerItemList.Insert(index, pagerItem);
