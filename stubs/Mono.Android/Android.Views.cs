@@ -738,6 +738,10 @@ namespace Android.Views
         {
         }
 
+        protected virtual void OnAttachedToWindow()
+        {
+        }
+
         protected virtual void OnDetachedFromWindow()
         {
         }
@@ -747,6 +751,7 @@ namespace Android.Views
         internal virtual void DispatchAttachedToWindow()
         {
             IsAttached = true;
+            OnAttachedToWindow();
         }
 
         internal virtual void DispatchDetachedFromWindow()

@@ -107,6 +107,23 @@ namespace PritaRen.UI.Views
             base.OnDetachedFromWindow();
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            var broadcastManager = LocalBroadcastManager.GetInstance(_context);
+            if (_itemChangedReceiver == null)
+            {
+                _itemChangedReceiver = new DropDownItemChangedReceiver(SetSelectedItemAndClose);
+                broadcastManager.RegisterReceiver(_itemChangedReceiver, new IntentFilter(_itemChangedBroadcastId));
+            }
+
+            if (_cancelReceiver == null)
+            {
+                _cancelReceiver = new DropDownCancelReceiver(CloseDialog);
+                broadcastManager.RegisterReceiver(_cancelReceiver, new IntentFilter(_cancelBroadcastId));
+            }
+        }
+
         /// <summary>
         /// Safe to call more than once: the receivers are nulled after being unregistered.
         /// </summary>
