@@ -738,6 +738,11 @@ namespace Android.Views
         {
         }
 
+        /// <summary>Nothing is drawn here, so the flag changes nothing.</summary>
+        public void SetWillNotDraw(bool willNotDraw)
+        {
+        }
+
         protected virtual void OnAttachedToWindow()
         {
         }

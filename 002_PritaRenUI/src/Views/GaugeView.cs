@@ -94,6 +94,8 @@ namespace PritaRen.UI.Views
             MakeValueLabelPaint(themeColor);
             MakeValuePaint(themeColor);
             MakeCaptionPaint(blackColor);
+
+            SetWillNotDraw(false);
         }
 
         private void MakeCaptionPaint(Color blackColor)
