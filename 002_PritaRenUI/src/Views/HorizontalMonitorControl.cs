@@ -55,6 +55,17 @@ namespace PritaRen.UI.Views
             EnumerateFeatures();
         }
 
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            // Subscribe again when reattached, and refresh readings that changed while detached.
+            if (_monitorSliders != null)
+            {
+                RegisterEventHandlers();
+                ApplySettings();
+            }
+        }
+
         protected override void OnDetachedFromWindow()
         {
             // Unsubscribing on detach stops the shared MonitorStatus from holding this view and
