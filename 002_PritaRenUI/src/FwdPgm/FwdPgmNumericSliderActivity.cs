@@ -241,6 +241,9 @@ namespace PritaRen.UI.FwdPgm
                 // handler from echoing back to the other without end.
                 if (_updateInProgress)
                     return;
+                // A partial entry, such as "5" on the way to "50", is not sent until it is in range.
+                if (_editText.Value < _slider.MinimumValue || _editText.Value > _slider.MaximumValue)
+                    return;
                 _updateInProgress = true;
 
                 _slider.Value = _editText.Value;

@@ -91,15 +91,27 @@ namespace PritaRen.UI.Views
 		/// </summary>
 		public void ClearCalibration()
 		{
+			if (_threadCancelToken != null)
+			{
+				_threadCancelToken.Cancel();
+			}
+			try
+			{
+				_rawValuesTask?.Wait();
+			}
+			catch (AggregateException)
+			{
+			}
+
 			_sampleCount = 0;
 			for (int i = 0; i < _calibData.Length; ++i)
 			{
 				_calibData[i].Reset();
 			}
 
-			_raw1 = new short[11];
-			_raw2 = new short[11];
-			_raw3 = new short[11];
+			_raw1 = new short[FILTER_COUNT];
+			_raw2 = new short[FILTER_COUNT];
+			_raw3 = new short[FILTER_COUNT];
 
 			_monitors[0].ResetChannel();
 			_monitors[1].ResetChannel();
@@ -557,8 +569,8 @@ namespace PritaRen.UI.Views
 			}
 
 			/// <summary>
-			/// Checks the text as it would look after the insertion; anything unparsable or out of
-			/// range is rejected.
+			/// Checks the text as it would look after the insertion; anything unparsable, or out of
+			/// range with no way to reach it by further typing, is rejected.
 			/// </summary>
 			public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
 			{
@@ -567,9 +579,14 @@ namespace PritaRen.UI.Views
 					double input;
 					string inp = dest.ToString().Insert(dstart, source.ToString());
 
+					if (inp.Length == 0 || inp == "-")
+					{
+						return null;
+					}
+
 					if (double.TryParse(inp, out input))
 					{
-						if (IsInRange(_minValue, _maxValue, input))
+						if (IsInRange(_minValue, _maxValue, input) || CanStillReachRange(input))
 						{
 							return null;
 						}
@@ -588,6 +605,13 @@ namespace PritaRen.UI.Views
 			private bool IsInRange(double a, double b, double c)
 			{
 				return b > a ? c >= a && c <= b : c >= b && c <= a;
+			}
+
+			private bool CanStillReachRange(double value)
+			{
+				var lo = Math.Min(_minValue, _maxValue);
+				var hi = Math.Max(_minValue, _maxValue);
+				return value >= 0 ? value <= hi : value >= lo;
 			}
 		}
 		#endregion Filters
