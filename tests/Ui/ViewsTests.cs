@@ -90,10 +90,11 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(10, high.CurrentValue);
             Assert.True(changes >= 5);
 
-            // Low sits at 5 (the middle, x 640): dragged past high it stays, dragged left it moves.
+            // Low sits at 5 (the middle, x 640): dragged past high it follows the finger up to 9,
+            // just below high (x 1105), and dragged left it moves.
             app.Host.Drag("ChannelPropsLowSlider", 640, 40, 1220, 40);
-            Assert.Equal(5, low.CurrentValue);
-            app.Host.Drag("ChannelPropsLowSlider", 640, 40, 408, 40);
+            Assert.Equal(9, low.CurrentValue);
+            app.Host.Drag("ChannelPropsLowSlider", 1105, 40, 408, 40);
             Assert.Equal(3, low.CurrentValue);
         }
 

@@ -441,12 +441,12 @@ namespace PritaRen.UI.Views
 		}
 
 		/// <summary>
-		/// Runs on a thread-pool timer thread, not the UI thread. CurrentValue only calls
-		/// PostInvalidate, which can be called from any thread.
+		/// Runs on a thread-pool timer thread, not the UI thread, so the step is posted to the
+		/// UI thread.
 		/// </summary>
 		private void HandleHoldPressTick(object sender, EventArgs e)
 		{
-			HandleTap(_sharedHoldPressData.X, _sharedHoldPressData.Y);
+			Post(() => HandleTap(_sharedHoldPressData.X, _sharedHoldPressData.Y));
 		}
 
 		private void SetHandleDraggedTo(float toX, bool rateLimit)
@@ -461,11 +461,12 @@ namespace PritaRen.UI.Views
 			int sliderWidth = Width - _ENDS_WIDTH - _ENDS_WIDTH;
 			float valuePerPixel = (_maxValue - _minValue) / sliderWidth;
 			float ticksMoved = pixels * valuePerPixel;
-			float newValue = _dragStartValue + (int) Math.Round(ticksMoved, (int)(1 / _increment));
+			float newValue = _dragStartValue + (float)Math.Round(ticksMoved / _increment) * _increment;
 
-			// While dragging, the value is applied only when it is within 0.01 of the current
+			// While dragging, the value is applied only when it differs from the current
 			// value. On release (rateLimit false) it is always applied.
-			if (Math.Abs(newValue - CurrentValue) < 0.01 || !rateLimit)
+			float valueBefore = CurrentValue;
+			if (newValue != CurrentValue || !rateLimit)
 			{
 				// With a linked slider, this value must stay strictly above it
 				// (preventFromGoingBelow) or strictly below it. A move that would break this is
@@ -474,6 +475,11 @@ namespace PritaRen.UI.Views
 					(!_preventFromGoingBelow && newValue < _clampSlider.CurrentValue))
 					CurrentValue = newValue;
 			}
+
+			// A suppressed move may have set the value already, so the release raises the event
+			// itself when it leaves the value unchanged.
+			if (!rateLimit && CurrentValue == valueBefore)
+				CurrentValueChanged?.Invoke(this, EventArgs.Empty);
 
 			_suppressCVChanged = false;
 			_rateLimitCounter++;
