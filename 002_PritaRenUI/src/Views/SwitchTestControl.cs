@@ -165,7 +165,7 @@ namespace PritaRen.UI.Views
 
 			foreach (FactoryTestButton t in _touchToggleButtons)
 			{
-				if (t.Visibility == ViewStates.Visible && !t.Checked)
+				if (_touchLayout.Visibility == ViewStates.Visible && t.Visibility == ViewStates.Visible && !t.Checked)
 				{
 					res = false;
 					break;
