@@ -41,17 +41,17 @@ namespace PritaRen.UI.Views.Telemetry
                 // Rebuilds only on an actual change; setting the same value does nothing.
                 if (_isTelemActive != value)
                 {
-                    _isTelemActive = value;
-
                     //Did this to ensure that we update UI on the main thread if dev calls this and forgets to run on main
                     if (Looper.MainLooper.Thread == Java.Lang.Thread.CurrentThread())
                     {
+                        _isTelemActive = value;
                         TelemetryStatusChanged();
                     }
                     else
                     {
                         Android.App.Application.SynchronizationContext.Post(_ =>
                         {
+                            _isTelemActive = value;
                             TelemetryStatusChanged();
                         }, null);
                     }
