@@ -86,7 +86,7 @@ namespace PritaRen.UI.Views.Telemetry
                     {
                         // CurrentValue gauges are never invalidated here, so a change in value
                         // alone does not redraw them.
-                        if (_gaugeModel.Gauge != GaugeType.CurrentValue)
+                        if (_gaugeModel == null || _gaugeModel.Gauge != GaugeType.CurrentValue)
                         {
                             Invalidate();
                         }
@@ -120,7 +120,7 @@ namespace PritaRen.UI.Views.Telemetry
                 UpdateColors();
                 try
                 {
-                    if (_gaugeModel.Gauge != GaugeType.CurrentValue)
+                    if (_gaugeModel == null || _gaugeModel.Gauge != GaugeType.CurrentValue)
                     {
                         Invalidate();
                     }
@@ -156,7 +156,7 @@ namespace PritaRen.UI.Views.Telemetry
                 UpdateColors();
                 try
                 {
-                    if (_gaugeModel.Gauge != GaugeType.CurrentValue)
+                    if (_gaugeModel == null || _gaugeModel.Gauge != GaugeType.CurrentValue)
                     {
                         Invalidate();
                     }
