@@ -37,8 +37,10 @@ namespace PritaRen.UI.Views.Telemetry
             // The timer fires on a pool thread; the flag keeps at most one refresh queued on the
             // UI handler at a time.
             if (_updateActive) return;
+            var handler = Handler;
+            if (handler == null) return;
             _updateActive = true;
-            Handler.Post(() =>
+            handler.Post(() =>
             {
                 ProcessTelemetry();
                 _updateActive = false;
