@@ -223,12 +223,12 @@ namespace PritaRen.UI.Views.Telemetry
                         cell.AddView(teleView, telemParams);
 
                         //Make sure cells are resized to required minumums
-                        _minimumCellWidths[row, col] = teleView.MinimumSize.Height;
+                        _minimumCellWidths[row, col] = teleView.MinimumSize.Width;
 
                         // A row's minimum is the largest minimum among its cells.
-                        if (_minimumRowHeights[row] < teleView.MinimumSize.Width)
+                        if (_minimumRowHeights[row] < teleView.MinimumSize.Height)
                         {
-                            _minimumRowHeights[row] = teleView.MinimumSize.Width;
+                            _minimumRowHeights[row] = teleView.MinimumSize.Height;
                         }
                     }
 
@@ -497,7 +497,7 @@ namespace PritaRen.UI.Views.Telemetry
                 // Compare against the minimums before applying the change to both sides.
                 if (left.Width + delta < minLeft)
                 {
-                    delta = left.Width - minLeft;
+                    delta = minLeft - left.Width;
                 }
                 else if (right.Width - delta < minRight)
                 {
@@ -540,7 +540,7 @@ namespace PritaRen.UI.Views.Telemetry
                 // Compare against the minimum heights before applying the change to both rows.
                 if (top.Height + delta < minTop)
                 {
-                    delta = top.Height - minTop;
+                    delta = minTop - top.Height;
                 }
                 else if(bottom.Height - delta < minBot)
                 {
