@@ -59,6 +59,10 @@ namespace PritaRen.UI.Views.Telemetry
 					gaugeUpdateRate = _window;
 					_window = 300;
 				}
+				else
+				{
+					gaugeUpdateRate = 0;
+				}
 
 				return _window;
 			}
@@ -348,9 +352,9 @@ namespace PritaRen.UI.Views.Telemetry
 			var attainedMin = _currentMin * density;
 
 			// Scale factors map the peak to graphLimit pixels and the minimum to graphLimitNeg; a
-			// zero peak or minimum gives an infinite factor.
-			yDensity = graphLimit / attainedMax;
-			yDensityNeg = graphLimitNeg / Math.Abs(attainedMin);
+			// zero peak or minimum gives a factor of zero.
+			yDensity = attainedMax != 0 ? graphLimit / attainedMax : 0;
+			yDensityNeg = attainedMin != 0 ? graphLimitNeg / Math.Abs(attainedMin) : 0;
 			if (rescale)
 			{
 				rescale = false;
