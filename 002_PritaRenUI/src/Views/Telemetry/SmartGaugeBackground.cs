@@ -253,7 +253,7 @@ namespace PritaRen.UI.Views.Telemetry
 			float rangeDiff = _maxRange - _minRange;
 
 			//split the range into color bands of "5"
-			colorIndex = Math.Abs((int)Math.Floor(5.0f * value / rangeDiff));
+			colorIndex = Math.Abs((int)Math.Floor(5.0f * (value - _minRange) / rangeDiff));
 
 			//reverse colors
 			if (isReverse)
