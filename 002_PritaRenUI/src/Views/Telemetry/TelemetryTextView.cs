@@ -106,12 +106,12 @@ namespace PritaRen.UI.Views.Telemetry
             if (_macro == "$TxVoltage")
             {
                 _titleText = Resources.GetString(Resource.String.SensorLang_30776_82333);
-                _isPercent = true;
+                _isPercent = false;
             }
             else if (_macro == "$TxVoltagePercent")
             {
                 _titleText = Resources.GetString(Resource.String.SensorLang_30776_82334);
-                _isPercent = false;
+                _isPercent = true;
             }
             else
             {
@@ -152,7 +152,7 @@ namespace PritaRen.UI.Views.Telemetry
 
                 if (_batterySvc != null)
                 {
-                    txt = _isPercent ? _batterySvc.CurrentVoltage + "%" : _batterySvc.CurrentPercent + "V";
+                    txt = _isPercent ? _batterySvc.CurrentPercent + "%" : _batterySvc.CurrentVoltage + "V";
                 }
                 else
                 {
