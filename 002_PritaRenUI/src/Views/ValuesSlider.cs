@@ -169,11 +169,11 @@ namespace PritaRen.UI.Views
                 {
                     // Without a dictionary the position is the value itself.
                     if (ValueDictionary == null) return CurrentIndexValue;
-                    else if ((int)CurrentIndexValue < _keys.Count())
+                    else if ((int)CurrentIndexValue >= 0 && (int)CurrentIndexValue < _keys.Count())
                     {
                         return _keys[(int)CurrentIndexValue];
                     }
-                    // A position past the key list reads as 0.
+                    // A position outside the key list reads as 0.
                     return 0f;
                 }
             set
@@ -616,9 +616,8 @@ namespace PritaRen.UI.Views
 
         private void HandleHoldPressTick(object sender, EventArgs e)
         {
-            // Runs on a thread-pool timer thread, so value changes and events come from off the UI
-            // thread; PostInvalidate allows that.
-            HandleTap(_sharedHoldPressData.X, _sharedHoldPressData.Y);
+            // Runs on a thread-pool timer thread, so the step is posted to the UI thread.
+            Post(() => HandleTap(_sharedHoldPressData.X, _sharedHoldPressData.Y));
         }
 
         private void SetHandleDraggedTo(float toX, bool rateLimit)
@@ -630,11 +629,11 @@ namespace PritaRen.UI.Views
             int width = Width - (_ENDS_WIDTH * 2);
             float unitsPerPixel = (_maxValue - _minValue) / width;
             float diffInUnits = dX * unitsPerPixel;
-            // Adds a whole number of units from the drag start; the rounding digit count comes
-            // from 1 / increment.
-            float newValue = _dragStartValue + (int)Math.Round(diffInUnits, (int)(1 / _increment));
+            // Adds a whole number of increments from the drag start.
+            float newValue = _dragStartValue + (float)(Math.Round(diffInUnits / _increment) * _increment);
+            float valueBefore = CurrentIndexValue;
             // Have to round the float values because floating point accuracy isn't 100% for low value differences
-            if (Math.Abs(newValue - CurrentIndexValue) < 0.01 || !rateLimit)
+            if (Math.Abs(newValue - CurrentIndexValue) >= 0.01 || !rateLimit)
             {
                 if (_clampSlider == null || 
                     (_preventFromGoingBelow && newValue > _clampSlider.CurrentIndexValue) || 
@@ -642,6 +641,12 @@ namespace PritaRen.UI.Views
                 {
                     CurrentIndexValue = newValue;
                 }                                
+            }
+            // A suppressed move may have set the value already, so the release raises the event
+            // itself when it leaves the value unchanged.
+            if (!rateLimit && CurrentIndexValue == valueBefore)
+            {
+                CurrentValueChanged?.Invoke(this, System.EventArgs.Empty);
             }
             _suppressCVChanged = false;
             _rateLimitCounter++;//counting values coming from measuring
