@@ -67,9 +67,12 @@ namespace PritaRen.UI.Views
                 var radBtn = ButtonForPosition(value);
                 if (radBtn != null)
                 {
-                    // Setting Checked in code does not raise Click, so other buttons are not
+                    // Setting Checked in code does not raise Click, so the other buttons are
                     // unchecked here and SelectedPositionChanged is not raised.
-                    radBtn.Checked = true;
+                    for (int i = 0; i < _radioButtons.Length; i++)
+                    {
+                        _radioButtons[i].Checked = _radioButtons[i].Id == radBtn.Id;
+                    }
                     _selectedPos = value;
                 }
             }
