@@ -33,6 +33,9 @@ namespace PritaRen.UI.Views
         /// </summary>
         private readonly string _itemChangedBroadcastId;
 
+        private VoiceEditTextItemChangedReceiver _receiver;
+        private bool _receiverRegistered;
+
         public event EventHandler OnSelectedTextClick;
 
         public VoiceEditText(Context context) : base(context)
@@ -70,9 +73,31 @@ namespace PritaRen.UI.Views
             // The action is this instance's GUID; CustomKeyboardActivity receives it as the
             // BroadcastId extra and must broadcast on it.
             IntentFilter filter = new IntentFilter(this._itemChangedBroadcastId);
-            // The receiver is registered here and never unregistered, and it holds a callback into
-            // this view.
+            // The receiver is registered here, holds a callback into this view, and is unregistered
+            // when the view is detached from its window.
             LocalBroadcastManager.GetInstance(_context).RegisterReceiver(receiver, filter);
+            _receiver = receiver;
+            _receiverRegistered = true;
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            if (_receiver != null && !_receiverRegistered)
+            {
+                LocalBroadcastManager.GetInstance(this.Context).RegisterReceiver(_receiver, new IntentFilter(this._itemChangedBroadcastId));
+                _receiverRegistered = true;
+            }
+        }
+
+        protected override void OnDetachedFromWindow()
+        {
+            if (_receiverRegistered)
+            {
+                LocalBroadcastManager.GetInstance(this.Context).UnregisterReceiver(_receiver);
+                _receiverRegistered = false;
+            }
+            base.OnDetachedFromWindow();
         }
 
         private void HandleTextclick()
