@@ -68,6 +68,7 @@ namespace PritaRen.UI.Widgets
         {
             _context = context;
             _settings = IoC.Resolve<SystemSettings>();
+            _primaryAccentColor = context.GetPrimaryAccentColor();
             var inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
             inflater.Inflate(Resource.Layout.TimersWidget, this);
 
@@ -82,6 +83,16 @@ namespace PritaRen.UI.Widgets
         {
         }
 
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            // Starts again what OnDetachedFromWindow stopped; on the first attach it is running
+            // already.
+            WireTimerTrimmerClickEventHandlers();
+            _timer.Change(INTERVAL, INTERVAL);
+            _timersEnabledInUI = true;
+        }
 
         protected override void OnDetachedFromWindow()
         {
