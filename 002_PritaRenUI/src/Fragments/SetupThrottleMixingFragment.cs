@@ -249,14 +249,14 @@ namespace PritaRen.UI.Fragments
         }
 
         /// <summary>
-        /// Refills the existing adapter in place and restores the previous position. If the list
-        /// got shorter, that position may now point at a different channel.
+        /// Refills the existing adapter in place and selects the row of the channel stored in the
+        /// model, so the selection follows the channel rather than the old position.
         /// </summary>
         private void UpdateTargetSpinner()
         {
             List<string> names = GetGroupNames();
 
-            int selected = _targetSpinner.SelectedItemPosition;
+            int selected = GetTargetIndex();
 
             var targetAdapter = (_targetSpinner.Adapter as ArrayAdapter<string>);
             targetAdapter.Clear();
