@@ -44,6 +44,19 @@ namespace PritaRen.UI.Views
     #endregion
     #region Protected methods
 
+	protected override void OnAttachedToWindow()
+	{
+			base.OnAttachedToWindow();
+			// Adds back the handlers that OnDetachedFromWindow removed; the first attach can come
+			// before SetViewModel.
+			if (_vm == null)
+				return;
+			_vm.Channels[_channelIndex].PropertyChanged -= HandleChannelPropertyChanged;
+			_vm.Channels[_channelIndex].PropertyChanged += HandleChannelPropertyChanged;
+			_vm.PropertyChanged -= ViewModel_PropertyChanged;
+			_vm.PropertyChanged += ViewModel_PropertyChanged;
+	}
+
 	protected override void OnDetachedFromWindow()
 	{
 			// Only the handler on each channel and the view model's handler are removed; slider
