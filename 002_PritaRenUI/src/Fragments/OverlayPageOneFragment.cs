@@ -21,6 +21,10 @@ namespace PritaRen.UI.Fragments
         {
         }
 
+        public OverlayPageOneFragment() : base("{}")
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);

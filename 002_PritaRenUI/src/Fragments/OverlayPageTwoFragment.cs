@@ -14,6 +14,10 @@ namespace PritaRen.UI.Fragments
         {
         }
 
+        public OverlayPageTwoFragment() : base("{}")
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
