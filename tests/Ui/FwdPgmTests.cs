@@ -117,6 +117,62 @@ namespace PritaRen.Tests.Ui
             var screen = EditAndReconnect(0, "FwdPgmNumericSliderActivity", "button_plus_1", "button_plus_1");
             Assert.Equal(before + 2, _session.Manager.Page.line[0].currentValue);
             Assert.Contains($"\"{before + 2}", screen);
+
+            // A screen shown over the slider and closed again: its steps still reach the receiver.
+            _session.App.Tap("lineList", 0);
+            _session.App.Host.Wait(300);
+            ViewHostActivity.Show<Android.Views.View>(_session.App, "<View android:layout_width=\"match_parent\" android:layout_height=\"match_parent\" />");
+            _session.App.Host.Back();
+            _session.App.Host.Wait(300);
+            _session.App.Tap("button_minus_1");
+            Assert.True(_session.App.WaitFor(() => _session.Manager.Page.line[0].currentValue == before + 1));
+            _session.App.Tap("okButton");
+            _session.App.Host.Wait(300);
+            _session.App.Host.Tap("BackButton");
+        }
+
+        [Fact]
+        public void NumberTypedInTheBoxReachesTheReceiverOnceItIsInRange()
+        {
+            _session.Connect();
+            int before = _session.Manager.Page.line[0].currentValue;
+            // The receiver gives the numeric line a range of 10 to 100.
+            _session.Receive(FwdPgmRx.Cmd.FWDRX_FIELDINFO, 0x10, 0x00, 0, 0x00, 0, 137, 0x20, 0x01, 0, 10, 0, 100, 0, 50);
+            _session.App.Tap("lineList", 0);
+            _session.App.Host.Wait(300);
+            var box = _session.App.Host.CurrentActivity.FindViewById<Android.Widget.EditText>(Resource.Id.editBox);
+
+            // The box cleared, then "5" on the way to "57": kept in the box, not sent.
+            _session.App.Host.Text("editBox", "");
+            _session.App.Host.Text("editBox", "5");
+            _session.App.Host.Wait(300);
+            Assert.Equal("5", box.Text);
+            Assert.Equal(before, _session.Manager.Page.line[0].currentValue);
+
+            _session.App.Host.Text("editBox", "57");
+            Assert.True(_session.App.WaitFor(() => _session.Manager.Page.line[0].currentValue == 57));
+            _session.App.Tap("okButton");
+            _session.App.Host.Wait(300);
+            _session.App.Host.Tap("BackButton");
+        }
+
+        [Fact]
+        public void GraphicalListOpensWhenNeitherTheValueNorTheDefaultIsOnIt()
+        {
+            _session.Connect();
+            // A control-assignment line (86 to 93) whose value and default are both off the list.
+            var line = new STRU_LINE { modeUnits = 12, promptID = 138, variableID = 0x2005, minValue = 86, maxValue = 93, defaultValue = 0, currentValue = 40 };
+            var intent = new Android.Content.Intent(_session.App.Host.Application, typeof(FwdPgmGraphicalListActivity));
+            intent.PutExtra(FwdPgmGraphicalListActivity.SPINNER_OPTIONS_JSON, Newtonsoft.Json.JsonConvert.SerializeObject(line));
+            intent.PutExtra(FwdPgmGraphicalListActivity.LINE_INDEX, 1);
+            Assert.DoesNotContain("exception", _session.App.Host.StartActivity(intent));
+            var screen = _session.App.Host.Screen();
+            Assert.Contains("FwdPgmGraphicalListActivity", screen);
+            Assert.Contains(FwdMsgPD.Message(_session.App.Host.Application.Resources, 86), screen);
+            Assert.Contains(FwdMsgPD.Message(_session.App.Host.Application.Resources, 93), screen);
+
+            _session.App.Host.Back();
+            Assert.True(_session.App.WaitFor(() => !_session.App.Host.Screen().Contains("FwdPgmGraphicalListActivity")));
             _session.App.Host.Tap("BackButton");
         }
 
