@@ -1,6 +1,7 @@
 using System.Text;
 using System.Text.RegularExpressions;
 using Android.App;
+using Android.Bluetooth;
 using PritaRen.Core;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
@@ -124,6 +125,9 @@ namespace PritaRen.Tests.Ui
                 app.Tap("ModelPropertiesThumbnailButton");
                 app.Host.Pick("storage/Pictures/car.png");
                 app.Tap("ModelImageSelectionButton", 1);
+                // Another image, then the imported one again: the imported one is what OK keeps.
+                app.Tap("ModelImageSelectionButton", 2);
+                app.Tap("ModelImageSelectionButton", 0);
                 app.Tap("DialogOkButton");
                 app.Tap("ModelDuplicate");
                 app.Tap("DialogOkButton");
@@ -171,6 +175,7 @@ namespace PritaRen.Tests.Ui
         public void AModelSentOverBluetoothIsReceivedByASecondStart()
         {
             string sent;
+            var phoneName = BluetoothAdapter.DefaultAdapter.Name;
             using (var app = new AppSession(setupDone: true))
             {
                 var phone = NearbyPhone(app);
@@ -212,6 +217,17 @@ namespace PritaRen.Tests.Ui
             Assert.Equal(string.Concat(Enumerable.Repeat("TRANSMISSION_SUCCESSFUL", 5)), File.ReadAllText(Path.Combine(sender, "out")));
             Assert.Equal(new[] { "Model 1" }.Concat(Enumerable.Repeat("Buggy", 5)), ModelNames(second));
             Assert.Equal(6, Manager.Models.Select(m => m.ModelMatch).Distinct().Count());
+            Assert.Equal(phoneName, BluetoothAdapter.DefaultAdapter.Name);
+
+            // A name whose "é" straddles two reads of the link (1024 bytes each) arrives whole.
+            var at = Encoding.UTF8.GetByteCount(sent[..sent.IndexOf("\"Buggy\"")]) + 1;
+            var name = new string('x', 1023 - at) + "é";
+            SendFromPhone(sender, sent.Replace("\"Buggy\"", "\"" + name + "\""));
+            second.Tap("ModelReceiveByBTBtn");
+            WaitFor(second, () => Shows(second, "wants to send you models."));
+            second.Tap("BluetoothStatusButton");
+            second.Tap("DialogOkButton");
+            Assert.Equal(name, Manager.Models.Last().Name);
         }
 
         [Fact]
