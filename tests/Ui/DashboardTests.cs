@@ -258,6 +258,11 @@ namespace PritaRen.Tests.Ui
             Assert.True(Shows(app, "DisplayedSatellites", "7") && Shows(app, "DisplayedLatitude", "47.1234567°"));
             ShowTab(app, 9, telemetry);
             Assert.True(Shows(app, "sensorLabel", "ESC"));
+            // Shown a second time, the page builds its view again and still shows the sensors.
+            ShowTab(app, 0, telemetry);
+            ShowTab(app, 9, telemetry);
+            Assert.Null(app.Host.LastException);
+            Assert.True(Shows(app, "sensorLabel", "ESC"));
             // The device keeps its controls where they were left, for the tests that follow.
             app.Host.Trim("kCPSID_SteeringTrim", 0);
             app.Host.Channel(2, 1024);
@@ -334,6 +339,15 @@ namespace PritaRen.Tests.Ui
             Assert.True(Shows(app, "voltLabel1", "12.00 V") && Shows(app, "voltLabel2", "11.40 V"));
             ShowTab(app, 4, batteries);
             Assert.Null(app.Host.LastException);
+            Assert.Contains("voltageLabel2 \"11.40 V", app.Host.Screen());
+
+            // Shown again, each page hands out its slots anew: the first pack then reported takes
+            // the first, whatever its own index.
+            ShowTab(app, 5, new[] { Identity(1), Cells(1, 3800) });
+            Assert.True(Shows(app, "voltLabel1", "11.40 V"));
+            Send(app, batteries);
+            Assert.True(Shows(app, "voltLabel2", "12.00 V"));
+            ShowTab(app, 4, batteries);
             Assert.Contains("voltageLabel2 \"11.40 V", app.Host.Screen());
         }
 
