@@ -2,6 +2,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Android.Media;
 using PritaRen.Core;
+using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.Telemetry;
@@ -247,10 +248,13 @@ namespace PritaRen.Tests.Ui
                 app.Host.Touch("ContentTabs", 1000, 10);
                 app.Tap("WarningAddNew");
                 app.Tap("WarningList");
-                // The reading is picked first: a new reading takes its defaults, the warning off.
+                // The warning switched on, then a reading picked: a new reading takes its
+                // defaults, the warning off.
+                app.Tap("EnableldSwitch");
                 app.Tap("InputAttribute");
                 app.Tap("attributeList", 11);
                 app.Tap("DialogOkButton");
+                Assert.False(Model.AudioEventSettings.TelemetryWarnings.Single().Enable);
                 app.Tap("EnableldSwitch");
                 app.Host.Text("WarningThreshold", "7.2");
                 app.Host.Back();
@@ -315,6 +319,15 @@ namespace PritaRen.Tests.Ui
                 // The start pushes the stored direction, input and speed again.
                 Assert.Equal(1, CpServoReverse(Model.GetOrAddAuxChannel(1).ServoNumber));
                 AssertAux1InputAndSpeed(app, Model.GetOrAddAuxChannel(1).ServoNumber);
+
+                // A stored report with no messages yet: a notification can be chosen for it.
+                var stored = new SwitchReport { EventId = (int)Trimmer.AuxTrim1_Up, Enable = true };
+                Model.AudioEventSettings.SwitchReports.Insert(0, stored);
+                app.Host.Back();
+                app.Tap("DashboardSetupAudioEvents");
+                app.Tap("ReportList");
+                app.Tap("ReportSpinner0", (int)AlertNotificationType.Voice);
+                Assert.Equal(AlertNotificationType.Voice, stored.Entries[0].type);
             }
         }
 

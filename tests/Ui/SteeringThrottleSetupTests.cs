@@ -242,6 +242,15 @@ namespace PritaRen.Tests.Ui
             again.Tap("MixesSteering");
             Assert.Contains("\"2 Servo\"", again.Host.Screen());
             Assert.Contains("\"Aux 3\"", again.Host.Screen());
+
+            // The second servo's channel also has a control, so it leaves the list once another
+            // channel is picked: the spinner shows the channel picked.
+            again.Host.Back();
+            CurrentModel.GetOrAddAuxChannelSettings(3).InputOtfButton = Trimmer.AuxTrim1_Up;
+            again.Tap("MixesSteering");
+            again.Tap("TargetSpinner", 3);
+            Assert.Equal(4, CurrentModel.GasDualSteeringServoAuxChannel);
+            Assert.Matches("Spinner TargetSpinner .*\n *TextView .*\"Aux 4\"", again.Host.Screen());
         }
 
         /// <summary>Touches the custom curve graph at a point of the curve (input, output in percent) of the half shown.</summary>
@@ -310,6 +319,10 @@ namespace PritaRen.Tests.Ui
             Assert.Contains("\"Symmetric\"", screen);
             Assert.Contains("MatchRearWheelTrim \"\" checked", screen);
             Assert.Equal(99, Slider(again, "SetupSteeringMixingRateRear").CurrentValue);
+            // In rear mode the slider sets the steering rate, here to the rear rate's value.
+            again.Tap("AwsModeSpinner", (int)EAWSMode.Rear);
+            Step(again, "SetupSteeringMixingRateRear", false);
+            Assert.Equal(99, CurrentModel.CurrentDriveMode.Steering.Rate);
             again.Host.Back();
             again.Host.Back();
             OpenSetup(again, "DashboardSetupSteering");
@@ -317,6 +330,18 @@ namespace PritaRen.Tests.Ui
             // The first point out from the centre is the one moved.
             TouchCurve(again, 51, 51);
             Assert.Equal((51, 51), ((int)Slider(again, "CustomSurveXSlider").CurrentValue, (int)Slider(again, "CustomSurveYSlider").CurrentValue));
+
+            // The drive mode changes while the steering screen shows, and back after it closed:
+            // a later change of the AWS mode leaves the closed screen alone.
+            again.Host.DriveMode(1);
+            Assert.True(again.WaitFor(() => CurrentModel.CurrentDriveModeIndex == 1));
+            again.Host.Back();
+            again.Host.DriveMode(0);
+            Assert.True(again.WaitFor(() => CurrentModel.CurrentDriveModeIndex == 0));
+            OpenSetup(again, "DashboardSetupMixes");
+            again.Tap("MixesSteering");
+            again.Tap("AwsModeSpinner", (int)EAWSMode.Symmetric);
+            Assert.Equal(EAWSMode.Symmetric, CurrentModel.CurrentDriveMode.Steering.AwsMode);
         }
 
         [Fact]
