@@ -738,6 +738,15 @@ namespace Android.Views
         {
         }
 
+        /// <summary>Nothing is drawn here, so the flag changes nothing.</summary>
+        public void SetWillNotDraw(bool willNotDraw)
+        {
+        }
+
+        protected virtual void OnAttachedToWindow()
+        {
+        }
+
         protected virtual void OnDetachedFromWindow()
         {
         }
@@ -747,6 +756,7 @@ namespace Android.Views
         internal virtual void DispatchAttachedToWindow()
         {
             IsAttached = true;
+            OnAttachedToWindow();
         }
 
         internal virtual void DispatchDetachedFromWindow()

@@ -97,6 +97,11 @@ namespace PritaRen.UI.FwdPgm
         protected override void OnResume()
         {
             base.OnResume();
+            if (_sliderObservable == null)
+            {
+                _sliderObservable = _slider.ValueObservable.Subscribe(args =>
+                    HandleSeekBarProgressChanged(args));
+            }
             StartOpenEditTimer(100);
         }
 
@@ -116,7 +121,7 @@ namespace PritaRen.UI.FwdPgm
             _fwdPgmManager.FwdSimple(27, 4, _line, 0);
             _fwdPgmManager.FwdSimple(27, 4, _line, 0);
 
-			// Disposing the subscription lets RegisterEventHandlers subscribe again, since it only
+			// Disposing the subscription lets OnResume subscribe again, since it only
 			// does so while the field is null.
 			_sliderObservable?.Dispose();
 			_sliderObservable = null;
@@ -235,6 +240,9 @@ namespace PritaRen.UI.FwdPgm
                 // The text box and the slider update each other. The flag stops each one's change
                 // handler from echoing back to the other without end.
                 if (_updateInProgress)
+                    return;
+                // A partial entry, such as "5" on the way to "50", is not sent until it is in range.
+                if (_editText.Value < _slider.MinimumValue || _editText.Value > _slider.MaximumValue)
                     return;
                 _updateInProgress = true;
 
