@@ -29,7 +29,7 @@ namespace PritaRen.UI
     public class SplashScreenActivity : PritaRenActivity<SplashScreenViewModel>
     {
         private Boolean _modelPushStarted;
-        private Boolean _rfUddatePerformed;
+        private Boolean _rfUpdatePerformed;
         private IServiceFactory _serviceFactory;
         private WaitUiHelper _waitHelper;
         private Task _pushTask = null;
@@ -176,15 +176,15 @@ namespace PritaRen.UI
                 {
                     // An RF update is attempted at most once; once it has run, the model push
                     // below is never started and the app closes after the update message.
-                    if (!_rfUddatePerformed && !ViewModel.RfVersionIsUpToDate)
+                    if (!_rfUpdatePerformed && !ViewModel.RfVersionIsUpToDate)
                     {
                         SollazaLogger.WriteLine("**** RF Firmware is out of date, updating...");
-                        _rfUddatePerformed = true;
+                        _rfUpdatePerformed = true;
                         UpdateRfFirmware();
                     }
                     // The push starts only once the processor is initialised, and the flag stops
                     // it from being started again on later ticks.
-                    if (!_rfUddatePerformed && ViewModel.IsCPInitialized && !_modelPushStarted)
+                    if (!_rfUpdatePerformed && ViewModel.IsCPInitialized && !_modelPushStarted)
                     {
                         _modelPushStarted = true;
                         CheckFirmwareVersionAndUpdate().ContinueWith(t =>

@@ -81,7 +81,7 @@ namespace PritaRen.Core.Services
         void SetTrimSteps(EDriveMode driveMode, Trimmer trimmer, int trimSteps);
         short GetTrimPercent(Trimmer trimmer);
         void SetTrimPercent(EDriveMode driveMode, Trimmer trimmer, short trimValue);
-        void SetMixDriveModeActviation(int mixIndex, ICollection<byte> driveModes);
+        void SetMixDriveModeActivation(int mixIndex, ICollection<byte> driveModes);
         void SetMixButtonActivation(int mixIndex, Trimmer trimmer, bool isButtonMomentary);
         void SetMixAlwaysOn(int mixIndex);
         void SetMixDisabled(int mixIndex);
@@ -141,7 +141,7 @@ namespace PritaRen.Core.Services
         void SetLaunchCurveStepsActive(int curveIdx, int value);
         void SetLaunchCurveSpeed(int curveIdx, int value);
         void SetLaunchCurveArray(int curveIdx, Point[] values);
-        void SetLightbarColor(byte colorIdx, byte red, byte green, byte blue, byte brigthness);
+        void SetLightbarColor(byte colorIdx, byte red, byte green, byte blue, byte brightness);
         void SetFlashlightState(bool enabled);
         bool GetFlashlightState();
         void SetDigitalToggle(Trimmer trimmer, bool isToggle);

@@ -492,7 +492,7 @@ namespace PritaRen.Core.Services
                     cp.SetMixButtonActivation(index, mix.ActivationOtfButton, mix.IsButtonMomentary);
                     break;
                 case MixActivationType.DriveMode:
-                    cp.SetMixDriveModeActviation(index, mix.ActiveDriveModes.Select(d => (byte)d).ToList());
+                    cp.SetMixDriveModeActivation(index, mix.ActiveDriveModes.Select(d => (byte)d).ToList());
                     break;
                 default:
                     cp.SetMixAlwaysOn(index);

@@ -8,12 +8,12 @@ namespace PritaRen.Core.Services
         private const double KmPerMile = 1.609344;
         private const double MetresPerFoot = 0.3048;
 
-        public static double CelciusToFahrenheit(double celcius)
+        public static double CelsiusToFahrenheit(double celsius)
         {
-            return celcius * 9 / 5 + 32;
+            return celsius * 9 / 5 + 32;
         }
 
-        public static double FahrenheitToCelcius(double fahrenheit)
+        public static double FahrenheitToCelsius(double fahrenheit)
         {
             return (fahrenheit - 32) * 5 / 9;
         }
@@ -43,7 +43,7 @@ namespace PritaRen.Core.Services
         /// once per pole pair. The factor is twice the model's PoleCount value, as the screens
         /// pass it (TWO is 0), so the motor has factor + 2 poles.
         /// </summary>
-        public static double CalcEscMecanicalRpm(double electricalRpm, double poleFactor)
+        public static double CalcEscMechanicalRpm(double electricalRpm, double poleFactor)
         {
             return electricalRpm / (poleFactor / 2 + 1);
         }

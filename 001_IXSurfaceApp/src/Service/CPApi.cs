@@ -549,7 +549,7 @@ internal class CPApi
     /// Takes a colour slot index plus red, green, blue and brightness bytes, each 0 to 255.
     /// </summary>
     [DllImport(SG3_LIB_NAME, EntryPoint = "setLightbarColor")]
-    internal static extern CPServiceError setLightbarColor(byte colorIdx, byte red, byte green, byte blue, byte brigthness);
+    internal static extern CPServiceError setLightbarColor(byte colorIdx, byte red, byte green, byte blue, byte brightness);
 
     /// <summary>
     /// The state is passed as a raw byte with no validation here.

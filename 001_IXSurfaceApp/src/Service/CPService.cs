@@ -891,7 +891,7 @@ namespace IXSurfaceApp.Service
 			}
 		}
 
-		public void SetMixDriveModeActviation(int mixIndex, System.Collections.Generic.ICollection<byte> driveModes)
+		public void SetMixDriveModeActivation(int mixIndex, System.Collections.Generic.ICollection<byte> driveModes)
 		{
 			var id = GetDevIDFromMixIndex(mixIndex);
 			var dm_flags = GetMixActivationDriveModeFlags(driveModes);
@@ -1684,15 +1684,15 @@ namespace IXSurfaceApp.Service
 			}
 		}
 
-		public void SetLightbarColor(byte colorIdx, byte red, byte green, byte blue, byte brigthness)
+		public void SetLightbarColor(byte colorIdx, byte red, byte green, byte blue, byte brightness)
 		{
 			lock (lockObj)
 			{
 				if (
-					CPApi.setLightbarColor(colorIdx, red, green, blue, brigthness) ==
+					CPApi.setLightbarColor(colorIdx, red, green, blue, brightness) ==
 					CPServiceError.NO_RESPONSE)
 					ExWrap(
-						CPApi.setLightbarColor(colorIdx, red, green, blue, brigthness), _MAX_TIMEOUT_ALLOWED);
+						CPApi.setLightbarColor(colorIdx, red, green, blue, brightness), _MAX_TIMEOUT_ALLOWED);
 			}
 		}
 

@@ -178,7 +178,7 @@ namespace PritaRen.UI.AudioEvents
         {
             SetReading(ref obj, celsius);
             if (celsius != null)
-                obj.ValueUS = UnitConversion.CelciusToFahrenheit(celsius.Value);
+                obj.ValueUS = UnitConversion.CelsiusToFahrenheit(celsius.Value);
         }
     }
 }

@@ -150,12 +150,12 @@ namespace PritaRen.UI.AudioEvents
                     if (battery.UnitSystem == Core.Models.Units.Metric)
                     {
                         obj.ValueMetric = battery.Temperature.Value;
-                        obj.ValueUS = UnitConversion.CelciusToFahrenheit(Convert.ToDouble(obj.ValueMetric));
+                        obj.ValueUS = UnitConversion.CelsiusToFahrenheit(Convert.ToDouble(obj.ValueMetric));
                     }
                     else
                     {
                         obj.ValueUS = battery.Temperature.Value;
-                        obj.ValueMetric = UnitConversion.FahrenheitToCelcius(Convert.ToDouble(obj.ValueUS));
+                        obj.ValueMetric = UnitConversion.FahrenheitToCelsius(Convert.ToDouble(obj.ValueUS));
                     }
 
                     obj.Units = UnitType.Temperature;

@@ -324,9 +324,9 @@ namespace PritaRen.UI.AudioEvents
                         }
                     case UnitType.Temperature:   //C to F
                         if (!fromConfig)
-                            return (float)UnitConversion.CelciusToFahrenheit(value);
+                            return (float)UnitConversion.CelsiusToFahrenheit(value);
                         else
-                            return (float)UnitConversion.FahrenheitToCelcius(value);
+                            return (float)UnitConversion.FahrenheitToCelsius(value);
                     default:
                         {
                             return value;

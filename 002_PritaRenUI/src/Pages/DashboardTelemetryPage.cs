@@ -240,10 +240,10 @@ namespace PritaRen.UI.Pages
                         double mechRpms = (int)curModel.PoleCount * 2;
                         // The current, minimum and maximum are all converted with the same factor,
                         // so the three gauge readings stay on one scale.
-                        dispRPM = (float)UnitConversion.CalcEscMecanicalRpm(ViewModel.MonitorStatus.Speed, mechRpms);
+                        dispRPM = (float)UnitConversion.CalcEscMechanicalRpm(ViewModel.MonitorStatus.Speed, mechRpms);
                         dispSpeed = dispRPM;
-                        dispSpeedMin = (float)UnitConversion.CalcEscMecanicalRpm(ViewModel.MonitorStatus.MinSpeed, mechRpms);
-                        dispSpeedMax = (float)UnitConversion.CalcEscMecanicalRpm(ViewModel.MonitorStatus.MaxSpeed, mechRpms);
+                        dispSpeedMin = (float)UnitConversion.CalcEscMechanicalRpm(ViewModel.MonitorStatus.MinSpeed, mechRpms);
+                        dispSpeedMax = (float)UnitConversion.CalcEscMechanicalRpm(ViewModel.MonitorStatus.MaxSpeed, mechRpms);
                         dispSpeedValid = ViewModel.MonitorStatus.SpeedIsValid;
 
                         // In speed mode the RPM is first turned into km/h using the model

@@ -101,7 +101,7 @@ namespace PritaRen.UI.Widgets
             _timer.Change(DISABLED, INTERVAL);
             // The timers come from a shared service and outlive this view, so their handlers must
             // be removed or they keep the view alive and post to it.
-            UnwiireTimerTrimmerClickEventHandlers();
+            UnwireTimerTrimmerClickEventHandlers();
 
             base.OnDetachedFromWindow();
         }
@@ -298,7 +298,7 @@ namespace PritaRen.UI.Widgets
             _timer3.TrimmerPressed += HandleTimer3TrimmerClick;
         }
 
-        void UnwiireTimerTrimmerClickEventHandlers()
+        void UnwireTimerTrimmerClickEventHandlers()
         {
             _timer1.TrimmerPressed -= HandleTimer1TrimmerClick;
             _timer2.TrimmerPressed -= HandleTimer2TrimmerClick;
