@@ -183,7 +183,7 @@ namespace PritaRen.Core
             IoC.Register<DashboardHomeViewModel, DashboardHomeViewModel>(() => new DashboardHomeViewModel(), LifecycleScope.Transient, true);
             IoC.Register<DashboardMonitorViewModel, DashboardMonitorViewModel>(() => new DashboardMonitorViewModel(), LifecycleScope.Transient, true);
             IoC.Register<DashboardSetupViewModel, DashboardSetupViewModel>(() => new DashboardSetupViewModel(), LifecycleScope.Transient, true);
-            IoC.Register<ModelManagmentViewModel, ModelManagmentViewModel>(() => new ModelManagmentViewModel(), LifecycleScope.Transient, true);
+            IoC.Register<ModelManagementViewModel, ModelManagementViewModel>(() => new ModelManagementViewModel(), LifecycleScope.Transient, true);
             IoC.Register<ModelPropertiesViewModel, ModelPropertiesViewModel>(() => new ModelPropertiesViewModel(), LifecycleScope.Transient, true);
             IoC.Register<SettingsViewModel, SettingsViewModel>(() => new SettingsViewModel(), LifecycleScope.Transient, true);
             IoC.Register<OverlayPermissionsViewModel, OverlayPermissionsViewModel>(() => new OverlayPermissionsViewModel(), LifecycleScope.Transient, true);

@@ -41,7 +41,7 @@ namespace PritaRen.UI
     private Task? _eventThread;
     private DateTime _lastTelemetryTimeStamp = Convert.ToDateTime ("01-Jan-2001");
 
-    private const int TELEM_TIMOUT = 4;
+    private const int TELEM_TIMEOUT = 4;
 
     #region ICPBackgroundMonitorInterfaceMethods
 
@@ -196,7 +196,7 @@ namespace PritaRen.UI
         var duration = currTs.Subtract (_lastTelemetryTimeStamp);
         // Telemetry is flagged inactive only when some event arrives after a silence of 4 or more
         // seconds. With no events at all the flag stays set.
-        if (duration.Seconds >= TELEM_TIMOUT)
+        if (duration.Seconds >= TELEM_TIMEOUT)
         {
           _monitor.SetTelemetryActivity (false);
         }

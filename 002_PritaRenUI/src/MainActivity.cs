@@ -199,10 +199,10 @@ namespace PritaRen.UI
             // The sleep call and the device-admin prompt go to whichever activity is in front,
             // because the event can fire while another activity covers this one. This activity is
             // the fallback.
-            PritaRenActivityBase currACiovity = PritaRenActivityManager.CurrentActivity;
-            if (currACiovity == null)
+            PritaRenActivityBase currentActivity = PritaRenActivityManager.CurrentActivity;
+            if (currentActivity == null)
             {
-                currACiovity = this;
+                currentActivity = this;
             }
             if (pwrBtnEvent.ClickType == PwrClickType.DblClick && pwrButtonTrigger == DialogRFActivityFragment.Triggers.DoubleClick)
             {
@@ -255,7 +255,7 @@ namespace PritaRen.UI
                         try
                         {
                             SollazaLogger.WriteLine(("Putting screen to sleep"));
-                            Utils.PutScreenToSleep(currACiovity);
+                            Utils.PutScreenToSleep(currentActivity);
                             // The flag is cleared by hand right after the sleep call, so a second
                             // click before the screen-off broadcast cannot try to sleep again.
                             Globals.IsScreenOn = false;
@@ -267,9 +267,9 @@ namespace PritaRen.UI
                             // the sleep while this flag is set, and then clears it.
                             DeviceAdminRequestActive = true;
                             //open up device admin permissions request screen
-                            ComponentName cn = new ComponentName(currACiovity, Java.Lang.Class.FromType(typeof(AdminReciever)));
+                            ComponentName cn = new ComponentName(currentActivity, Java.Lang.Class.FromType(typeof(AdminReciever)));
                             var intent = new Intent("android.app.action.ADD_DEVICE_ADMIN").PutExtra("android.app.extra.DEVICE_ADMIN", cn);
-                            currACiovity.StartActivityForResult(intent, DEVICE_ADMIN_ACTIVATION_REQUEST);
+                            currentActivity.StartActivityForResult(intent, DEVICE_ADMIN_ACTIVATION_REQUEST);
                         }
                     }
                 }

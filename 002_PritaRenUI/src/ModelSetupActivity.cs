@@ -722,9 +722,9 @@ namespace PritaRen.UI
                 dlg.Message = Resource.String.ExitModelSetupConfirmation;
                 // Leaves the wizard only on Yes. Cancel keeps the user on the current page with
                 // the model unchanged.
-                dlg.Dismissed += (DialogResultEventArgs dissmissedArgs) =>
+                dlg.Dismissed += (DialogResultEventArgs dismissedArgs) =>
                 {
-                    if (dissmissedArgs.Result == DialogResult.Yes)
+                    if (dismissedArgs.Result == DialogResult.Yes)
                     {
                         ExitToDashboard();
                     }

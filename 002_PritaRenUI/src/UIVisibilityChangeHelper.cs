@@ -23,7 +23,7 @@ namespace PritaRen.UI
       View decorView = activity?.Window?.DecorView;
       if (decorView != null)
       {
-        SetVisbility (decorView, _AW_VIS_NO_STICKY);
+        SetVisibility (decorView, _AW_VIS_NO_STICKY);
         if (wireUpListener)
         {
           decorView.SetOnSystemUiVisibilityChangeListener (new UIVisibilityChangeHelper (decorView));
@@ -38,10 +38,10 @@ namespace PritaRen.UI
 
     public void OnSystemUiVisibilityChange ([GeneratedEnum] StatusBarVisibility visibility)
     {
-      SetVisbility (_decorView, _AW_VIS);
+      SetVisibility (_decorView, _AW_VIS);
     }
 
-    public static void SetVisbility (View decorView, int flags)
+    public static void SetVisibility (View decorView, int flags)
     {
       // When the current flags differ from the sticky value, the sticky value is posted again 250
       // ms later. The flags passed in are still applied right away. That posted call then applies
@@ -50,7 +50,7 @@ namespace PritaRen.UI
       {
         // some delay seems to be needed if called from OnSystemUiVisibilityChange otherwise it,
         // especially hideSoftInput(200ms) do not work well.
-        decorView.PostDelayed (() => SetVisbility (decorView, _AW_VIS), 250);
+        decorView.PostDelayed (() => SetVisibility (decorView, _AW_VIS), 250);
       }
 
       decorView.SystemUiVisibility = (StatusBarVisibility) flags;

@@ -406,7 +406,7 @@ namespace PritaRen.Core.ViewModels
     }
 
     /// <summary>The model list: picking the model in use, adding, importing, and the one to edit.</summary>
-    public class ModelManagmentViewModel : PritaRenViewModel
+    public class ModelManagementViewModel : PritaRenViewModel
     {
         private ModelManager Manager => Globals.IoC.Resolve<ModelManager>();
 

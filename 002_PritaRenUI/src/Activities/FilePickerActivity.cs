@@ -170,23 +170,23 @@ namespace PritaRen.UI.Activities
 
             _fileList.ItemClick += (object sender, AdapterView.ItemClickEventArgs itemClickEventArg) =>
             {
-                var filsystemItem = _adapter.GetFilePickerItem(itemClickEventArg.Position);
-                if (filsystemItem != null)
+                var fileSystemItem = _adapter.GetFilePickerItem(itemClickEventArg.Position);
+                if (fileSystemItem != null)
                 {
                     // Entering a folder drops every selection, so the results always come from a
                     // single folder. _lastSelected is not reset.
-                    if (filsystemItem.IsDirectory)
+                    if (fileSystemItem.IsDirectory)
                     {
                         _selectedFiles.Clear();
                         _confirmButton.Enabled = _mode == Mode.DirectoriesOnly;
-                        ShowDirectory(filsystemItem.Path);
+                        ShowDirectory(fileSystemItem.Path);
                     }
                     else if (_mode != Mode.DirectoriesOnly)
                     {
                         // In directory mode, taps on files do nothing. Files are listed but marked
                         // unavailable.
-                        filsystemItem.IsSelected = !filsystemItem.IsSelected;
-                        if (filsystemItem.IsSelected)
+                        fileSystemItem.IsSelected = !fileSystemItem.IsSelected;
+                        if (fileSystemItem.IsSelected)
                         {
                             // Single mode deselects the previous file, so at most one entry
                             // remains.
@@ -196,18 +196,18 @@ namespace PritaRen.UI.Activities
                                 _selectedFiles.Remove(_lastSelected.FileName);
                             }
 
-                            _lastSelected = filsystemItem;
+                            _lastSelected = fileSystemItem;
 
                             // Assigning by name replaces an entry already held under the same
                             // name, for example one kept from another folder after Up.
-                            _selectedFiles[filsystemItem.FileName] = filsystemItem.Path;
+                            _selectedFiles[fileSystemItem.FileName] = fileSystemItem.Path;
                             _confirmButton.Enabled = true;
                         }
                         else
                         {
                             _lastSelected = null;
 
-                            _selectedFiles.Remove(filsystemItem.FileName);
+                            _selectedFiles.Remove(fileSystemItem.FileName);
                             _confirmButton.Enabled = _selectedFiles.Count > 0;
                         }
                     }
@@ -256,7 +256,7 @@ namespace PritaRen.UI.Activities
                 var dirs = Directory.GetDirectories(pathToSearch, "*", options);
                 foreach (var path in dirs)
                 {
-                    var filsystemItem = new FilePickerViewModel()
+                    var fileSystemItem = new FilePickerViewModel()
                     {
                         Filename = Path.GetFileName(path),
                         Path = path,
@@ -264,7 +264,7 @@ namespace PritaRen.UI.Activities
                         IsDirectory = true,
                         IsAvailable = true,
                     };
-                    list.Add(filsystemItem);
+                    list.Add(fileSystemItem);
                 }
             }
             catch (Exception e) { }
@@ -277,7 +277,7 @@ namespace PritaRen.UI.Activities
                 var ifVisible = _mode != Mode.DirectoriesOnly;
                 foreach (var path in files)
                 {
-                    var filsystemItem = new FilePickerViewModel()
+                    var fileSystemItem = new FilePickerViewModel()
                     {
                         Filename = Path.GetFileName(path),
                         Path = path,
@@ -285,7 +285,7 @@ namespace PritaRen.UI.Activities
                         IsDirectory = false,
                         IsAvailable = ifVisible,
                     };
-                    list.Add(filsystemItem);
+                    list.Add(fileSystemItem);
                 }
             }
             catch (Exception e) { }
@@ -293,7 +293,7 @@ namespace PritaRen.UI.Activities
             // This is used to pass an None Path cmd back. 
             if (_displayNoneCommand)
             {
-                var filsystemItem = new FilePickerViewModel()
+                var fileSystemItem = new FilePickerViewModel()
                 {
                     Filename = Resources.GetString(Resource.String.TrimmerNone),
                     Path = "",
@@ -301,7 +301,7 @@ namespace PritaRen.UI.Activities
                     IsDirectory = false,
                     IsAvailable = true,
                 };
-                list.Add(filsystemItem);
+                list.Add(fileSystemItem);
             }
 
             return list;

@@ -16,7 +16,7 @@ namespace PritaRen.UI.Adapters
     /// Pairs an attribute with its label. An INVALID attribute marks a non-selectable spacer or
     /// heading row.
     /// </summary>
-    public class TelemtryItemInfo
+    public class TelemetryItemInfo
     {
         /// <summary>
         /// Serialises the enum by name rather than by number.
@@ -31,10 +31,10 @@ namespace PritaRen.UI.Adapters
     /// Lists telemetry attributes. Spacer rows are centred and bold and are never drawn as
     /// selected.
     /// </summary>
-    public class TelemetryItemAdapter : BaseAdapter<TelemtryItemInfo>
+    public class TelemetryItemAdapter : BaseAdapter<TelemetryItemInfo>
     {
         private Context _context;
-        private TelemtryItemInfo[] _attribList;
+        private TelemetryItemInfo[] _attribList;
         private GravityFlags _normalGravity;
         private int _selectedItem = -1;
         
@@ -43,7 +43,7 @@ namespace PritaRen.UI.Adapters
         private int _txtColor = Resource.Color.White;
 
 
-        public TelemetryItemAdapter(Context _context, List<TelemtryItemInfo> list)
+        public TelemetryItemAdapter(Context _context, List<TelemetryItemInfo> list)
         {
             this._context = _context;
             _attribList = list.ToArray();
@@ -107,13 +107,13 @@ namespace PritaRen.UI.Adapters
         /// <summary>
         /// Throws for indexes outside 0..Count-1.
         /// </summary>
-        public TelemtryItemInfo GetItemAt(int index)
+        public TelemetryItemInfo GetItemAt(int index)
         {
             return _attribList[index];
         }
 
 
-        public override TelemtryItemInfo this[int index]
+        public override TelemetryItemInfo this[int index]
         {
             get { return _attribList[index]; }
         }

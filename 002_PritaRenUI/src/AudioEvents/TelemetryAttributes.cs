@@ -397,11 +397,11 @@ namespace PritaRen.UI.AudioEvents
             return obj;
         }
         //------------------
-        public List<TeleAttributes> GetMacrosList(ETelemetryId oSenserType)
+        public List<TeleAttributes> GetMacrosList(ETelemetryId oSensorType)
         {
             List<TeleAttributes> lst = new List<TeleAttributes>();
 
-            switch (oSenserType)
+            switch (oSensorType)
             {
                 case ETelemetryId.GPS:
                     lst.Add(TeleAttributes.GLatitude);

@@ -170,13 +170,13 @@ namespace PritaRen.UI.AudioEvents
                                 // Only the seconds part (0-59) of the elapsed time is read, never
                                 // whole minutes. A repeat time of 60 is therefore lowered to 59 so
                                 // it can still be met.
-                                int elipsedSeconds = (int)timeSpan.Second;
+                                int elapsedSeconds = (int)timeSpan.Second;
                                 int thresholdSeconds = telemetryWarnings[i].Trigger.RepeatTime;
                                 if (thresholdSeconds == 60)
                                 {
                                     thresholdSeconds = 59;
                                 }
-                                if (elipsedSeconds >= thresholdSeconds)
+                                if (elapsedSeconds >= thresholdSeconds)
                                 {
                                     // The configured threshold is in display units, so it is
                                     // turned into metric to match the reading. For example, 100 °F

@@ -62,7 +62,7 @@ namespace PritaRen.UI.Common
             }
         }
 
-        public string DefaultMotorcyleAuxName(int channelNumber)
+        public string DefaultMotorcycleAuxName(int channelNumber)
         {
             // Channels outside 1–5 keep the generic aux label; unlike the drive-mode lookups, no
             // channel number is appended, so every unknown channel shares one name.
@@ -89,9 +89,9 @@ namespace PritaRen.UI.Common
             return _resources!.GetString(resourceNumber)!;
         }
 
-        public string DefaultMotorcyleAuxAbbr(int channelNumber)
+        public string DefaultMotorcycleAuxAbbr(int channelNumber)
         {
-            // Must stay paired with DefaultMotorcyleAuxName: each channel's abbreviation is the
+            // Must stay paired with DefaultMotorcycleAuxName: each channel's abbreviation is the
             // short form of the same-numbered long name, so reordering one switch without the
             // other mismatches labels.
             int resourceNumber = Resource.String.DashboardSetupAux;
@@ -117,7 +117,7 @@ namespace PritaRen.UI.Common
             return _resources!.GetString(resourceNumber)!;
         }
 
-        public string DefaultMotorcyleDriveModeName(int mode)
+        public string DefaultMotorcycleDriveModeName(int mode)
         {
             // Starts as the generic name so any mode outside 1–3 (including 0 and negatives) falls
             // through to "<generic> <mode>", e.g. mode 7 gives the generic name followed by " 7".

@@ -73,7 +73,7 @@ namespace PritaRen.UI.Common
         /// <summary>
         /// Always downloads, replacing any cached copy, then opens it.
         /// </summary>
-        public async static Task HandleDowloadRequestAsync(Activity context)
+        public async static Task HandleDownloadRequestAsync(Activity context)
         {
             context.RunOnUiThread(() => BusyIndicator.showBusyIndicator(context, Application.Context.Resources.GetString(Resource.String.Label_FileDownloading)));
 

@@ -34,7 +34,7 @@ namespace PritaRen.UI.Dialogs
             // copied; focus is given back at the end.
             Window.SetFlags(WindowManagerFlags.NotFocusable, WindowManagerFlags.NotFocusable);
             base.Show();
-            UIVisibilityChangeHelper.SetVisbility(Window.DecorView, UIVisibilityChangeHelper._AW_VIS_NO_STICKY);
+            UIVisibilityChangeHelper.SetVisibility(Window.DecorView, UIVisibilityChangeHelper._AW_VIS_NO_STICKY);
             // Copied after Show because the decor view's visibility is applied to a window that is
             // already attached.
             Window.DecorView.SystemUiVisibility = _activity.Window.DecorView.SystemUiVisibility;

@@ -58,9 +58,9 @@ namespace PritaRen.UI.Dialogs
             _lineList.ItemClick += (sender, args) => HandleListItemClicked(args.Position);
         }
 
-        private TelemtryItemInfo NewListEntry(TeleAttributes attrib)
+        private TelemetryItemInfo NewListEntry(TeleAttributes attrib)
         {
-            return new TelemtryItemInfo()
+            return new TelemetryItemInfo()
             {
                 Attribute = attrib,
                 DisplayName = _teleDefaults.GetDisplayName(attrib)
@@ -71,9 +71,9 @@ namespace PritaRen.UI.Dialogs
         /// Separators use Unknown as their attribute, which is how clicks on them are told apart
         /// and ignored.
         /// </summary>
-        private TelemtryItemInfo NewListSeparator(string DisplayName)
+        private TelemetryItemInfo NewListSeparator(string DisplayName)
         {
-            return new TelemtryItemInfo()
+            return new TelemetryItemInfo()
             {
                 Attribute = TeleAttributes.Unknown,
                 DisplayName = DisplayName
@@ -86,7 +86,7 @@ namespace PritaRen.UI.Dialogs
         private TelemetryItemAdapter GetLineListAdapter()
         {
             // add to this to show in the list
-            var allItems = new List<TelemtryItemInfo>();
+            var allItems = new List<TelemetryItemInfo>();
             allItems.Add(NewListSeparator("General"));
             allItems.Add(NewListEntry(TeleAttributes.SpeedCenterRear));
             allItems.Add(NewListEntry(TeleAttributes.TotalMotorPower));

@@ -201,11 +201,11 @@ namespace PritaRen.UI.Dialogs
 						NoButtonText = Resource.String.DialogNoButton,
 						Message = Resource.String.ConflictingTrimmerAssignmentMessage
 					};
-					yesNoFragment.Dismissed += (DialogResultEventArgs dissmissedArgs) =>
+					yesNoFragment.Dismissed += (DialogResultEventArgs dismissedArgs) =>
 					{
-						if (dissmissedArgs.Result == DialogResult.Ok)
+						if (dismissedArgs.Result == DialogResult.Ok)
 						{
-							SetSelectedTrmmer(newTrimmer, parentLayout, oldTrimmerUse);
+							SetSelectedTrimmer(newTrimmer, parentLayout, oldTrimmerUse);
 						}
 					};
 					// Returns without selecting; the selection happens only if the user answers
@@ -214,10 +214,10 @@ namespace PritaRen.UI.Dialogs
 					return;
 				}
 			}
-			SetSelectedTrmmer(newTrimmer, parentLayout, null);
+			SetSelectedTrimmer(newTrimmer, parentLayout, null);
 		}
 
-        private void SetSelectedTrmmer(Trimmer newTrimmer, LinearLayout parentLayout, TrimmerUse? oldTrimmerUse)
+        private void SetSelectedTrimmer(Trimmer newTrimmer, LinearLayout parentLayout, TrimmerUse? oldTrimmerUse)
         {
 			if (oldTrimmerUse != null)
 			{

@@ -23,7 +23,7 @@ namespace PritaRen.UI.Fragments
     /// reordering, editing and activation.
     /// </summary>
     [Register("pritaren.ui.fragments.ModelManagementFragment")]
-    public class ModelManagementFragment : PritaRenFragmentBase<ModelManagmentViewModel>
+    public class ModelManagementFragment : PritaRenFragmentBase<ModelManagementViewModel>
     {
         private LinearLayout _modelsList;
         private Storage _storage;

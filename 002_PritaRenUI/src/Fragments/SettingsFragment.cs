@@ -475,7 +475,7 @@ namespace PritaRen.UI.Fragments
         private async void HandleManualLongClickedAsync()
         {
             SollazaLogger.WriteLine("Manual button Long-Clicked.");
-            await ManualUtils.HandleDowloadRequestAsync( Activity );
+            await ManualUtils.HandleDownloadRequestAsync( Activity );
         }
 
         private void OnQosUpdate( object sender, PropertyChangedEventArgs e )

@@ -72,7 +72,7 @@ namespace PritaRen.UI.Fragments
             // Locate the controls within the fragment and set their values
             FindControls(MainView);
             SetupCurveSpinner();
-            SetupNotificaitonSpinner();
+            SetupNotificationSpinner();
             ApplySettings();
             RegisterEventHandlers();
 
@@ -267,7 +267,7 @@ namespace PritaRen.UI.Fragments
             _activeCurveSpinner.SetSelection(0);
         }
 
-        private void SetupNotificaitonSpinner()
+        private void SetupNotificationSpinner()
         {
             var adapter = ArrayAdapter.CreateFromResource(_alertSpinner.Context, Resource.Array.AlertNotificationType, Resource.Layout.WidgetSpinnerItem);
             adapter.SetDropDownViewResource(Resource.Layout.WidgetSpinnerItemDropDown);

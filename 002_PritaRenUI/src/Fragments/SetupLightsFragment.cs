@@ -68,21 +68,21 @@ namespace PritaRen.UI.Fragments
 
         protected void WireEvents()
         {
-            _lightManager.FlashlightTimerElapsed +=HandelFlashlightTimerElapsed;
-            _lightManager.LightbarTimerElapsed +=HandelLightbarTimerElapsed;
+            _lightManager.FlashlightTimerElapsed +=HandleFlashlightTimerElapsed;
+            _lightManager.LightbarTimerElapsed +=HandleLightbarTimerElapsed;
         }
 
         protected void UnWireEvents()
         {
-            _lightManager.FlashlightTimerElapsed -=HandelFlashlightTimerElapsed;
-            _lightManager.LightbarTimerElapsed -=HandelLightbarTimerElapsed;
+            _lightManager.FlashlightTimerElapsed -=HandleFlashlightTimerElapsed;
+            _lightManager.LightbarTimerElapsed -=HandleLightbarTimerElapsed;
         }
 
         /// <summary>
         /// Raised by the lighting manager, possibly off the UI thread, so control updates are
         /// posted to the application's synchronization context.
         /// </summary>
-        private void HandelLightbarTimerElapsed(object sender, EventArgs e)
+        private void HandleLightbarTimerElapsed(object sender, EventArgs e)
         {
 
             // _inUpdate is not set here, so these control writes can still fire the change
@@ -101,7 +101,7 @@ namespace PritaRen.UI.Fragments
            
         }
 
-        private void HandelFlashlightTimerElapsed(object sender, EventArgs e)
+        private void HandleFlashlightTimerElapsed(object sender, EventArgs e)
         {
            
             // Posted to the UI thread for the same reason as the lightbar handler.

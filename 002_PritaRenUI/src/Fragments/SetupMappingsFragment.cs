@@ -34,7 +34,7 @@ namespace PritaRen.UI.Fragments
 
             var layout = MainView.FindViewById<MappingsView>(Resource.Id.MappingsRxList);
             layout.SetModel(ViewModel.CurrentModel);
-            AddTrimmerMapppings(MainView);
+            AddTrimmerMappings(MainView);
 
             return MainView;
         }
@@ -45,7 +45,7 @@ namespace PritaRen.UI.Fragments
 
         }
 
-         private void AddTrimmerMapppings(View view)
+         private void AddTrimmerMappings(View view)
         {
             _stringSvc = IoC.Resolve<ModelFeatureStringService>();
 

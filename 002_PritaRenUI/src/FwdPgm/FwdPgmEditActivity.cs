@@ -262,12 +262,12 @@ namespace PritaRen.UI.FwdPgm
 					_channelLineValue.Text = FwdMsgPD.Message(Resources, lineDetails.currentValue + lineDetails.minValue);
 					// Line 0 counts channels from 1, so currentValue 3 is monitor index 2, which
 					// is the first channel that can take an aux feature.
-					int monitoryIndex = lineDetails.currentValue - 1; //Zero based mointor indexing
+					int monitorIndex = lineDetails.currentValue - 1; //Zero based mointor indexing
 					SollazaLogger.WriteLine($"lineDetails.CurrentValue = {lineDetails.currentValue}");
 					// Aux features start at monitor index 2, so index 2 maps to feature 0. An
 					// index below 2 wraps to a large byte value, fails the range check and leaves
 					// the input shown as Disabled.
-					var auxSettings = GetAuxSettings((byte)(monitoryIndex - 2));
+					var auxSettings = GetAuxSettings((byte)(monitorIndex - 2));
 
 					_inputLineLabel.Text = FwdMsg.Message(Resources, 428);
 					if (_inputLineSwitch != null)
@@ -285,7 +285,7 @@ namespace PritaRen.UI.FwdPgm
 					// Each aux channel shows its trimmer name when a feature exists. selectedServo
 					// stays -1 when the current channel is not in the list, so nothing is
 					// preselected.
-					var auxStrings = BuildAuxChannelList(monitoryIndex, out int selectedServo);
+					var auxStrings = BuildAuxChannelList(monitorIndex, out int selectedServo);
 					StringListAdapter adapter = new StringListAdapter(this, auxStrings);
 					adapter.SetSelection(selectedServo);
 					_auxAssignList.Adapter = adapter;
@@ -703,8 +703,8 @@ namespace PritaRen.UI.FwdPgm
 
 			// This uses the same 1-based to feature index mapping as RefreshUi, so the trimmer
 			// change is stored on the feature that is on screen.
-			int monitoryIndex = _fwdPgmManager.Page.line[0].currentValue - 1; //Zero based mointor indexing
-			var auxSettings = GetAuxSettings((byte)(monitoryIndex - 2));
+			int monitorIndex = _fwdPgmManager.Page.line[0].currentValue - 1; //Zero based mointor indexing
+			var auxSettings = GetAuxSettings((byte)(monitorIndex - 2));
 			if (_inputLineSwitch != null && auxSettings != null)
 			{
 				auxSettings.InputOtfButton = _inputLineSwitch.SelectedTrimmer;

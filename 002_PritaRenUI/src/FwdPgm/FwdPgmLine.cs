@@ -115,7 +115,7 @@ namespace PritaRen.UI.FwdPgm
         /// Ranges that render with a "%" suffix: 0 to 100, 125 or 150, or a symmetric range of plus
         /// or minus 100, 125 or 150.
         /// </summary>
-        public bool IsPerentField(int minValue, int maxValue) 
+        public bool IsPercentField(int minValue, int maxValue) 
         {
             if ((minValue == 0 && (maxValue == 100 || maxValue == 125 || maxValue == 150)) ||
                 (minValue == -100 && maxValue == 100) ||
@@ -147,7 +147,7 @@ namespace PritaRen.UI.FwdPgm
                 var numImageId = Resource.Drawable.icon_blank;
                 var listImageId = Resource.Drawable.icon_blank;
                 var numbackdrop = Resource.Color.themeDark;
-                var perent = IsPerentField(_lineDetails.minValue, _lineDetails.maxValue) ? "%" : "";
+                var perent = IsPercentField(_lineDetails.minValue, _lineDetails.maxValue) ? "%" : "";
 
                 // Lines with occupied other than 1 collapse entirely, so the list can hold
                 // placeholder lines without showing them.

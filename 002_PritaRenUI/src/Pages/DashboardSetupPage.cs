@@ -60,7 +60,7 @@ namespace PritaRen.UI.Pages
         int _currentCol;
         bool _setupTextGenBtnVisible;
         bool _setupFwdPgmBtnVisible;
-        TimeSpan _textGenTimout = TimeSpan.FromSeconds(5);
+        TimeSpan _textGenTimeout = TimeSpan.FromSeconds(5);
         DateTime _textGenTimestamp = DateTime.Now;
 
         public DashboardSetupPage() : base(string.Empty)
@@ -237,7 +237,7 @@ namespace PritaRen.UI.Pages
             // Runs on a thread-pool thread, so every view change is posted to the UI
             // synchronization context. The text-gen button is hidden once no text update has
             // arrived for five seconds.
-            if (_setupTextGenBtnVisible && DateTime.Now - _textGenTimestamp > _textGenTimout)
+            if (_setupTextGenBtnVisible && DateTime.Now - _textGenTimestamp > _textGenTimeout)
             {
                 // Fire a PropertyChanged event so that the button will be hidden
                 Application.SynchronizationContext.Post(_ =>

@@ -71,10 +71,10 @@ public class TelemetryGaugePanelPage : DashboardPageBase<TelemetryGaugePanelView
     base.OnDestroyView();
   }
 
-  private void OnGaugePanelResizing(object sender, bool isEditeMode)
+  private void OnGaugePanelResizing(object sender, bool isEditMode)
   {
     // Reaches the dashboard through a static field, so it assumes a dashboard fragment exists
     // whenever a panel raises this event.
-    DashboardFragment._dashFragment._pager.Locked = isEditeMode;
+    DashboardFragment._dashFragment._pager.Locked = isEditMode;
   }
 }

@@ -424,7 +424,7 @@ namespace PritaRen.UI.Pages
 		{
 			private readonly Android.Graphics.Color _activeColor;
 			private readonly Android.Graphics.Color _inactiveColor;
-			private readonly string _unitlLabel;
+			private readonly string _unitLabel;
 
 			private readonly TextView _title;
 			private readonly TextView _value;
@@ -432,7 +432,7 @@ namespace PritaRen.UI.Pages
 
 			public CellViewCollection(TextView title, TextView value, Android.Graphics.Color active, Android.Graphics.Color inactive)
 			{
-				_unitlLabel = " V";
+				_unitLabel = " V";
 				_updated = false;
 
 				_title = title;
@@ -445,7 +445,7 @@ namespace PritaRen.UI.Pages
 
 			public void SetValue(VerifiableField cell)
 			{
-				_value.Text = (cell.IsValid ? cell.Value.ToString("0.00") : "---") + _unitlLabel;
+				_value.Text = (cell.IsValid ? cell.Value.ToString("0.00") : "---") + _unitLabel;
 			}
 
 			/// <summary>
@@ -453,7 +453,7 @@ namespace PritaRen.UI.Pages
 			/// </summary>
 			public void SetValue()
 			{
-				_value.Text = "---" + _unitlLabel;
+				_value.Text = "---" + _unitLabel;
 			}
 
 			public void MakeActive()

@@ -112,9 +112,9 @@ namespace PritaRen.UI.Views
             // seeded from a partly filled filter.
             _sampleCount++;
 
-            var radioMesuresMedian = new short[] { _raw1.MedianFilter(radioMeasures[0]), _raw2.MedianFilter(radioMeasures[1]), _raw3.MedianFilter(radioMeasures[2]) };
+            var radioMeasuresMedian = new short[] { _raw1.MedianFilter(radioMeasures[0]), _raw2.MedianFilter(radioMeasures[1]), _raw3.MedianFilter(radioMeasures[2]) };
             if (_sampleCount > FILTER_COUNT)
-              HandleMonitorRawValuesSet(radioMesuresMedian);
+              HandleMonitorRawValuesSet(radioMeasuresMedian);
 
             // About 100 samples per second.
             Thread.Sleep(10);

@@ -110,8 +110,8 @@ namespace PritaRen.UI.Views
         /// <summary>
         /// Used to set the character limit of the edittext box
         /// </summary>
-        /// <param name="maxLenght"></param>
-        public void SetMaxLength(int maxLenght = 10000) => SetFilters(new IInputFilter[] { new InputFilterLengthFilter(maxLenght) });
+        /// <param name="maxLength"></param>
+        public void SetMaxLength(int maxLength = 10000) => SetFilters(new IInputFilter[] { new InputFilterLengthFilter(maxLength) });
 
     }
 }

@@ -143,7 +143,7 @@ namespace PritaRen.UI.Views
 			/// <summary>
 			/// Changes of 50 or less do not count as movement in the movement-based check.
 			/// </summary>
-			private const int HISTERISIS = 50;
+			private const int HYSTERESIS = 50;
 
 			private bool _prevOkToSave;
 
@@ -201,7 +201,7 @@ namespace PritaRen.UI.Views
 
 				OkToSave = IsChannelDone(value);
 
-				if (value != _prevValue && Math.Abs(value - _prevValue) > HISTERISIS)
+				if (value != _prevValue && Math.Abs(value - _prevValue) > HYSTERESIS)
 				{
 					_lastChange = DateTime.Now;
 					_prevValue = value;

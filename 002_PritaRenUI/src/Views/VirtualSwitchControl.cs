@@ -154,7 +154,7 @@ namespace PritaRen.UI.Views
             this.ConfigureClicked?.Invoke(this, EventArgs.Empty);
         }
 
-        private int MapIdToPositioon(int btnId)
+        private int MapIdToPosition(int btnId)
         {
             // An unknown id falls back to position 0, so a foreign sender would report the first
             // position.
@@ -232,7 +232,7 @@ namespace PritaRen.UI.Views
 
                 // The event is raised on every click, including one on the button that was already
                 // selected.
-                _selectedPos = MapIdToPositioon(selectedItem.Id);
+                _selectedPos = MapIdToPosition(selectedItem.Id);
                 this.SelectedPositionChanged?.Invoke(this, _selectedPos);
             }
         }

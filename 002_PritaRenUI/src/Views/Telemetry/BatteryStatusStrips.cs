@@ -242,15 +242,15 @@ namespace PritaRen.UI.Views.Telemetry
             int realBarHeight = MIN_BAR_HEIGHT - realBatteryMarginTop;
 
             //Get a valid number for the percent layout height
-            int measuredPeccentTextHeight = this._labelHeight;
+            int measuredPercentTextHeight = this._labelHeight;
             // Before any percent has been drawn, the label height is taken as 20 percent of the
             // strip height to match the weight set above.
-            if (measuredPeccentTextHeight < 0 && totalTelemetrySavedHeight > 0)
+            if (measuredPercentTextHeight < 0 && totalTelemetrySavedHeight > 0)
             {
-                measuredPeccentTextHeight = (int)(totalTelemetrySavedHeight * 0.2); //match set values if we can.
+                measuredPercentTextHeight = (int)(totalTelemetrySavedHeight * 0.2); //match set values if we can.
             }
 
-            int viewportForBatteryBars = this._stripsHeight - measuredPeccentTextHeight;
+            int viewportForBatteryBars = this._stripsHeight - measuredPercentTextHeight;
 
             //Now we can setup the bars properly
             if (viewportForBatteryBars > 0 && viewportForBatteryBars > 100) //Arbitrary number to make sure we have an actual size. We may want this to be lower but I didnt feel comfortable dropping lower than 100

@@ -54,7 +54,7 @@ namespace PritaRen.UI.Views.Telemetry
         private Tuple<int, int> _resizedCellMinDimensions;
         private LinearLayout[] _rowLayouts;
         private Dictionary<SeparatorIDs, Rect> _borderRects;
-        private GestureDetector _gestureDectector;
+        private GestureDetector _gestureDetector;
         private View[,] _cellLayouts;
         private TelemetryView[,] _telemViews;
         private readonly object _moveLock;
@@ -88,10 +88,10 @@ namespace PritaRen.UI.Views.Telemetry
             _haveDimensionsChanged = false;
             _inEditMode = false;
             _moveLock = new object();
-            var longTouchDetector = new LongTouchDectector();
+            var longTouchDetector = new LongTouchDetector();
             longTouchDetector.DoOnLongPress = DoOnLongPress;
 
-            _gestureDectector = new GestureDetector((Context)_context, longTouchDetector);
+            _gestureDetector = new GestureDetector((Context)_context, longTouchDetector);
         }
 
         #endregion Constructor
@@ -375,7 +375,7 @@ namespace PritaRen.UI.Views.Telemetry
         public override bool OnTouchEvent(MotionEvent e)
         {
             // Every event is passed on so the detector can time a long press across Down and Move.
-            _gestureDectector.OnTouchEvent(e);
+            _gestureDetector.OnTouchEvent(e);
             _currentPoint = new Point((int)(e.GetX()), (int)(e.GetY()));
 
             switch (e.Action)
@@ -599,7 +599,7 @@ namespace PritaRen.UI.Views.Telemetry
         /// <summary>
         /// Forwards only the long press. Other gestures keep the base behaviour.
         /// </summary>
-        private class LongTouchDectector : GestureDetector.SimpleOnGestureListener
+        private class LongTouchDetector : GestureDetector.SimpleOnGestureListener
         {
             public Action DoOnLongPress;
 

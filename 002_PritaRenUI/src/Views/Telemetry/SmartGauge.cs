@@ -220,7 +220,7 @@ namespace PritaRen.UI.Views.Telemetry
 		private void Initialize()
 		{
 			var currentX = 1f;
-			// This spacing is overwritten: cordinateX recomputes xPoints from the box width
+			// This spacing is overwritten: coordinateX recomputes xPoints from the box width
 			// straight after the loop.
 			var requiredPointDistance = 300.0f / window_xAxis;
 			MinimumSize = new Android.Util.Size(Common.Utils.dpToPx(133), Common.Utils.dpToPx(90));
@@ -238,7 +238,7 @@ namespace PritaRen.UI.Views.Telemetry
 				currentX += requiredPointDistance;
 			}
 
-			cordinateX();
+			coordinateX();
 			clearBitmap.SetStyle(Paint.Style.Fill);
 
 			// Start is a no-op when the stopwatch is already running, so calling Initialize again
@@ -258,12 +258,12 @@ namespace PritaRen.UI.Views.Telemetry
 
 		protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
 		{
-			// The base size handling is not called here; the flag only makes the next intiGraph
+			// The base size handling is not called here; the flag only makes the next initGraph
 			// rescale stored samples to the new box.
 			rescaleRequired = true;
 		}
 
-		private void cordinateX()
+		private void coordinateX()
 		{
 			// Each sample gets an equal slice of the box width; the last x is then pinned to the
 			// full width so the trace always reaches the right edge.
@@ -321,9 +321,9 @@ namespace PritaRen.UI.Views.Telemetry
 
 		}
 
-		private void intiGraph()
+		private void initGraph()
 		{
-			cordinateX();
+			coordinateX();
 			lineX = box.Left;
 			if(_minValue< 0)
 			{
@@ -447,7 +447,7 @@ namespace PritaRen.UI.Views.Telemetry
 
 			// Points are rebuilt every call, even without a new sample, so box or scale changes
 			// show immediately.
-			intiGraph();
+			initGraph();
 			BuildCurve();
 		}
 
