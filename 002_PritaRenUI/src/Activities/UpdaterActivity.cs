@@ -150,26 +150,26 @@ namespace PritaRen.UI.Activities
 
         public static List<string> getStorageDirectories(Context pContext)
         {
-            List<string> _steroageDirectories = new List<string>();
+            List<string> storageDirectories = new List<string>();
 
-            Java.IO.File[] _externalServices = ContextCompat.GetExternalFilesDirs(pContext, null);
+            Java.IO.File[] externalFilesDirs = ContextCompat.GetExternalFilesDirs(pContext, null);
 
-            for (int idx = 0; idx < _externalServices.Length; idx++)
+            for (int idx = 0; idx < externalFilesDirs.Length; idx++)
             {
-                if (_externalServices[idx] != null)
+                if (externalFilesDirs[idx] != null)
                 {
-                    string _path = _externalServices[idx].AbsolutePath;
+                    string path = externalFilesDirs[idx].AbsolutePath;
                     // Cuts each app files path back to its storage root, e.g.
                     // "/storage/emulated/0/Android/data/..." becomes "/storage/emulated/0".
-                    int _androidObbPath = _path.IndexOf("/Android/data/");
-                    if ((_androidObbPath >= 0) && (_androidObbPath <= _path.Length))
+                    int androidDataIndex = path.IndexOf("/Android/data/");
+                    if ((androidDataIndex >= 0) && (androidDataIndex <= path.Length))
                     {
-                        _steroageDirectories.Add(_path.Substring(0, _androidObbPath));
+                        storageDirectories.Add(path.Substring(0, androidDataIndex));
                     }
                 }
             }
 
-            return _steroageDirectories.ToList();
+            return storageDirectories.ToList();
         }
 
         private void PerformUpdate(string[] selectedFileList)
