@@ -216,7 +216,7 @@ namespace PritaRen.UI.Views
 			float currentRange = _MAX_PCT - -150;
 			float newRange = 1 - 0;
 			float newValue = ((percent - -150) * newRange) / currentRange;
-			return (int)Math.Round(17 + (sliderWidth * newValue));
+			return (int)Math.Round(_ENDS_WIDTH + (sliderWidth * newValue));
 		}
 		private void DrawTopRow(Canvas canvas)
 		{

@@ -179,7 +179,7 @@ namespace PritaRen.UI.Views
 
 		private void DrawGradients(Canvas canvas)
 		{
-			_gradient.SetBounds(0, 0, Width, 6);
+			_gradient.SetBounds(0, 0, Width, _GRADIENT_HEIGHT);
 			_gradient.Draw(canvas);
 			_gradient.SetBounds(0, Height - _GRADIENT_HEIGHT, Width, Height);
 			// flip it - top-down is wrong 
