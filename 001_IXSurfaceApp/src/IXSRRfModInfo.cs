@@ -247,7 +247,7 @@ namespace IXSurfaceApp
 
         private void SendRadioReset()
         {
-            _cp.SetField((IFieldData) _resetFieldId, (byte) 1, 0);
+            _cp.SetField(_resetFieldId, (byte) 1, 0);
         }
 
 
@@ -497,7 +497,7 @@ namespace IXSurfaceApp
                 Array.Copy(recChunk, offsetFrom, chunk.data, 0, doByte);
 
                 /* Send it to CP for transmit */
-                _cp.SetField(_sendChunkFieldId, (STRU_UART_RECORD_CHUNK) chunk, 0);
+                _cp.SetField(_sendChunkFieldId, chunk, 0);
                 offsetFrom += doByte;
                 byteCount -= doByte;
             }

@@ -437,8 +437,7 @@ namespace IXSurfaceApp.Service
 		}
 		public int GetRfCodeVersion()
 		{
-			var retValue = this.GetCPField<byte>(_fieldIdForVers);
-			return retValue;
+			return this.GetCPField<byte>(_fieldIdForVers);
 		}
 		public string GetRfPID()
 		{

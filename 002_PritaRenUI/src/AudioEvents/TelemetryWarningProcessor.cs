@@ -170,7 +170,7 @@ namespace PritaRen.UI.AudioEvents
                                 // Only the seconds part (0-59) of the elapsed time is read, never
                                 // whole minutes. A repeat time of 60 is therefore lowered to 59 so
                                 // it can still be met.
-                                int elapsedSeconds = (int)timeSpan.Second;
+                                int elapsedSeconds = timeSpan.Second;
                                 int thresholdSeconds = telemetryWarnings[i].Trigger.RepeatTime;
                                 if (thresholdSeconds == 60)
                                 {

@@ -255,9 +255,7 @@ namespace PritaRen.UI.Common
 
         public static Color DefaultThemeColor()
         {
-            var colorHex = ThemeColorHelper.GetDefaultModelColorHex();
-            var retval = Color.ParseColor(colorHex);
-            return retval;
+            return Color.ParseColor(ThemeColorHelper.GetDefaultModelColorHex());
         }
 
         /// <summary>

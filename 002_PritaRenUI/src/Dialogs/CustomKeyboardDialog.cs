@@ -31,8 +31,7 @@ namespace PritaRen.UI.Dialogs
 
         public static CustomKeyboardDialog NewInstance(Bundle bundle)
         {
-            CustomKeyboardDialog fragment = new CustomKeyboardDialog { Arguments = bundle };
-            return fragment;
+            return new CustomKeyboardDialog { Arguments = bundle };
         }
 
         public override void OnCreate(Bundle savedInstanceState)

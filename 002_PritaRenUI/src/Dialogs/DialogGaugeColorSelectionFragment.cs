@@ -184,9 +184,7 @@ namespace PritaRen.UI.Dialogs
             int green = Android.Graphics.Color.GetGreenComponent(rgb);
             int blue = Android.Graphics.Color.GetBlueComponent(rgb);
 
-            var result = Android.Graphics.Color.Rgb(red, green, blue);
-
-            return result;
+            return Android.Graphics.Color.Rgb(red, green, blue);
         }
 
         private void SetColors()

@@ -220,7 +220,7 @@ namespace PritaRen.UI.FwdPgm
                         // A command line that points to another page gets a chevron. The page's
                         // own line is shown as selected only when bit 0 of defaultValue is set.
                         bool selectCmd = _lineDetails.variableID != pageId;
-                        bool selected = selectCmd || ((_lineDetails.defaultValue & (int)0x01) == (int)0x01);
+                        bool selected = selectCmd || ((_lineDetails.defaultValue & 0x01) == 0x01);
                         numImageId = selectCmd ? Resource.Drawable.icon_chevron : Resource.Drawable.Transparent;
                         numLayout.SetBackgroundResource(selected ? Resource.Drawable.border_box_grey_unfilled : numbackdrop);
                         break;

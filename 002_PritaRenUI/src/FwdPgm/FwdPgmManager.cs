@@ -292,8 +292,8 @@ namespace PritaRen.UI.FwdPgm
 
 		public void Terminate()
 		{
-			FwdSimple((int)0x1F, (int)2, 0, 0);
-			FwdSimple((int)0x1F, (int)2, 0, 0);
+			FwdSimple(0x1F, 2, 0, 0);
+			FwdSimple(0x1F, 2, 0, 0);
 
 			_fwdPage = new STRU_FWD_PAGE();
 
@@ -462,8 +462,8 @@ namespace PritaRen.UI.FwdPgm
 			ushort field1;
 			// High byte 3 is the payload size, six bytes minus the three-byte confirmation code;
 			// the low byte is 20. Result 0x0314.
-			field1 = (ushort)((6 - 3) << 8); // Generic payload size (all but last 3 bytes for session confirmation code)
-			field1 |= (ushort)20;
+			field1 = (6 - 3) << 8; // Generic payload size (all but last 3 bytes for session confirmation code)
+			field1 |= 20;
 
 			ushort field2 = 0;
 
@@ -701,7 +701,7 @@ namespace PritaRen.UI.FwdPgm
 
 					// Acknowledging the page, then cancelling the out timer and _navMsg, ends any
 					// NAV retry for this navigation.
-					FwdSimple((int)CP_FWDPGM_TORECVR.CMD_PRCVD, (int)4, _fwdPage.page, 0);
+					FwdSimple((int)CP_FWDPGM_TORECVR.CMD_PRCVD, 4, _fwdPage.page, 0);
 
 					UpdateInTimer(IN_TIMEOUT);
 
@@ -751,7 +751,7 @@ namespace PritaRen.UI.FwdPgm
 							_fwdPage.line[pageLine].defaultValue = fieldInfo.defaultValue;
 						}
 
-						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_LRCVD, (int)6, fieldInfo.page, fieldInfo.pageLine);
+						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_LRCVD, 6, fieldInfo.page, fieldInfo.pageLine);
 						Android.App.Application.SynchronizationContext.Post(_ =>
 						{
 							FieldInfoReceived?.Invoke(this, fieldInfo);
@@ -781,7 +781,7 @@ namespace PritaRen.UI.FwdPgm
 					}
 					_fwdPage.line[iVariable].currentValue = currentValue;
 
-					FwdSimple((int)CP_FWDPGM_TORECVR.CMD_VRCVD, (int)6, fieldValue.page, fieldValue.variableID);
+					FwdSimple((int)CP_FWDPGM_TORECVR.CMD_VRCVD, 6, fieldValue.page, fieldValue.variableID);
 					Android.App.Application.SynchronizationContext.Post(_ =>
 					{
 						FieldValueUpdated?.Invoke(this, fieldValue);
@@ -846,7 +846,7 @@ namespace PritaRen.UI.FwdPgm
 					if((requestMask & 0x01) != 0)
 					{
 						// Send channel assignment
-						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CASGN, (int)6, vx, vy);
+						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CASGN, 6, vx, vy);
 					}
 
 					// Send endpoint curve
@@ -856,7 +856,7 @@ namespace PritaRen.UI.FwdPgm
 						// 0xFF9C.
 						vh = (ushort)minPct;
 						vl = (ushort)maxPct;
-						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CTGAN, (int)6, vh, vl);
+						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CTGAN, 6, vh, vl);
 					}
 
 					// Send subtrim absoluteposition
@@ -868,7 +868,7 @@ namespace PritaRen.UI.FwdPgm
 						{
 							vh = PritaRen.Core.CPComms.ServoRangeMap.PulseTo2048(minDeg);
 							vl = PritaRen.Core.CPComms.ServoRangeMap.PulseTo2048(maxDeg);
-							FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CABST, (int)6, vh, vl);
+							FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CABST, 6, vh, vl);
 						}
 						else
 						{
@@ -882,7 +882,7 @@ namespace PritaRen.UI.FwdPgm
 							{
 								vh = PritaRen.Core.CPComms.ServoRangeMap.PulseTo2048(minDeg);
 								vl = PritaRen.Core.CPComms.ServoRangeMap.PulseTo2048(maxDeg);
-								FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CABST, (int)6, vh, vl);
+								FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CABST, 6, vh, vl);
 							}
 							else
 							{
@@ -987,7 +987,7 @@ namespace PritaRen.UI.FwdPgm
 
 								vh = PritaRen.Core.CPComms.ServoRangeMap.PulseTo2048((ushort)minPos);
 								vl = PritaRen.Core.CPComms.ServoRangeMap.PulseTo2048((ushort)maxPos);
-								FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CABST, (int)6, vh, vl);
+								FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CABST, 6, vh, vl);
 							}
 						}
 					}
@@ -1022,7 +1022,7 @@ namespace PritaRen.UI.FwdPgm
 
 							// Each 16-bit half is byte-swapped before sending, low half in the
 							// first field.
-							FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CCURV, (int)6, endian16((ushort)(packedData & 0x0000FFFF)), endian16((ushort)((packedData >> 16) & 0x0000FFFF)));
+							FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CCURV, 6, endian16((ushort)(packedData & 0x0000FFFF)), endian16((ushort)((packedData >> 16) & 0x0000FFFF)));
 						}
 					}
 
@@ -1032,7 +1032,7 @@ namespace PritaRen.UI.FwdPgm
 						// Negative subtrim goes out as two's complement.
 						vh = (ushort)subTrim;
 						vl = 0x00;
-						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CSUBT, (int)4, vh, vl);
+						FwdSimple((int)CP_FWDPGM_TORECVR.CMD_CSUBT, 4, vh, vl);
 					}
 
 					UpdateInTimer(IN_TIMEOUT);
