@@ -200,13 +200,13 @@ namespace Android.Content.Res
 
     /// <summary>
     /// Reads the resource designer assembly: ids by reflection over ResourceConstant, and the
-    /// embedded Resources folders of the app (001_IXSurfaceApp) and of the UI (002_PritaRenUI);
+    /// embedded Resources folders of the app (IXSurfaceApp) and of the UI (PritaRenUI);
     /// where both define a resource, the app's wins, as when Android merges a library's resources.
     /// </summary>
     internal static class ResourceTable
     {
         private const string DesignerAssembly = "_Microsoft.Android.Resource.Designer";
-        private static readonly string[] Projects = { "001_IXSurfaceApp", "002_PritaRenUI" };
+        private static readonly string[] Projects = { "IXSurfaceApp", "PritaRenUI" };
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 
         private static readonly Dictionary<string, string> ClassTypes = new Dictionary<string, string>
