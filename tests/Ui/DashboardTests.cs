@@ -195,7 +195,7 @@ namespace PritaRen.Tests.Ui
             Send(app, Identity(0), Cells(0, 3500));
             Assert.DoesNotContain("DialogClearButton", app.Host.Screen());
             Send(app, Cells(0, 3250));
-            Assert.Contains("Pack low: 9.75 V", app.Host.Screen());
+            Assert.True(app.WaitFor(() => app.Host.Screen().Contains("Pack low: 9.75 V")), app.Host.Screen());
             // The driver presses the model's warning-clear button; the reading stays low, and the
             // warning stays cleared.
             app.Host.Button("kCPSID_CenterSmokeSelect", 1);
@@ -207,12 +207,12 @@ namespace PritaRen.Tests.Ui
             // Back above its limit and below again: it shows again, and a tap clears it.
             Send(app, Cells(0, 3500));
             Send(app, Cells(0, 3000));
-            Assert.Contains("Pack low: 9 V", app.Host.Screen());
+            Assert.True(app.WaitFor(() => app.Host.Screen().Contains("Pack low: 9 V")), app.Host.Screen());
             app.Host.Tap("DialogClearButton");
             Assert.Null(Android.App.ActivityThread.CurrentDialog);
             // The pack's volts are the cells' whole millivolts: three 4.2 V cells make 12.6 V.
             Send(app, Cells(0, 4200));
-            Assert.Contains("Pack high: 12.6 V", app.Host.Screen());
+            Assert.True(app.WaitFor(() => app.Host.Screen().Contains("Pack high: 12.6 V")), app.Host.Screen());
         }
 
         [Fact]
