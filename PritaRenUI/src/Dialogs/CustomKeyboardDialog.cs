@@ -157,8 +157,7 @@ namespace PritaRen.UI.Dialogs
                     }
                 }
             }
-            // Dismissed; the next group click makes a new sub dialog to replace
-            // it.
+            // Dismissed; the next group click makes a new sub dialog to replace it.
             _dialog.Dismiss();
         }
     }

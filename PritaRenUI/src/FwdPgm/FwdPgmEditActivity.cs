@@ -262,7 +262,7 @@ namespace PritaRen.UI.FwdPgm
 					_channelLineValue.Text = FwdMsgPD.Message(Resources, lineDetails.currentValue + lineDetails.minValue);
 					// Line 0 counts channels from 1, so currentValue 3 is monitor index 2, which
 					// is the first channel that can take an aux feature.
-					int monitorIndex = lineDetails.currentValue - 1; //Zero based mointor indexing
+					int monitorIndex = lineDetails.currentValue - 1; //Zero based monitor indexing
 					SollazaLogger.WriteLine($"lineDetails.CurrentValue = {lineDetails.currentValue}");
 					// Aux features start at monitor index 2, so index 2 maps to feature 0. An
 					// index below 2 wraps to a large byte value, fails the range check and leaves
@@ -703,7 +703,7 @@ namespace PritaRen.UI.FwdPgm
 
 			// This uses the same 1-based to feature index mapping as RefreshUi, so the trimmer
 			// change is stored on the feature that is on screen.
-			int monitorIndex = _fwdPgmManager.Page.line[0].currentValue - 1; //Zero based mointor indexing
+			int monitorIndex = _fwdPgmManager.Page.line[0].currentValue - 1; //Zero based monitor indexing
 			var auxSettings = GetAuxSettings((byte)(monitorIndex - 2));
 			if (_inputLineSwitch != null && auxSettings != null)
 			{

@@ -147,7 +147,7 @@ namespace PritaRen.UI.FwdPgm
                 var numImageId = Resource.Drawable.icon_blank;
                 var listImageId = Resource.Drawable.icon_blank;
                 var numbackdrop = Resource.Color.themeDark;
-                var perent = IsPercentField(_lineDetails.minValue, _lineDetails.maxValue) ? "%" : "";
+                var percentSuffix = IsPercentField(_lineDetails.minValue, _lineDetails.maxValue) ? "%" : "";
 
                 // Lines with occupied other than 1 collapse entirely, so the list can hold
                 // placeholder lines without showing them.
@@ -190,17 +190,17 @@ namespace PritaRen.UI.FwdPgm
                 switch (_lineDetails.modeUnits & 0x1C)
                 {
                     case 0:
-                        value.Text = $"{_lineDetails.currentValue}{perent}";
+                        value.Text = $"{_lineDetails.currentValue}{percentSuffix}";
                         numLayout.SetBackgroundResource(numbackdrop);
                         break;
                     case 4:
                         FwdPgmNumSplitter number1 = new FwdPgmNumSplitter(_lineDetails.currentValue, 1);
-                        value.Text = $"{number1.Decimal:F1}{perent}";
+                        value.Text = $"{number1.Decimal:F1}{percentSuffix}";
                         numLayout.SetBackgroundResource(numbackdrop);
                         break;
                     case 8:
                         FwdPgmNumSplitter number2 = new FwdPgmNumSplitter(_lineDetails.currentValue, 2);
-                        value.Text = $"{number2.Decimal:F2}{perent}";
+                        value.Text = $"{number2.Decimal:F2}{percentSuffix}";
                         numLayout.SetBackgroundResource(numbackdrop);
                         break;
                     case 12:

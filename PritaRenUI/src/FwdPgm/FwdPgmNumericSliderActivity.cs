@@ -229,12 +229,6 @@ namespace PritaRen.UI.FwdPgm
                 Finish();
             };
 
-            if (_sliderObservable == null)
-            {
-                _sliderObservable = _slider.ValueObservable.Subscribe(args =>
-                    HandleSeekBarProgressChanged(args));
-            }
-
             _editText.TextChanged += (sender, args) =>
             {
                 // The text box and the slider update each other. The flag stops each one's change
