@@ -418,6 +418,7 @@ namespace IXSurfaceApp
                                                 SollazaLogger.WriteLine($"**** RFMod: GO Command failed.");
                                                 /* A failed Go command still ends with a reset. */
                                                 wantReset = true;
+                                                err = CPServiceError.BootloaderStartError;
                                             }
 
                                             allDone = true;
@@ -446,9 +447,9 @@ namespace IXSurfaceApp
                     }
                     catch (Exception ex)
                     {
-                        // Exceptions are only logged, and err keeps whatever value it had, so a
-                        // throw after a good step can still return None.
+                        // A throw from the CP, even after good records, fails the update.
                         SollazaLogger.WriteLine(ex);
+                        err = ex is SG3CPApiException cpError ? cpError.Error : CPServiceError.NO_RESPONSE;
                     }
                 }
             }

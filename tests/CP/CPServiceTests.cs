@@ -49,6 +49,18 @@ namespace PritaRen.Tests.CP
 
             Assert.Equal((ushort)0xBEEF, cp.GetCPField<ushort>(field));
             Assert.Equal((ushort)0, cp.GetCPField<ushort>(new FieldDataX { GroupId = 0x42, SubGroupId = 3, SubGroupIndex = 2 }));
+
+            // A value longer than a field holds is refused by the CP, and each kind of write says so.
+            Assert.Equal(CPServiceError.ERR_INVALID_PARAM, Assert.Throws<SG3CPApiException>(() => cp.SetField(field, new TooLong())).Error);
+            Assert.Throws<SG3CPApiException>(() => cp.SetFieldBytes(field, new byte[300]));
+            Assert.Throws<SG3CPApiException>(() => cp.SetFieldWords(field, new short[150]));
+            Assert.Equal((ushort)0xBEEF, cp.GetCPField<ushort>(field));
+        }
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 300)]
+        private struct TooLong
+        {
+            public byte First;
         }
 
         [Fact]

@@ -330,6 +330,11 @@ namespace PritaRen.Tests.Ui
             // The first point out from the centre is the one moved.
             TouchCurve(again, 51, 51);
             Assert.Equal((51, 51), ((int)Slider(again, "CustomSurveXSlider").CurrentValue, (int)Slider(again, "CustomSurveYSlider").CurrentValue));
+            // Shown again, the panel selects the first point, in the graph and the sliders alike.
+            again.Tap("CurveTypeSpinner", (int)ECurveType.Expo);
+            again.Tap("CurveTypeSpinner", (int)ECurveType.Custom);
+            Assert.Contains("DeletePointButton \"Delete P0\"", again.Host.Screen());
+            Assert.Equal((0, 0), ((int)Slider(again, "CustomSurveXSlider").CurrentValue, (int)Slider(again, "CustomSurveYSlider").CurrentValue));
 
             // The drive mode changes while the steering screen shows, and back after it closed:
             // a later change of the AWS mode leaves the closed screen alone.

@@ -1671,8 +1671,8 @@ internal class CPApi
             // writeFieldMulti also verifies the write by reading the same field back, so a timeout
             // may come from either the write or the verification read.
             var ret = writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
-            // Only a timeout earns a retry, and only one. Other error codes from the first call
-            // are dropped.
+            // Only a timeout earns a retry, and only one. Any other error, or a failed retry,
+            // throws once the buffer is freed.
             if(ret == CPServiceError.ERR_TIMEOUT)
             {
                 // The retry reuses the already-filled buffer, so the same bytes are sent again.
@@ -1686,6 +1686,8 @@ internal class CPApi
 
             //Deallocate all the memory
             Marshal.FreeHGlobal(dataPtr);
+            if (ret < CPServiceError.None)
+                throw new SG3CPApiException(ret);
         }
         catch (Exception e)
         {
@@ -1756,11 +1758,11 @@ internal class CPApi
 
             // This is a verified write; the library reads the field back after writing.
             var ret = writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
-            // Only a timeout triggers one further attempt with the same buffer.
+            // Only a timeout triggers one further attempt with the same buffer; any other error,
+            // or a failed retry, throws once the buffer is freed.
             if (ret == CPServiceError.ERR_TIMEOUT)
             {
-                // The second call's result is not captured, so the log line cannot report it.
-                writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
+                ret = writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
                 // The log records only that a retry happened and the current write count.
                 SollazaLogger.WriteLine($"!!Retrying WriteFieldBytes(0x{fieldId:X8}) ({nFoo})");
             }
@@ -1770,6 +1772,8 @@ internal class CPApi
 
             //Deallocate all the memory
             Marshal.FreeHGlobal(dataPtr);
+            if (ret < CPServiceError.None)
+                throw new SG3CPApiException(ret);
         }
         catch (Exception e)
         {
@@ -1840,11 +1844,11 @@ internal class CPApi
 
             // The length passed is in bytes, while the Marshal.Copy above counts elements.
             var ret = writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
-            // Only a timeout triggers one retry with the same buffer.
+            // Only a timeout triggers one retry with the same buffer; any other error, or a failed
+            // retry, throws once the buffer is freed.
             if (ret == CPServiceError.ERR_TIMEOUT)
             {
-                // The retry's result is not captured.
-                writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
+                ret = writeFieldMulti(fieldId, dataPtr, (uint)dataSize, timeout);
                 // Unlike the other helpers, this log line does not include the field id.
                 SollazaLogger.WriteLine($"!!Retrying WriteFieldWords ({nFoo})");
             }
@@ -1854,6 +1858,8 @@ internal class CPApi
 
             //Deallocate all the memory
             Marshal.FreeHGlobal(dataPtr);
+            if (ret < CPServiceError.None)
+                throw new SG3CPApiException(ret);
         }
         catch (Exception e)
         {
@@ -1960,6 +1966,7 @@ internal class CPApi
         }
 
         // Any negative return other than ERR_TIMEOUT lands here and is not retried.
+        Marshal.FreeHGlobal(dataPtr);
         SollazaLogger.WriteLine("Unknown Error. Returning default of type");
         
         _readErrorCount++;

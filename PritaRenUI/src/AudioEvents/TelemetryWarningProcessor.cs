@@ -284,13 +284,13 @@ namespace PritaRen.UI.AudioEvents
 
                     }
                 }
-                // If an exception is thrown, this line is skipped and scanComplete stays false, so
-                // later calls to ParseWarning skip the scan.
                 scanComplete = true;
             }
             catch (Exception ex)
             {
                 SollazaLogger.WriteLine(ex.Message);
+                // A failed scan ends too, so the next packet is scanned.
+                scanComplete = true;
             }
         }
 

@@ -185,9 +185,9 @@ namespace PritaRen.UI.AudioEvents
                         }
                         else if (propValue.DataType == TeleAttributesDataType.LongDate)
                         {
-                            string str = Convert.ToDateTime(propValue.Value).ToLongTimeString();
                             if (propValue.IsValid)
                             {
+                                string str = Convert.ToDateTime(propValue.Value).ToLongTimeString();
                                 processedString = processedString.Replace(macro, str + " " + propValue.UnitLabel);
                             }
                             else
@@ -198,9 +198,9 @@ namespace PritaRen.UI.AudioEvents
                         }
                         else if (propValue.DataType == TeleAttributesDataType.ShortDate)
                         {
-                            string str = Convert.ToDateTime(propValue.Value).ToShortDateString();
                             if (propValue.IsValid)
                             {
+                                string str = Convert.ToDateTime(propValue.Value).ToShortDateString();
                                 processedString = processedString.Replace(macro, str + " " + propValue.UnitLabel);
                             }
                             else

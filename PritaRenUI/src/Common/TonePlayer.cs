@@ -552,10 +552,9 @@ namespace PritaRen.UI.Common
 
         public int SpeakValue(VoiceAlertType type, float value)
         {
-            // The type name must match a key in _text, or a KeyNotFoundException is thrown. The
-            // value is rounded to a whole number with group separators, for example 1234.6 gives
-            // "1,235".
-            string text = string.Format(GetValueFormatString(type), _text[type.ToString()], value);
+            // The text key is the type name plus the suffix, as for SpeakAlert. The value is
+            // rounded to a whole number with group separators, for example 1234.6 gives "1,235".
+            string text = string.Format(GetValueFormatString(type), _text[type.ToString() + _EXCEEDED], value);
             return SpeakText(text, -1);
         }
 

@@ -356,13 +356,14 @@ public class ChannelGroupCurveViewHelper : ChannelGroupViewHelper
                 
         _customGraph.SelectedX      = ViewModel.CustomCurveSelectedX;
         _customGraph.SelectedY      = ViewModel.CustomCurveSelectedY;
-        // Each time the custom panel is shown, the selection resets to the first point, and the
-        // graph's events fill in the sliders and the delete button.
-        _customGraph.SetSelectedPoint(0);
 
         _tabControl.SelectedIndex   = (int) ViewModel.CustomCurveQuadrant;
 
         _updateInProgress = false;
+
+        // Each time the custom panel is shown, the selection resets to the first point, and the
+        // graph's events fill in the sliders and the delete button.
+        _customGraph.SetSelectedPoint(0);
     }
 
     ServoCustomCurveGraph _customGraph;
