@@ -326,7 +326,8 @@ namespace PritaRen.Tests.Ui
         public static void Back(Host host)
         {
             host.Back();
-            host.Wait(300);
+            for (int waited = 0; !host.Screen().Contains("DashboardSetupTimers") && waited < 3000; waited += 100)
+                host.Wait(100);
             Assert.Contains("DashboardSetupTimers", host.Screen());
         }
     }

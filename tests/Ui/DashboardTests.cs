@@ -68,6 +68,13 @@ namespace PritaRen.Tests.Ui
             app.Host.Wait(300);
         }
 
+        /// <summary>
+        /// Whether the screen shows that text, the packet sent again while it does not: a packet
+        /// that comes while a warning pass still runs is not scanned.
+        /// </summary>
+        private static bool ShownAfter(AppSession app, byte[] packet, string text) =>
+            app.WaitFor(() => { Send(app, packet); return app.Host.Screen().Contains(text); });
+
         /// <summary>Smart battery cells: three cells of the given millivolts, the other three absent.</summary>
         private static byte[] Cells(int battery, int millivolts) => Packet(ETelemetryId.TELEM_SMARTBATT,
             (2, 0x20 | battery, 1), (4, millivolts, 2), (6, millivolts, 2), (8, millivolts, 2), (10, 0xFFFF, 2), (12, 0xFFFF, 2), (14, 0xFFFF, 2));
@@ -194,8 +201,7 @@ namespace PritaRen.Tests.Ui
 
             Send(app, Identity(0), Cells(0, 3500));
             Assert.DoesNotContain("DialogClearButton", app.Host.Screen());
-            Send(app, Cells(0, 3250));
-            Assert.True(app.WaitFor(() => app.Host.Screen().Contains("Pack low: 9.75 V")), app.Host.Screen());
+            Assert.True(ShownAfter(app, Cells(0, 3250), "Pack low: 9.75 V"), app.Host.Screen());
             // The driver presses the model's warning-clear button; the reading stays low, and the
             // warning stays cleared.
             app.Host.Button("kCPSID_CenterSmokeSelect", 1);
@@ -205,14 +211,13 @@ namespace PritaRen.Tests.Ui
             Assert.DoesNotContain("DialogClearButton", app.Host.Screen());
 
             // Back above its limit and below again: it shows again, and a tap clears it.
-            Send(app, Cells(0, 3500));
-            Send(app, Cells(0, 3000));
-            Assert.True(app.WaitFor(() => app.Host.Screen().Contains("Pack low: 9 V")), app.Host.Screen());
+            var low = model.AudioEventSettings.TelemetryWarnings[0];
+            Assert.True(app.WaitFor(() => { Send(app, Cells(0, 3500)); return !low.IsWarningCleared; }));
+            Assert.True(ShownAfter(app, Cells(0, 3000), "Pack low: 9 V"), app.Host.Screen());
             app.Host.Tap("DialogClearButton");
             Assert.Null(Android.App.ActivityThread.CurrentDialog);
             // The pack's volts are the cells' whole millivolts: three 4.2 V cells make 12.6 V.
-            Send(app, Cells(0, 4200));
-            Assert.True(app.WaitFor(() => app.Host.Screen().Contains("Pack high: 12.6 V")), app.Host.Screen());
+            Assert.True(ShownAfter(app, Cells(0, 4200), "Pack high: 12.6 V"), app.Host.Screen());
         }
 
         [Fact]
