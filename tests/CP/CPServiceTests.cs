@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using IXSurfaceApp;
 using IXSurfaceApp.Service;
 using PritaRen.Core;
@@ -57,7 +58,7 @@ namespace PritaRen.Tests.CP
             Assert.Equal((ushort)0xBEEF, cp.GetCPField<ushort>(field));
         }
 
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 300)]
+        [StructLayout(LayoutKind.Sequential, Size = 300)]
         private struct TooLong
         {
             public byte First;
